@@ -1,0 +1,85 @@
+using System.Text;
+using System.Windows;
+using System.Windows.Threading;
+using System.ComponentModel;
+using Galrador;
+using Galrador.UI;
+using Galrador.WPF;
+using PelteDex.Core;
+using PelteDex.Shared;
+using PelteDex.Services;
+using PelteDex.Services.Tesco;
+using PelteDex.Services.SpellCheck;
+using PelteDex.Properties;
+using PelteDex.DAL;
+using PelteDex.WPF;
+
+namespace PelteDex {
+    public class WPFBLL {
+        /// <summary>
+        /// Verifies a supermarket category exists in the backend database
+        /// </summary>
+        /// <returns>True if valid</returns>
+        public static bool CheckExistingCategory(Window owner, string name, string existingCategoryId) {
+            var valid = true;
+
+            // check the database for a category by that name, perhaps already in the system
+            BackgroundWorker bw = new BackgroundWorker();
+            bw.DoWork += delegate(object s, DoWorkEventArgs dwe) {
+                var bll = new SqLiteDal();
+                var category = bll.GetCategoryByName(name);
+                if (category != null && string.IsNullOrEmpty(existingCategoryId)) {
+                    valid = false;
+                    return;
+                }
+                if (category != null && category.CategoryID != existingCategoryId) {
+                    valid = false;
+                    return;
+                }
+            };
+            bw.RunWorkerCompleted += delegate(object s, RunWorkerCompletedEventArgs rwe) {
+                if (rwe.Error != null) {
+                    DialogBox.ShowAlert(owner, rwe.Error.Message, I18nUtils.GetString("Errors", "Error"));
+                    return;
+                }
+            };
+            bw.RunWorkerAsync();
+            WPFUtils.WaitForWorker(bw);
+
+            if (!valid) {
+                DialogBox.ShowAlert(owner, I18nUtils.GetString("Errors", "CategoryExists"), I18nUtils.GetString("Errors", "Error"));
+            }
+            return valid;
+        }
+
+        private static TescoSearch _tescoService;
+        /// <summary>
+        /// Creates a login to the Tesco search service
+        /// </summary>
+        /// <returns>A TescoSearch instance</returns>
+        public static TescoSearch GetTescoSearchProvider(Window context) {
+            if (_tescoService == null) {
+                if (string.IsNullOrWhiteSpace(Settings.Default.TescoUsername) || string.IsNullOrWhiteSpace(Settings.Default.TescoPassword)) {
+                    DialogBox.ShowAlert(context, I18nUtils.GetString("Errors", "TescoCredentialsRequiredPrompt"), I18nUtils.GetString("Errors", "Error"));
+                }
+                else {
+                    var bwt = new BackgroundWorker();
+                    bwt.DoWork += delegate(object s, DoWorkEventArgs dwe) {
+                        _tescoService = new TescoSearch();
+                        _tescoService.Username = Settings.Default.TescoUsername;
+                        _tescoService.Password = Settings.Default.TescoPassword;
+                        _tescoService.Login();
+                    };
+                    bwt.RunWorkerCompleted += delegate(object s, RunWorkerCompletedEventArgs rwe) {
+                        if (rwe.Error != null) {
+                            DialogBox.ShowAlert(context, rwe.Error.Message, I18nUtils.GetString("Errors", "Error"));
+                            return;
+                        }
+                    };
+                    bwt.RunWorkerAsync(); WPFUtils.WaitForWorker(bwt);
+                }
+            }
+            return _tescoService;
+        }
+    }
+}

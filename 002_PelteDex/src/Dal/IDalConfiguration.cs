@@ -1,0 +1,8 @@
+namespace PelteDex.DAL
+{
+    public interface IDalConfiguration
+    {
+        string FilePath { get; set; }
+
+    }
+}

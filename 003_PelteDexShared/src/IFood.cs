@@ -1,0 +1,11 @@
+namespace PelteDex.Shared
+{
+    public interface IFood
+    {
+        string FoodID { get; set; }
+        string Name { get; set; }
+
+        IFood Clone();
+    }
+
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace PelteDex.Shared
+{
+	public interface IPelteDexSerializable
+	{
+		Object ToXElement();
+	}
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+
+namespace PelteDex.Shared
+{
+    public interface ITescoBasket
+    {
+        Int32 RowIndex {
+            get;
+            set;
+        }
+
+        String BasketID {
+            get;
+            set;
+        }
+
+        String Name {
+            get;
+            set;
+        }
+
+        IList<ITescoProduct> Items {
+            get;
+            set;
+        }
+
+        ITescoBasket Clone();
+
+        Int32 CompareTo( Object obj );
+
+        Int32 CompareTo( ITescoBasket other );
+    }
+}

@@ -1,0 +1,8 @@
+namespace PelteDex.Shared
+{
+    public enum IngredientSortingOptions
+    {
+        Name,
+        SortOrder
+    }
+}

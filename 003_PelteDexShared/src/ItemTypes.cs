@@ -1,0 +1,12 @@
+namespace PelteDex.Shared
+{
+    public enum ItemTypes
+    {
+        None,
+        Recipe,
+        Wine,
+        Food,
+        Serving,
+        Nutrient
+    }
+}

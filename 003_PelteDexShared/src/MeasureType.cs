@@ -1,0 +1,9 @@
+namespace PelteDex.Shared
+{
+    public enum MeasureType
+    {
+        Volume,
+        Weight,
+        NA
+    }
+}

@@ -1,0 +1,11 @@
+namespace PelteDex.Shared
+{
+    public enum MixMethod
+    {
+        Shake,
+        Stir,
+        Strain,
+        Mixer,
+        None
+    }
+}

@@ -1,0 +1,8 @@
+namespace PelteDex.Shared
+{
+    public enum MoveDirection
+    {
+        Up,
+        Down
+    }
+}

@@ -1,0 +1,9 @@
+namespace PelteDex.Shared.Nutrition
+{
+    public interface IFood
+    {
+        string Name { get; set; }
+
+        IFood Clone();
+    }
+}

@@ -1,0 +1,11 @@
+namespace PelteDex.Shared
+{
+    public enum SearchProviders
+    {
+        FatSecret,
+        RecipeLocal,
+        WineLocal,
+        WineCom,
+        Snooth
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Collections.Generic;
+
+namespace PelteDex.Shared
+{
+	public class ShoppingListComparer : IComparer<IShoppingList>
+	{
+		public int Compare(IShoppingList x, IShoppingList y)
+		{
+			if (x != null && y != null) {
+				int i = String.Compare(x.Name, y.Name, StringComparison.CurrentCultureIgnoreCase);
+				return i;
+			} else {
+				if (x == null) {
+					return 1;
+				} else if (y == null) {
+					return -1;
+				}
+			}
+			return -1;
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace PelteDex.Shared
+{
+    public enum TemperatureTypes
+    {
+        Celcius,
+        Fahrenheit,
+        GasMark,
+        Auto
+    }
+
+}

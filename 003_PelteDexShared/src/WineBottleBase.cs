@@ -1,0 +1,90 @@
+using System;
+using Galrador;
+
+namespace PelteDex.Shared
+{
+	public class WineBottleBase : IWineBottle, IDbItem, IComparable<IWineBottle>, IComparable
+	{
+		#region Public properties
+		public virtual int RowIndex { get; set; }
+		public virtual string BottleID { get; set; }
+		public virtual string Name { get; set; }
+		public string ItemID {
+			get {
+				return BottleID;
+			}
+			set {
+				BottleID = value;
+			}
+		}
+
+		public virtual string ImageName { get; set; }
+
+		public virtual double Width { get; set; }
+		public virtual double Height { get; set; }
+		public virtual double Rotation { get; set; }
+		#endregion
+		
+		#region Constructors
+		public WineBottleBase()
+		{
+			BottleID = Galrador.Utils.GenID(true);
+			Name = string.Empty;
+			ImageName = string.Empty;
+			Rotation = 0.0;
+			Width = 100;
+			Height = 100;
+		}
+
+		public WineBottleBase(string bottleId, string name, string image, double rotation, double width, double height) : this()
+		{
+			BottleID = bottleId;
+			Name = name;
+			ImageName = image;
+			Rotation = rotation;
+			Width = width;
+			Height = height;
+		}
+		
+		protected WineBottleBase(IWineBottle bottle) : this()
+		{
+			BottleID = bottle.BottleID;
+			Rotation = bottle.Rotation;
+			Width = bottle.Width;
+			Height = bottle.Height;
+			Name = bottle.Name;
+			ImageName = bottle.ImageName;
+		}
+		#endregion
+		
+		public override string ToString()
+		{
+			return string.Format("Bottle {0} ({1})", Name, ImageName);
+		}
+		
+		public virtual IWineBottle Clone()
+		{
+			IWineBottle bottle = new WineBottleBase(BottleID, Name, ImageName, Rotation, Width, Height);
+			return bottle;
+		}
+
+		public int CompareTo(object obj)
+		{
+			IWineBottle bottle = obj as IWineBottle;
+			if (bottle == null) {
+				return 1;
+			}
+			return CompareTo(bottle);
+		}
+
+		public int CompareTo(IWineBottle other)
+		{
+			if (other == null) {
+				return 1;
+			}
+
+			int result = Name.CompareTo(other.Name);
+			return result;
+		}
+	}
+}

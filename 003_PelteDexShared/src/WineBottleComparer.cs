@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+
+namespace PelteDex.Shared
+{
+	public class WineBottleComparer: IComparer<IWineBottle>
+	{
+		public int Compare(IWineBottle a, IWineBottle b)
+		{
+			if (a != null && b != null) {
+				try {
+					int result = a.Name.CompareTo(b.Name);
+					return result;
+				} catch (Exception ) {
+				}
+			} else {
+				if (a == null) {
+					return 1;
+				} else if (b == null) {
+					return -1;
+				}
+			}
+			return -1;
+		}
+	}
+}

@@ -1,0 +1,105 @@
+using System;
+using Galrador;
+
+namespace PelteDex.Shared
+{
+	public class WineRegionBase : IWineRegion, IDbItem, IComparable<IWineRegion>, IComparable
+	{
+		#region Public properties
+		public virtual int RowIndex { get; set; }
+		public virtual string RegionID { get; set; }
+		public string ItemID {
+			get {
+				return RegionID;
+			}
+			set {
+				RegionID = value;
+			}
+		}
+
+		public virtual string RegionName { get; set; }
+		public virtual string SubRegionName { get; set; }
+		public virtual string Country { get; set; }
+		public virtual string CountryCode { get; set; }
+		
+		public virtual string FullName {
+			get {
+				if (!string.IsNullOrEmpty(SubRegionName))
+					return String.Format("{0} ({1})", RegionName, SubRegionName);
+				else
+					return RegionName;
+			}
+		}
+		#endregion
+		
+		#region Constructors
+		public WineRegionBase() {
+			RegionID = Galrador.Utils.GenID(true);
+			RegionName = string.Empty;
+			SubRegionName = string.Empty;
+			Country = string.Empty;
+			CountryCode = string.Empty;
+		}
+
+		public WineRegionBase(string regionId, string region, string subRegion, string country, string countryCode) : this()
+		{
+			RegionID = regionId;
+			RegionName = region;
+			SubRegionName = subRegion;
+			Country = country;
+			CountryCode = countryCode;
+		}
+		
+		protected WineRegionBase(IWineRegion region) : this()
+		{
+			RegionID = region.RegionID;
+			RegionName = region.RegionName;
+			SubRegionName = region.SubRegionName;
+			Country = region.Country;
+			CountryCode = region.CountryCode;
+		}
+		#endregion
+		
+		public override string ToString()
+		{
+			return SubRegionName + "(" + RegionName + ")";
+		}
+		
+		public virtual IWineRegion Clone()
+		{
+			IWineRegion region = new WineRegionBase(RegionID, RegionName, SubRegionName, Country, CountryCode);
+			return region;
+		}
+
+		public int CompareTo(object obj)
+		{
+			IWineRegion region = obj as IWineRegion;
+			if (region == null) {
+				return 1;
+			}
+
+			int result = RegionName.ToLowerInvariant().CompareTo(region.RegionName.ToLowerInvariant());
+			if (result != 0) {
+				return result;
+			}
+
+			result = SubRegionName.CompareTo(region.SubRegionName);
+			return result;
+		}
+
+		public int CompareTo(IWineRegion other)
+		{
+			if (other == null) {
+				return 1;
+			}
+
+			int result = RegionName.ToLowerInvariant().CompareTo(other.RegionName.ToLowerInvariant());
+			if (result != 0) {
+				return result;
+			}
+
+			result = SubRegionName.CompareTo(other.SubRegionName);
+			return result;
+		}
+	}
+}

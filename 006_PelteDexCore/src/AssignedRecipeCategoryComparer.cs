@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using PelteDex.Shared;
+
+namespace PelteDex.Core
+{
+    public class AssignedRecipeCategoryComparer : IComparer<AssignedRecipeCategoryBase> {
+        #region IComparer<AssignedRecipeCategoryBase> Members
+
+        public int Compare(AssignedRecipeCategoryBase x, AssignedRecipeCategoryBase y) {
+            if (x != null && y != null)
+                try {
+                    return String.Compare(x.Name, y.Name, true, CultureInfo.InvariantCulture);
+                } catch (Exception ex) {
+                    Console.WriteLine(ex.Message);
+                    return -1;
+                }
+
+            if (x == null)
+                return 1;
+
+            if (y == null)
+                return -1;
+
+            return -1;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+
+using Galrador;
+
+namespace PelteDex.Core.Emailers {
+	public class GMailer : EmailerBase {
+		private static readonly string ServerName = "smtp.gmail.com";
+		private static readonly int PortNo = 587;
+
+		public GMailer(string emailAddress, string username, string password)
+		: base(emailAddress, username, password)
+		{
+		}
+
+		public GMailer(EmailParameters emailParameters)
+		: base(emailParameters.Address, emailParameters.Username, emailParameters.Password)
+		{
+		}
+
+		public override void SendMessage(string subject, string message, IEnumerable<string> to)
+		{
+			this.Recipients = to;
+			GmailMessage gmail = new GmailMessage(UserName, Password) {
+				From = UserName,
+				To = Utils.Implode(Recipients, ";", true),
+			};
+			gmail.Send();
+		}
+	}
+}

@@ -1,0 +1,4 @@
+namespace PelteDex
+{
+    public delegate void StatusChangedEventHandler(StatusMessage message);
+}

@@ -1,0 +1,11 @@
+namespace System.Web
+{
+  public enum JSONSerializationMode
+  {
+    UseReflection = 1,
+
+    NoReflection = 2,
+
+    JavascriptObject = 4
+  }
+}

@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Linq;
+using PelteDex.Shared;
+using Galrador;
+
+namespace PelteDex.Core
+{
+    public class WineBottleBase : IWineBottle, IComparable<IWineBottle>, IComparable, IPelteDexSerializable
+    {
+    	public virtual int RowIndex { get; set; }
+
+        public virtual string BottleID { get; set; }
+
+        public virtual string Name { get; set; }
+
+        public string ItemID { get { return BottleID; } set { BottleID = value; } }
+        public virtual string ImageName { get; set; }
+
+        public virtual double Width { get; set; }
+
+        public virtual double Height { get; set; }
+
+        public virtual double Rotation { get; set; }
+
+		public WineBottleBase()
+		{
+			BottleID = Galrador.Utils.GenID(true);
+			Name = string.Empty;
+			ImageName = string.Empty;
+			Rotation = 0;
+			Width = 100;
+			Height = 100;
+		}
+
+        public WineBottleBase(string bottleId, string name, string image, double rotation, double width, double height)
+            : this()
+        {
+        	BottleID = bottleId;
+        	Name = name;
+            ImageName = image;
+            Rotation = rotation;
+            Width = width;
+            Height = height;
+        }
+
+		protected WineBottleBase(IWineBottle bottle) : this()
+		{
+			RowIndex = bottle.RowIndex;
+			BottleID = bottle.BottleID;
+			Rotation = bottle.Rotation;
+			Width = bottle.Width;
+			Height = bottle.Height;
+			Name = bottle.Name;
+			ImageName = bottle.ImageName;
+		}
+
+		public override string ToString()
+		{
+			return string.Format("Bottle {0} ({1})", Name, ImageName);
+		}
+
+		public virtual IWineBottle Clone()
+		{
+			var clone = new WineBottleBase(BottleID, Name, ImageName, Rotation, Width, Height);
+			return clone;
+		}
+
+        public static WineBottleBase FromXElement(XElement element)
+        {
+            try
+            {
+            	var winebottle = element.Element("winebottle") ?? element;
+
+                var bottle = new WineBottleBase
+                                 {
+                                     BottleID = winebottle.Element("bottleid").Value.HtmlDecode(),
+                                     Name = winebottle.Element("name").Value.HtmlDecode(),
+                                     ImageName = winebottle.Element("image").Value.HtmlDecode(),
+                                     Rotation = Convert.ToDouble(winebottle.Element("rotation").Value),
+                                     Width = Convert.ToDouble(winebottle.Element("width").Value),
+                                     Height = Convert.ToDouble(winebottle.Element("height").Value)
+                                 };
+
+                return bottle;
+            }
+            catch
+            {
+                throw new PelteDexException("Invalid bottle");
+            }
+        }
+
+        public virtual XElement ToXElement()
+        {
+            var x = new XElement("winebottle",
+                                 new XElement("bottleid", BottleID.HtmlEncode()),
+                                 new XElement("name", Name.HtmlEncode()),
+                                 new XElement("image", ImageName),
+                                 new XElement("rotation", Rotation),
+                                 new XElement("width", Width),
+                                 new XElement("height", Height));
+            return x;
+        }
+
+        public int CompareTo(Object obj)
+        {
+            var other = obj as IWineBottle;
+            if (other == null)
+                return 1;
+
+            return CompareTo(other);
+        }
+
+        public int CompareTo(IWineBottle other)
+        {
+            if (other == null)
+                return 1;
+
+            int result = Name.CompareTo(other.Name);
+
+            return result;
+        }
+    }
+
+    public class WineBottleComparer : IComparer<IWineBottle>
+	{
+		#region IComparer<IWineBottle> Members
+
+		public int Compare(IWineBottle a, IWineBottle b)
+		{
+			if (a != null && b != null)
+			{
+				try
+				{
+					int result = a.Name.CompareTo(b.Name);
+					return result;
+				}
+				catch (Exception ex)
+				{
+					Console.WriteLine(ex.Message);
+				}
+			}
+
+			if (a == null)
+				return 1;
+			else if (b == null)
+				return -1;
+
+			return -1;
+		}
+		#endregion
+	}
+}

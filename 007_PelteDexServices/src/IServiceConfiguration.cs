@@ -1,0 +1,7 @@
+namespace PelteDex.Services
+{
+    public interface IServiceConfiguration
+    {
+        string USDANutritionDatabasePath { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace PelteDex.Services.Nutrition.USDA
+{
+    public enum UsdaSearchMethod
+    {
+        Database,
+        WebService
+    }
+}
