@@ -24,11 +24,8 @@ using PelteDex.Parsers;
 using PelteDex.Shared;
 using ICSharpCode.SharpZipLib.Zip;
 using Galrador;
-using Galrador.IO;
-using Galrador.Net;
 using Galrador.Utils;
 using Galrador.WPF;
-using Galrador.Xsd;
 using WPFLocalizeExtension.Extensions;
 using XmlReader = System.Xml.XmlReader;
 

@@ -24,7 +24,6 @@ using Microsoft.Win32;
 using PelteDex.DAL;
 using PelteDex.Properties;
 using Galrador.UI;
-using Galrador.Utils;
 
 namespace PelteDex {
 	public partial class WinBottleManager : Window {

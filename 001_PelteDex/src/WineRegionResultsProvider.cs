@@ -6,7 +6,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Galrador.FuzzySearch;
 using PelteDex.Shared;
 
 namespace PelteDex

@@ -8,8 +8,6 @@
  * bound layout objects are marshalled back to the UI thread with Dispatcher.Invoke.
  */
 using Galrador;
-using Galrador.Commerce;
-using Galrador.Collections;
 using Galrador.UI;
 using System;
 using System.Collections.Generic;

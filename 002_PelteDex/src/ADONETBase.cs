@@ -8,7 +8,6 @@ using System.IO;
 using System.Linq;
 using Galrador;
 using Galrador.Wpf;
-using Galrador.Utility;
 using PelteDex.Shared;
 using System.Xml.Linq;
 using PelteDex.Core;

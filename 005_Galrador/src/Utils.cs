@@ -2,6 +2,9 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Text;
+using System.Diagnostics;
+using System.Xml;
+using System.Xml.Linq;
 
 namespace Galrador
 {
@@ -136,6 +139,47 @@ namespace Galrador
                     s.Append(specialChars.ElementAt(RandomSeed.Next(specialChars.Count() - 1)));
             }
             return s.ToString();
+        }
+
+        /// <summary>
+        /// Opens the URL with the program the system uses for it (usually the web browser).
+        /// </summary>
+        /// <param name="url">The address to open.</param>
+        public static void OpenUrl(string url)
+        {
+            Process.Start(url);
+        }
+
+        /// <summary>
+        /// Strips the namespaces from every element and attribute of the document and drops the namespace declarations,
+        /// so that elements can be found by their local names alone.
+        /// </summary>
+        /// <param name="document">The document to change.</param>
+        /// <returns>The same document, changed.</returns>
+        public static XDocument RemoveNamespace(XDocument document)
+        {
+            foreach (XElement element in document.Root.DescendantsAndSelf())
+            {
+                element.Name = element.Name.LocalName;
+                element.ReplaceAttributes(element.Attributes()
+                    .Where(a => !a.IsNamespaceDeclaration)
+                    .Select(a => new XAttribute(a.Name.LocalName, a.Value))
+                    .ToArray());
+            }
+            return document;
+        }
+
+        /// <summary>
+        /// Converts an XmlNode (such as one returned by a web service) to an XElement.
+        /// </summary>
+        /// <param name="node">The node to convert.</param>
+        /// <returns>A new XElement holding the node's element and its content.</returns>
+        public static XElement GetXElement(XmlNode node)
+        {
+            using (var reader = new XmlNodeReader(node))
+            {
+                return XElement.Load(reader);
+            }
         }
 
     }

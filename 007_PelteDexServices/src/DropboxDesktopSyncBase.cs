@@ -11,7 +11,6 @@ using System.ComponentModel;
 using DropNet.Models;
 using DropNet;
 using System.IO;
-using Galrador.Windows;
 using PelteDex.Shared.Lib;
 
 namespace PelteDex.Services

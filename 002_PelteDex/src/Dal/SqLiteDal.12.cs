@@ -4,7 +4,6 @@ using System.Data.SQLite;
 using PelteDex.Core.Comparers;
 using PelteDex.Shared;
 using PelteDex.Core;
-using Galrador.Security;
 
 namespace PelteDex.DAL
 {

@@ -11,7 +11,6 @@ using PelteDex.Shared.ormobjects;
 using PelteDex.Shared.Dal;
 using PelteDex.Shared.Extensions;
 using PelteDex.Shared.Model;
-using Galrador.Data;
 
 namespace PelteDex.DAL
 {

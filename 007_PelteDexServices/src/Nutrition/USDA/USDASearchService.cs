@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Galrador;
-using Galrador.Xml;
 using PelteDex.Content;
 using PelteDex.Shared;
 using PelteDex.Shared.USDA;
