@@ -1,9 +1,10 @@
 using System;
+using System.Xml.Linq;
 
 namespace PelteDex.Shared
 {
 	public interface IPelteDexSerializable
 	{
-		Object ToXElement();
+		XElement ToXElement();
 	}
 }

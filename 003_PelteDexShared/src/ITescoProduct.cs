@@ -1,5 +1,4 @@
 using System;
-using Galrador.Web.Models;
 
 namespace PelteDex.Shared
 {

@@ -6,24 +6,27 @@ namespace PelteDex.Shared
     public enum Allergens
     {
         None = 0x0,
-        DairyFree = 0x1,
-        GlutenFree = 0x2,
-        Vegetarian = 0x4,
-        Vegan = 0x8,
-        NutFree = 0x10,
-        LowSalt = 0x20
+        Dairy = 0x1,
+        Gluten = 0x2,
+        Meat = 0x4,
+        MeatByProducts = 0x8,
+        Nuts = 0x10,
+        Salt = 0x20,
+        Egg = 0x40,
+        Wheat = 0x80,
+        Peanut = 0x100
     }
 
     public enum AvailablePairingsDisplayMode
     {
-        All, Recipe, Wine
+        All, Food, Beverage
     }
 
     public enum EmailProviders
     {
-        GMail,
+        Google,
         Yahoo,
-        Custom
+        Generic
     }
 
     

@@ -2,10 +2,10 @@ namespace PelteDex.Shared
 {
     public enum SearchProviders
     {
-        FatSecret,
-        RecipeLocal,
-        WineLocal,
-        WineCom,
+        fatSecret,
+        Database,
+        Local,
+        WineDotCom,
         Snooth
     }
 }

@@ -1,10 +1,12 @@
+using System.Xml.Linq;
+using Galrador;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace PelteDex.Shared
 {
-	public class ShoppingListBase : IShoppingList, IEnumerable, IDbItem
+	public class ShoppingListBase : IShoppingList, IEnumerable, IDbItem, IPelteDexSerializable
 	{
 		#region Public properties
 		public virtual int RowIndex { get; set; }
@@ -50,6 +52,71 @@ namespace PelteDex.Shared
 		public IEnumerator GetEnumerator()
 		{
 			return new ShoppingListEnumerator(Items);
+		}
+
+		/// <summary>
+		/// Converts this shopping list to an XML representation
+		/// </summary>
+		public virtual XElement ToXElement()
+		{
+			XElement itemsElem = new XElement("items");
+
+			foreach(IShoppingListItem item in Items)
+			{
+				try 
+				{
+					itemsElem.Add(((IPelteDexSerializable)item).ToXElement());
+				}
+				catch(Exception e)
+				{
+					Console.WriteLine("Error exporting item {0} in list '{1}': {2}", item.Name, Name, e.Message);
+				}
+			}
+
+			return new XElement("list",
+				new XElement("id", HtmlUtils.HtmlEncode(ID.ToString())),
+				new XElement("name", HtmlUtils.HtmlEncode(Name)),
+				new XElement("lastmod", LastModified.ToString("R")),
+				itemsElem
+			);
+		}
+
+		/// <summary>
+		/// Creates a shopping list from an XML representation 
+		/// </summary>
+		public static ShoppingListBase FromXElement(XElement element)
+		{
+			ShoppingListBase list;
+			IEnumerable<XElement> itemElems;
+
+			try
+			{
+				list = new ShoppingListBase();
+				list.ID = HtmlUtils.HtmlDecode(element.Element("id").Value);
+				list.Name = HtmlUtils.HtmlDecode(element.Element("name").Value);
+				list.LastModified = DateTime.Parse((element.Element("lastmod") ?? new XElement("lastmod", DateTime.Now.ToString("R"))).Value);
+				itemElems = (element.Element("items") ?? new XElement("items")).Elements("item");
+
+				foreach (XElement itemElem in itemElems)
+				{
+					try
+					{
+						var item = new ShoppingListItemBase(itemElem);
+						item.ListID = list.ID;
+						list.Items.Add(item);
+					}
+					catch
+					{
+						Console.WriteLine("Invalid item in shopping list {0}", list.Name);
+					}
+				}
+			}
+			catch
+			{
+				throw new PelteDexException("Invalid shopping list");
+			}
+
+			return list;
 		}
 	}
 }

@@ -1,9 +1,11 @@
+using System.Globalization;
+using System.Xml.Linq;
 using System;
 using Galrador;
 
 namespace PelteDex.Shared
 {
-	public class ShoppingListItemBase : IShoppingListItem, IIngredientBase, IDbItem
+	public class ShoppingListItemBase : IShoppingListItem, IIngredientBase, IDbItem, IPelteDexSerializable
 	{
 		#region Protected fields
 		protected string _name;
@@ -88,6 +90,29 @@ namespace PelteDex.Shared
 			IsInBasket = isInBasket;
 			UpdateQuantityString();
 		}
+
+		public ShoppingListItemBase(XElement element)
+			: this()
+		{
+			try {
+				Name = element.Element("name").Value.HtmlDecode();
+				Measurement = element.Element("measurement").Value.HtmlDecode();
+				Comment = element.Element("comment").Value.HtmlDecode();
+				Quantity = Double.Parse(element.Element("quantity").Value, CultureInfo.InvariantCulture);
+				var id = element.Element("ingredientid");
+				if (id != null) {
+					IngredientID = id.Value.HtmlDecode();
+				}
+				var basket = element.Element("isinbasket");
+				IsInBasket = basket != null && Convert.ToBoolean(basket.Value);
+				var lastMod = element.Element("lastmod");
+				if (lastMod != null) {
+					LastModified = DateTime.Parse(lastMod.Value, CultureInfo.InvariantCulture);
+				}
+			} catch {
+				throw new PelteDexException("Invalid shopping list item");
+			}
+		}
 		#endregion
 		
 		protected void UpdateQuantityString ()
@@ -170,6 +195,18 @@ namespace PelteDex.Shared
 			}
 
 			return Name.CompareTo(item.Name);
+		}
+
+		public virtual XElement ToXElement()
+		{
+			return new XElement("item",
+				new XElement("ingredientid", IngredientID.HtmlEncode()),
+				new XElement("name", Name.HtmlEncode()),
+				new XElement("measurement", Measurement.HtmlEncode()),
+				new XElement("comment", Comment.HtmlEncode()),
+				new XElement("quantity", Quantity.ToString(CultureInfo.InvariantCulture)),
+				new XElement("isinbasket", IsInBasket),
+				new XElement("lastmod", LastModified.ToString("R")));
 		}
 	}
 }

@@ -1,3 +1,4 @@
+using System.Xml.Linq;
 using System;
 using Galrador;
 
@@ -7,7 +8,7 @@ namespace PelteDex.Shared
 	/// A container for recipe images. Stores the image ID, the remote Flickr and Picasa
 	/// references, and the caption for the image.
 	/// </summary>
-	public class SnapshotBase: ISnapshot
+	public class SnapshotBase: ISnapshot, IPelteDexSerializable
 	{
 		public virtual int RowIndex { get; set; }
 
@@ -95,6 +96,46 @@ namespace PelteDex.Shared
 		/// <param name="snap">Snapshot base.</param>
 		public SnapshotBase(SnapshotBase snap)
 			: this(snap.RecipeID, snap.ID, snap.Caption, snap.FlickrID, snap.PicasaUri){}
+
+		/// <summary>
+		/// Constructs a new SnapshotBase from its XML representation.
+		/// </summary>
+		public SnapshotBase(XElement element): this()
+		{
+			try {
+				var recipeId = element.Element("recipeid");
+				if (recipeId != null) {
+					this.RecipeID = HtmlUtils.HtmlDecode(recipeId.Value);
+				}
+				this.ID = HtmlUtils.HtmlDecode(element.Element("id").Value);
+				this.Caption = HtmlUtils.HtmlDecode((element.Element("caption") ?? new XElement("caption")).Value);
+				this.FlickrID = HtmlUtils.HtmlDecode((element.Element("flickrid") ?? new XElement("flickrid")).Value);
+				this.PicasaUri = HtmlUtils.HtmlDecode((element.Element("picasauri") ?? new XElement("picasauri")).Value);
+			} catch {
+				throw new PelteDexException("Invalid snapshot");
+			}
+		}
+
+		/// <summary>
+		/// Converts the snapshot to XML, with or without the ID of its recipe.
+		/// </summary>
+		public virtual XElement ToXElement(bool includeRecipeId)
+		{
+			var element = new XElement("snapshot");
+			if (includeRecipeId) {
+				element.Add(new XElement("recipeid", HtmlUtils.HtmlEncode(this.RecipeID)));
+			}
+			element.Add(new XElement("id", HtmlUtils.HtmlEncode(this.ID)),
+				new XElement("caption", HtmlUtils.HtmlEncode(this.Caption)),
+				new XElement("flickrid", HtmlUtils.HtmlEncode(this.FlickrID)),
+				new XElement("picasauri", HtmlUtils.HtmlEncode(this.PicasaUri)));
+			return element;
+		}
+
+		public virtual XElement ToXElement()
+		{
+			return ToXElement(true);
+		}
 
 		/// <summary>
 		/// Returns the image's caption and ID

@@ -11,7 +11,8 @@ namespace PelteDex.Shared
 			Status,
 			Other,
 			Style1,
-			Style2
+			Style2,
+			Warning
 		}
 
 		public string Message

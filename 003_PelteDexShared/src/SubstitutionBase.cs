@@ -1,8 +1,11 @@
+using System.Globalization;
+using System.Xml.Linq;
+using Galrador;
 using System;
 
 namespace PelteDex.Shared
 {
-	public class SubstitutionBase : ISubstitution, IDbItem
+	public class SubstitutionBase : ISubstitution, IDbItem, IPelteDexSerializable
 	{
 		#region Public properties
 		public virtual int RowIndex {
@@ -61,5 +64,37 @@ namespace PelteDex.Shared
 			SubstitutionBase sub = new SubstitutionBase(ID, Ingredient, Quantity, Measurement, Substitutes);
 			return sub;
 		}
+
+		public static SubstitutionBase FromXElement(XElement element)
+		{
+			string quantity;
+			SubstitutionBase sub;
+			try
+			{
+				quantity = element.Element("quantity").Value;
+				sub = new SubstitutionBase
+				{
+					Ingredient = HtmlUtils.HtmlDecode(element.Element("ingredient").Value).Trim(),
+					Quantity = !string.IsNullOrEmpty(quantity) ? double.Parse(quantity, CultureInfo.InvariantCulture) : (double?)null,
+					Measurement = HtmlUtils.HtmlDecode(element.Element("measurement").Value).Trim(),
+					Substitutes = HtmlUtils.HtmlDecode(element.Element("substitutes").Value).Trim()
+				};
+			}
+			catch
+			{
+				throw new PelteDexException("Invalid substitution");
+			}
+
+			return sub;
+		}
+
+		/// <summary>
+		/// A null Quantity writes an empty quantity element, which FromXElement reads back as null.
+		/// </summary>
+		public virtual XElement ToXElement() => new XElement("substitution",
+				new XElement("ingredient", HtmlUtils.HtmlEncode(Ingredient)),
+				new XElement("quantity", Quantity.HasValue ? Quantity.Value.ToString(CultureInfo.InvariantCulture) : string.Empty),
+				new XElement("measurement", HtmlUtils.HtmlEncode(Measurement)),
+				new XElement("substitutes", HtmlUtils.HtmlEncode(Substitutes)));
 	}
 }

@@ -1,10 +1,11 @@
+using System.Xml.Linq;
 using System;
 using System.Collections.Generic;
 using Galrador;
 
 namespace PelteDex.Shared
 {
-	public class SupplierBase : ISupplier, IDbItem
+	public class SupplierBase : ISupplier, IDbItem, IPelteDexSerializable
 	{
 		#region Public properties
 		public virtual string SupplierID { get; set; }
@@ -120,6 +121,95 @@ namespace PelteDex.Shared
 
 			result = GetHashCode().CompareTo(other.GetHashCode());
 			return result;
+		}
+
+		/// <summary>
+		/// Creates a new instance of this object from the xml representation
+		/// </summary>
+		public static SupplierBase FromXElement(XElement element)
+		{
+			try
+			{
+				var newsupplier = new SupplierBase
+										  {
+											  SupplierID = HtmlUtils.HtmlDecode(element.Element("id").Value) ,
+											  Company = HtmlUtils.HtmlDecode(element.Element("company").Value),
+											  Address1 = HtmlUtils.HtmlDecode(element.Element("address1").Value),
+											  Address2 = HtmlUtils.HtmlDecode(element.Element("address2").Value),
+											  City = HtmlUtils.HtmlDecode(element.Element("city").Value),
+											  PostCode = HtmlUtils.HtmlDecode(element.Element("postcode").Value),
+											  Country = HtmlUtils.HtmlDecode(element.Element("country").Value),
+											  Phone = HtmlUtils.HtmlDecode(element.Element("phone").Value),
+											  Email = HtmlUtils.HtmlDecode(element.Element("email").Value),
+											  Notes = HtmlUtils.HtmlDecode(element.Element("notes").Value),
+											  Url = HtmlUtils.HtmlDecode(element.Element("url").Value)
+		};
+				XElement items = element.Element("items") ?? new XElement("items");
+				foreach (XElement el in items.Elements())
+				{
+					try
+					{
+						var type = (PairingTypes)Enum.Parse(typeof(PairingTypes), el.Element("type").Value, true);
+						switch (type)
+						{
+							case PairingTypes.Recipe:
+								newsupplier.SuppliedItems.Add(new RecipeBase { ItemID = el.Element("itemid").Value });
+								break;
+							case PairingTypes.Wine:
+								newsupplier.SuppliedItems.Add(new WineBase { ItemID = el.Element("itemid").Value });
+								break;
+						}
+					}
+					catch
+					{
+						Console.WriteLine("Invalid item in supplier {0}", newsupplier.Company);
+					}
+				}
+				return newsupplier;
+			}
+			catch
+			{
+				throw new PelteDexException("Invalid supplier");
+			}
+		}
+
+		/// <summary>
+		/// Creates an Xml representation of the current instance - this can then be used to create a new instance later.
+		/// </summary>
+		public virtual XElement ToXElement()
+		{
+			var items = new XElement("items");
+			foreach (ISuppliedItem si in SuppliedItems)
+			{
+				try
+				{
+					var strtype = si.ItemType.ToString().ToLower();
+					var el = new XElement(
+						strtype,
+						new XElement("type", strtype),
+						new XElement("itemid", si.ItemID)
+						);
+					items.Add(el);
+				}
+				catch(Exception ex)
+				{
+					Console.WriteLine("Error exporting category: {0}", ex.Message);
+				}
+			}
+		   return new XElement("supplier",
+							  new XElement("id", HtmlUtils.HtmlEncode(SupplierID)),
+							  new XElement("company", HtmlUtils.HtmlEncode(Company)),
+							  new XElement("address1", HtmlUtils.HtmlEncode(Address1)),
+							  new XElement("address2", HtmlUtils.HtmlEncode(Address2)),
+							  new XElement("city", HtmlUtils.HtmlEncode(City)),
+							  new XElement("postcode", HtmlUtils.HtmlEncode(PostCode)),
+							  new XElement("country", HtmlUtils.HtmlEncode(Country)),
+							  new XElement("phone", HtmlUtils.HtmlEncode(Phone)),
+							  new XElement("email", HtmlUtils.HtmlEncode(Email)),
+							  new XElement("url", HtmlUtils.HtmlEncode(Url)),
+							  new XElement("notes", HtmlUtils.HtmlEncode(Notes)),
+							  items
+							  );
 		}
 	}
 }

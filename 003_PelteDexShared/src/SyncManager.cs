@@ -5,13 +5,13 @@ namespace PelteDex.Shared
     public enum SyncTodoType
     {
         None = 0,
-        FileDownload,
-        FileUpload,
-        FileRemoteDelete,
-        FileLocalDelete,
-        FolderLocalAdd,
-        FolderRemoteAdd,
-        FolderLocalDelete,
-        FolderRemoteDelete
+        DownloadFile,
+        UploadFile,
+        DeleteRemoteFile,
+        DeleteLocalFile,
+        CreateLocalFolder,
+        CreateRemoteFolder,
+        DeleteLocalFolder,
+        DeleteRemoteFolder
     }
 }

@@ -1,11 +1,5 @@
 namespace PelteDex.Shared
 {
-	public enum SyncTodoType
-	{
-		Upload,
-		Download
-	}
-
 	public class SyncTodoItem
 	{
 		public SyncTodoType TaskType { get; set; }

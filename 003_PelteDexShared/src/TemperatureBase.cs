@@ -1,8 +1,10 @@
+using System.Globalization;
+using System.Xml.Linq;
 using System;
 
 namespace PelteDex.Shared
 {
-	public class TemperatureBase : ITemperature
+	public class TemperatureBase : ITemperature, IPelteDexSerializable
 	{
 		#region Protected fields
 		protected string temperatureString = String.Empty;
@@ -126,6 +128,40 @@ namespace PelteDex.Shared
 			case TemperatureTypes.Celcius:
 			default:
 				return I18nUtils.GetString("Strings", "Temp_Celcius", value.ToString());
+			}
+		}
+
+		public static TemperatureBase FromXElement(XElement element)
+		{
+			try {
+				return new TemperatureBase(
+					Double.Parse(element.Element("value").Value, CultureInfo.InvariantCulture),
+					(TemperatureTypes)Enum.Parse(typeof(TemperatureTypes), element.Element("unit").Value, true));
+			} catch {
+				throw new PelteDexException("Invalid temperature");
+			}
+		}
+
+		public virtual XElement ToXElement()
+		{
+			return new XElement("temperature",
+				new XElement("value", Value.ToString(CultureInfo.InvariantCulture)),
+				new XElement("unit", UnitType.ToString()));
+		}
+
+		/// <summary>
+		/// Reads a temperature from the XML text ToXElement writes; empty or unreadable text gives
+		/// an empty temperature.
+		/// </summary>
+		public static TemperatureBase SafeParse(string value)
+		{
+			if (String.IsNullOrWhiteSpace(value)) {
+				return new TemperatureBase();
+			}
+			try {
+				return FromXElement(XElement.Parse(value));
+			} catch {
+				return new TemperatureBase();
 			}
 		}
 	}

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 
 namespace PelteDex.Shared
 {
-    public class Utils
+    public class Utils : Galrador.Utils
     {
         static public Random RandomSeed = new Random();
 

@@ -1,9 +1,10 @@
+using System.Xml.Linq;
 using System;
 using Galrador;
 
 namespace PelteDex.Shared
 {
-	public class WineBottleBase : IWineBottle, IDbItem, IComparable<IWineBottle>, IComparable
+	public class WineBottleBase : IWineBottle, IDbItem, IComparable<IWineBottle>, IComparable, IPelteDexSerializable
 	{
 		#region Public properties
 		public virtual int RowIndex { get; set; }
@@ -85,6 +86,42 @@ namespace PelteDex.Shared
 
 			int result = Name.CompareTo(other.Name);
 			return result;
+		}
+
+		public static WineBottleBase FromXElement(XElement element)
+		{
+			try
+			{
+				var winebottle = element.Element("winebottle") ?? element;
+
+				var bottle = new WineBottleBase
+								 {
+									 BottleID = winebottle.Element("bottleid").Value.HtmlDecode(),
+									 Name = winebottle.Element("name").Value.HtmlDecode(),
+									 ImageName = winebottle.Element("image").Value.HtmlDecode(),
+									 Rotation = Convert.ToDouble(winebottle.Element("rotation").Value),
+									 Width = Convert.ToDouble(winebottle.Element("width").Value),
+									 Height = Convert.ToDouble(winebottle.Element("height").Value)
+								 };
+
+				return bottle;
+			}
+			catch
+			{
+				throw new PelteDexException("Invalid bottle");
+			}
+		}
+
+		public virtual XElement ToXElement()
+		{
+			var x = new XElement("winebottle",
+								 new XElement("bottleid", BottleID.HtmlEncode()),
+								 new XElement("name", Name.HtmlEncode()),
+								 new XElement("image", ImageName),
+								 new XElement("rotation", Rotation),
+								 new XElement("width", Width),
+								 new XElement("height", Height));
+			return x;
 		}
 	}
 }

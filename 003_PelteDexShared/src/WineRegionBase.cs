@@ -1,9 +1,10 @@
+using System.Xml.Linq;
 using System;
 using Galrador;
 
 namespace PelteDex.Shared
 {
-	public class WineRegionBase : IWineRegion, IDbItem, IComparable<IWineRegion>, IComparable
+	public class WineRegionBase : IWineRegion, IDbItem, IComparable<IWineRegion>, IComparable, IPelteDexSerializable
 	{
 		#region Public properties
 		public virtual int RowIndex { get; set; }
@@ -100,6 +101,31 @@ namespace PelteDex.Shared
 
 			result = SubRegionName.CompareTo(other.SubRegionName);
 			return result;
+		}
+
+		public static WineRegionBase FromXElement(XElement element)
+		{
+			try {
+				var region = element.Element("wineregion") ?? element;
+				return new WineRegionBase(
+					HtmlUtils.HtmlDecode(region.Element("id").Value),
+					HtmlUtils.HtmlDecode(region.Element("regionname").Value),
+					HtmlUtils.HtmlDecode(region.Element("subregionname").Value),
+					HtmlUtils.HtmlDecode(region.Element("country").Value),
+					HtmlUtils.HtmlDecode(region.Element("countrycode").Value));
+			} catch {
+				throw new PelteDexException("Invalid region");
+			}
+		}
+
+		public virtual XElement ToXElement()
+		{
+			return new XElement("wineregion",
+				new XElement("id", HtmlUtils.HtmlEncode(RegionID)),
+				new XElement("regionname", HtmlUtils.HtmlEncode(RegionName)),
+				new XElement("subregionname", HtmlUtils.HtmlEncode(SubRegionName)),
+				new XElement("country", HtmlUtils.HtmlEncode(Country)),
+				new XElement("countrycode", HtmlUtils.HtmlEncode(CountryCode)));
 		}
 	}
 }

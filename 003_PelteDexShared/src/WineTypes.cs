@@ -9,14 +9,15 @@ namespace PelteDex.Shared
         Claret,
         Madeira,
         Sparkling,
-        DessertWine,
+        Dessert,
         Champagne,
         Sherry,
         Fortified,
         IceWine,
         Port,
         Cuvee,
-        FruitWine,
-        Federweisser
+        Fruit,
+        Federweisser,
+        Mead
     }
 }

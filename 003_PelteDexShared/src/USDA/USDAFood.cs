@@ -6,9 +6,6 @@
  */
 using System;
 using System.ComponentModel;
-using Galrador.Search;
-using Galrador.USDA;
-using Galrador.Web;
 using Galrador;
 
 namespace PelteDex.Shared.USDA

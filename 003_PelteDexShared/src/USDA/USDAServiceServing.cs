@@ -6,8 +6,6 @@
 using System.Runtime.Serialization;
 using Galrador;
 
-using Galrador.Search;
-using Galrador.USDA;
 using System.Xml.Serialization;
 
 namespace PelteDex.Shared.USDA

@@ -1,9 +1,9 @@
-namespace PelteDex.Core
+namespace PelteDex.Shared
 {
     using System;
     using System.Xml.Linq;
     using Galrador;
-    using PelteDex.Core.BLL;
+    using PelteDex.Core;
     using PelteDex.Shared;
 
     public class WineImageBase : IWineImage, IItemImage, IDbItem

@@ -7,7 +7,7 @@ using System.Xml.Linq;
 using PelteDex.Shared;
 using Galrador;
 
-namespace PelteDex.Core 
+namespace PelteDex.Shared
 {
     public class MixedDrinkBase : IMixedDrink, IPelteDexSerializable
     {

@@ -3,7 +3,7 @@ using System.Data.Linq.Mapping;
 using System.Globalization;
 using PelteDex.Shared;
 
-namespace PelteDex.Core
+namespace PelteDex.Shared
 {
     [Table(Name = "Recipecategories")]
     public class AssignedRecipeCategoryBase : RecipeCategoryBase,

@@ -5,7 +5,7 @@ using System.Xml.Linq;
 using PelteDex.Shared;
 using Galrador;
 
-namespace PelteDex.Core 
+namespace PelteDex.Shared
 {
     public class IngredientBase : IIngredient, IPelteDexSerializable
     {
@@ -49,7 +49,7 @@ namespace PelteDex.Core
         }
         public virtual string Comment 		{ get; set; }
         public virtual int SortOrder 		{ get; set; }
-        public virtual int SectionID 		{ get; set; }
+        public virtual string SectionID 	{ get; set; }
         protected string quantityString = string.Empty;
 
         public IngredientBase()
@@ -60,7 +60,7 @@ namespace PelteDex.Core
             Quantity = 0;
             Comment = string.Empty;
             SortOrder = 0;
-            SectionID = -1;
+            SectionID = string.Empty;
         }
 
         public IngredientBase(String name, String measurement) : this()
@@ -69,8 +69,15 @@ namespace PelteDex.Core
             Measurement = measurement;
         }
 
+        public IngredientBase(IIngredientBase ingredient) : this(ingredient.Name, ingredient.Measurement)
+        {
+            Quantity = ingredient.Quantity;
+            Comment = ingredient.Comment;
+            RowIndex = ingredient.RowIndex;
+        }
+
         public IngredientBase(String recipeId, String name, string measurement, string comment,
-            double quantity, int sortOrder, int sectionId) : this()
+            double quantity, int sortOrder, string sectionId) : this()
         {
             RecipeID = recipeId;
             Name = name;
@@ -96,7 +103,7 @@ namespace PelteDex.Core
                 var s = element.Element("sortorder");
                 SortOrder = s == null ? 0 : Convert.ToInt32(s.Value);
 
-                SectionID = Convert.ToInt32((element.Element("sectionid") ?? new XElement("sectionid", "0")).Value);
+                SectionID = (element.Element("sectionid") ?? new XElement("sectionid", string.Empty)).Value.HtmlDecode();
             }
             catch
             {
@@ -112,7 +119,7 @@ namespace PelteDex.Core
 
                 if (Quantity > 0) // allow 'empty' quantities
                 {
-                    if (Measurement.Length > 0 && SharedConfigurationManager.Units != MeasurementConverter.UnitSystems.Both)
+                    if (Measurement.Length > 0 && SharedConfigurationManager.Units != UnitSystems.Auto)
                     {
                         MeasurementConverter.Unit? unit = MeasurementConverter.GetSupportedMeasurement(Measurement);
                         if (unit.HasValue)
@@ -122,10 +129,10 @@ namespace PelteDex.Core
                                     SharedConfigurationManager.Units);
                             switch (SharedConfigurationManager.Measures)
                             {
-                                case Constants.MeasurementTypes.Imperial:
+                                case Constants.MeasurementTypes.Fractional:
                                     quantityString = converted.Key.ToFraction(8) + " " + converted.Value + " ";
                                     break;
-                                case Constants.MeasurementTypes.Metric:
+                                case Constants.MeasurementTypes.Decimal:
                                     quantityString = converted.Key.ToString("0.##") + " " + converted.Value + " ";
                                     break;
                             }
@@ -136,10 +143,10 @@ namespace PelteDex.Core
                     {
                         switch (SharedConfigurationManager.Measures)
                         {
-                            case Constants.MeasurementTypes.Imperial:
+                            case Constants.MeasurementTypes.Fractional:
                                 quantityString = Quantity.ToFraction(8) + " " + Measurement + " ";
                                 break;
-                            case Constants.MeasurementTypes.Metric:
+                            case Constants.MeasurementTypes.Decimal:
                                 quantityString = Quantity.ToString("0.##") + " " + Measurement + " ";
                                 break;
                         }                         
@@ -211,7 +218,7 @@ namespace PelteDex.Core
                             new XElement("comment", Comment.HtmlEncode()),
                             new XElement("quantity", Quantity.ToString(CultureInfo.InvariantCulture).HtmlEncode()),
                             new XElement("sortorder", SortOrder.ToString()),
-                            new XElement("sectionid", SectionID.ToString()));
+                            new XElement("sectionid", SectionID.HtmlEncode()));
         }
     }
 }

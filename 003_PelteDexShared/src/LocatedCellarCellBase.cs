@@ -3,7 +3,7 @@ using System.Xml.Linq;
 using PelteDex.Shared;
 using Galrador;
 
-namespace PelteDex.Core
+namespace PelteDex.Shared
 {
 	public class LocatedCellarCellBase : CellarCellBase, ILocatedCellarCell, IComparable<ILocatedCellarCell>
 	{

@@ -1,13 +1,11 @@
-namespace PelteDex.Core
+namespace PelteDex.Shared
 {
     using System;
     using System.Collections.Generic;
     using System.Globalization;
     using System.Xml.Linq;
     using Galrador;
-    using PelteDex.Core.BLL;
     using PelteDex.Shared;
-    using Constants = PelteDex.Shared.Constants;
 
     public class PlannedMealBase : IPlannedMeal, IComparable<IPlannedMeal>, IComparable, IDbItem, IPelteDexSerializable
 	{
@@ -35,6 +33,27 @@ namespace PelteDex.Core
 			MealTime = Constants.MealTimes.Dinner;
 			Servings = 1;
 		}
+
+        /// <summary>
+        /// A copy of the recipe whose ingredients are scaled to this meal's servings.
+        /// </summary>
+        public virtual IRecipe ScaledRecipe
+        {
+            get
+            {
+                if (Recipe == null)
+                    return null;
+
+                IRecipe scaled = Recipe.Clone();
+                foreach (IRecipeSection section in scaled.Sections)
+                {
+                    section.Ingredients = new List<IIngredient>(
+                        IngredientBase.ScaleIngredients(section.Ingredients, Recipe.Servings, Servings));
+                }
+                scaled.Servings = Servings;
+                return scaled;
+            }
+        }
 
         public virtual IPlannedMeal Clone()
         {

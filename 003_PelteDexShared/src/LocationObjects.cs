@@ -6,7 +6,7 @@ using System.Xml.Linq;
 using PelteDex.Shared;
 using Galrador;
 
-namespace PelteDex.Core
+namespace PelteDex.Shared
 {
     /// <summary>
     /// Initialises a new instance of a geographic location with generated GUID identifier.

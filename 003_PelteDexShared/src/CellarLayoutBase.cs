@@ -6,7 +6,7 @@ using System.Linq;
 using System.Xml.Linq;
 using PelteDex.Shared;
 
-namespace PelteDex.Core
+namespace PelteDex.Shared
 {
     public class CellarLayoutBase : ICellarLayout, IDbItem, IComparable<ICellarLayout>, IComparable, IPelteDexSerializable {
         #region Public Properties

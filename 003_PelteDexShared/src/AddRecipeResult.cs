@@ -1,0 +1,27 @@
+namespace PelteDex.Shared
+{
+    /// <summary>
+    /// The outcome of adding one recipe to a database or a share service.
+    /// </summary>
+    public class AddRecipeResult
+    {
+        public enum ResultStatus
+        {
+            Success,
+            Failure
+        }
+
+        public string RecipeID { get; set; }
+
+        public string Name { get; set; }
+
+        public ResultStatus Status { get; set; }
+
+        /// <summary>
+        /// Where the recipe can be viewed, when the service gives one.
+        /// </summary>
+        public string Url { get; set; }
+
+        public string Message { get; set; }
+    }
+}

@@ -1,0 +1,59 @@
+using System;
+
+namespace PelteDex.Shared
+{
+    /// <summary>
+    /// An image file attached to an item (a recipe, wine, food, serving or nutrient).
+    /// </summary>
+    public class ItemImage : IItemImage
+    {
+        public virtual int RowIndex { get; set; }
+
+        public virtual string ImageID { get; set; }
+
+        public virtual string ItemID { get; set; }
+
+        public virtual ItemTypes ItemType { get; set; }
+
+        public virtual string Filename { get; set; }
+
+        public virtual string Caption { get; set; }
+
+        /// <summary>
+        /// The image's ID, the same as ImageID.
+        /// </summary>
+        public string ID
+        {
+            get { return ImageID; }
+            set { ImageID = value; }
+        }
+
+        public ItemImage()
+        {
+            ImageID = Galrador.Utils.GenID(true);
+            ItemID = String.Empty;
+            ItemType = ItemTypes.None;
+            Filename = String.Empty;
+            Caption = String.Empty;
+        }
+
+        public ItemImage(string imageId, string itemId, ItemTypes itemType, string filename, string caption) : this()
+        {
+            ImageID = imageId;
+            ItemID = itemId;
+            ItemType = itemType;
+            Filename = filename;
+            Caption = caption;
+        }
+
+        public override string ToString()
+        {
+            return String.Format("{0} ({1})", Caption, Filename);
+        }
+
+        public virtual IItemImage Clone()
+        {
+            return new ItemImage(ImageID, ItemID, ItemType, Filename, Caption) { RowIndex = RowIndex };
+        }
+    }
+}
