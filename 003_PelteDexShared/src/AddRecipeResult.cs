@@ -23,5 +23,18 @@ namespace PelteDex.Shared
         public string Url { get; set; }
 
         public string Message { get; set; }
+
+        /// <summary>
+        /// The recipe's name, with its status when includeStatus is true, e.g. "Soup: Success".
+        /// </summary>
+        public string ToString(bool includeStatus)
+        {
+            return includeStatus ? string.Format("{0}: {1}", Name, Status) : Name;
+        }
+
+        public override string ToString()
+        {
+            return ToString(false);
+        }
     }
 }

@@ -1,10 +1,12 @@
+using System.Globalization;
+using System.Xml.Linq;
 using System;
 using System.Collections.Generic;
 using Galrador;
 
 namespace PelteDex.Shared
 {
-	public class CommonFood: IFood
+	public class CommonFood: IFood, IPelteDexSerializable
 	{
 		public virtual string FoodID { get; set; }
 
@@ -63,6 +65,77 @@ namespace PelteDex.Shared
 			foreach (var dish in this.Servings) { clone.Servings.Add(dish.Clone()); }
 
 			return clone;
+		}
+
+		public static CommonFood FromXElement(XElement element)
+		{
+			try {
+				var food = new CommonFood(
+					HtmlUtils.HtmlDecode(element.Element("id").Value),
+					HtmlUtils.HtmlDecode(element.Element("name").Value),
+					HtmlUtils.HtmlDecode(element.Element("categoryid").Value),
+					HtmlUtils.HtmlDecode(element.Element("description").Value),
+					HtmlUtils.HtmlDecode(element.Element("url").Value));
+
+				foreach (var servingElement in (element.Element("servings") ?? new XElement("servings")).Elements("serving")) {
+					var serving = new CommonFoodServing(
+						double.Parse(servingElement.Element("amount").Value, CultureInfo.InvariantCulture),
+						HtmlUtils.HtmlDecode(servingElement.Element("name").Value),
+						double.Parse(servingElement.Element("gramweightperserving").Value, CultureInfo.InvariantCulture)) {
+						ServingID = HtmlUtils.HtmlDecode(servingElement.Element("id").Value),
+						Calories = double.Parse(servingElement.Element("calories").Value, CultureInfo.InvariantCulture),
+						Unit = HtmlUtils.HtmlDecode(servingElement.Element("unit").Value),
+						URL = HtmlUtils.HtmlDecode(servingElement.Element("url").Value),
+						Food = food
+					};
+					foreach (var nutrientElement in (servingElement.Element("nutrients") ?? new XElement("nutrients")).Elements("nutrient")) {
+						var nutrient = new ServingNutrient(
+							HtmlUtils.HtmlDecode(nutrientElement.Element("name").Value),
+							HtmlUtils.HtmlDecode(nutrientElement.Element("unit").Value),
+							double.Parse(nutrientElement.Element("amount").Value, CultureInfo.InvariantCulture)) {
+							NutrientID = HtmlUtils.HtmlDecode(nutrientElement.Element("id").Value),
+							Serving = serving
+						};
+						serving.NutritionProperties[nutrient.Name] = nutrient;
+					}
+					food.Servings.Add(serving);
+				}
+				return food;
+			} catch {
+				throw new PelteDexException("Invalid food");
+			}
+		}
+
+		public virtual XElement ToXElement()
+		{
+			var servings = new XElement("servings");
+			foreach (var serving in this.Servings) {
+				var nutrients = new XElement("nutrients");
+				foreach (var nutrient in serving.NutritionProperties.Values) {
+					nutrients.Add(new XElement("nutrient",
+						new XElement("id", HtmlUtils.HtmlEncode(nutrient.NutrientID)),
+						new XElement("name", HtmlUtils.HtmlEncode(nutrient.Name)),
+						new XElement("unit", HtmlUtils.HtmlEncode(nutrient.Unit)),
+						new XElement("amount", nutrient.Amount.ToString(CultureInfo.InvariantCulture))));
+				}
+				servings.Add(new XElement("serving",
+					new XElement("id", HtmlUtils.HtmlEncode(serving.ServingID)),
+					new XElement("name", HtmlUtils.HtmlEncode(serving.Name)),
+					new XElement("amount", serving.Amount.ToString(CultureInfo.InvariantCulture)),
+					new XElement("gramweightperserving", serving.GramWeightPerServing.ToString(CultureInfo.InvariantCulture)),
+					new XElement("calories", serving.Calories.ToString(CultureInfo.InvariantCulture)),
+					new XElement("unit", HtmlUtils.HtmlEncode(serving.Unit)),
+					new XElement("url", HtmlUtils.HtmlEncode(serving.URL)),
+					nutrients));
+			}
+
+			return new XElement("food",
+				new XElement("id", HtmlUtils.HtmlEncode(this.FoodID)),
+				new XElement("name", HtmlUtils.HtmlEncode(this.Name)),
+				new XElement("categoryid", HtmlUtils.HtmlEncode(this.CategoryID)),
+				new XElement("description", HtmlUtils.HtmlEncode(this.Description)),
+				new XElement("url", HtmlUtils.HtmlEncode(this.Url)),
+				servings);
 		}
 
 		public int CompareTo(object obj)

@@ -1,3 +1,4 @@
+using System.Xml.Linq;
 /*
  * Holds one nutrient's description, source notes, link, images, servings and RDA entry as bindable
  * properties. Every setter stores its value and then raises PropertyChanged with the property's
@@ -17,7 +18,7 @@ using System.Xml.Serialization;
 
 namespace PelteDex.Shared
 {
-	public class CommonFoodNutrient : INotifyPropertyChanged
+	public class CommonFoodNutrient : INotifyPropertyChanged, IPelteDexSerializable
 	{
 		private string nutrientId;
 		private string name;
@@ -196,6 +197,31 @@ namespace PelteDex.Shared
 			}
 
 			return nut;
+		}
+
+		public static CommonFoodNutrient FromXElement(XElement element)
+		{
+			try {
+				return new CommonFoodNutrient () {
+					NutrientID = HtmlUtils.HtmlDecode (element.Element ("id").Value),
+					Name = HtmlUtils.HtmlDecode (element.Element ("name").Value),
+					Description = HtmlUtils.HtmlDecode (element.Element ("description").Value),
+					URL = HtmlUtils.HtmlDecode (element.Element ("url").Value),
+					Sources = HtmlUtils.HtmlDecode (element.Element ("sources").Value)
+				};
+			} catch {
+				throw new PelteDexException ("Invalid nutrient");
+			}
+		}
+
+		public virtual XElement ToXElement()
+		{
+			return new XElement ("nutrient",
+				new XElement ("id", HtmlUtils.HtmlEncode (NutrientID)),
+				new XElement ("name", HtmlUtils.HtmlEncode (Name)),
+				new XElement ("description", HtmlUtils.HtmlEncode (Description)),
+				new XElement ("url", HtmlUtils.HtmlEncode (URL)),
+				new XElement ("sources", HtmlUtils.HtmlEncode (Sources)));
 		}
 	}
 }

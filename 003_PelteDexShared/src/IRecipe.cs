@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Xml;
+using System.Xml.Linq;
 using Galrador;
+using PelteDex.Core;
 using PelteDex.Shared;
 
 namespace PelteDex.Shared
@@ -10,7 +14,7 @@ namespace PelteDex.Shared
 	/// Defines the basic properties of a generic recipe.
 	/// </summary>
 	/// <seealso cref="System.IComparable{PelteDex.Shared.IRecipe}"/>
-	public class RecipeBase: IRecipe
+	public class RecipeBase: IRecipe, IPelteDexSerializable
 	{
 		public virtual int RowIndex { get; set; }
 
@@ -231,6 +235,7 @@ namespace PelteDex.Shared
 				this.Icon, this.Created, this.LastModified, this.Author, this.IngredientSorting, this.Url,
 				this.IsRated, this.IsFavorite, this.Allergens);
 
+			clone.Sections.Clear();
 			foreach (var shot in this.Snapshots) {
                 clone.Snapshots.Add(shot);
 			}
@@ -244,6 +249,218 @@ namespace PelteDex.Shared
 			}
 
 			return clone;
+		}
+
+		public static RecipeBase FromXElement(XElement element)
+		{
+			XElement ingsort;
+			try {
+				RecipeBase recipe = new RecipeBase() {
+					ID = HtmlUtils.HtmlDecode(element.Element("id").Value),
+					Name = HtmlUtils.HtmlDecode(element.Element("name").Value),
+					Description = HtmlUtils.HtmlDecode(element.Element("description").Value).Trim(),
+					Note = HtmlUtils.HtmlDecode(element.Element("note").Value),
+					PrepTime = Convert.ToInt32((element.Element("preptime") ?? new XElement("preptime", "0")).Value),
+					Directions = HtmlUtils.HtmlDecode(element.Element("directions").Value),
+					Servings = Convert.ToDouble(element.Element("servings").Value, CultureInfo.InvariantCulture),
+					Rating = Convert.ToInt32(element.Element("rating").Value),
+					Icon = HtmlUtils.HtmlDecode(element.Element("icon").Value),
+					LastModified = DateTime.Parse((element.Element("lastmod") ?? new XElement("lastmod", DateTime.Now.ToString("R"))).Value),
+					Author = HtmlUtils.HtmlDecode((element.Element("user") ?? new XElement("user", string.Empty)).Value),
+					Preheat = TemperatureBase.SafeParse(element.Element("preheat").Value),
+					Url = HtmlUtils.HtmlDecode((element.Element("url") ?? new XElement("url", string.Empty)).Value),
+					IsRated = Convert.ToBoolean((element.Element("israted") ?? new XElement("israted", "false")).Value),
+					IsFavorite = Convert.ToBoolean((element.Element("isfavorite") ?? new XElement("isfavorite", "false")).Value),
+					Allergens = (Allergens)Convert.ToInt32((element.Element("allergens") ?? new XElement("allergens", "0")).Value),
+				};
+				ingsort = element.Element("ingredientsorting");
+				if (ingsort != null)
+					recipe.IngredientSorting = (IngredientSortingOptions)Enum.Parse(typeof(IngredientSortingOptions), ingsort.Value, true);
+				foreach (XElement item in (element.Element("snapshots") ?? new XElement("snapshots")).Elements("snapshot")) {
+					try {
+						var snapshot = new SnapshotBase(item);
+						snapshot.RecipeID = recipe.ID;
+						recipe.Snapshots.Add(snapshot);
+					} catch {
+						Console.WriteLine("Invalid snapshot in {0}", recipe.Name);
+					}
+				}
+				foreach (XElement item in (element.Element("pairings") ?? new XElement("pairings")).Elements("pairing")) {
+					try {
+						PairingTypes ptype = (PairingTypes)Enum.Parse(typeof(PairingTypes), item.Element("type").Value, true);
+						string piid = item.Element("id").Value;
+						switch (ptype) {
+							case PairingTypes.Recipe:
+								recipe.Pairings.Add(new RecipePairing() { ItemID = piid });
+								break;
+							case PairingTypes.Wine:
+								recipe.Pairings.Add(new WinePairing() { ItemID = piid });
+								break;
+						}
+					} catch {
+						Console.WriteLine("Invalid pairing in {0}", recipe.Name);
+					}
+				}
+
+				// Sections hold the ingredients; a recipe written before sections existed has its
+				// ingredients directly under the recipe, and they go into the main section.
+				var sectionElements = (element.Element("sections") ?? new XElement("sections")).Elements("section");
+				if (sectionElements.Any()) {
+					recipe.Sections.Clear();
+					foreach (XElement item in sectionElements) {
+						try {
+							var section = new RecipeSectionBase(item);
+							section.RecipeID = recipe.ID;
+							recipe.Sections.Add(section);
+						} catch {
+							Console.WriteLine("Invalid section in {0}", recipe.Name);
+						}
+					}
+				}
+				var mainSection = recipe.Sections.First();
+				foreach (XElement item in (element.Element("ingredients") ?? new XElement("ingredients")).Elements("ingredient")) {
+					try {
+						IngredientBase ingredient = new IngredientBase(item);
+						if (ingsort == null)
+							ingredient.SortOrder = mainSection.Ingredients.Count;
+						ingredient.RecipeID = recipe.ID;
+						ingredient.SectionID = mainSection.SectionID;
+						mainSection.Ingredients.Add(ingredient);
+					} catch {
+						Console.WriteLine("Invalid ingredient in {0}", recipe.Name);
+					}
+				}
+
+				XElement cats = element.Element("categories") ?? new XElement("categories");
+				IEnumerable<XElement> catElements = cats.Elements("category");
+				if (catElements.Any()) {
+			
+					foreach (XElement item in catElements) {
+						try {
+							recipe.Categories.Add(new AssignedRecipeCategoryBase(new RecipeCategoryBase(item)) { RecipeID = recipe.ID, IsSelected = true });
+						} catch {
+							Console.WriteLine("Invalid category in {0}", recipe.Name);
+						}
+					}
+				} else if (cats.Value.Length > 0) {
+					string[] names = cats.Value.Split(',');
+					IEnumerable<AssignedRecipeCategoryBase> assignedCats = (from n in names
+						select new AssignedRecipeCategoryBase() {
+							IsSelected = true,
+							Name = HtmlUtils.HtmlDecode(n),
+							RecipeID = recipe.ID,
+						});
+					recipe.Categories = new List<IAssignedRecipeCategory>(assignedCats.ToArray());
+				}
+
+				XElement created = element.Element("created");
+				if (created == null) {
+					recipe.Created = recipe.LastModified;
+				} else {
+					recipe.Created = Convert.ToDateTime(created.Value);
+				}
+
+				return recipe;
+			} catch {
+				throw new PelteDexException("Invalid recipe");
+			}
+		}
+
+		public virtual XElement ToXElement()
+		{
+			XElement sectionElement = new XElement("sections");
+			foreach (IRecipeSection s in Sections) {
+				try {
+					sectionElement.Add(((IPelteDexSerializable)s).ToXElement());
+				} catch (Exception ex) {
+					Console.WriteLine("Error exporting section {0}: {1}", s.Name, ex.Message);
+				}
+			}
+
+			XElement snapshotElement = new XElement("snapshots");
+			foreach (ISnapshot s in Snapshots) {
+				try {
+					snapshotElement.Add(((SnapshotBase)s).ToXElement(false));
+				} catch (Exception ex) {
+					Console.WriteLine("Error exporting snapshot: {0}", ex.Message);
+				}
+			}
+
+			XElement categoryElement = new XElement("categories");
+			foreach (IRecipeCategory c in Categories) {
+				try {
+					categoryElement.Add(((RecipeCategoryBase)c).ToXElement());
+				} catch (Exception ex) {
+					Console.WriteLine("Error exporting category: {0}", ex.Message);
+				}
+			}
+
+			XElement pairingElement = new XElement("pairings");
+			foreach (IDbPairing p in Pairings) {
+				try {
+					var pElem = new XElement("pairing",
+						new XElement("id", p.ItemID),
+						new XElement("type", p.ItemType));
+					pairingElement.Add(pElem);
+				} catch (Exception ex) {
+					Console.WriteLine("Error exporting category: {0}", ex.Message);
+				}
+			}
+
+			return new XElement("recipe",
+				new XElement("id", HtmlUtils.HtmlEncode(ID.ToString())),
+				new XElement("name", HtmlUtils.HtmlEncode(Name)),
+				new XElement("description", HtmlUtils.HtmlEncode(Description)),
+				new XElement("note", HtmlUtils.HtmlEncode(Note)),
+				new XElement("preptime", HtmlUtils.HtmlEncode(PrepTime.ToString())),
+				new XElement("directions", HtmlUtils.HtmlEncode(Directions)),
+				new XElement("servings", HtmlUtils.HtmlEncode(Servings.ToString(CultureInfo.InvariantCulture))),
+				new XElement("rating", HtmlUtils.HtmlEncode(Rating.ToString())),
+				new XElement("preheat", ((IPelteDexSerializable)Preheat).ToXElement().ToString()),
+				new XElement("icon", HtmlUtils.HtmlEncode(Icon)),
+				new XElement("created", Created.ToString("R")),
+				new XElement("lastmod", LastModified.ToString("R")),
+				new XElement("user", HtmlUtils.HtmlEncode(Author)),
+				new XElement("ingredientsorting", IngredientSorting),
+				new XElement("url", HtmlUtils.HtmlEncode(Url)),
+				new XElement("israted", IsRated),
+				new XElement("isfavorite", IsFavorite),
+				new XElement("allergens", (int)Allergens),
+				categoryElement,
+				sectionElement,
+				snapshotElement,
+				pairingElement);
+		}
+
+		public virtual XElement ToSummaryXElement() {
+			XElement categoryElement = new XElement("categories");
+			foreach (IRecipeCategory c in Categories) {
+				try {
+					categoryElement.Add(((IPelteDexSerializable)c).ToXElement());
+				} catch (Exception ex) {
+					Console.WriteLine("Error exporting category: {0}", ex.Message);
+				}
+			}
+
+			return new XElement("recipe",
+				new XElement("id", HtmlUtils.HtmlEncode(ID.ToString())),
+				new XElement("name", HtmlUtils.HtmlEncode(Name)),
+				new XElement("icon", HtmlUtils.HtmlEncode(Icon)),
+				new XElement("user", HtmlUtils.HtmlEncode(Author)),
+				categoryElement);
+		}
+
+		public virtual XmlDocument ToXmlDocument() {
+			return ToXmlDocument(string.Empty);
+		}
+
+		public virtual XmlDocument ToXmlDocument(string author)
+		{
+			Author = author;
+			XmlDocument xmlDoc = new XmlDocument();
+			XElement element = this.ToXElement();
+			xmlDoc.Load(element.CreateReader());
+			return xmlDoc;
 		}
 
 		public int CompareTo(object obj)

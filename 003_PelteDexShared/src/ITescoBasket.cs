@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Xml.Linq;
 
 namespace PelteDex.Shared
 {
@@ -26,6 +27,8 @@ namespace PelteDex.Shared
         }
 
         ITescoBasket Clone();
+
+        XElement ToXElement();
 
         Int32 CompareTo( Object obj );
 

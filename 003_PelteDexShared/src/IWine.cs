@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
 using Galrador;
+using PelteDex.Core;
 using PelteDex.Shared;
 
 namespace PelteDex.Shared
 {
-	public class WineBase: IWine
+	public class WineBase: IWine, IPelteDexSerializable
 	{
 		public virtual int RowIndex { get; set; }
 
@@ -16,7 +19,7 @@ namespace PelteDex.Shared
 			set { this.WineID = value; }
 		}
 
-		public PairingTypes ItemType { get { return PairingTypes.Recipe; } }
+		public PairingTypes ItemType { get { return PairingTypes.Wine; } }
 
 		public virtual string Name { get; set; }
 
@@ -185,6 +188,202 @@ namespace PelteDex.Shared
 			foreach (var image in this.Images) { clone.Images.Add((IWineImage)image.Clone()); }
 
 			return clone;
+		}
+
+		/// <summary>
+		/// Deserialise to new instance.
+		/// </summary>
+		public static WineBase FromXElement(XElement element)
+		{
+			try
+			{
+				WineBase wine = new WineBase
+				{
+					WineID = HtmlUtils.HtmlDecode(element.Element("id").Value),
+					Name = HtmlUtils.HtmlDecode(element.Element("name").Value),
+					Attributes = (WineAttributes)Convert.ToInt32(element.Element("attributes").Value),
+					BestWith = HtmlUtils.HtmlDecode(element.Element("bestwith").Value),
+					BottleSize = Convert.ToDouble(element.Element("bottlesize").Value),
+					BottleCost = Convert.ToDouble(element.Element("bottlecost").Value),
+					Country = HtmlUtils.HtmlDecode(element.Element("country").Value),
+					DrinkFrom = Convert.ToDateTime(element.Element("drinkfrom").Value),
+					DrinkTo = Convert.ToDateTime(element.Element("drinkto").Value),
+					Vintage = Convert.ToDateTime(element.Element("vintage").Value),
+					HowToServe = HtmlUtils.HtmlDecode(element.Element("howtoserve").Value),
+					Icon = HtmlUtils.HtmlDecode(element.Element("icon").Value),
+					IsRated = Convert.ToBoolean(element.Element("israted").Value),
+					Rating = Int32.Parse(element.Element("rating").Value),
+					Servings = Convert.ToDouble(element.Element("servings").Value),
+					LastModified = DateTime.Parse(element.Element("lastmod").Value),
+					Created = DateTime.Parse(element.Element("created").Value),
+					Notes = HtmlUtils.HtmlDecode(element.Element("notes").Value),
+					StockQuantity = Convert.ToDouble(element.Element("stockquantity").Value),
+					Temperature = (WineTemperature)Convert.ToInt32(element.Element("temperature").Value),
+					Style = HtmlUtils.HtmlDecode(element.Element("style").Value),
+					Type = (WineTypes)Enum.Parse(typeof(WineTypes), element.Element("type").Value, true),
+					Url = HtmlUtils.HtmlDecode(element.Element("url").Value)
+				};
+
+				var region = element.Element("region");
+				if (region != null && region.HasElements)
+					wine.Region = WineRegionBase.FromXElement(region);
+
+				var categories = element.Element("categories") ?? new XElement("categories");
+				var catelements = categories.Elements("category");
+				if (catelements.Any())
+					foreach (XElement cat in catelements)
+					{
+						try
+						{
+							wine.Categories.Add(new AssignedRecipeCategoryBase((new RecipeCategoryBase(cat))));
+						}
+						catch
+						{
+							Console.WriteLine("Invalid category in {0}", wine.Name);
+						}
+					}
+
+				var suppliers = element.Element("suppliers") ?? new XElement("suppliers");
+				var subelements = suppliers.Elements("supplier");
+				if (subelements.Any())
+					foreach (XElement sup in subelements)
+					{
+						try
+						{
+							wine.Suppliers.Add(SupplierBase.FromXElement(sup));
+						}
+						catch
+						{
+							Console.WriteLine("Invalid supplier in {0}", wine.Name);
+						}
+					}
+
+				var pairings = element.Element("pairings") ?? new XElement("pairings");
+				foreach (XElement pair in pairings.Elements("pairing"))
+				{
+					try
+					{
+						PairingTypes _type = (PairingTypes)Enum.Parse(typeof(PairingTypes), pair.Element("type").Value, true);
+						string _id = pair.Element("id").Value;
+						switch (_type)
+						{
+							case PairingTypes.Recipe:
+								wine.Pairings.Add(new RecipePairing { ItemID = _id });
+								break;
+
+							case PairingTypes.Wine:
+								wine.Pairings.Add(new WinePairing() { ItemID = _id });
+								break;
+						}
+					}
+					catch
+					{
+						Console.WriteLine("Invalid pairing in {0}", wine.Name);
+					}
+				}
+
+				var images = element.Element("images") ?? new XElement("images");
+				var imageelements = images.Elements("wineimage");
+				if (imageelements.Any())
+					foreach (XElement z in imageelements)
+					{
+						try
+						{
+							wine.Images.Add(new WineImageBase(z));
+						}
+						catch
+						{
+							Console.WriteLine("Invalid category in {0}", wine.Name);
+						}
+					}
+
+				return wine;
+			}
+			catch
+			{
+				throw new PelteDexException("Invalid wine");
+			}
+		}
+
+		public virtual XElement ToXElement()
+		{
+			XElement _categories = new XElement("categories");
+			foreach (var cat in Categories)
+			{
+				try
+				{
+					_categories.Add(((IPelteDexSerializable)cat).ToXElement());
+				}
+				catch (Exception e) { Console.WriteLine("Error exporting category: {0}", e.Message); }
+			}
+
+			XElement _suppliers = new XElement("suppliers");
+			foreach (var sup in Suppliers)
+			{
+				try
+				{
+					_suppliers.Add(((IPelteDexSerializable)sup).ToXElement());
+				}
+				catch (Exception e) { Console.WriteLine("Error exporting supplier: {0}", e.Message); }
+			}
+
+			XElement _pairings = new XElement("pairings");
+			foreach (var rec in Pairings)
+			{
+				try
+				{
+					_pairings.Add(new XElement("pairing",
+						new XElement("id", rec.ItemID),
+						new XElement("type", rec.ItemType)));
+				}
+				catch (Exception e) { Console.WriteLine("Error exporting pairing: {0}", e.Message); }
+			}
+
+			XElement _images = new XElement("images");
+			foreach (var img in Images)
+			{
+				try
+				{
+					_images.Add(((WineImageBase)img).ToXElement(true));
+				}
+				catch (Exception e) { Console.WriteLine("Error exporting image: {0}", e.Message); }
+			}
+
+			XElement _element = new XElement("wine",
+					new XElement("id", HtmlUtils.HtmlEncode(WineID.ToString())),
+					new XElement("name", HtmlUtils.HtmlEncode(Name)),
+					new XElement("attributes", (int)Attributes),
+					new XElement("bestwith", HtmlUtils.HtmlEncode(BestWith)),
+					new XElement("bottlesize", BottleSize),
+					new XElement("bottlecost", BottleCost),
+					new XElement("country", HtmlUtils.HtmlEncode(Country)),
+					new XElement("drinkfrom", DrinkFrom.ToString("R")),
+					new XElement("drinkto", DrinkTo.ToString("R")),
+					new XElement("vintage", Vintage.ToString("R")),
+					new XElement("howtoserve", HtmlUtils.HtmlEncode(HowToServe)),
+					new XElement("icon", HtmlUtils.HtmlEncode(Icon)),
+					new XElement("israted", IsRated),
+					new XElement("rating", HtmlUtils.HtmlEncode(Rating.ToString())),
+					new XElement("servings", HtmlUtils.HtmlEncode(Servings.ToString())),
+					new XElement("created", Created.ToString("R")),
+					new XElement("lastmod", LastModified.ToString("R")),
+					new XElement("notes", HtmlUtils.HtmlEncode(Notes)),
+					new XElement("stockquantity", StockQuantity),
+					new XElement("temperature", (int)Temperature),
+					new XElement("style", HtmlUtils.HtmlEncode(Style)),
+					new XElement("type", HtmlUtils.HtmlEncode(Type.ToString())),
+					new XElement("url", HtmlUtils.HtmlEncode(Url)),
+					_categories,
+					_suppliers,
+					_pairings,
+					_images);
+
+			if (Region == null)
+				_element.Add(new XElement("region", String.Empty));
+			else
+				_element.Add(new XElement("region", ((IPelteDexSerializable)Region).ToXElement()));
+
+			return _element;
 		}
 
 		public int CompareTo(object obj)

@@ -1,3 +1,5 @@
+using System.Xml.Linq;
+using Galrador;
 using System;
 
 namespace PelteDex.Shared
@@ -5,7 +7,7 @@ namespace PelteDex.Shared
     /// <summary>
     /// An image file attached to an item (a recipe, wine, food, serving or nutrient).
     /// </summary>
-    public class ItemImage : IItemImage
+    public class ItemImage : IItemImage, IPelteDexSerializable
     {
         public virtual int RowIndex { get; set; }
 
@@ -54,6 +56,30 @@ namespace PelteDex.Shared
         public virtual IItemImage Clone()
         {
             return new ItemImage(ImageID, ItemID, ItemType, Filename, Caption) { RowIndex = RowIndex };
+        }
+
+        public static ItemImage FromXElement(XElement element)
+        {
+            try {
+                return new ItemImage(
+                    HtmlUtils.HtmlDecode(element.Element("id").Value),
+                    HtmlUtils.HtmlDecode(element.Element("itemid").Value),
+                    (ItemTypes)Enum.Parse(typeof(ItemTypes), element.Element("itemtype").Value, true),
+                    HtmlUtils.HtmlDecode(element.Element("filename").Value),
+                    HtmlUtils.HtmlDecode(element.Element("caption").Value));
+            } catch {
+                throw new PelteDexException("Invalid item image");
+            }
+        }
+
+        public virtual XElement ToXElement()
+        {
+            return new XElement("itemimage",
+                new XElement("id", HtmlUtils.HtmlEncode(ImageID)),
+                new XElement("itemid", HtmlUtils.HtmlEncode(ItemID)),
+                new XElement("itemtype", ItemType),
+                new XElement("filename", HtmlUtils.HtmlEncode(Filename)),
+                new XElement("caption", HtmlUtils.HtmlEncode(Caption)));
         }
     }
 }

@@ -33,7 +33,7 @@ namespace PelteDex.Shared
                 { MeasurementConverter.Unit.Cup ,  1.9172228}, 
                 { MeasurementConverter.Unit.Floz ,  15.337783}, 
                 { MeasurementConverter.Unit.l ,  0.45359237}, 
-                { MeasurementConverter.Unit.Mcup ,  1.8899682}, 
+                { MeasurementConverter.Unit.Mcup ,  1.81436948}, 
                 { MeasurementConverter.Unit.ml ,  453.59237}, 
                 { MeasurementConverter.Unit.Mtbsp ,  30.239491}, 
                 { MeasurementConverter.Unit.Mtsp ,  90.718474}, 
@@ -49,7 +49,7 @@ namespace PelteDex.Shared
                 { MeasurementConverter.Unit.Cup ,  0.11982643}, 
                 { MeasurementConverter.Unit.Floz ,  0.95861142}, 
                 { MeasurementConverter.Unit.l ,  0.028349523}, 
-                { MeasurementConverter.Unit.Mcup ,  0.11812301}, 
+                { MeasurementConverter.Unit.Mcup ,  0.1133980925}, 
                 { MeasurementConverter.Unit.ml ,  28.349523}, 
                 { MeasurementConverter.Unit.Mtbsp ,  1.8899682}, 
                 { MeasurementConverter.Unit.Mtsp ,  5.6699046}, 
@@ -66,7 +66,7 @@ namespace PelteDex.Shared
                 { MeasurementConverter.Unit.Cup , 4.0}, 
                 { MeasurementConverter.Unit.Floz ,  32.0}, 
                 { MeasurementConverter.Unit.l ,   0.94635294}, 
-                { MeasurementConverter.Unit.Mcup ,  3.9431372}, 
+                { MeasurementConverter.Unit.Mcup ,  3.785411784}, 
                 { MeasurementConverter.Unit.ml ,  946.35294}, 
                 { MeasurementConverter.Unit.Mtbsp ,  63.090196}, 
                 { MeasurementConverter.Unit.Mtsp ,  189.27059}, 
@@ -82,7 +82,7 @@ namespace PelteDex.Shared
                 { MeasurementConverter.Unit.Cup ,  2.0}, 
                 { MeasurementConverter.Unit.Floz ,  16.0}, 
                 { MeasurementConverter.Unit.l ,  0.47317647}, 
-                { MeasurementConverter.Unit.Mcup ,  1.9715686}, 
+                { MeasurementConverter.Unit.Mcup ,  1.892705892}, 
                 { MeasurementConverter.Unit.ml ,  473.17647}, 
                 { MeasurementConverter.Unit.Mtbsp ,  31.545098}, 
                 { MeasurementConverter.Unit.Mtsp ,  94.635295}, 
@@ -98,7 +98,7 @@ namespace PelteDex.Shared
             { Unit.Floz, new Measure("floz", MeasureType.Volume, UnitSystems.Imperial){EquivalentValues = new Dictionary<Unit,double>(){
                 { MeasurementConverter.Unit.Cup ,  0.125}, 
                 { MeasurementConverter.Unit.l ,  0.02957353}, 
-                { MeasurementConverter.Unit.Mcup ,  0.12322304}, 
+                { MeasurementConverter.Unit.Mcup ,  0.1182941184}, 
                 { MeasurementConverter.Unit.ml ,  29.57353}, 
                 { MeasurementConverter.Unit.Mtbsp ,  1.9715686}, 
                 { MeasurementConverter.Unit.Mtsp ,  5.9147059}, 
@@ -114,7 +114,7 @@ namespace PelteDex.Shared
             { Unit.Cup, new Measure("cup", MeasureType.Volume, UnitSystems.Imperial){EquivalentValues = new Dictionary<Unit,double>(){
                  { MeasurementConverter.Unit.Floz ,  8.0}, 
                 { MeasurementConverter.Unit.l ,  0.23658824}, 
-                { MeasurementConverter.Unit.Mcup ,  0.98578432}, 
+                { MeasurementConverter.Unit.Mcup ,  0.946352946}, 
                 { MeasurementConverter.Unit.ml ,  236.58824}, 
                 { MeasurementConverter.Unit.Mtbsp ,  15.772549}, 
                 { MeasurementConverter.Unit.Mtsp ,  47.317647}, 
@@ -132,7 +132,7 @@ namespace PelteDex.Shared
                 { MeasurementConverter.Unit.Cup ,  0.0625}, 
                 { MeasurementConverter.Unit.Floz ,  0.5}, 
                 { MeasurementConverter.Unit.l ,  0.014786765}, 
-                { MeasurementConverter.Unit.Mcup ,  0.014786765}, 
+                { MeasurementConverter.Unit.Mcup ,  0.0591470592}, 
                 { MeasurementConverter.Unit.ml ,  14.786765}, 
                 { MeasurementConverter.Unit.Mtbsp ,  0.98578432}, 
                 { MeasurementConverter.Unit.Mtsp ,  2.957353}, 
@@ -148,13 +148,13 @@ namespace PelteDex.Shared
                 { MeasurementConverter.Unit.Cup ,  (1d/48d)}, 
                 { MeasurementConverter.Unit.Floz ,  (1d/6d)}, 
                 { MeasurementConverter.Unit.l ,  0.0049289216}, 
-                { MeasurementConverter.Unit.Mcup ,  0.020537173}, 
+                { MeasurementConverter.Unit.Mcup ,  0.0197156864}, 
                 { MeasurementConverter.Unit.ml ,  4.9289216}, 
                 { MeasurementConverter.Unit.Mtbsp ,  0.32859477}, 
                 { MeasurementConverter.Unit.Mtsp ,  0.98578432}, 
                 { MeasurementConverter.Unit.Pint , (1d/96d)}, 
                 { MeasurementConverter.Unit.Quart ,  0.0052083333333333}, 
-                { MeasurementConverter.Unit.tbsp ,  0d}, 
+                { MeasurementConverter.Unit.tbsp ,  (1d/3d)}, 
                 { MeasurementConverter.Unit.g ,  4.9289216}, 
                 { MeasurementConverter.Unit.Kg ,  0.0049289216}, 
                 { MeasurementConverter.Unit.oz ,  0.17386259308929225}, 
@@ -170,7 +170,7 @@ namespace PelteDex.Shared
                          { MeasurementConverter.Unit.Cup , 4.226752775201337}, 
                         { MeasurementConverter.Unit.Floz , 33.8140222016107}, 
                         { MeasurementConverter.Unit.l , 1d} , 
-                        { MeasurementConverter.Unit.Mcup , 4.1666667}, 
+                        { MeasurementConverter.Unit.Mcup , 4.0}, 
                         { MeasurementConverter.Unit.ml , 1000},  
                         { MeasurementConverter.Unit.Mtbsp , 66.666667},  
                         { MeasurementConverter.Unit.Mtsp ,  200d}, 
@@ -189,7 +189,7 @@ namespace PelteDex.Shared
                          { MeasurementConverter.Unit.Cup , 0.004226752775201337}, 
                         { MeasurementConverter.Unit.Floz , 0.03381402220161069}, 
                         { MeasurementConverter.Unit.l , 0.001} , 
-                        { MeasurementConverter.Unit.Mcup , 0.0041666667}, 
+                        { MeasurementConverter.Unit.Mcup , 0.004}, 
                         { MeasurementConverter.Unit.ml , 1},  
                         { MeasurementConverter.Unit.Mtbsp , 0.066666667},  
                         { MeasurementConverter.Unit.Mtsp ,  0.2}, 
@@ -205,7 +205,7 @@ namespace PelteDex.Shared
                 EquivalentValues = new Dictionary<Unit,double>(){ 
                        { MeasurementConverter.Unit.Cup , 4.226752775201337}, 
                         { MeasurementConverter.Unit.Floz , 33.8140222016107}, 
-                        { MeasurementConverter.Unit.Mcup , 4.1666667}, 
+                        { MeasurementConverter.Unit.Mcup , 4.0}, 
                         { MeasurementConverter.Unit.ml , 1000},  
                         { MeasurementConverter.Unit.Mtbsp , 66.666667},  
                         { MeasurementConverter.Unit.Mtsp ,  200d}, 
@@ -223,7 +223,7 @@ namespace PelteDex.Shared
                     { MeasurementConverter.Unit.Cup , 0.004226752775201337}, 
                     { MeasurementConverter.Unit.Floz , 0.03381402220161069}, 
                     { MeasurementConverter.Unit.l , 0.001} , 
-                    { MeasurementConverter.Unit.Mcup , 0.0041666667}, 
+                    { MeasurementConverter.Unit.Mcup , 0.004}, 
                     { MeasurementConverter.Unit.Mtbsp , 0.066666667},  
                     { MeasurementConverter.Unit.Mtsp ,  0.2}, 
                     { MeasurementConverter.Unit.Pint , 0.002113376432264267}, 
@@ -237,27 +237,27 @@ namespace PelteDex.Shared
         }}},
             { Unit.Mcup, new Measure("mcup", "cup", MeasureType.Volume, UnitSystems.Metric){
                 EquivalentValues = new Dictionary<Unit,double>(){
-                    { MeasurementConverter.Unit.Floz , 1.0144206797689783 }, 
-                    { MeasurementConverter.Unit.l , 8.115365438151827 }, 
-                    { MeasurementConverter.Unit.Cup , 0.23999999808},
-                    { MeasurementConverter.Unit.ml , 239.99999808}, 
-                    { MeasurementConverter.Unit.Mtbsp , 1.0/0.0625 },  
-                    { MeasurementConverter.Unit.Mtsp ,  48d}, 
-                    { MeasurementConverter.Unit.Pint , 0.5072103501749825}, 
-                    { MeasurementConverter.Unit.Quart , 0.2536051750874913}, 
-                    { MeasurementConverter.Unit.tbsp , 16.230730876303653}, 
-                    { MeasurementConverter.Unit.tsp , 48.69219341922085}, 
-                    { MeasurementConverter.Unit.g , 239.99999808}, 
-                    { MeasurementConverter.Unit.Kg , 0.23999999808}, 
-                    { MeasurementConverter.Unit.oz ,  8.465751084399221}, 
-                    { MeasurementConverter.Unit.lb ,  0.5291094315766794}
+                    { MeasurementConverter.Unit.Floz , 8.4535056647 }, 
+                    { MeasurementConverter.Unit.l , 0.25 }, 
+                    { MeasurementConverter.Unit.Cup , 1.0566882094},
+                    { MeasurementConverter.Unit.ml , 250.0}, 
+                    { MeasurementConverter.Unit.Mtbsp , 16.6666666667 },  
+                    { MeasurementConverter.Unit.Mtsp ,  50.0}, 
+                    { MeasurementConverter.Unit.Pint , 0.5283441047}, 
+                    { MeasurementConverter.Unit.Quart , 0.2641720524}, 
+                    { MeasurementConverter.Unit.tbsp , 16.9070113295}, 
+                    { MeasurementConverter.Unit.tsp , 50.7210340914}, 
+                    { MeasurementConverter.Unit.g , 250.0}, 
+                    { MeasurementConverter.Unit.Kg , 0.25}, 
+                    { MeasurementConverter.Unit.oz ,  8.8184904874}, 
+                    { MeasurementConverter.Unit.lb ,  0.5511556555}
         }}},
             { Unit.Mtbsp, new Measure("mtbsp", "tbsp", MeasureType.Volume, UnitSystems.Metric){
                 EquivalentValues = new Dictionary<Unit,double>(){
                     { MeasurementConverter.Unit.Cup , 0.06340129296792801 },
                     { MeasurementConverter.Unit.Floz , 0.5072103501749825}, 
                     { MeasurementConverter.Unit.l , 0.014999999925 }, 
-                    { MeasurementConverter.Unit.Mcup ,  0.0625}, 
+                    { MeasurementConverter.Unit.Mcup ,  0.06}, 
                     { MeasurementConverter.Unit.ml , 14.999999925000001 }, 
                     { MeasurementConverter.Unit.Mtsp , 3.0 }, 
                     { MeasurementConverter.Unit.Pint , 0.03170064648396401}, 
@@ -274,9 +274,9 @@ namespace PelteDex.Shared
                     { MeasurementConverter.Unit.Cup , 0.02113376432264267},
                     { MeasurementConverter.Unit.Floz , 0.16907011386652376}, 
                     { MeasurementConverter.Unit.l , 0.005 }, 
-                    { MeasurementConverter.Unit.Mcup ,  (1d/48d)}, 
+                    { MeasurementConverter.Unit.Mcup ,  0.02}, 
                     { MeasurementConverter.Unit.ml , 5d }, 
-                    { MeasurementConverter.Unit.Mtbsp , 0d }, 
+                    { MeasurementConverter.Unit.Mtbsp , (1d/3d) }, 
                     { MeasurementConverter.Unit.Pint , 0.010566882049662338}, 
                     { MeasurementConverter.Unit.Quart ,  0.0052834410248312}, 
                     { MeasurementConverter.Unit.tbsp , 0.338140222016107 }, 
@@ -414,7 +414,7 @@ namespace PelteDex.Shared
                 #region ingredient multiplier
                 if (multiplier != 1d &&  targetMeasure.MeasureType != measure.MeasureType)
                 {
-                    if (measure.MeasureType == MeasureType.Weight)
+                    if (measure.MeasureType == MeasureType.Volume)
                         toMod = multiplier;
                     else
                         toMod = (1d / multiplier);
@@ -454,7 +454,7 @@ namespace PelteDex.Shared
             #region ingredient multiplier
             if (multiplier != 1d && targetMeasure.MeasureType != measure.MeasureType)
             {
-                if (measure.MeasureType == MeasureType.Weight)
+                if (measure.MeasureType == MeasureType.Volume)
                     toMod = multiplier;
                 else
                     toMod = (1d / multiplier);
@@ -482,7 +482,7 @@ namespace PelteDex.Shared
 
             // denominated in target system already
             var measure = SupportedMeasurements[fromUnit];
-            if (measure.UnitSystem == unitSystem && unitSystem == UnitSystems.Imperial && measure.Abbreviation != "cup")
+            if (measure.UnitSystem == unitSystem && unitSystem == UnitSystems.Metric && measure.Abbreviation != "cup")
                 result = new KeyValuePair<double, string>(amount, measure.Abbreviation);
             else
             {
@@ -550,7 +550,7 @@ namespace PelteDex.Shared
                 #region ingredient multiplier
                 if (multiplier != 1d && targetMeasure.MeasureType != measure.MeasureType)
                 {
-                    if (measure.MeasureType == MeasureType.Weight)
+                    if (measure.MeasureType == MeasureType.Volume)
                         toMod = multiplier;
                     else
                         toMod = (1d / multiplier);
@@ -585,7 +585,21 @@ namespace PelteDex.Shared
             Kg,
 
             lb,
-            oz
+            oz,
+
+            // the longer names the converter window uses for the same units
+            Teaspoon = Mtsp,
+            Tablespoon = Mtbsp,
+            Milliliter = ml,
+            Liter = l,
+            FluidOunce = Floz,
+            Gram = g,
+            Kilogram = Kg,
+            TeaspoonDry = tsp,
+            TablespoonDry = tbsp,
+            CupDry = Cup,
+            Pound = lb,
+            Ounce = oz
         }
 
         public class Measure

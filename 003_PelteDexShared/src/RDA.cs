@@ -1,3 +1,6 @@
+using System;
+using System.Globalization;
+using System.Xml.Linq;
 /*
  * Describes one recommended intake entry for a nutrient: a person type, an age range from MinAge
  * to MaxAge, a unit, and the average requirement, recommended allowance and upper limit. Each
@@ -15,7 +18,7 @@ using System.Xml.Serialization;
 
 namespace PelteDex.Shared
 {
-	public class RDA : INotifyPropertyChanged
+	public class RDA : INotifyPropertyChanged, IPelteDexSerializable
 	{
 		private string rdaId;
 		private string unit;
@@ -197,6 +200,39 @@ namespace PelteDex.Shared
 			};
 
 			return rda;
+		}
+
+		public static RDA FromXElement(XElement element)
+		{
+			try {
+				return new RDA () {
+					RDAID = HtmlUtils.HtmlDecode (element.Element ("id").Value),
+					Nutrient = new CommonFoodNutrient { NutrientID = HtmlUtils.HtmlDecode (element.Element ("nutrientid").Value) },
+					PersonType = (PersonTypes)Enum.Parse (typeof(PersonTypes), element.Element ("persontype").Value, true),
+					Unit = HtmlUtils.HtmlDecode (element.Element ("unit").Value),
+					MinAge = double.Parse (element.Element ("minage").Value, CultureInfo.InvariantCulture),
+					MaxAge = double.Parse (element.Element ("maxage").Value, CultureInfo.InvariantCulture),
+					EAR = double.Parse (element.Element ("ear").Value, CultureInfo.InvariantCulture),
+					RecommendedDailyAllowance = double.Parse (element.Element ("rda").Value, CultureInfo.InvariantCulture),
+					UpperLimit = double.Parse (element.Element ("ul").Value, CultureInfo.InvariantCulture)
+				};
+			} catch {
+				throw new PelteDexException ("Invalid RDA");
+			}
+		}
+
+		public virtual XElement ToXElement()
+		{
+			return new XElement ("rda",
+				new XElement ("id", HtmlUtils.HtmlEncode (rdaId)),
+				new XElement ("nutrientid", HtmlUtils.HtmlEncode (nutrient == null ? string.Empty : nutrient.NutrientID)),
+				new XElement ("persontype", personType),
+				new XElement ("unit", HtmlUtils.HtmlEncode (unit)),
+				new XElement ("minage", minAge.ToString (CultureInfo.InvariantCulture)),
+				new XElement ("maxage", maxAge.ToString (CultureInfo.InvariantCulture)),
+				new XElement ("ear", ear.ToString (CultureInfo.InvariantCulture)),
+				new XElement ("rda", rda.ToString (CultureInfo.InvariantCulture)),
+				new XElement ("ul", ul.ToString (CultureInfo.InvariantCulture)));
 		}
 	}
 }

@@ -1,9 +1,11 @@
+using System.Xml.Linq;
+using Galrador;
 using System;
 using System.Collections.Generic;
 
 namespace PelteDex.Shared
 {
-	public class RecipeSectionBase : IRecipeSection
+	public class RecipeSectionBase : IRecipeSection, IPelteDexSerializable
 	{
 		#region Public properties
 		public virtual string SectionID { get; set; }
@@ -51,6 +53,31 @@ namespace PelteDex.Shared
 			SortOrder = sortOrder;
 			SectionID = sectionId;
 		}
+
+		public RecipeSectionBase(XElement element) : this()
+		{
+			try
+			{
+				Name = HtmlUtils.HtmlDecode(element.Element("name").Value);
+				SectionID = HtmlUtils.HtmlDecode(element.Element("sectionid").Value);
+				RecipeID = HtmlUtils.HtmlDecode(element.Element("recipeid").Value);
+
+				var sortOrder = element.Element("sortorder");
+				SortOrder = (sortOrder == null) ? 0 : Convert.ToInt32(sortOrder.Value);
+
+				var ingrEls = element.Descendants("ingredient");
+
+				foreach (var e in ingrEls)
+				{
+					var i = new IngredientBase(e);
+					Ingredients.Add(i);
+				}
+			}
+			catch
+			{
+				throw new PelteDexException("Invalid ingredient section");
+			}
+		}
 		#endregion
 		
 		public IRecipeSection Duplicate()
@@ -89,6 +116,25 @@ namespace PelteDex.Shared
 			foreach (IIngredient ing in sect.Ingredients) {
 				Ingredients.Add(ing.Clone());
 			}
+		}
+
+		public virtual XElement ToXElement()
+		{
+			var ingrEl = new XElement("ingredients");
+
+			foreach (IIngredient i in Ingredients)
+			{
+				ingrEl.Add(((IPelteDexSerializable)i).ToXElement());
+			}
+
+			var el = new XElement("section",
+				new XElement("name", HtmlUtils.HtmlEncode(Name)),
+				new XElement("recipeid", HtmlUtils.HtmlEncode(RecipeID)),
+				new XElement("sectionid", HtmlUtils.HtmlEncode(SectionID)),
+				new XElement("sortorder", SortOrder.ToString()),
+				ingrEl);
+
+			return el;
 		}
 	}
 }

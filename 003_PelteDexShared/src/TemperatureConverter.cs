@@ -103,7 +103,7 @@ namespace PelteDex.Shared
                                 break;
                             case TemperatureTypes.Celcius:
                             default:
-                                result = ((275 + (temperature * 25)) / 1.8) - 32;
+                                result = ((275 + (temperature * 25) - 25) - 32) / 1.8;
                                 break;
                         }
                         break;

@@ -1,9 +1,11 @@
+using PelteDex.Shared;
+
 namespace PelteDex.Core
 {
     public interface ICoreConfiguration
     {
         Constants.MeasurementTypes Measures { get; set; }
-        MeasurementConverter.UnitSystems Units { get; set; }
+        UnitSystems Units { get; set; }
         string DefaultAuthor { get; set; }
     }
 }

@@ -12,19 +12,39 @@ namespace PelteDex.Core {
 	public static class IngredientParser {
 		private static readonly Regex rgxQuantityRange = new Regex(@"\d *- *\d");
 
-		public static IEnumerable<IIngredient> ParseFromText(string plainText)
+		private static readonly Regex rgxSectionHeader = new Regex(@"^\s*--(.+)--\s*$");
+
+		/// <summary>
+		/// Parses ingredients written one a line, as ExporterBase.ToPlainText writes them: a line
+		/// "--Name--" starts a section, blank lines are skipped.
+		/// </summary>
+		public static IngredientParseResult ParseFromText(string plainText)
 		{
 			return ParseFromText(plainText, null);
 		}
 
-		public static IEnumerable<IIngredient> ParseFromText(string plainText, StatusChangedEventHandler logHandler)
+		public static IngredientParseResult ParseFromText(string plainText, StatusChangedEventHandler logHandler)
 		{
-			List<IIngredient> list = new List<IIngredient>();
+			IngredientParseResult result = new IngredientParseResult();
+			IRecipeSection section = null;
 			string[] lines = plainText.Replace("\r\n", "\n").Split('\n');
 			Regex regex = new Regex(@"^\s*\*?#?\s*((?:\d+ )?(?:\d+?/\d{1,2})|(?:\d+\.\d{1,2}?)|(?:\d+))?\s*(?:(drop|tsp|tbsp|teaspoon|tablespoon|ml|l|cup|cups|pint|pinch|g|gram|kg|lb|oz)?\.?s? )?\s*(.*)", RegexOptions.IgnoreCase);
 
 			int sortOrder = -1;
 			foreach (string line in lines) {
+				if (line.Trim().Length == 0) {
+					continue;
+				}
+				Match header = rgxSectionHeader.Match(line);
+				if (header.Success) {
+					section = new RecipeSectionBase(string.Empty, header.Groups[1].Value.Trim()) { SortOrder = result.Sections.Count };
+					result.Sections.Add(section);
+					continue;
+				}
+				if (section == null) {
+					section = new RecipeSectionBase() { SortOrder = result.Sections.Count };
+					result.Sections.Add(section);
+				}
 				Match m = regex.Match(line.Trim());
 				if (m.Success) {
 					try {
@@ -33,16 +53,18 @@ namespace PelteDex.Core {
 						string ingGuid = string.Empty;
 						int sortOrderTmp = sortOrder = sortOrder + 1;
 						double qty = m.Groups[1].Success ? ParseQuantity(m.Groups[1].Value) : 1;
-						IngredientBase ing = new IngredientBase(string.Empty, name, units, ingGuid, qty, sortOrderTmp, 0);
-						list.Add(ing);
+						IngredientBase ing = new IngredientBase(string.Empty, name, units, ingGuid, qty, sortOrderTmp, section.SectionID);
+						section.Ingredients.Add(ing);
 					} catch {
+						string error = I18nUtils.GetString("Errors", "InvalidIngredientFmt", line);
+						result.Errors.Add(error);
 						if (logHandler != null) {
-							logHandler(new StatusMessage(I18nUtils.GetString("Errors", "InvalidIngredientFmt", line), StatusMessage.StatusMessageType.Warn));
+							logHandler(new StatusMessage(error, StatusMessage.StatusMessageType.Warning));
 						}
 					}
 				}
 			}
-			return list;
+			return result;
 		}
 
 		public static double ParseQuantity(string qtyString)

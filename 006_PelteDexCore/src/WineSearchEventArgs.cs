@@ -3,6 +3,7 @@
  * the wine path.
  */
 using System;
+using System.Collections.Generic;
 using PelteDex.Shared;
 
 namespace PelteDex.Core
@@ -15,10 +16,20 @@ namespace PelteDex.Core
 
         public string HowToServe { get; set; }
 
+        /// <summary>
+        /// The wine types wanted; null for any.
+        /// </summary>
+        public List<WineTypes> Types { get; set; }
+
+        /// <summary>
+        /// The countries wanted; null for any.
+        /// </summary>
+        public List<string> Countries { get; set; }
+
         public WineSearchEventArgs() : base()
         {
-            // Invalid means no wine type is chosen until a caller sets one.
-            this.Type = WineTypes.Invalid;
+            // Unspecified means no wine type is chosen until a caller sets one.
+            this.Type = WineTypes.Unspecified;
         }
 
         /// <summary>

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Mail;
+using PelteDex.Shared;
 
 using Galrador;
 
@@ -20,11 +23,11 @@ namespace PelteDex.Core.Emailers {
 		public override void SendMessage(string subject, string message, IEnumerable<string> to)
 		{
 			this.Recipients = to;
-			GmailMessage gmail = new GmailMessage(UserName, Password) {
-				From = UserName,
-				To = Utils.Implode(Recipients, ";", true),
-			};
-			gmail.Send();
+			using (var client = new SmtpClient(ServerName, PortNo)) {
+				client.EnableSsl = true;
+				client.Credentials = new NetworkCredential(UserName, Password);
+				SendMailMessage(client);
+			}
 		}
 	}
 }

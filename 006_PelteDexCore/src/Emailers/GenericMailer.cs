@@ -3,6 +3,7 @@ namespace PelteDex.Core.Emailers
     using System.Collections.Generic;
     using System.Net;
     using System.Net.Mail;
+    using PelteDex.Shared;
 
     public class GenericMailer : EmailerBase
     {

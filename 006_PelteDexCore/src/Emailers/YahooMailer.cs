@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using PelteDex.Shared;
 using System.Net.Mail;
 using System.Net;
 

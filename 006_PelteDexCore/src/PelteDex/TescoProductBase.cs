@@ -12,7 +12,6 @@ using System.Windows;
 using PelteDex.Shared;
 using System.Security.Cryptography.X509Certificates;
 using System.ComponentModel;
-using Galrador.Collections;
 using PelteDex.Core;
 using PelteDex.Core.TescoSecureEndpoint;
 using Galrador;
@@ -201,12 +200,13 @@ namespace PelteDex
         /// <summary>
         /// Writes an item element with children in the order id, quantity, price, name. Id and name
         /// go through HtmlEncode; the two numbers are formatted by LINQ to XML using XmlConvert,
-        /// which is culture-invariant. The id is written under the element name "id".
+        /// which is culture-invariant. The id is written under the element name "productid", the
+        /// name the XML constructor reads.
         /// </summary>
         public XElement ToXElement() {
             XElement product =
                  new XElement("item",
-                             new XElement("id", ProductId.ToString().HtmlEncode()),
+                             new XElement("productid", ProductId.ToString().HtmlEncode()),
                              new XElement("quantity", Quantity),
                              new XElement("price", Price),
                              new XElement("name", Name.HtmlEncode())
