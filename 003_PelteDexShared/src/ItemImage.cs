@@ -1,6 +1,7 @@
 using System.Xml.Linq;
 using Galrador;
 using System;
+using System.Collections.Generic;
 
 namespace PelteDex.Shared
 {
@@ -80,6 +81,27 @@ namespace PelteDex.Shared
                 new XElement("itemtype", ItemType),
                 new XElement("filename", HtmlUtils.HtmlEncode(Filename)),
                 new XElement("caption", HtmlUtils.HtmlEncode(Caption)));
+        }
+    }
+
+    /// <summary>
+    /// Orders item images by the item they belong to, then by file name.
+    /// </summary>
+    public class ItemImageComparer : IComparer<ItemImage>
+    {
+        public int Compare(ItemImage x, ItemImage y)
+        {
+            if (x != null && y != null) {
+                int result = string.Compare(x.ItemID, y.ItemID, StringComparison.Ordinal);
+                if (result != 0) {
+                    return result;
+                }
+                return string.Compare(x.Filename, y.Filename, StringComparison.OrdinalIgnoreCase);
+            }
+            if (x == null) {
+                return 1;
+            }
+            return -1;
         }
     }
 }
