@@ -7,13 +7,12 @@ using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Linq;
 using Galrador;
-using Galrador.Wpf;
 using PelteDex.Shared;
 using System.Xml.Linq;
 using PelteDex.Core;
 using System.Data.Common;
 
-public class ADONETBase
+public class ADONETBase : IDisposable
 {
     private SQLiteConnection _conn;
 
@@ -48,6 +47,11 @@ public class ADONETBase
     }
 
     ~ADONETBase()
+    {
+        Close();
+    }
+
+    public void Dispose()
     {
         Close();
     }

@@ -43,14 +43,21 @@ namespace PelteDex.Shared
             HangryGator
         }
 
+        /// <summary>
+        /// Three spellings of the same three modes: a two-way sync, a backup that keeps the local
+        /// copy, and a restore that keeps the remote one.
+        /// </summary>
         public enum DropboxSyncModes
         {
-            Full,
-            Backup,
-            Optimize,
             Smart,
             TwoWayKeep,
-            OneWayRemoteKeep
+            OneWayRemoteKeep,
+            Full = Smart,
+            Backup = TwoWayKeep,
+            Optimize = OneWayRemoteKeep,
+            AutomaticSync = Smart,
+            AlwaysPreferLocal = TwoWayKeep,
+            AlwaysPreferServer = OneWayRemoteKeep
         }
 
         public enum DropBoxSyncResolution

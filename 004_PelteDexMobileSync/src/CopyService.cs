@@ -31,7 +31,7 @@ namespace PelteDex.Mobile.Sync
         // The directory where files are transferred TO from remote
         public static string SyncDirectory { get; private set; }
         public static string IconDirectory { get { return System.IO.Path.Combine(SyncDirectory, "icons"); } }
-        public static string SnapshotDirectory { get { return System.IO.Path.Combine(SyncDirectory, "snaps"); } }
+        public static string SnapshotDirectory { get { return System.IO.Path.Combine(SyncDirectory, "snapshots"); } }
 
         static string _targetDirectory;
         static string _syncBaseDirectory;
@@ -126,7 +126,8 @@ namespace PelteDex.Mobile.Sync
                 //append
                 using (BinaryWriter stream = new BinaryWriter(File.OpenWrite(fullPath)))
                 {
-                    stream.Write(contents, offset, contents.Length);
+                    stream.Seek(offset, SeekOrigin.Begin);
+                    stream.Write(contents);
                 }
             }
 

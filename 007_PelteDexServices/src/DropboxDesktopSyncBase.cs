@@ -11,14 +11,11 @@ using System.ComponentModel;
 using DropNet.Models;
 using DropNet;
 using System.IO;
-using PelteDex.Shared.Lib;
 
 namespace PelteDex.Services
 {
     public abstract class DropboxDesktopSyncBase : DropboxSyncBase
     {
-        protected DropNetClient Client { get; set; }
-
         public DropboxDesktopSyncBase(string rootPath) : base (rootPath)
 {
 Client = new DropNetClient("YOUR_APP_KEY" //Key
@@ -82,7 +79,7 @@ Client = new DropNetClient("YOUR_APP_KEY" //Key
 			return Client.BuildAuthorizeUrl(Client.GetToken(), null);
 		}
 
-		public override object GetAccessToken()
+		public override UserLogin GetAccessToken()
 		{
 			return Client.GetAccessToken();
 		}

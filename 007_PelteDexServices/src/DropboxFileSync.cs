@@ -238,9 +238,9 @@ namespace PelteDex.Services
                             {
                                 // Newest file wins
                                 if (local.Modified > remote.Modified)
-                                    Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.Upload));
+                                    Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.UploadFile));
                                 else
-                                    Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.Download));
+                                    Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.DownloadFile));
                             }
                         }
                         else
@@ -251,7 +251,7 @@ namespace PelteDex.Services
                                 if (hasChanged)
                                     Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.DeleteRemoteFile));
                                 else
-                                    Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.Download));
+                                    Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.DownloadFile));
                             }
                             if (existsLocally && !existsRemotely)
                             {
@@ -259,7 +259,7 @@ namespace PelteDex.Services
                                 if (hasChanged)
                                     Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.DeleteLocalFile));
                                 else
-                                    Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.Upload));
+                                    Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.UploadFile));
                             }
                         }
                         break;
@@ -270,7 +270,7 @@ namespace PelteDex.Services
                             if (difference.TotalSeconds > 2)
                             {
                                 Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.DeleteRemoteFile));
-                                Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.Upload));
+                                Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.UploadFile));
                             }
                         }
                         else
@@ -283,7 +283,7 @@ namespace PelteDex.Services
                             if (existsLocally && !existsRemotely)
                             {
                                 // NEw file, upload!
-                                Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.Upload));
+                                Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.UploadFile));
                                 
                             }
                         }
@@ -294,7 +294,7 @@ namespace PelteDex.Services
                             difference = local.Modified - remote.Modified;
                             if (difference.TotalSeconds > 2)
                             {
-                                Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.Download));
+                                Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.DownloadFile));
                             }
                         }
                         else
@@ -302,7 +302,7 @@ namespace PelteDex.Services
                             if (existsRemotely && !existsLocally)
                             {
                                 // Only on the server, download
-                                Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.Download));
+                                Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.DownloadFile));
                             }
                             if (existsLocally && !existsRemotely)
                             {
@@ -333,11 +333,11 @@ namespace PelteDex.Services
             var remotePath = Path.Combine(RemoteRootPath, nextItem.Path);
             switch (nextItem.TaskType)
             {
-                case SyncTodoType.Download:
+                case SyncTodoType.DownloadFile:
                     remoteFile = client.GetFile(nextItem.Path);
                     File.WriteAllBytes(localPath, remoteFile);
                     break;
-                case SyncTodoType.Upload:
+                case SyncTodoType.UploadFile:
                     var remoteFolder = Path.GetDirectoryName(Path.Combine(RemoteRootPath, nextItem.Path));
                     Console.WriteLine(string.Format("Uploading '{0}' to '{1}' ({2})", localPath, remoteFolder, nextItem.Path));
                     remoteFile = File.ReadAllBytes(localPath);

@@ -6,7 +6,6 @@ using System.Web;
 using System.Xml.Linq;
 using PelteDex.DAL;
 using PelteDex.Shared;
-using PelteDex.Shared.EventArguments;
 using Galrador.WPF;
 
 namespace PelteDex.Services {

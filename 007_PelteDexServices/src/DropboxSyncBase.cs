@@ -2,7 +2,7 @@ using System;
 using PelteDex.Core;
 using PelteDex.DAL;
 using PelteDex.Shared;
-using PelteDex.Shared.Constants;
+using static PelteDex.Shared.Constants;
 using DropNet;
 using DropNet.Models;
 
@@ -26,8 +26,14 @@ namespace PelteDex.Services
             Client = new DropNetClient("YOUR_DROPBOX_APP_KEY", "YOUR_DROPBOX_APP_SECRET");
             LocalRootPath = DalConfigurationManager.DataDirectory;
             SyncMode = DropboxSyncModes.Full;
-            this.SyncResolution = DropBoxSyncResolution.NewestFile;
+            this.SyncResolution = DropBoxSyncResolution.Timestamp;
             Logger = new ConsoleLogger();
+        }
+
+        public DropboxSyncBase(string rootPath)
+            : this()
+        {
+            LocalRootPath = rootPath;
         }
 
         public DropboxSyncBase(string userToken, string userSecret)
@@ -40,23 +46,20 @@ namespace PelteDex.Services
             };
         }
 
-        public bool IsLinked
+        public virtual bool IsLinked()
         {
-            get
-            {
-                return Client != null && Client.UserLogin != null &&
-                       !string.IsNullOrWhiteSpace(Client.UserLogin.Secret) &&
-                       !string.IsNullOrWhiteSpace(Client.UserLogin.Token);
-            }
+            return Client != null && Client.UserLogin != null &&
+                   !string.IsNullOrWhiteSpace(Client.UserLogin.Secret) &&
+                   !string.IsNullOrWhiteSpace(Client.UserLogin.Token);
         }
 
-        public void SetCredentials(string token, string secret)
+        public virtual void SetCredentials(string token, string secret)
         {
             Client.UserLogin = new UserLogin { Secret = secret, Token = token };
         }
 
         #region Dropbox Operations
-        public string LinkAccount()
+        public virtual string LinkAccount()
         {
             if (Client.UserLogin != null)
                 throw new Exception("You are already authenticated");
@@ -65,7 +68,7 @@ namespace PelteDex.Services
             return Client.BuildAuthorizeUrl(token, null);
         }
 
-        public UserLogin GetAccessToken()
+        public virtual UserLogin GetAccessToken()
         {
             return Client.GetAccessToken();
         }

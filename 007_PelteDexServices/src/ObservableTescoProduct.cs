@@ -345,7 +345,7 @@ namespace PelteDex.Services
             set { base.Ingredients = value; OnPropertyChanged("Ingredients"); }
         }
 
-        public new Nutrition[] Nutrients
+        public new PelteDex.Core.TescoSecureEndpoint.Nutrition[] Nutrients
         {
             get { return base.Nutrients; }
             set { base.Nutrients = value; OnPropertyChanged("Nutrients"); }

@@ -156,7 +156,7 @@ namespace PelteDex.DAL
 
 				if (!string.IsNullOrWhiteSpace(nutrientName))
 				{
-					query.Append(" r INNER JOIN Nutrientd n ON r.NutrientID = n.NutrientID ");
+					query.Append(" r INNER JOIN Nutrients n ON r.NutrientID = n.NutrientID ");
 					query.Append(first ? " WHERE " : " AND ");
 					first = false;
 					query.Append(" n.Name = @nutrientName ");
@@ -262,7 +262,7 @@ namespace PelteDex.DAL
 						if (exists)
 						{
 							logger.Log(new StatusMessage(string.Format("Food exists: {0} (#{1})", food.Name, food.FoodID),
-								StatusMessage.StatusMessageType.Debug));
+								StatusMessage.StatusMessageType.Status));
 						}
 						else
 						{
@@ -274,7 +274,7 @@ namespace PelteDex.DAL
 
 							insertCmd.ExecuteNonQuery();
 							logger.Log(new StatusMessage(string.Format("Added food: {0}", food.Name), 
-								StatusMessage.StatusMessageType.Debug));
+								StatusMessage.StatusMessageType.Status));
 							servings.AddRange(food.Servings);
 						}
 					}
@@ -527,7 +527,7 @@ namespace PelteDex.DAL
 						nutrients.AddRange(serving.NutritionProperties.Values);
 
 						logger.Log(new StatusMessage(string.Format("Added serving: {0}", serving.Name), 
-							StatusMessage.StatusMessageType.Debug));
+							StatusMessage.StatusMessageType.Status));
 					}
 					catch (Exception ex)
 					{

@@ -11,6 +11,7 @@ using Galrador;
 using System.Windows.Documents;
 using System.Xml;
 using PelteDex.Core;
+using Utils = PelteDex.Core.Utils;
 using System.Xml.Linq;
 using Galrador.WPF;
 namespace PelteDex.DAL

@@ -9,11 +9,10 @@ using System.Windows;
 using Galrador;
 
 using PelteDex.Core;
-using PelteDex.Core.Comparers;
-using PelteDex.Core.Objects;
+using static PelteDex.Core.Comparers;
 
 using PelteDex.Shared;
-using PelteDex.Shared.Constants;
+using static PelteDex.Shared.Constants;
 
 namespace PelteDex.DAL
 {
@@ -56,7 +55,7 @@ namespace PelteDex.DAL
 								{
 									sqlQuery.Append(whereClauseRequired ? " WHERE" : " AND");
 									sqlQuery.Append(" MealTime = @MealTime");
-									c.Parameters.AddWithValue("@MealTime", MealTime.Value);
+									c.Parameters.AddWithValue("@MealTime", MealTime.Value.ToString());
 								}
 		
 								if(string.IsNullOrEmpty(sortExpression) || !Regex.IsMatch(sortExpression, @"^[A-Za-z0-9_\., ]+$"))
@@ -85,6 +84,9 @@ namespace PelteDex.DAL
 								r.Close();
 							}
 			        	});
+
+			// GetRecipes returns bare rows: load the ingredients of the planned recipes
+			FillData(meals.Select(m => m.Recipe).Distinct().ToList());
 
 			return meals;
 		}
@@ -220,18 +222,18 @@ namespace PelteDex.DAL
 											c.Parameters["@term"].Value = s.Term;
 											c.Parameters["@Definition"].Value = s.Definition;
 											c.ExecuteNonQuery();
-											logger.Log(new StatusMessage(string.Format("Added Definition: {0} - {1}", s.Term, s.Definition), StatusMessage.StatusMessageType.Notice));
+											logger.Log(new StatusMessage(string.Format("Added Definition: {0} - {1}", s.Term, s.Definition), StatusMessage.StatusMessageType.Status));
 										}
 										catch(Exception ex)
 										{
 											string msg = ex.Message.ToLowerInvariant();
 											if(msg.Contains("duplicate") || msg.Contains("constraint"))
 											{
-												logger.Log(new StatusMessage("{0}: {1}".FormatString(I18nUtils.GetString("Errors", "DefinitionExists"), s.Term), StatusMessage.StatusMessageType.Danger));
+												logger.Log(new StatusMessage("{0}: {1}".FormatString(I18nUtils.GetString("Errors", "DefinitionExists"), s.Term), StatusMessage.StatusMessageType.Error));
 											}
 											else
 											{
-												logger.Log(new StatusMessage("{0}: {1}".FormatString(I18nUtils.GetString("Errors", "ErrorAddingItem"), ex.Message), StatusMessage.StatusMessageType.Danger));
+												logger.Log(new StatusMessage("{0}: {1}".FormatString(I18nUtils.GetString("Errors", "ErrorAddingItem"), ex.Message), StatusMessage.StatusMessageType.Error));
 											}
 										}
 									}

@@ -58,7 +58,7 @@ namespace PelteDex.DAL
 						cmd.Parameters["@ImageName"].Value = item.ImageName;
 
 						cmd.ExecuteNonQuery();
-						logger.Log(new Shared.StatusMessage(string.Format("Added glass: {0} ({1})", item.Name, item.ImageName), Shared.StatusMessage.StatusMessageType.Ok));
+						logger.Log(new Shared.StatusMessage(string.Format("Added glass: {0} ({1})", item.Name, item.ImageName), Shared.StatusMessage.StatusMessageType.Success));
 					}
 					catch (Exception ex)
 					{
@@ -585,7 +585,7 @@ namespace PelteDex.DAL
 						cmd.ExecuteNonQuery();
 
 						cmd.CommandText = " INSERT INTO meta(Name,Value) VALUES ('version', @version); ";
-						cmd.Parameters.AddWithValue("@version", Constants.GetVersion().ToString());
+						cmd.Parameters.AddWithValue("@version", Shared.Constants.GetVersion().ToString());
 						cmd.ExecuteNonQuery();
 					}
 

@@ -340,7 +340,7 @@ namespace PelteDex.DAL
                         command.Parameters["@ImageName"].Value = component.ImageName;
                         command.Parameters["@Proof"].Value = component.Proof;
                         command.ExecuteNonQuery();
-                        logger.Log(new StatusMessage(string.Format("Added Mix Component: {0} ({1})", component.Name, component.ImageName), StatusMessage.StatusMessageType.Ok));
+                        logger.Log(new StatusMessage(string.Format("Added Mix Component: {0} ({1})", component.Name, component.ImageName), StatusMessage.StatusMessageType.Success));
                     }
                     catch (Exception ex)
                     {
@@ -548,8 +548,8 @@ namespace PelteDex.DAL
         {
             SqLiteDal otherDal = new SqLiteDal(otherDbPath);
 
-            List<ItemImage> myItems = new List<ItemImage>(GetItemImages(null));
-            List<ItemImage> otherItems = new List<ItemImage>(otherDal.GetItemImages(null));
+            List<ItemImage> myItems = new List<ItemImage>(GetItemImages(null, null));
+            List<ItemImage> otherItems = new List<ItemImage>(otherDal.GetItemImages(null, null));
             List<ItemImage> mergedItems = new List<ItemImage>();
 
             ItemImageComparer comparer = new ItemImageComparer();

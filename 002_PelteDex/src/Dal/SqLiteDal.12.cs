@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
-using PelteDex.Core.Comparers;
+using static PelteDex.Core.Comparers;
 using PelteDex.Shared;
 using PelteDex.Core;
 
@@ -96,6 +96,9 @@ namespace PelteDex.DAL
             var otherDb = new SqLiteDal(otherDbPath);
             var dbRecipes = (List<IRecipe>)GetRecipes();
             var otherRecipes = (List<IRecipe>)otherDb.GetRecipes();
+            // GetRecipes returns bare rows: load the sections, ingredients, snapshots and categories too
+            FillData(dbRecipes);
+            otherDb.FillData(otherRecipes);
 
             var mergedRecipes = new List<IRecipe>();
             var comparer = new RecipeComparer();
@@ -229,8 +232,8 @@ namespace PelteDex.DAL
         public List<CommonFoodServing> SynchronizeServings(string otherDbPath)
         {
             var otherDb = new SqLiteDal(otherDbPath);
-            var dbSubstitutions = GetFoodServings();
-            var otherSubstitutions = otherDb.GetFoodServings();
+            var dbSubstitutions = GetFoodServings(null, null);
+            var otherSubstitutions = otherDb.GetFoodServings(null, null);
 
             var mergedItems = new List<CommonFoodServing>();
             var comparer = new ServingComparer();
@@ -243,8 +246,8 @@ namespace PelteDex.DAL
         public List<CommonFood> SynchronizeFoods(string otherDbPath)
         {
             var otherDb = new SqLiteDal(otherDbPath);
-            var dbSubstitutions = GetFoods();
-            var otherSubstitutions = otherDb.GetFoods();
+            var dbSubstitutions = GetFoods(null, null, true);
+            var otherSubstitutions = otherDb.GetFoods(null, null, true);
 
             var mergedItems = new List<CommonFood>();
             var comparer = new FoodComparer();
@@ -257,8 +260,8 @@ namespace PelteDex.DAL
         public List<RDA> SynchronizeRDAs(string otherDbPath)
         {
             var otherDb = new SqLiteDal(otherDbPath);
-            var dbSubstitutions = GetRDAs();
-            var otherSubstitutions = otherDb.GetRDAs();
+            var dbSubstitutions = GetRDAs(null, null, null);
+            var otherSubstitutions = otherDb.GetRDAs(null, null, null);
 
             var mergedItems = new List<RDA>();
             var comparer = new RDAComparer();

@@ -4,6 +4,7 @@ using System.Text;
 using System.Data.SQLite;
 using Galrador;
 using PelteDex.Core;
+using Utils = PelteDex.Core.Utils;
 using PelteDex.Shared;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Windows;
@@ -45,7 +46,7 @@ namespace PelteDex.DAL
                 cmdInsertServingNutrient.CommandText = "INSERT INTO ServingNutrients (NutrientID, ServingID, Amount, Unit) VALUES (@NutrientID, @ServingID, @Amount, @Unit)";
                 cmdInsertServingNutrient.Parameters.AddWithValue("@NutrientID", string.Empty);
                 cmdInsertServingNutrient.Parameters.AddWithValue("@ServingID", string.Empty);
-                cmdInsertServingNutrient.Parameters.AddWithValue("@Amount", 0);
+                cmdInsertServingNutrient.Parameters.AddWithValue("@Amount", 0.0);
                 cmdInsertServingNutrient.Parameters.AddWithValue("@Unit", string.Empty);
 
                 foreach (var n in nutrients)
@@ -64,11 +65,11 @@ namespace PelteDex.DAL
                             cmdInsertNutrient.Parameters["@URL"].Value = n.URL;
                             cmdInsertNutrient.Parameters["@Sources"].Value = n.Sources;
                             cmdInsertNutrient.ExecuteNonQuery();
-                            logger.Log(new StatusMessage(string.Format("Added nutrient: {0}", n.Name), StatusMessage.StatusMessageType.Information));
+                            logger.Log(new StatusMessage(string.Format("Added nutrient: {0}", n.Name), StatusMessage.StatusMessageType.Status));
                         }
                         else
                         {
-                            logger.Log(new StatusMessage(string.Format("Nutrient exists: {0}", n.Name), StatusMessage.StatusMessageType.Information));   
+                            logger.Log(new StatusMessage(string.Format("Nutrient exists: {0}", n.Name), StatusMessage.StatusMessageType.Status));   
                         }
                         
                         var sn = n as ServingNutrient;
@@ -84,7 +85,7 @@ namespace PelteDex.DAL
                             cmdInsertServingNutrient.Parameters["@Amount"].Value = sn.Amount;
                             cmdInsertServingNutrient.Parameters["@Unit"].Value = sn.Unit;
 		                    cmdInsertServingNutrient.ExecuteNonQuery();
-                            logger.Log(new StatusMessage(string.Format("Added nutrient '{0}' to serving '{1}'", n.Name, sn.Serving.Name), StatusMessage.StatusMessageType.Information));   
+                            logger.Log(new StatusMessage(string.Format("Added nutrient '{0}' to serving '{1}'", n.Name, sn.Serving.Name), StatusMessage.StatusMessageType.Status));   
                         }
                     }
                     catch(Exception ex)
@@ -210,7 +211,7 @@ namespace PelteDex.DAL
             	return items; 
         	}
 
-        public void SimplifyKeys(RichTextBoxLogger logger)
+        public void SimplifyKeys(ILogProvider logger)
         {
             var nutrients = GetNutrients(null,null,null).ToDictionary(n=>n.NutrientID, n=>n);
             Execute(conn =>

@@ -12,12 +12,11 @@ namespace PelteDex.DAL
 
         #region Wines
 
-        public List<IWine> Wines
+        public List<IWine> GetWines()
         {
-            get
             {
                 var wines = new List<IWine>();
-                RunCommand(conn =>
+                Execute(conn =>
                                 {
                                     using (SQLiteCommand cmd = conn.CreateCommand())
                                     {
@@ -148,10 +147,10 @@ namespace PelteDex.DAL
 
         #region CellarLocations
 
-        public void GetCellarLocationContentsByID(string locationId)
+        public ICellarLayout GetCellarLayoutContents(string locationId)
         {
             ICellarLayout layout = null;
-            RunCommand(conn =>
+            Execute(conn =>
             {
                 using (SQLiteCommand cmd = conn.CreateCommand())
                 {
@@ -179,7 +178,6 @@ namespace PelteDex.DAL
                             {
                                 try
                                 {
-                                    cell.BottleType = GetWineBottle(reader);
                                     var wineId = Convert.ToString(reader["WineID"]);
 
                                     //if there's no wine ID, this must be an empty cell.
@@ -200,6 +198,8 @@ namespace PelteDex.DAL
                     }
                 }
             });
+
+            return layout;
         }
 
         #endregion
@@ -211,7 +211,7 @@ namespace PelteDex.DAL
             get
             {
                 var Suppliers = new List<ISupplier>();
-                RunCommand(conn =>
+                Execute(conn =>
                     {
                         using (SQLiteCommand cmd = conn.CreateCommand())
                         {
@@ -237,11 +237,11 @@ namespace PelteDex.DAL
             }
         }
 
-        public List<ISupplier> GetItemSuppliers(string itemId, PairingTypes itemType)
+        public List<ISupplier> GetSuppliers(string itemId, PairingTypes itemType)
         {
             var items = new List<ISupplier>();
 
-            RunCommand(conn =>
+            Execute(conn =>
                 {
                     using (SQLiteCommand cmd = conn.CreateCommand())
                     {
@@ -272,11 +272,11 @@ namespace PelteDex.DAL
         /// </summary>
         /// <param name="supplierId"></param>
         /// <returns></returns>
-        public List<ISuppliedItem> GetSupplierItems(string supplierId)
+        public List<ISuppliedItem> GetSuppliedItems(string supplierId)
         {
             var items = new List<ISuppliedItem>();
 
-            RunCommand(conn =>
+            Execute(conn =>
             {
                 using (SQLiteCommand cmd = conn.CreateCommand())
                 {
@@ -324,317 +324,5 @@ namespace PelteDex.DAL
 
         #endregion
 
-        /// <summary>
-        /// Merges the items of another data source into this one.
-        /// </summary>
-        /// <param name="newDal"></param>
-        /// <param name="dbFileUpdated"></param>
-        public void MergeFrom(IDalBase newDal, out bool dbFileUpdated, bool updateLastModified = false)
-        {
-            dbFileUpdated = false;
-            if (newDal != null)
-            {
-                if (base.IsMerged)
-                {                    
-                    dbFileUpdated = true;
-                    var mergedItems = new List<ItemImage>();
-                    MergeItems(ItemImages, newDal.ItemImages, (itm, otherItem) => { mergedItems.Add(itm); });
-                    if (mergedItems.Count() > 0)
-                        Add(mergedItems);
-                }
-
-                dbFileUpdated = dbFileUpdated || base.IsMerged;
-
-                {
-                    List<IWine> thisWines = Wines;
-                    List<IWine> newWines = newDal.Wines;
-                    var mergedItems = new List<IWine>();
-                    var mergedWines = MergeItems(thisWines,
-                               newWines,
-                               (itm, otherItem) =>
-                               {
-
-                                   if (itm.LastModified > otherItem.LastModified)
-                                   {
-                                       mergedItems.Add(itm);
-                                   }
-                                   else
-                                   {
-                                       mergedItems.Add(otherItem);
-                                   }
-                               }) ?? new List<IWine>();
-
-                    var winesToAdd = mergedWines.Union(mergedItems);
-                    Add(winesToAdd);
-                }
-
-                {
-                    IEnumerable<IWineRegion> thisRegions = Regions;
-                    IEnumerable<IWineRegion> newRegions = newDal.Regions;
-                    var mergedItems = new List<IWineRegion>();
-                    IEnumerable<IWineRegion> mergedRegions = MergeItems(thisRegions,
-                               newRegions,
-                               (itm, otherItem) =>
-                               {
-                                   mergedItems.Add(otherItem);
-                               }) ?? new List<IWineRegion>();
-
-                    Add(mergedRegions.Union(mergedItems));
-                }
-
-                {
-                    IEnumerable<IWineBottle> thisBottles = Bottles;
-                    IEnumerable<IWineBottle> newBottles = newDal.Bottles;
-                    var mergedItems = new List<IWineBottle>();
-                    IEnumerable<IWineBottle> mergedBottles = MergeItems(thisBottles,
-                               newBottles,
-                               (itm, otherItem) =>
-                               {
-                                   mergedItems.Add(itm);
-                               }) ?? new List<IWineBottle>();
-
-                    Add(mergedBottles.Union(mergedItems));
-                }
-
-                {
-                    IEnumerable<ICellarLayout> thisLayouts = CellarLayouts;
-                    IEnumerable<ICellarLayout> newLayouts = newDal.CellarLayouts;
-                    var mergedItems = new List<ICellarLayout>();
-                    IEnumerable<ICellarLayout> mergedLayouts = MergeItems(thisLayouts,
-                               newLayouts,
-                               (itm, otherItem) =>
-                               {
-                                   mergedItems.Add(itm);
-                               }) ?? new List<ICellarLayout>();
-
-                    Add(mergedLayouts.Union(mergedItems));
-                }
-
-                {
-                    IEnumerable<ICellarLocation> thisLocations = Locations;
-                    IEnumerable<ICellarLocation> newLocations = newDal.Locations;
-                    var mergedItems = new List<ICellarLocation>();
-                    IEnumerable<ICellarLocation> mergedLocations = MergeItems(thisLocations,
-                               newLocations,
-                               (itm, otherItem) =>
-                               {
-                                   mergedItems.Add(itm);
-                               }) ?? new List<ICellarLocation>();
-
-                    Add(mergedLocations.Union(mergedItems));
-                }
-
-                {
-                    IEnumerable<IGlass> thisGlasses = Glasses;
-                    IEnumerable<IGlass> newGlasses = newDal.Glasses;
-                    var mergedItems = new List<IGlass>();
-                    IEnumerable<IGlass> mergedGlasses = MergeItems(thisGlasses,
-                               newGlasses,
-                               (itm, otherItem) =>
-                               {
-                                   mergedItems.Add(itm);
-                               }) ?? new List<IGlass>();
-
-                    Add(mergedGlasses.Union(mergedItems));
-                }
-
-                {
-                    List<IRecipe> thisRecipes = Recipes;
-                    List<IRecipe> newRecipes = newDal.Recipes;
-                    var mergedRecipes = new List<IRecipe>();
-                    var newRecipesMerged = MergeItems(thisRecipes,
-                               newRecipes,
-                               (recipe, otherRecipe) =>
-                               {
-
-                                   if (recipe.LastModified > otherRecipe.LastModified)
-                                   {
-                                       mergedRecipes.Add(recipe);
-                                   }
-                                   else
-                                   {
-                                       mergedRecipes.Add(otherRecipe);
-                                   }
-                               }) ?? new List<IRecipe>();
-
-                    var recipesToAdd = newRecipesMerged.Union(mergedRecipes);
-                    if(recipesToAdd.Count()>0)
-                        base.Add(recipesToAdd);
-                }
-
-                {
-                    IEnumerable<IShoppingList> thisShoppingLists = ShoppingLists;
-                    IEnumerable<IShoppingList> newShoppingLists = newDal.ShoppingLists;
-                    var merged = new List<IShoppingList>();
-                    IEnumerable<IShoppingList> mergedShoppingLists = MergeItems(thisShoppingLists,
-                               newShoppingLists,
-                               (list, otherList) =>
-                               {
-
-                                   if (list.LastModified > otherList.LastModified)
-                                   {
-                                       merged.Add(list);
-                                   }
-                                   else
-                                   {
-                                       merged.Add(otherList);
-                                   }
-                               }) ?? new List<IShoppingList>();
-
-                    Add(mergedShoppingLists.Union(merged));
-                }
-
-                {
-                    IEnumerable<string> thisGroceryLists = GroceryLists;
-                    IEnumerable<string> newGroceryLists = newDal.GroceryLists;
-                    var merged = new List<string>();
-                    IEnumerable<string> mergedGroceryLists = MergeItems(thisGroceryLists,
-                               newGroceryLists,
-                               (list, otherList) =>
-                               {
-                                   merged.Add(list);
-                               }) ?? new List<string>();
-
-                    Add(mergedGroceryLists.Union(merged));
-                }
-
-                {
-                    IEnumerable<IRecipeCategory> thisCategories = Categories;
-                    IEnumerable<IRecipeCategory> newCategories = newDal.Categories;
-                    var merged = new List<IRecipeCategory>();
-                    IEnumerable<IRecipeCategory> mergedCategories = MergeItems(thisCategories,
-                               newCategories,
-                               (list, otherList) =>
-                               {
-                                   merged.Add(list);
-                               }) ?? new List<IRecipeCategory>();
-
-                    Add(mergedCategories.Union(merged));
-                }
-
-                {
-                    IEnumerable<IPlannedMeal> thisMeals = PlannedMeals;
-                    IEnumerable<IPlannedMeal> newMeals = newDal.PlannedMeals;
-                    var merged = new List<IPlannedMeal>();
-                    IEnumerable<IPlannedMeal> mergedMeals = MergeItems(thisMeals,
-                               newMeals,
-                               (list, otherList) =>
-                               {
-
-                                   merged.Add(list);
-
-                               }) ?? new List<IPlannedMeal>();
-
-                    Add(mergedMeals.Union(merged));
-                }
-
-                {
-                    IEnumerable<IDefinition> thisItems = DefinedItems;
-                    IEnumerable<IDefinition> newItems = newDal.DefinedItems;
-                    var merged = new List<IDefinition>();
-                    IEnumerable<IDefinition> mergedDefinitions = MergeItems(thisItems,
-                               newItems,
-                               (list, otherList) =>
-                               {
-                                   merged.Add(list);
-                               }) ?? new List<IDefinition>();
-
-                    Add(mergedDefinitions.Union(merged));
-                }
-
-                {
-                    IEnumerable<ISubstitution> thisSubstitutions = Substitutions;
-                    IEnumerable<ISubstitution> newSubstitutions = newDal.Substitutions;
-                    var mergedSubstitutions = new List<ISubstitution>();
-                    var newSubstitutionsMerged = MergeItems(thisSubstitutions,
-                                newSubstitutions,
-                               (substitution, otherSubstitution) =>
-                               {
-                                   mergedSubstitutions.Add(substitution);
-                               }) ?? new List<ISubstitution>();
-
-                    var substitutionsToAdd = newSubstitutionsMerged.Union(mergedSubstitutions);
-                    Add(substitutionsToAdd);
-                }
-
-                {
-                    IEnumerable<CommonFoodServing> thisServings = CommonFoodServings;
-                    IEnumerable<CommonFoodServing> newServings = newDal.CommonFoodServings;
-                    var mergedItems = new List<CommonFoodServing>();
-                    IEnumerable<CommonFoodServing> mergedServings = MergeItems(thisServings,
-                                newServings,
-                               (substitution, otherSubstitution) =>
-                               {
-                                   mergedItems.Add(substitution);
-                               }) ?? new List<CommonFoodServing>();
-
-                    Add(mergedServings.Union(mergedItems));
-                }
-
-                {
-                    IEnumerable<CommonFood> thisFoods = CommonFoods;
-                    IEnumerable<CommonFood> newFoods = newDal.CommonFoods;
-                    var mergedItems = new List<CommonFood>();
-                    IEnumerable<CommonFood> mergedFoods = MergeItems(thisFoods,
-                                newFoods,
-                                (substitution, otherSubstitution) =>
-                                {
-                                    var winner = substitution.Servings.Count > otherSubstitution.Servings.Count ? substitution : otherSubstitution;
-                                    mergedItems.Add(winner);
-                                }) ?? new List<CommonFood>();
-
-                    var foodsToAdd = mergedFoods.Union(mergedItems);
-                    Add(foodsToAdd);
-                }
-
-                {
-                    IEnumerable<RDA> thisRDAs = RDAs;
-                    IEnumerable<RDA> newRDAs = newDal.RDAs;
-                    var mergedItems = new List<RDA>();
-                    IEnumerable<RDA> mergedRDAs = MergeItems(thisRDAs,
-                                newRDAs,
-                                (substitution, otherSubstitution) =>
-                                {
-                                    mergedItems.Add(substitution);
-                                }) ?? new List<RDA>();
-
-                    var rdasToAdd = mergedRDAs.Union(mergedItems);
-                    if(rdasToAdd.Count()>0)
-                        Add(rdasToAdd);
-                }
-
-                {
-                    IEnumerable<IMixedDrink> thisDrinks = MixedDrinks;
-                    IEnumerable<IMixedDrink> newDrinks = newDal.MixedDrinks;
-                    var mergedItems = new List<IMixedDrink>();
-                    IEnumerable<IMixedDrink> mergedDrinks = MergeItems(thisDrinks,
-                                newDrinks,
-                                (substitution, otherSubstitution) =>
-                                {
-                                    mergedItems.Add(substitution);
-                                }) ?? new List<IMixedDrink>();
-
-                    var drinksToAdd = mergedDrinks.Union(mergedItems);
-                    if(drinksToAdd.Count()>0)
-                        Add(drinksToAdd);
-                }
-
-                {
-                    IEnumerable<FavoriteItem> thisFaves = Favorites;
-                    IEnumerable<FavoriteItem> newFaves = newDal.Favorites;
-                    var mergedItems = new List<FavoriteItem>();
-                    IEnumerable<FavoriteItem> mergedFaves = MergeItems(thisFaves,
-                                newFaves,
-                                (substitution, otherSubstitution) =>
-                                {
-                                    mergedItems.Add(substitution);
-                                }) ?? new List<FavoriteItem>();
-
-                    var favesToAdd = mergedFaves.Union(mergedItems);
-                    if(favesToAdd.Count()>0)
-                        Add(favesToAdd);
-                }
-            }
-        }
     }
 }

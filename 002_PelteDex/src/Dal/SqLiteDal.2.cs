@@ -5,7 +5,6 @@ using System.Data.SQLite;
 using System.Linq;
 using PelteDex.Core;
 using PelteDex.Shared;
-using PelteDex.Shared.Exceptions;
 
 namespace PelteDex.DAL {
 

@@ -4,13 +4,14 @@ using System.Data.SQLite;
 using System.Globalization;
 using System.Linq;
 using PelteDex.Core;
+using Utils = PelteDex.Core.Utils;
 using PelteDex.Shared;
 using Galrador;
 
 // ReSharper disable CheckNamespace
 namespace PelteDex.DAL
 {
-    public class SqLiteDal : ADONETBase, IDalBase
+    public partial class SqLiteDal : ADONETBase, IDalBase
     {
         public List<AddRecipeResult> AddRecipes(IEnumerable<IRecipe> recipes, StatusChangedEventHandler logHandler)
         {
@@ -58,7 +59,7 @@ namespace PelteDex.DAL
                         insRecStmt.Parameters.AddWithValue("@Description", string.Empty);
                         insRecStmt.Parameters.AddWithValue("@note", string.Empty);
                         insRecStmt.Parameters.AddWithValue("@Directions", string.Empty);
-                        insRecStmt.Parameters.AddWithValue("@Servings", 0);
+                        insRecStmt.Parameters.AddWithValue("@Servings", 0.0);
                         insRecStmt.Parameters.AddWithValue("@Icon", string.Empty);
                         insRecStmt.Parameters.AddWithValue("@Rating", 0);
                         insRecStmt.Parameters.AddWithValue("@Preheat", string.Empty);
@@ -123,7 +124,7 @@ namespace PelteDex.DAL
                         recCatStmt.Parameters.AddWithValue("@CategoryID", string.Empty);
 
                         // create pairing statement
-                        pairingStmt.CommandText = "INSERT INTO RecipeCategories (Item1ID, Item1Type, Item2ID, Item2Type) VALUES (@Item1ID, @Item1Type, "
+                        pairingStmt.CommandText = "INSERT INTO Pairings (Item1ID, Item1Type, Item2ID, Item2Type) VALUES (@Item1ID, @Item1Type, "
                                                   + "@Item2ID, @Item2Type)";
                         pairingStmt.Parameters.AddWithValue("@Item1ID", string.Empty);
                         pairingStmt.Parameters.AddWithValue("@Item1Type", PairingTypes.Recipe);
@@ -193,7 +194,7 @@ namespace PelteDex.DAL
 
                                 if (logHandler != null)
                                 {
-                                    logHandler(new StatusMessage(string.Format("Added recipe '{0}'", r.Name), StatusMessage.StatusMessageType.Information));
+                                    logHandler(new StatusMessage(string.Format("Added recipe '{0}'", r.Name), StatusMessage.StatusMessageType.Status));
                                 }
 
                                 result.Status = AddRecipeResult.ResultStatus.Success;
@@ -206,7 +207,7 @@ namespace PelteDex.DAL
                                     logHandler(new StatusMessage(msg, StatusMessage.StatusMessageType.Warning));
                                 }
 
-                                result.Status = AddRecipeResult.ResultStatus.Success;
+                                result.Status = AddRecipeResult.ResultStatus.Failure;
                                 result.Message = msg;
                             }
 

@@ -7,6 +7,7 @@ using PelteDex.Shared;
 using Galrador;
 using System.Xml.Linq;
 using PelteDex.Core;
+using Utils = PelteDex.Core.Utils;
 using System.Linq;
 using Galrador.Exceptions;
 using System.Globalization;
@@ -366,13 +367,12 @@ namespace PelteDex.DAL
         public virtual IList<IRecipe> GetRecipes(RecipeSearchEventArgs e)
         {
             // -1 for offset and limit, with no sort expression, is passed on as-is to
-            // SqlArgsModifier.
+            // SqlArgsModifier, which then adds neither sorting nor paging.
             return GetRecipes(e, null, -1, -1);
         }
 
         /// <summary>
-        /// Builds a filtered search. The rows are RecipeStub objects read by column position, so
-        /// the SELECT list and the reader indices below must stay in the same order.
+        /// Builds a filtered search.
         /// </summary>
         public virtual IList<IRecipe> GetRecipes(RecipeSearchEventArgs e, string sortExpression, int offset, int limit)
         {
@@ -385,26 +385,14 @@ namespace PelteDex.DAL
 
             Execute(conn =>
             {
-                // The user and group IDs are spliced into the text, not bound. This clause
-                // excludes recipes with a permission row that matches neither the user nor the
-                // user's groups.
-                string whereperm = " WHERE r.recipeid NOT IN ( SELECT recipeid FROM permissions WHERE recipeid = r.recipeid AND groupid NOT IN (" + UsersGroups + ") AND userid NOT IN (" + UserID + ")) ";
-
                 using (SQLiteCommand cmd = conn.CreateCommand())
                 {
-                    var sql = new StringBuilder("SELECT r.RecipeID, r.Name, r.UserName, r.Icon, r.Rating, r.Description, r.PrepTime, r.Preheat, r.Directions, r.note, r.Servings, r.Created, r.url, IsRated, r.Allergens, r.IngredientSorting FROM Recipes r ");
+                    var sql = new StringBuilder("SELECT r.* FROM Recipes r ");
                     // Tracks whether WHERE has been written yet, so the next filter starts with
-                    // WHERE or AND. The PUBLIC, PRIVATE and global-search branches write their own
-                    // WHERE without updating it.
+                    // WHERE or AND.
                     var first = true;
 
                     #region filters
-
-                    if (e.UserFilter == "PUBLIC")
-                        sql.Append(whereperm.Replace("WHERE", (UsingLogin ? "AND" : "WHERE")));
-
-                    if (e.UserFilter == "PRIVATE")
-                        sql.Append(UsingLogin ? " where r.username = (select value from settings where key = 'previous_username')" : "");
 
                     string ingredients = string.Empty;
                     if (e.AreIngredientsValid)
@@ -429,16 +417,16 @@ namespace PelteDex.DAL
                             // add filter operation:
                             switch (e.NameFilterType)
                             {
-                                case SearchEventArgs.FilterType.Begins:
+                                case SearchEventArgs.FilterType.StartsWith:
                                     // All three filter types append the same LIKE; the wildcards
                                     // come from SqlArgsModifier.RecipeName when the parameter is
                                     // bound.
                                     sql.Append(" r.Name LIKE @recipeName ");
                                     break;
-                                case SearchEventArgs.FilterType.Ends:
+                                case SearchEventArgs.FilterType.EndsWith:
                                     sql.Append(" r.Name LIKE  @recipeName ");
                                     break;
-                                case SearchEventArgs.FilterType.Contains:
+                                default:
                                     sql.Append(" r.Name LIKE  @recipeName ");
                                     break;
                             }
@@ -450,13 +438,13 @@ namespace PelteDex.DAL
 
                             switch (e.AuthorFilterType)
                             {
-                                case SearchEventArgs.FilterType.Begins:
+                                case SearchEventArgs.FilterType.StartsWith:
                                     sql.Append(" r.UserName LIKE @authorName ");
                                     break;
-                                case SearchEventArgs.FilterType.Ends:
+                                case SearchEventArgs.FilterType.EndsWith:
                                     sql.Append(" r.UserName LIKE  @authorName ");
                                     break;
-                                case SearchEventArgs.FilterType.Contains:
+                                default:
                                     sql.Append(" r.UserName LIKE  @authorName ");
                                     break;
                             }
@@ -534,12 +522,11 @@ namespace PelteDex.DAL
                         }
 
                         sql.Append(" ) ");
+                        first = false;
                     }
                     if (!string.IsNullOrEmpty(whereAllergens))
                     {
-                        // When no filter came first, whereperm is inserted without its WHERE
-                        // keyword.
-                        sql.Append(first ? whereperm.Replace("WHERE", "") : " AND ");
+                        sql.Append(first ? " WHERE " : " AND ");
                         first = false;
 
                         sql.Append(whereAllergens);
@@ -549,7 +536,7 @@ namespace PelteDex.DAL
                         sql.Append(first ? " WHERE " : " AND ");
                         first = false;
                         // ingredient filter:
-                        sql.Append("  r.RecipeID IN (SELECT recipe FROM ingredients WHERE Ingredient = @ingredient ) ");
+                        sql.Append("  r.RecipeID IN (SELECT recipe FROM ingredients WHERE Ingredient IN (" + AddListParameters(cmd, "@ingredient", e.Ingredients) + ") ) ");
                     }
 
                     #endregion filters
@@ -562,11 +549,11 @@ namespace PelteDex.DAL
                     #region parameters
                     if (e.AreIngredientsValid)
                     {
-                        for (int i = 0; i < e.Ingredients.Length; i++)
-                        {
-                            cmd.Parameters.AddWithValue("@ingredient", e.Ingredients[i]);
-                        }
+                        cmd.Parameters.AddWithValue("@minIngredients", e.MinIngredients);
+                        cmd.Parameters.AddWithValue("@maxIngredients", e.MaxIngredients);
                     }
+                    cmd.Parameters.AddWithValue("@limit", limit);
+                    cmd.Parameters.AddWithValue("@offset", Math.Max(offset, 0));
                     if (!string.IsNullOrEmpty(e.Name))
                         cmd.Parameters.AddWithValue("@recipeName", modifArgs.RecipeName);
                     if (!string.IsNullOrEmpty(e.Author))
@@ -578,41 +565,11 @@ namespace PelteDex.DAL
                         cmd.Parameters.AddWithValue("@GlobalSearch", modifArgs.GlobalSearch);
                     #endregion
 
-                    // Both parameters are always declared; they only get values when login is in
-                    // use.
-                    cmd.Parameters.Add("@UserID", DbType.Int32);
-                    cmd.Parameters.Add("@UsersGroups", DbType.String);
-
-                    if (UsingLogin)
-                    {
-                        cmd.Parameters["@UserID"].Value = UserID;
-                        cmd.Parameters["@UsersGroups"].Value = UsersGroups;
-                    }
-
-                    T.Debug(this, cmd.CommandText);
                     using (var rdr = cmd.ExecuteReader())
                     {
                         while (rdr.Read())
                         {
-                            recipes.Add(new RecipeStub
-                            {
-                                ID = rdr.GetString(0),
-                                Name = rdr.GetString(1),
-                                Author = rdr.GetString(2),
-                                Icon = rdr.GetString(3),
-                                Rating = rdr.GetInt32(4),
-                                Description = rdr.GetString(5),
-                                PrepTime = rdr.GetInt32(6),
-                                Preheat = rdr.GetString(7),
-                                Directions = rdr.GetString(8),
-                                Note = rdr.GetString(9),
-                                Servings = rdr.GetString(10),
-                                Created = rdr.GetString(11),
-                                Url = rdr.GetString(12),
-                                IsRated = rdr.GetBoolean(13),
-                                Allergens = rdr.GetInt64(14),
-                                IngredientSorting = (IngredientSorting)rdr.GetInt16(15),
-                            });
+                            recipes.Add(GetRecipe(rdr));
                         }
                     }
                 }
@@ -644,8 +601,8 @@ namespace PelteDex.DAL
                 whereAllergens.Add(string.Format("Allergens & {0}", (long)Allergens.Wheat));
             if (specialDiets.HasFlag(Allergens.Peanut))
                 whereAllergens.Add(string.Format("Allergens & {0}", (long)Allergens.Peanut));
-            if (specialDiets.HasFlag(Allergens.Nut))
-                whereAllergens.Add(string.Format("Allergens & {0}", (long)Allergens.Nut));
+            if (specialDiets.HasFlag(Allergens.Nuts))
+                whereAllergens.Add(string.Format("Allergens & {0}", (long)Allergens.Nuts));
             if (specialDiets.HasFlag(Allergens.Gluten))
                 whereAllergens.Add(string.Format("Allergens & {0}", (long)Allergens.Gluten));
 
@@ -654,8 +611,7 @@ namespace PelteDex.DAL
         }
 
         /// <summary>
-        /// Lists every recipe the permission clause allows, with no filters, sorting or paging. The
-        /// columns are read back by position.
+        /// Lists every recipe, with no filters, sorting or paging.
         /// </summary>
         public IList<IRecipe> GetRecipes()
         {
@@ -663,45 +619,18 @@ namespace PelteDex.DAL
 
             Execute(conn =>
             {
-                // Unlike the search overload, this clause is always appended with its own WHERE.
-                string whereperm = " WHERE r.recipeid NOT IN ( SELECT recipeid FROM permissions WHERE recipeid = r.recipeid AND groupid NOT IN (" + UsersGroups + ") AND userid NOT IN (" + UserID + ")) ";
-
                 using (SQLiteCommand cmd = conn.CreateCommand())
                 {
-                    var sql = new StringBuilder("SELECT r.RecipeID, r.Name, r.UserName, r.Icon, r.Rating, r.Directions, r.note, r.Servings, r.Created, r.PrepTime ");
+                    var sql = new StringBuilder("SELECT r.* ");
                     sql.Append(" FROM recipes r ");
-
-                    sql.Append(whereperm);
 
                     cmd.CommandText = sql.ToString();
 
-                    cmd.Parameters.Add("@UserID", DbType.Int32);
-                    cmd.Parameters.Add("@UsersGroups", DbType.String);
-
-                    if (UsingLogin)
-                    {
-                        cmd.Parameters["@UserID"].Value = UserID;
-                        cmd.Parameters["@UsersGroups"].Value = UsersGroups;
-                    }
-
-                    T.Debug(this, cmd.CommandText);
                     using (var rdr = cmd.ExecuteReader())
                     {
                         while (rdr.Read())
                         {
-                            recipes.Add(new RecipeStub
-                            {
-                                ID = rdr.GetString(0),
-                                Name = rdr.GetString(1),
-                                Author = rdr.GetString(2),
-                                Icon = rdr.GetString(3),
-                                Rating = rdr.GetInt32(4),
-                                Directions = rdr.GetString(5),
-                                Note = rdr.GetString(6),
-                                Servings = rdr.GetString(7),
-                                Created = rdr.GetString(8),
-                                PrepTime = rdr.GetInt32(9),
-                            });
+                            recipes.Add(GetRecipe(rdr));
                         }
                     }
                 }
@@ -770,17 +699,17 @@ namespace PelteDex.DAL
                             // add filter operation:
                             switch (e.NameFilterType)
                             {
-                                case SearchEventArgs.FilterType.Begins:
+                                case SearchEventArgs.FilterType.StartsWith:
                                     sqlText.Append(" Name LIKE @recipeName ");
                                     // Here the LIKE wildcards are added directly: Begins gives
                                     // "x%", Ends gives "%x", Contains gives "%x%".
                                     cmd.Parameters.AddWithValue("@recipeName", e.Name + "%");
                                     break;
-                                case SearchEventArgs.FilterType.Ends:
+                                case SearchEventArgs.FilterType.EndsWith:
                                     sqlText.Append(" Name LIKE @recipeName ");
                                     cmd.Parameters.AddWithValue("@recipeName", "%" + e.Name);
                                     break;
-                                case SearchEventArgs.FilterType.Contains:
+                                default:
                                     sqlText.Append(" Name LIKE @recipeName ");
                                     cmd.Parameters.AddWithValue("@recipeName", "%" + e.Name + "%");
                                     break;
@@ -795,15 +724,15 @@ namespace PelteDex.DAL
                             // add filter operation:
                             switch (e.AuthorFilterType)
                             {
-                                case SearchEventArgs.FilterType.Begins:
+                                case SearchEventArgs.FilterType.StartsWith:
                                     sqlText.Append(" UserName LIKE @authorName ");
                                     cmd.Parameters.AddWithValue("@authorName", e.Author + "%");
                                     break;
-                                case SearchEventArgs.FilterType.Ends:
+                                case SearchEventArgs.FilterType.EndsWith:
                                     sqlText.Append(" UserName LIKE @authorName ");
                                     cmd.Parameters.AddWithValue("@authorName", "%" + e.Author);
                                     break;
-                                case SearchEventArgs.FilterType.Contains:
+                                default:
                                     sqlText.Append(" UserName LIKE @authorName ");
                                     cmd.Parameters.AddWithValue("@authorName", "%" + e.Author + "%");
                                     break;

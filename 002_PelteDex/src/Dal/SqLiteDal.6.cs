@@ -59,13 +59,13 @@ namespace PelteDex.DAL {
                         WinecmdInsert.Parameters.AddWithValue("@Url", String.Empty);
                         WinecmdInsert.Parameters.AddWithValue("@Created", DateTime.Now);
                         WinecmdInsert.Parameters.AddWithValue("@LastMod", DateTime.Now);
-                        WinecmdInsert.Parameters.AddWithValue("@StockQuantity", 0);
+                        WinecmdInsert.Parameters.AddWithValue("@StockQuantity", 0.0);
 
                         ecmdInsert.CommandText = "INSERT INTO WineImages (WineID, FileName, caption, IsBottleLabel) VALUES (@WineID, @FileName, @caption, @IsBottleLabel)";
                         ecmdInsert.Parameters.AddWithValue("@WineID", String.Empty);
                         ecmdInsert.Parameters.AddWithValue("@FileName", String.Empty);
                         ecmdInsert.Parameters.AddWithValue("@caption", String.Empty);
-                        ecmdInsert.Parameters.AddWithValue("@IsBottleLabel", String.Empty);
+                        ecmdInsert.Parameters.AddWithValue("@IsBottleLabel", false);
 
                         wecmdCheckName.CommandText = "SELECT COUNT(name) FROM Wines WHERE name = @name";
                         wecmdCheckName.Parameters.AddWithValue("@name", String.Empty);
@@ -157,7 +157,7 @@ namespace PelteDex.DAL {
                                 WinecmdInsert.ExecuteNonQuery();
                                 success = true;
 
-                                logger.Log(new StatusMessage(String.Format("Added Wine: {0}", Wine.Name), StatusMessage.StatusMessageType.Info));
+                                logger.Log(new StatusMessage(String.Format("Added Wine: {0}", Wine.Name), StatusMessage.StatusMessageType.Status));
                             } catch (Exception ex) {
                                 string errorMessage = ex.Message.ToLowerInvariant();
 

@@ -311,26 +311,6 @@ namespace PelteDex.DAL
         }
 
         /// <summary>
-        /// Retrieves all Wines.
-        /// </summary>
-        /// <returns>A list of all Wine objects.</returns>
-        public List<IWine> GetWines()
-        {
-            var wines = new List<IWine>();
-
-            Execute(conn =>
-            {
-                SqLiteDbPopulater.PopulateCollection<IWine>(
-                    wines,
-                    conn,
-                    "SELECT * FROM Wines",
-                    GetWine);
-
-            });
-
-            return wines;
-        }
-        /// <summary>
         /// Gets the wine with the specified ID.
         /// </summary>
         /// <param name="wineId">ID of the wine to be retrieved</param>
@@ -373,7 +353,7 @@ namespace PelteDex.DAL
                 if (!reader.Read())
                 {
                     throw new PelteDexException(
-                            PelteDexEventType.Missing,
+                            521,
                             "Wine not found"
                             );
                     // this is vaguely bad; we've populated a wine but don't
@@ -557,7 +537,7 @@ namespace PelteDex.DAL
 
                     if (command.ExecuteNonQuery() < 1)
                         throw new PelteDexException(
-                                PelteDexEventType.ItemNotFound,
+                                521,
                                 "Item not found"
                             );
                 }

@@ -54,11 +54,11 @@ namespace PelteDex.DAL
                                 var msg = ex.Message.ToLowerInvariant();
                                 if (msg.Contains("duplicate") || msg.Contains("constraint"))
                                 {
-                                    logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ItemExistsFmt", region.RegionName), StatusMessage.StatusMessageType.Errors));
+                                    logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ItemExistsFmt", region.RegionName), StatusMessage.StatusMessageType.Error));
                                 }
                                 else
                                 {
-                                    logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ErrorAddingItem")  + ": " + ex.Message, StatusMessage.StatusMessageType.Errors));
+                                    logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ErrorAddingItem")  + ": " + ex.Message, StatusMessage.StatusMessageType.Error));
                                 }
                             }
                         }
@@ -102,7 +102,7 @@ namespace PelteDex.DAL
                     comm.Parameters.AddWithValue("@ID", region.RegionID);
                     if (comm.ExecuteNonQuery() < 1)
                     {
-                        throw new PelteDexException(PelteDexErrors.ItemNotFound, "Wine Region not found");
+                        throw new PelteDexException(521, "Wine Region not found");
                     }
                 }
             });
@@ -267,7 +267,7 @@ namespace PelteDex.DAL
 
         #region CellarLayouts
 
-        public string AddCellarLayouts(IEnumerable<ICellarLayout> layouts, ILogProvider logger)
+        public string AddCellarLayouts(IEnumerable<ICellarLayout> layouts, ILogProvider logger = null)
         {
             List<string> errors = null;
             if (logger == null)
@@ -334,8 +334,8 @@ namespace PelteDex.DAL
                 comm.Parameters.AddWithValue("@LayoutID", string.Empty);
                 comm.Parameters.AddWithValue("@Name", string.Empty);
                 comm.Parameters.AddWithValue("@Description", string.Empty);
-                comm.Parameters.AddWithValue("@Width", 0);
-                comm.Parameters.AddWithValue("@Height", 0);
+                comm.Parameters.AddWithValue("@Width", 0.0);
+                comm.Parameters.AddWithValue("@Height", 0.0);
 
                 foreach (var layout in layouts)
                 {
@@ -361,11 +361,11 @@ namespace PelteDex.DAL
                         var msg = ex.Message.ToLowerInvariant();
                         if (msg.Contains("duplicate") || msg.Contains("constraint"))
                         {
-                            logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ItemExists") + ": " + layout.Name, StatusMessage.StatusMessageType.Errors));
+                            logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ItemExists") + ": " + layout.Name, StatusMessage.StatusMessageType.Error));
                         }
                         else
                         {
-                            logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ErrorAddingItem") + ": " + ex.Message, StatusMessage.StatusMessageType.Errors));
+                            logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ErrorAddingItem") + ": " + ex.Message, StatusMessage.StatusMessageType.Error));
                         }
                     }
                 }
@@ -407,7 +407,7 @@ namespace PelteDex.DAL
             });
         }
 
-        public void DeleteCellarLayout(ICellarLayout layout, string locationId)
+        public void DeleteCellarLayout(ICellarLayout layout, string locationId = null)
         {
             Execute(conn =>
             {
@@ -507,47 +507,6 @@ namespace PelteDex.DAL
             return items;
         }
 
-        public ICellarLayout GetCellarLayoutContents(string locationId)
-        {
-            ICellarLayout layout = null;
-            Execute(conn =>
-            {
-                using (var comm = conn.CreateCommand())
-                {
-                    comm.CommandText = @"SELECT CC.LayoutID, WineID
-                    FROM CellarContents AS C
-                    JOIN CellarCells AS CC ON C.CellID = CC.CellID
-                    WHERE LocationID = @LocationID";
-
-                    comm.Parameters.AddWithValue("@LocationID", locationId);
-
-                    var reader = comm.ExecuteReader();
-                    string layoutId = null;
-
-                    while (reader.Read())
-                    {
-                        try
-                        {
-                            if (layoutId != (string) reader[0])
-                            {
-                                layoutId = Convert.ToString(reader[0]);
-                                layout = GetCellarLayoutByID(conn, layoutId);
-                            }
-
-                            var wineId = Convert.ToInt32(reader[1]);
-                        }
-                        catch (Exception ex)
-                        {
-                            Console.WriteLine(string.Format("Error loading Cellar Layout Contents: {0}", ex.Message));
-                        }
-                    }
-                    reader.Close();
-                }
-               
-            });
-            return layout;
-        }
-
         #endregion
 
         #region CellarCells
@@ -589,11 +548,11 @@ namespace PelteDex.DAL
                         "INSERT INTO CellarCells (CellID, LayoutID, X, Y, Rotation, Width,Height, BottleType) VALUES (@CellID, @LayoutID, @X, @Y, @Rotation, @Width, @Height, @BottleType);";
                     comm.Parameters.AddWithValue("@CellID", string.Empty);
                     comm.Parameters.AddWithValue("@LayoutID", string.Empty);
-                    comm.Parameters.AddWithValue("@X", 0);
-                    comm.Parameters.AddWithValue("@Y", 0);
-                    comm.Parameters.AddWithValue("@Rotation", 0);
-                    comm.Parameters.AddWithValue("@Width", 0);
-                    comm.Parameters.AddWithValue("@Height", 0);
+                    comm.Parameters.AddWithValue("@X", 0.0);
+                    comm.Parameters.AddWithValue("@Y", 0.0);
+                    comm.Parameters.AddWithValue("@Rotation", 0.0);
+                    comm.Parameters.AddWithValue("@Width", 0.0);
+                    comm.Parameters.AddWithValue("@Height", 0.0);
                     comm.Parameters.AddWithValue("@BottleType", string.Empty);
                     foreach (var cell in cells)
                     {
@@ -620,7 +579,7 @@ namespace PelteDex.DAL
                             {
                                 if (string.IsNullOrEmpty(locationId))
                                 {
-                                    logger.Log(new StatusMessage(string.Format("Unable to add contents for cell {0} due to no location", cell.CellID), StatusMessage.StatusMessageType.Errors));
+                                    logger.Log(new StatusMessage(string.Format("Unable to add contents for cell {0} due to no location", cell.CellID), StatusMessage.StatusMessageType.Error));
                                 }
                                 else
                                 {
@@ -638,11 +597,11 @@ namespace PelteDex.DAL
                             var msg = ex.Message.ToLowerInvariant();
                             if (msg.Contains("duplicate") || msg.Contains("constraint"))
                             {
-                                logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ItemExists") + ": " + cell.CellID, StatusMessage.StatusMessageType.Errors));
+                                logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ItemExists") + ": " + cell.CellID, StatusMessage.StatusMessageType.Error));
                             }
                             else
                             {
-                                logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ErrorAddingItem") + ": " + ex.Message, StatusMessage.StatusMessageType.Errors));
+                                logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ErrorAddingItem") + ": " + ex.Message, StatusMessage.StatusMessageType.Error));
                             }
                         }
                     }

@@ -79,7 +79,7 @@ namespace PelteDex.DAL
                                 cmd.CommandText = "DELETE FROM CellarCells WHERE CellID = @CellID";
                                 cmd.Parameters.AddWithValue("@CellID", cell.CellID);
                                 if (cmd.ExecuteNonQuery() < 1)
-                                    throw new PelteDexException(CommonErrors.CommonErrorsEnum.ItemNotFound, "Item not found");
+                                    throw new PelteDexException(521, "Item not found");
                             }
                         });
         }
@@ -171,7 +171,7 @@ namespace PelteDex.DAL
                         locCmd.Parameters["@Name"].Value = cl.Name;
                         locCmd.Parameters["@Description"].Value = cl.Description;
                         locCmd.ExecuteNonQuery();
-                        logger.Log(new StatusMessage(string.Format("Added Cellar Location: {0}", cl.Name)));
+                        logger.Log(new StatusMessage(string.Format("Added Cellar Location: {0}", cl.Name), StatusMessage.StatusMessageType.Success));
                         if (cl.Layout != null)
                         {
                             cellCmd.Parameters["@LocationID"].Value = cl.LocationID;
@@ -192,7 +192,7 @@ namespace PelteDex.DAL
                         if (msg.Contains("duplicate") || msg.Contains("constraint"))
                             logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ItemExists") + ": " + cl.Name, StatusMessage.StatusMessageType.Error));
                         else
-                            logger.Log(new StatusMessage(key: I18nUtils.GetString("Errors", "ErrorAddingItem") + ": " + ex.Message, type: StatusMessage.StatusMessageType.Error));
+                            logger.Log(new StatusMessage(message: I18nUtils.GetString("Errors", "ErrorAddingItem") + ": " + ex.Message, type: StatusMessage.StatusMessageType.Error));
 
                     }
                 }
@@ -233,7 +233,7 @@ namespace PelteDex.DAL
                                 cmd.CommandText = "DELETE FROM CellarLocations WHERE LocationID = @LocationID";
                                 cmd.Parameters.AddWithValue("@LocationID", location.LocationID);
                                 if (cmd.ExecuteNonQuery() < 1)
-                                    throw new PelteDexException(CommonErrors.CommonErrorsEnum.ItemNotFound, "Item not found");
+                                    throw new PelteDexException(521, "Item not found");
                             }
                         });
         }
@@ -305,9 +305,9 @@ namespace PelteDex.DAL
                 cmd.Parameters.AddWithValue("@BottleID", string.Empty);
                 cmd.Parameters.AddWithValue("@Name", string.Empty);
                 cmd.Parameters.AddWithValue("@Image", string.Empty);
-                cmd.Parameters.AddWithValue("@Rotation", 0);
-                cmd.Parameters.AddWithValue("@Width", 0);
-                cmd.Parameters.AddWithValue("@Height", 0);
+                cmd.Parameters.AddWithValue("@Rotation", 0.0);
+                cmd.Parameters.AddWithValue("@Width", 0.0);
+                cmd.Parameters.AddWithValue("@Height", 0.0);
 
                 foreach (var cell in cells)
                 {
@@ -320,7 +320,7 @@ namespace PelteDex.DAL
                         cmd.Parameters["@Width"].Value = cell.Width;
                         cmd.Parameters["@Height"].Value = cell.Height;
                         cmd.ExecuteNonQuery();
-                        logger.Log(new StatusMessage(string.Format("Added wine bottle: {0} ({1})", cell.Name, cell.ImageName)));
+                        logger.Log(new StatusMessage(string.Format("Added wine bottle: {0} ({1})", cell.Name, cell.ImageName), StatusMessage.StatusMessageType.Success));
                     }
                     catch (Exception ex)
                     {
@@ -328,7 +328,7 @@ namespace PelteDex.DAL
                         if (msg.Contains("duplicate") || msg.Contains("constraint"))
                             logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ItemExists") + ": " + cell.Name, StatusMessage.StatusMessageType.Error));
                         else
-                            logger.Log(new StatusMessage(key: I18nUtils.GetString("Errors", "ErrorAddingItem") + ": " + ex.Message, type: StatusMessage.StatusMessageType.Error));
+                            logger.Log(new StatusMessage(message: I18nUtils.GetString("Errors", "ErrorAddingItem") + ": " + ex.Message, type: StatusMessage.StatusMessageType.Error));
                     }
                 }
                 if (errors.Count > 0)
@@ -455,7 +455,7 @@ namespace PelteDex.DAL
                                             cmd.Parameters["@Url"].Value = item.Url;
                                             cmd.Parameters["@Notes"].Value = item.Notes;
                                             cmd.ExecuteNonQuery();
-                                            logger.Log(new StatusMessage(string.Format("Added Supplier: {0}", item.Company)));
+                                            logger.Log(new StatusMessage(string.Format("Added Supplier: {0}", item.Company), StatusMessage.StatusMessageType.Success));
                                         }
                                         catch (Exception ex)
                                         {
@@ -463,7 +463,7 @@ namespace PelteDex.DAL
                                             if (msg.Contains("duplicate") || msg.Contains("constraint"))
                                                 logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ItemExistsFmt", item.SupplierID), StatusMessage.StatusMessageType.Error));
                                             else
-                                                logger.Log(new StatusMessage(key: I18nUtils.GetString("Errors", "ErrorAddingItem") + ": " + ex.Message, type: StatusMessage.StatusMessageType.Error));
+                                                logger.Log(new StatusMessage(message: I18nUtils.GetString("Errors", "ErrorAddingItem") + ": " + ex.Message, type: StatusMessage.StatusMessageType.Error));
                                         }
                                     }
                                 }
@@ -514,7 +514,7 @@ namespace PelteDex.DAL
                                 cmd.CommandText = "DELETE FROM Suppliers WHERE SupplierID = @ID";
                                 cmd.Parameters.AddWithValue("@ID", Supplier.SupplierID);
                                 if (cmd.ExecuteNonQuery() < 1)
-                                    throw new PelteDexException(CommonErrors.CommonErrorsEnum.ItemNotFound, "Supplier not found");
+                                    throw new PelteDexException(521, "Supplier not found");
                             }
                         });
         }
@@ -553,39 +553,6 @@ namespace PelteDex.DAL
             return supplier;
         }
 
-        public List<ISupplier> GetSuppliers(string itemId, PairingTypes itemType)
-        {
-            var items = new List<ISupplier>();
-            Execute(conn =>
-                        {
-                            using (var cmd = conn.CreateCommand())
-                            {
-                                switch (itemType)
-                                {
-                                    case PairingTypes.Wine:
-                                        cmd.CommandText = "SELECT i.SupplierID FROM SuppliersWine i WHERE i.WineID = @ID";
-                                        break;
-                                    case PairingTypes.SpiritLiqueur:
-                                        cmd.CommandText = "SELECT i.SupplierID FROM SuppliersSpiritsLiqueurs i WHERE i.ID = @ID";
-                                        break;
-                                    case PairingTypes.Recipe:
-                                        cmd.CommandText = "SELECT i.SupplierID FROM SuppliersRecipes i WHERE i.RecipeID = @ID";
-                                        break;
-                                }
-                                cmd.Parameters.AddWithValue("@ID", itemId);
-
-                                var reader = cmd.ExecuteReader();
-                                while (reader.Read())
-                                {
-                                    items.Add(GetSupplier(reader.GetString(0)));
-                                }
-
-                                reader.Close();
-                            }
-                        });
-            return items;
-        }
-
         public ISupplier GetSupplier(string supplierId, SQLiteCommand cmd)
         {
             cmd.CommandText = "SELECT * FROM Suppliers WHERE SupplierID = @SupplierID";
@@ -593,39 +560,11 @@ namespace PelteDex.DAL
 
             ISupplier supplier;
             var reader = cmd.ExecuteReader();
-            if (!reader.Read()) throw new PelteDexException(CommonErrors.CommonErrorsEnum.SupplierNotFound, "Supplier not found");
+            if (!reader.Read()) throw new PelteDexException(521, "Supplier not found");
             supplier = GetSupplier(reader);
             reader.Close();
 
             return supplier;
-        }
-
-        public List<ISuppliedItem> GetSuppliedItems(string supplierId)
-        {
-            var items = new List<ISuppliedItem>();
-            Execute(conn =>
-                        {
-
-                            using (var cmd = conn.CreateCommand())
-                            {
-                                cmd.CommandText = "SELECT 0 AS itype, SupplierID, WineID AS ItemID FROM SuppliersWine WHERE SupplierID = @ID UNION " +
-                                                  "SELECT 1 AS itype, SupplierID, ID AS ItemID FROM SuppliersSpiritsLiqueurs WHERE SupplierID = @ID UNION " +
-                                                  "SELECT 2 AS itype, SupplierID, RecipeID AS ItemID FROM SuppliersRecipes WHERE SupplierID = @ID";
-                                cmd.Parameters.AddWithValue("@ID", supplierId);
-
-                                var reader = cmd.ExecuteReader();
-                                while (reader.Read())
-                                {
-                                    items.Add(new SuppliedItem
-                                                      {
-                                                          Supplier = GetSupplier(reader.GetString(1)),
-                                                          ItemType = (PairingTypes)reader.GetInt32(0),
-                                                          ItemID = reader.GetString(2)
-                                                      });
-                                }
-                            }
-                        });
-            return items;
         }
 
         #endregion

@@ -110,7 +110,7 @@ namespace PelteDex.DAL
                                                             new List<IIngredient>(
                                                                 section.Ingredients.OrderBy(ing => ing.Name));
                                                         break;
-                                                    case IngredientSortingOptions.Order:
+                                                    case IngredientSortingOptions.SortOrder:
                                                         section.Ingredients =
                                                             new List<IIngredient>(
                                                                 section.Ingredients.OrderBy(ing => ing.SortOrder));

@@ -4,7 +4,7 @@ using System.Data.SQLite;
 using System.Linq;
 using System.Text;
 using PelteDex.Shared;
-using PelteDex.Shared.Constants;
+using static PelteDex.Shared.Constants;
 using Galrador;
 using Galrador.Exceptions;
 
@@ -160,7 +160,7 @@ namespace PelteDex.DAL
             {
                 using (SQLiteCommand cmd = conn.CreateCommand())
                 {
-                    cmd.CommandText = "INSERT INTO snapshots (RecipeID, FileName, caption) VALUES (@recipe, @FileName, @caption)";
+                    cmd.CommandText = "INSERT INTO snapshots (RecipeID, FileName, caption) VALUES (@Recipe, @FileName, @caption)";
                     cmd.Parameters.AddWithValue("@Recipe", string.Empty);
                     cmd.Parameters.AddWithValue("@FileName", string.Empty);
                     cmd.Parameters.AddWithValue("@caption", string.Empty);
@@ -186,7 +186,7 @@ namespace PelteDex.DAL
             {
                 using (SQLiteCommand cmd = conn.CreateCommand())
                 {
-                    cmd.CommandText = "UPDATE snapshots SET flickrID = @flickrID, picasauri = @picasauri, caption = @caption WHERE RecipeID = @recipe AND FileName = @FileName";
+                    cmd.CommandText = "UPDATE snapshots SET flickrID = @flickrID, picasauri = @picasauri, caption = @caption WHERE RecipeID = @Recipe AND FileName = @FileName";
                     cmd.Parameters.AddWithValue("@Recipe", snapshot.ItemID);
                     cmd.Parameters.AddWithValue("@FileName", snapshot.ID);
                     cmd.Parameters.AddWithValue("@caption", snapshot.Caption);
@@ -207,7 +207,7 @@ namespace PelteDex.DAL
             {
                 using (SQLiteCommand cmd = conn.CreateCommand())
                 {
-                    cmd.CommandText = "DELETE FROM snapshots WHERE RecipeID = @recipe AND FileName = @FileName";
+                    cmd.CommandText = "DELETE FROM snapshots WHERE RecipeID = @Recipe AND FileName = @FileName";
                     cmd.Parameters.AddWithValue("@Recipe", snapshot.ItemID);
                     cmd.Parameters.AddWithValue("@FileName", snapshot.ID);
                     cmd.ExecuteNonQuery();
@@ -225,7 +225,7 @@ namespace PelteDex.DAL
             {
                 using (SQLiteCommand cmd = conn.CreateCommand())
                 {
-                    cmd.CommandText = "UPDATE snapshots SET flickrID = @flickrID, picasauri = @picasauri WHERE RecipeID = @recipe AND FileName = @FileName";
+                    cmd.CommandText = "UPDATE snapshots SET flickrID = @flickrID, picasauri = @picasauri WHERE RecipeID = @Recipe AND FileName = @FileName";
                     cmd.Parameters.AddWithValue("@Recipe", snapshot.ItemID);
                     cmd.Parameters.AddWithValue("@FileName", snapshot.ID);
                     cmd.Parameters.AddWithValue("@flickrID", snapshot.FlickrID);
@@ -234,7 +234,7 @@ namespace PelteDex.DAL
                     if (cmd.ExecuteNonQuery() == 0)
                     {
                         cmd.CommandText =
-                            "INSERT INTO snapshots (RecipeID, FileName, caption, flickrID, picasauri) VALUES (@recipe, @FileName, @caption, @flickrID, @picasauri)";
+                            "INSERT INTO snapshots (RecipeID, FileName, caption, flickrID, picasauri) VALUES (@Recipe, @FileName, @caption, @flickrID, @picasauri)";
                         cmd.Parameters.AddWithValue("@caption", snapshot.Caption);
                         cmd.ExecuteNonQuery();
                     }
@@ -459,7 +459,7 @@ namespace PelteDex.DAL
                 cmd.Parameters.AddWithValue("@MealID", meal.MealID);
                     cmd.Parameters.AddWithValue("@RecipeID", meal.Recipe.ID);
                     cmd.Parameters.AddWithValue("@Servings", meal.Servings);
-                    cmd.Parameters.AddWithValue("@MealTime", meal.MealTime);
+                    cmd.Parameters.AddWithValue("@MealTime", meal.MealTime.ToString());
                     cmd.Parameters.AddWithValue("@date", meal.Date.ToString("yyyy-MM-dd"));
                     cmd.ExecuteNonQuery();
                 }

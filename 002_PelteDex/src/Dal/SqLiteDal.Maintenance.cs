@@ -5,12 +5,8 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Text;
 using System.Data.SQLite;
-using PelteDex.Core.Comparers;
+using static PelteDex.Core.Comparers;
 using PelteDex.Shared;
-using PelteDex.Shared.ormobjects;
-using PelteDex.Shared.Dal;
-using PelteDex.Shared.Extensions;
-using PelteDex.Shared.Model;
 
 namespace PelteDex.DAL
 {
@@ -25,7 +21,7 @@ namespace PelteDex.DAL
             {
                 CreateDatabase(false);
             }
-            else
+            else if (!IsCurrentVersion())
             {
                 Execute(conn =>
                             {
@@ -253,10 +249,40 @@ namespace PelteDex.DAL
                                     }
 
                     #endregion
+
+                                    // record the version the database now has
+                                    cmd.CommandText = "CREATE TABLE IF NOT EXISTS Meta (Name TEXT(255) PRIMARY KEY, Value TEXT(255) NOT NULL); "
+                                                      + "INSERT OR REPLACE INTO Meta (Name, Value) VALUES ('version', @version); ";
+                                    cmd.Parameters.AddWithValue("@version", Constants.GetVersion().ToString());
+                                    cmd.ExecuteNonQuery();
+                                    didUpgrade = true;
                                 }
                             });
             }
             return didUpgrade;
+        }
+
+        /// <summary>
+        /// Determines whether the version recorded in the Meta table is at least the program's version.
+        /// </summary>
+        private bool IsCurrentVersion()
+        {
+            bool isCurrent = false;
+            Execute(conn =>
+                        {
+                            using (var cmd = conn.CreateCommand())
+                            {
+                                cmd.CommandText = "SELECT COUNT(*) FROM sqlite_master WHERE type='table' AND name='Meta';";
+                                if (Convert.ToInt32(cmd.ExecuteScalar()) > 0)
+                                {
+                                    cmd.CommandText = "SELECT Value FROM Meta WHERE Name = 'version'";
+                                    Version version;
+                                    isCurrent = Version.TryParse(Convert.ToString(cmd.ExecuteScalar()), out version)
+                                                && version >= Constants.GetVersion();
+                                }
+                            }
+                        });
+            return isCurrent;
         }
         #region Maintenance Functions
 
@@ -495,7 +521,7 @@ namespace PelteDex.DAL
                         addMixedDrink.Parameters["@GlassID"].Value= drink.Glass.GlassID;
                         addMixedDrink.Parameters["@Extras"].Value = drink.Extras;
                         addMixedDrink.ExecuteNonQuery();
-                        logger.Log(new StatusMessage(string.Format("Added Mixed drink: {0} ({1})", drink.Name, drink.ImageName),StatusMessage.StatusMessageType.INFO));
+                        logger.Log(new StatusMessage(string.Format("Added Mixed drink: {0} ({1})", drink.Name, drink.ImageName),StatusMessage.StatusMessageType.Status));
 
                         ReAddMixDrinkComponents(conn, trans, drink.Components);
 
@@ -545,11 +571,11 @@ namespace PelteDex.DAL
                         var msg = dex2.Message.ToLowerInvariant();
                         if (msg.Contains("duplicate") || msg.Contains("constraint"))
                         {
-                            logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ItemExists") + ": " + drink.Name, StatusMessage.StatusMessageType.ERROR));
+                            logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ItemExists") + ": " + drink.Name, StatusMessage.StatusMessageType.Error));
                         }
                         else
                         {
-                            logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ErrorAddingItem") + ": " + dex2.Message, StatusMessage.StatusMessageType.ERROR));
+                            logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ErrorAddingItem") + ": " + dex2.Message, StatusMessage.StatusMessageType.Error));
                         }
                     }
                 }

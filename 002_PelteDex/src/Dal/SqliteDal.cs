@@ -5,7 +5,7 @@ using PelteDex.Shared;
 using ICSharpCode.SharpZipLib.Zip;
 using System.Data.SQLite;
 using System.Collections;
-using PelteDex.Core.Comparers;
+using static PelteDex.Core.Comparers;
 using PelteDex.Core;
 using PelteDex.Dal;
 using System.Collections.Generic;
@@ -235,7 +235,7 @@ namespace PelteDex.DAL
             List<IRecipeCategory> Categories = new List<IRecipeCategory>();
             using (SQLiteCommand cmd = conn.CreateCommand())
             {
-                cmd.CommandText = "SELECT * FROM Categories c LEFT JOIN RecipeCategories rc ON rc.CategoryID = c.CategoryID " + (string.IsNullOrEmpty(RecipeID) ? string.Empty : " WHERE RecipeID = @RecipeID ") + " ORDER BY Name";
+                cmd.CommandText = "SELECT DISTINCT c.* FROM Categories c LEFT JOIN RecipeCategories rc ON rc.CategoryID = c.CategoryID " + (string.IsNullOrEmpty(RecipeID) ? string.Empty : " WHERE RecipeID = @RecipeID ") + " ORDER BY Name";
                 cmd.Parameters.AddWithValue("@RecipeID", RecipeID);
                 SQLiteDataReader rdr = cmd.ExecuteReader();
                 var comparer = new CaseInsensitiveStringComparer();
@@ -406,7 +406,7 @@ namespace PelteDex.DAL
                             cmd.Parameters["@Quantity"].Value = substitution.Quantity;
                             cmd.Parameters["@Substitutes"].Value = substitution.Substitutes;
                             cmd.ExecuteNonQuery();
-                            logHandler(new StatusMessage("Added substitution: " + substitution.Ingredient, StatusMessage.StatusMessageType.Info));
+                            logHandler(new StatusMessage("Added substitution: " + substitution.Ingredient, StatusMessage.StatusMessageType.Status));
                         }
                         catch (Exception ex)
                         {
@@ -457,7 +457,7 @@ namespace PelteDex.DAL
                     cmd.CommandText = "DELETE FROM subs WHERE rowidx = @ID";
                     cmd.Parameters.AddWithValue("@ID", substitution.ID);
                     if (cmd.ExecuteNonQuery() < 1)
-                        throw new PelteDexException(ErrorType.ItemNotFound, "Item not found");
+                        throw new PelteDexException(521, "Item not found");
                 }
             });
         }
@@ -509,8 +509,8 @@ namespace PelteDex.DAL
                     cmdItems.Parameters.AddWithValue("@ProductID", string.Empty);
                     cmdItems.Parameters.AddWithValue("@ListID", string.Empty);
                     cmdItems.Parameters.AddWithValue("@Name", string.Empty);
-                    cmdItems.Parameters.AddWithValue("@Quantity", 0);
-                    cmdItems.Parameters.AddWithValue("@Price", 0);
+                    cmdItems.Parameters.AddWithValue("@Quantity", 0.0);
+                    cmdItems.Parameters.AddWithValue("@Price", 0.0);
 
                     foreach (TescoBasketBase basket in baskets)
                     {

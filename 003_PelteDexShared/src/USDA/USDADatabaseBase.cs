@@ -9,6 +9,7 @@ namespace PelteDex.Shared.USDA
     {
         public static readonly Dictionary<string, string> FoodGroupsByID = new Dictionary<string, string>
         {
+            {"-1", "All Food Groups"},
             {"0100", "Dairy and Egg Products"},
             {"0200", "Spices and Herbs"},
             {"0300", "Baby Foods"},

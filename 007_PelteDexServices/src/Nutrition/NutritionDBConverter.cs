@@ -23,7 +23,7 @@ namespace PelteDex.Services.Nutrition
     {
       if (log == null)
       {
-        log = message => Console.WriteLine((message.MessageType == StatusMessage.StatusMessageType.ERROR ? "***" + message.Message + "***" : message.Message));
+        log = message => Console.WriteLine((message.MessageType == StatusMessage.StatusMessageType.Error ? "***" + message.Message + "***" : message.Message));
       }
 
       OleDbConnection mdb = null;
@@ -32,7 +32,7 @@ namespace PelteDex.Services.Nutrition
       {
         mdb = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + accessDb);
         mdb.Open();
-        log(new StatusMessage(string.Format("Converting {0} to {1}", accessDb, destinationName), StatusMessage.StatusMessageType.INFO));
+        log(new StatusMessage(string.Format("Converting {0} to {1}", accessDb, destinationName), StatusMessage.StatusMessageType.Status));
 
         using (OleDbCommand mdbCmd = mdb.CreateCommand())
         {
@@ -57,7 +57,7 @@ namespace PelteDex.Services.Nutrition
               long quarter = 0;
               OleDbDataReader reader;
 
-              log(new StatusMessage("Creating tables", StatusMessage.StatusMessageType.INFO));
+              log(new StatusMessage("Creating tables", StatusMessage.StatusMessageType.Status));
 
               sqliteCmd.CommandText = @"CREATE TABLE FD_GROUP (
                                       FdGrp_CD    text PRIMARY KEY,
@@ -135,7 +135,7 @@ namespace PelteDex.Services.Nutrition
               sqliteCmd.ExecuteNonQuery();
 
 
-              log(new StatusMessage("Importing categories...", StatusMessage.StatusMessageType.INFO));
+              log(new StatusMessage("Importing categories...", StatusMessage.StatusMessageType.Status));
 
               mdbCmd.CommandText = "SELECT COUNT(FdGrp_CD) FROM FD_GROUP";
               total = Convert.ToInt32(mdbCmd.ExecuteScalar());
@@ -159,15 +159,15 @@ namespace PelteDex.Services.Nutrition
 
                 counter++;
                 if (quarter > 0 && counter % quarter == 0)
-                  log(new StatusMessage(string.Format("{0}/{1}", counter, total), StatusMessage.StatusMessageType.INFO));
+                  log(new StatusMessage(string.Format("{0}/{1}", counter, total), StatusMessage.StatusMessageType.Status));
               }
 
               reader.Close();
               sqliteCmd.Parameters.Clear();
-              log(new StatusMessage("Done", StatusMessage.StatusMessageType.SUCCESS));
+              log(new StatusMessage("Done", StatusMessage.StatusMessageType.Success));
 
 
-              log(new StatusMessage("Importing foods...", StatusMessage.StatusMessageType.INFO));
+              log(new StatusMessage("Importing foods...", StatusMessage.StatusMessageType.Status));
 
               mdbCmd.CommandText = "SELECT COUNT(NDB_No) FROM FOOD_DES";
               total = Convert.ToInt32(mdbCmd.ExecuteScalar());
@@ -216,15 +216,15 @@ namespace PelteDex.Services.Nutrition
 
                 counter++;
                 if (quarter > 0 && counter % quarter == 0)
-                  log(new StatusMessage(string.Format("{0}/{1}", counter, total), StatusMessage.StatusMessageType.INFO));
+                  log(new StatusMessage(string.Format("{0}/{1}", counter, total), StatusMessage.StatusMessageType.Status));
               }
 
               reader.Close();
               sqliteCmd.Parameters.Clear();
-              log(new StatusMessage("Done", StatusMessage.StatusMessageType.SUCCESS));
+              log(new StatusMessage("Done", StatusMessage.StatusMessageType.Success));
 
 
-              log(new StatusMessage("Importing nutrients...", StatusMessage.StatusMessageType.INFO));
+              log(new StatusMessage("Importing nutrients...", StatusMessage.StatusMessageType.Status));
 
               mdbCmd.CommandText = "SELECT COUNT(NDB_No) FROM NUT_DATA";
               total = Convert.ToInt32(mdbCmd.ExecuteScalar());
@@ -277,15 +277,15 @@ namespace PelteDex.Services.Nutrition
 
                 counter++;
                 if (quarter > 0 && counter % quarter == 0)
-                  log(new StatusMessage(string.Format("{0}/{1}", counter, total), StatusMessage.StatusMessageType.INFO));
+                  log(new StatusMessage(string.Format("{0}/{1}", counter, total), StatusMessage.StatusMessageType.Status));
               }
 
               reader.Close();
               sqliteCmd.Parameters.Clear();
-              log(new StatusMessage("Done", StatusMessage.StatusMessageType.SUCCESS));
+              log(new StatusMessage("Done", StatusMessage.StatusMessageType.Success));
 
               
-              log(new StatusMessage("Importing nutrient definitions...", StatusMessage.StatusMessageType.INFO));
+              log(new StatusMessage("Importing nutrient definitions...", StatusMessage.StatusMessageType.Status));
 
               mdbCmd.CommandText = "SELECT COUNT(Nutr_No) FROM NUTR_DEF";
               total = Convert.ToInt32(mdbCmd.ExecuteScalar());
@@ -318,15 +318,15 @@ namespace PelteDex.Services.Nutrition
 
                 counter++;
                 if (quarter > 0 && counter % quarter == 0)
-                  log(new StatusMessage(string.Format("{0}/{1}", counter, total), StatusMessage.StatusMessageType.INFO));
+                  log(new StatusMessage(string.Format("{0}/{1}", counter, total), StatusMessage.StatusMessageType.Status));
               }
 
               reader.Close();
               sqliteCmd.Parameters.Clear();
-              log(new StatusMessage("Done", StatusMessage.StatusMessageType.SUCCESS));
+              log(new StatusMessage("Done", StatusMessage.StatusMessageType.Success));
 
               
-              log(new StatusMessage("Importing measurements...", StatusMessage.StatusMessageType.INFO));
+              log(new StatusMessage("Importing measurements...", StatusMessage.StatusMessageType.Status));
 
               mdbCmd.CommandText = "SELECT COUNT(NDB_No) FROM WEIGHT";
               total = Convert.ToInt32(mdbCmd.ExecuteScalar());
@@ -361,12 +361,12 @@ namespace PelteDex.Services.Nutrition
 
                 counter++;
                 if (quarter > 0 && counter % quarter == 0)
-                  log(new StatusMessage(string.Format("{0}/{1}", counter, total), StatusMessage.StatusMessageType.INFO));
+                  log(new StatusMessage(string.Format("{0}/{1}", counter, total), StatusMessage.StatusMessageType.Status));
               }
 
               reader.Close();
               sqliteCmd.Parameters.Clear();
-              log(new StatusMessage("Done", StatusMessage.StatusMessageType.SUCCESS));
+              log(new StatusMessage("Done", StatusMessage.StatusMessageType.Success));
             }
 
               sqliteTransaction.Commit();

@@ -13,6 +13,7 @@ using System.Xml.Linq;
 using PelteDex.Core;
 using PelteDex.Shared;
 using Galrador;
+using Utils = Galrador.Utils;
 using DropNet;
 
 using HtmlAgilityPack;
@@ -27,7 +28,7 @@ namespace PelteDex.Services.Snooth
         {
             // Rebuilt on every read, so each search asks HttpRequestUtility for the external IP
             // again.
-            get { return string.Format("http://api.snooth.com/wines/?akey={0}&format=xml&ip={1}", ApiKey, HttpRequestUtility.GetExternalIP()); }
+            get { return string.Format("{2}/wines/?akey={0}&format=xml&ip={1}", ApiKey, HttpRequestUtility.GetExternalIP(), ServiceConfigurationManager.SnoothServiceUrl); }
         }
 
         #region IWineServiceProvider Implementation

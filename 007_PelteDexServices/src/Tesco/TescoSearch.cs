@@ -3,6 +3,7 @@ namespace PelteDex.Services.Tesco
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using System.ServiceModel;
     using PelteDex.Core;
     using PelteDex.Core.TescoSecureEndpoint;
     using PelteDex.Shared;
@@ -11,7 +12,7 @@ namespace PelteDex.Services.Tesco
     {
         public static Session Session { get; private set; }
 
-        private const string EndPoint = "https://secure.techfortesco.com/groceryapi_b1/restservice.aspx";
+        private static string EndPoint { get { return ServiceConfigurationManager.TescoEndpoint; } }
         private const string DeveloperKey = "YOUR_DEVELOPER_KEY";
         private const string ApplicationKey = "YOUR_APPLICATION_KEY";
         private static Dictionary<string, Product> _productNameCache;
@@ -26,6 +27,12 @@ namespace PelteDex.Services.Tesco
             _productNameCache = new Dictionary<string, Product>();
             _productCache = new Dictionary<string, Product>();
             _categoryCache = new Dictionary<string, Product[]>();
+        }
+
+        private static SOAPServiceSoapClient NewProxy()
+        {
+            var binding = new BasicHttpBinding(EndPoint.StartsWith("https") ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None);
+            return new SOAPServiceSoapClient(binding, new EndpointAddress(EndPoint));
         }
 
         private bool EnsureSession()
@@ -43,7 +50,7 @@ namespace PelteDex.Services.Tesco
         public bool Login()
         {
             Session session;
-            SOAPServiceSoapClient proxy = new SOAPServiceSoapClient();
+            SOAPServiceSoapClient proxy = NewProxy();
             var status = proxy.Login(Username, Password, DeveloperKey, ApplicationKey, out session);
 
             if (status.StatusCode == 0)
@@ -68,7 +75,7 @@ namespace PelteDex.Services.Tesco
             Basket basket = null;
             bool basketEmpty = false;
 
-            SOAPServiceSoapClient proxy = new SOAPServiceSoapClient();
+            SOAPServiceSoapClient proxy = NewProxy();
 
             var status = proxy.GetBasket(Session, out basket, out basketEmpty);
             if (status.StatusCode == 0)
@@ -95,7 +102,7 @@ namespace PelteDex.Services.Tesco
 
             Basket updatedBasket = null;
 
-            SOAPServiceSoapClient proxy = new SOAPServiceSoapClient();
+            SOAPServiceSoapClient proxy = NewProxy();
             Product[] ps = products.Select(p=>p.ToProduct()).Cast<Product>().ToArray();
             var status = proxy.ChangeBasket(Session, ps, out updatedBasket);
             if (status.StatusCode == 0)
@@ -114,7 +121,7 @@ namespace PelteDex.Services.Tesco
                 return null;
             }
 
-            SOAPServiceSoapClient proxy = new SOAPServiceSoapClient();
+            SOAPServiceSoapClient proxy = NewProxy();
             Product[] products = new Product[0];
             int totalPages;
             int totalProducts;
@@ -151,7 +158,7 @@ namespace PelteDex.Services.Tesco
                 return null;
             }
 
-            SOAPServiceSoapClient proxy = new SOAPServiceSoapClient();
+            SOAPServiceSoapClient proxy = NewProxy();
             Product[] products = new Product[1];
             Product p = null;
             if (_productCache.TryGetValue(product.ProductId, out p))
@@ -183,7 +190,7 @@ namespace PelteDex.Services.Tesco
                 return null;
             }
 
-            SOAPServiceSoapClient proxy = new SOAPServiceSoapClient();
+            SOAPServiceSoapClient proxy = NewProxy();
             Product[] ps = new Product[0];
             Product[] pa = products.Select(p => p.ToProduct()).Cast<Product>().ToArray();
 
@@ -215,7 +222,7 @@ namespace PelteDex.Services.Tesco
                 return null;
             }
 
-            SOAPServiceSoapClient proxy = new SOAPServiceSoapClient();
+            SOAPServiceSoapClient proxy = NewProxy();
             Category[] categories = new Category[0];
             var status = proxy.ListProductCategories(Session, out categories);
             if (status.StatusCode == 0)
@@ -233,7 +240,7 @@ namespace PelteDex.Services.Tesco
                 return null;
             }
 
-            SOAPServiceSoapClient proxy = new SOAPServiceSoapClient();
+            SOAPServiceSoapClient proxy = NewProxy();
             Product[] products = new Product[0];
             if (_categoryCache.TryGetValue(category.Id, out products))
             {
@@ -266,7 +273,7 @@ namespace PelteDex.Services.Tesco
             }
 
             DeliverySlot[] slots = new DeliverySlot[0];
-            SOAPServiceSoapClient proxy = new SOAPServiceSoapClient();
+            SOAPServiceSoapClient proxy = NewProxy();
 
             var status = proxy.ListDeliverySlots(Session, thisWeekOnly, out slots);
             if (status.StatusCode == 0)
@@ -283,7 +290,7 @@ namespace PelteDex.Services.Tesco
             {
                 throw new Exception("Not logged in");
             }
-            SOAPServiceSoapClient proxy = new SOAPServiceSoapClient();
+            SOAPServiceSoapClient proxy = NewProxy();
 
             Console.WriteLine("Slot booked: {0} - {1}", slot.DeliverySlotId, slot.SlotDateTimeStart.ToString("R"));
         }
@@ -299,7 +306,7 @@ namespace PelteDex.Services.Tesco
             Basket retBasket = null;
             Basket resBasket = null;
             bool basketEmpty = false;
-            SOAPServiceSoapClient proxy = new SOAPServiceSoapClient();
+            SOAPServiceSoapClient proxy = NewProxy();
 
             var status = proxy.GetBasket(Session, out retBasket, out basketEmpty);
             if (status.StatusCode != 0)

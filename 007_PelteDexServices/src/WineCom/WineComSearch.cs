@@ -12,6 +12,7 @@ using System.Linq;
 using System.Xml.Linq;
 
 using Galrador;
+using Utils = Galrador.Utils;
 
 using PelteDex.Shared;
 using PelteDex.Core;
@@ -98,7 +99,7 @@ namespace PelteDex.Services.WineCom
         /// xml/catalog?apikey=…&amp;. Static initializers run in text order, so this field must
         /// stay above the ones that use it.
         /// </summary>
-        private static string ServiceBaseUrl = string.Format("http://services.wine.com/api/beta/service.svc/xml/{{0}}?apikey={0}&", ApiKey);
+        private static string ServiceBaseUrl = string.Format("{1}/api/beta/service.svc/xml/{{0}}?apikey={0}&", ApiKey, ServiceConfigurationManager.WineComServiceUrl);
         private static string CatalogUrl = string.Format( ServiceBaseUrl, "catalog");
         private static string CatalogMapUrl = string.Format(ServiceBaseUrl, "catalogmap");
         private static string ReferenceUrl = string.Format(ServiceBaseUrl, "reference");

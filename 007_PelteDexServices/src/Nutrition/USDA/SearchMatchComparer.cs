@@ -5,9 +5,9 @@
 using System;
 using System.Collections.Generic;
 
-namespace PelteDex.Services.Nutrition.USDA
+namespace PelteDex.Shared.USDA
 {
-    public class SearchMatchComparer : IComparer<PelteDex.Services.Nutrition.USDA.USDAFood>
+    public class SearchMatchComparer : IComparer<USDAFood>
     {
         String searchTerm;
 

@@ -33,6 +33,11 @@ namespace PelteDex.Services.Nutrition.USDA
             return food;
         }
 
+        public IEnumerable<USDAFood> SearchFoods(string food)
+        {
+            return SearchFoods(food, null);
+        }
+
         public IEnumerable<USDAFood> SearchFoods(string food, string categoryId)
         {
             List<USDAFood> matches = new List<USDAFood>();
@@ -92,7 +97,7 @@ namespace PelteDex.Services.Nutrition.USDA
         public PelteDex.Shared.CommonFoodServing GetNutrition(PelteDex.Shared.CommonFoodServing foodMeasurement, double amount)
         {
             if (foodMeasurement.Food == null)
-                throw new PelteDexException("Food must be specified");
+                throw new PelteDex.Shared.PelteDexException("Food must be specified");
 
             var nutrition = new PelteDex.Shared.CommonFoodServing(foodMeasurement);
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Galrador;
-using PelteDex.Content;
 using PelteDex.Shared;
 using PelteDex.Shared.USDA;
 using PelteDex.Services.USDA;
@@ -18,8 +17,8 @@ namespace PelteDex.Services.Nutrition.USDA {
     public class USDASearchService {
         #region Constants
 
-        public const string ServiceUrlFoods = @"http://ndb.nal.usda.gov/ndb/search/list";
-        public const string ServiceUrlMeasures = @"http://ndb.nal.usda.gov/ndb/foods/show/";
+        public static string ServiceUrlFoods { get { return ServiceConfigurationManager.UsdaServiceUrl + "/ndb/search/list"; } }
+        public static string ServiceUrlMeasures { get { return ServiceConfigurationManager.UsdaServiceUrl + "/ndb/foods/show/"; } }
         public const string ServiceUrlNutrition = @"http://www.nal.usda.gov/fnic/foodcomp/cgi-bin/list_nut_edit.pl";
 
         #endregion
@@ -2104,7 +2103,10 @@ handler: function() {this.cancel();},
             }
 
             CommonFoodServing nutServing = food.Clone();
+            foreach (var nutrient in food.NutritionProperties)
+                nutServing.NutritionProperties.Add(nutrient.Key, new ServingNutrient(nutrient.Value.Name, nutrient.Value.Unit, nutrient.Value.Amount));
             nutServing.Scale(amount);
+            nutServing.Calories = nutServing.GetNutrient("Energy").Amount;
 
             return new USDAServiceServing(nutServing);
         }

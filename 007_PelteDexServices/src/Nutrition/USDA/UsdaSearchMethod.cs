@@ -2,7 +2,7 @@ namespace PelteDex.Services.Nutrition.USDA
 {
     public enum UsdaSearchMethod
     {
-        Database,
-        WebService
+        LocalDB,
+        Service
     }
 }

@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+
+namespace PelteDex.Services
+{
+    /// <summary>
+    /// Holds the services library's settings: the nutrition database file and the addresses of the
+    /// outside hosts, each defaulting to the address the services name.
+    /// </summary>
+    public static class ServiceConfigurationManager
+    {
+        public static string USDANutritionDatabasePath { get; set; }
+        public static string UsdaServiceUrl { get; set; }
+        public static string SnoothServiceUrl { get; set; }
+        public static string WineComServiceUrl { get; set; }
+        public static string TescoEndpoint { get; set; }
+
+        static ServiceConfigurationManager()
+        {
+            USDANutritionDatabasePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PelteDex", "nutrition.db3");
+            UsdaServiceUrl = "http://ndb.nal.usda.gov";
+            SnoothServiceUrl = "http://api.snooth.com";
+            WineComServiceUrl = "http://services.wine.com";
+            TescoEndpoint = "https://secure.techfortesco.com/groceryapi_b1/restservice.aspx";
+        }
+
+        public static void Configure(IServiceConfiguration configuration)
+        {
+            USDANutritionDatabasePath = configuration.USDANutritionDatabasePath;
+        }
+    }
+}
