@@ -90,6 +90,8 @@ namespace PelteDex.Tests
             Assert.Equal(new[] { "Salad", "Tomato Soup" }, search(new RecipeSearchEventArgs { Ingredients = new List<string> { "tomato" }, MinIngredients = 0, MaxIngredients = 1 }));
             Assert.Equal(new[] { "Salad" }, search(new RecipeSearchEventArgs { Ingredients = new List<string> { "tomato", "oil", "flour" }, MinIngredients = 2, MaxIngredients = 3 }));
             Assert.Equal(new[] { "Bread", "Salad", "Tomato Soup" }, search(new RecipeSearchEventArgs { GlobalSearch = "A" }));
+            Assert.Equal(2, Dal.GetRecipeCount(new RecipeSearchEventArgs { Ingredients = new List<string> { "tomato" }, MinIngredients = 1, MaxIngredients = 1 }));
+            Assert.Equal(1, Dal.GetRecipeCount(new RecipeSearchEventArgs { Name = "Bre", NameFilterType = SearchEventArgs.FilterType.StartsWith }));
         }
 
         [Fact]
