@@ -14,6 +14,9 @@ namespace PelteDex.Services
         public static string SnoothServiceUrl { get; set; }
         public static string WineComServiceUrl { get; set; }
         public static string TescoEndpoint { get; set; }
+        public static string FatSecretEndpoint { get; set; }
+        public static string OpenDiningServiceUrl { get; set; }
+        public static string GeoNamesServiceUrl { get; set; }
 
         static ServiceConfigurationManager()
         {
@@ -22,6 +25,9 @@ namespace PelteDex.Services
             SnoothServiceUrl = "http://api.snooth.com";
             WineComServiceUrl = "http://services.wine.com";
             TescoEndpoint = "https://secure.techfortesco.com/groceryapi_b1/restservice.aspx";
+            FatSecretEndpoint = "http://platform.fatsecret.com/rest/server.api";
+            OpenDiningServiceUrl = "https://www.opendining.net/api/v1";
+            GeoNamesServiceUrl = "http://api.geonames.org";
         }
 
         public static void Configure(IServiceConfiguration configuration)
