@@ -51,13 +51,7 @@ namespace PelteDex.Shared
         {
             Smart,
             TwoWayKeep,
-            OneWayRemoteKeep,
-            Full = Smart,
-            Backup = TwoWayKeep,
-            Optimize = OneWayRemoteKeep,
-            AutomaticSync = Smart,
-            AlwaysPreferLocal = TwoWayKeep,
-            AlwaysPreferServer = OneWayRemoteKeep
+            OneWayRemoteKeep
         }
 
         public enum DropBoxSyncResolution

@@ -30,7 +30,7 @@ namespace PelteDex.Services
         {
             client = new DropNetClient("YOUR_DROPBOX_APP_KEY", "YOUR_DROPBOX_APP_SECRET");
             LocalRootPath = DalConfigurationManager.DataDirectory;
-            SyncMode = Shared.Constants.DropboxSyncModes.Full;
+            SyncMode = Shared.Constants.DropboxSyncModes.Smart;
 
             RemoteFiles = new Dictionary<string, SyncItem>();
             RemoteFolders = new Dictionary<string, SyncItem>();
@@ -60,7 +60,7 @@ namespace PelteDex.Services
             GetLocalFileStatus();
             switch(SyncMode)
             {
-                case Shared.Constants.DropboxSyncModes.Backup:
+                case Shared.Constants.DropboxSyncModes.TwoWayKeep:
                     DoBackup();
                     break;
             }
@@ -167,7 +167,7 @@ namespace PelteDex.Services
 
                 switch (SyncMode)
                 {
-                    case Shared.Constants.DropboxSyncModes.Full:
+                    case Shared.Constants.DropboxSyncModes.Smart:
                         if (existsLocally && !existsRemotely)
                         {
                             if (existedBefore)
@@ -193,14 +193,14 @@ namespace PelteDex.Services
                             }
                         }
                         break;
-                    case Shared.Constants.DropboxSyncModes.Backup:
+                    case Shared.Constants.DropboxSyncModes.TwoWayKeep:
                         // Server backup, only create folders on the server that are missing there
                         if (!existsRemotely)
                         {
                             toBeAdded.Add(new SyncTodoItem(pair.Key, SyncTodoType.CreateRemoteFolder));
                         }
                         break;
-                    case Shared.Constants.DropboxSyncModes.Optimize:
+                    case Shared.Constants.DropboxSyncModes.OneWayRemoteKeep:
                         if (existsRemotely && !existsLocally && !pair.Value.Path.Equals("/PelteDex", StringComparison.InvariantCultureIgnoreCase))
                         {
                             toBeAdded.Add(new SyncTodoItem(Shared.Utils.StripRoot(LocalRootPath, pair.Key), SyncTodoType.CreateLocalFolder));
@@ -230,7 +230,7 @@ namespace PelteDex.Services
 
                 switch (SyncMode)
                 {
-                    case Shared.Constants.DropboxSyncModes.Full:
+                    case Shared.Constants.DropboxSyncModes.Smart:
                         if (existsLocally && existsRemotely)
                         {
                             difference = local.Modified - remote.Modified;
@@ -263,7 +263,7 @@ namespace PelteDex.Services
                             }
                         }
                         break;
-                    case Shared.Constants.DropboxSyncModes.Backup:
+                    case Shared.Constants.DropboxSyncModes.TwoWayKeep:
                         if (existsLocally && existsRemotely)
                         {
                             difference = local.Modified - remote.Modified;
@@ -288,7 +288,7 @@ namespace PelteDex.Services
                             }
                         }
                         break;
-                    case Shared.Constants.DropboxSyncModes.Optimize:
+                    case Shared.Constants.DropboxSyncModes.OneWayRemoteKeep:
                         if (existsLocally && existsRemotely)
                         {
                             difference = local.Modified - remote.Modified;

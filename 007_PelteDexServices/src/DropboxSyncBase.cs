@@ -25,7 +25,7 @@ namespace PelteDex.Services
         {
             Client = new DropNetClient("YOUR_DROPBOX_APP_KEY", "YOUR_DROPBOX_APP_SECRET");
             LocalRootPath = DalConfigurationManager.DataDirectory;
-            SyncMode = DropboxSyncModes.Full;
+            SyncMode = DropboxSyncModes.Smart;
             this.SyncResolution = DropBoxSyncResolution.Timestamp;
             Logger = new ConsoleLogger();
         }
