@@ -10,6 +10,7 @@ using System.Globalization;
 using System.Windows.Markup;
 using WPFLocalizeExtension.Engine;
 using PelteDex.Core;
+using PelteDex.Shared;
 using DeskMetrics;
 
 namespace PelteDex

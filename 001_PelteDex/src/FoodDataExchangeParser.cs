@@ -17,6 +17,7 @@ using PelteDex.Core;
 using PelteDex.Parsers;
 using PelteDex.Shared;
 using Galrador;
+using Utils = Galrador.Utils;
 
 namespace PelteDex
 {

@@ -9,7 +9,7 @@ using System;
 using System.Xml;
 using PelteDex.Core;
 using PelteDex.Shared;
-using PelteDex.Shared.Constants;
+using static PelteDex.Shared.Constants;
 using Importer;
 
 namespace PelteDex
@@ -28,7 +28,7 @@ namespace PelteDex
             // check for the MX2 document type
             if (file.FileContents.Substring(0, 150).ToLower().Contains("mx2.dtd"))
             {
-                resultType = DataType.MasterCookMXX;
+                resultType = DataType.MasterCookMX2;
             }
             else
             {
@@ -47,13 +47,13 @@ namespace PelteDex
                     // An unrecognized root throws, so it reaches the same text checks as malformed
                     // XML.
                     if (mastercook != null)
-                        resultType = DataType.MasterCookMXX;
+                        resultType = DataType.MasterCookMX2;
                     else if (recipeml != null)
                         resultType = DataType.RecipeMl;
                     else if (fdx != null)
-                        resultType = DataType.Fdx;
+                        resultType = DataType.FoodDataExchange;
                     else if (reml != null)
-                        resultType = DataType.Reml;
+                        resultType = DataType.REML;
                     else
                         throw new PelteDexException();
                 }
@@ -67,7 +67,7 @@ namespace PelteDex
                         resultType = DataType.MasterCookPlainText;
                     // mealmaster
                     else if (sampleText.Contains("meal-master"))
-                        resultType = DataType.MealMasterPlainText;
+                        resultType = DataType.MealMaster;
                 }
             }
 

@@ -16,20 +16,19 @@ using System.Text;
 using System.Windows;
 using System.Xml;
 using System.Xml.Linq;
-using AmCharts.Windows.Stock.Localization;
 using PelteDex.Core;
 using PelteDex.DAL;
-using PelteDex.Dialogs;
 using PelteDex.Parsers;
 using PelteDex.Shared;
 using ICSharpCode.SharpZipLib.Zip;
 using Galrador;
-using Galrador.Utils;
+using static Galrador.Utils;
 using Galrador.WPF;
 using WPFLocalizeExtension.Extensions;
 using XmlReader = System.Xml.XmlReader;
+using PelteDex;
 
-namespace PelteDex
+namespace Importer
 {
 	/// <summary>
 	/// Stateless static helpers: each method works only on its arguments, configuration and the
@@ -146,7 +145,7 @@ namespace PelteDex
 		{
 			RecipeParseResult parseResult = null;
 			IRecipeParser parser = null;
-			logger.Log(I18nUtils.GetString("Strings", "ReadingFiles") + "...", StatusMessage.StatusMessageType.ImportantInfo);
+			logger.Log(I18nUtils.GetString("Strings", "ReadingFiles") + "...", StatusMessage.StatusMessageType.Status);
 			// A fresh parser is built for every file. All parsers receive the logger except the
 			// RecipeML fallback.
 			foreach (var importFile in selectedFiles)
@@ -200,9 +199,9 @@ namespace PelteDex
 			}
 
 			// These two messages are logged after the loop, whatever the per-file outcomes were.
-			logger.Log(I18nUtils.GetString("Strings", "ParsingRecipes") + "...", StatusMessage.StatusMessageType.ImportantInfo);
+			logger.Log(I18nUtils.GetString("Strings", "ParsingRecipes") + "...", StatusMessage.StatusMessageType.Status);
 
-			logger.Log(I18nUtils.GetString("Strings", "Done"), StatusMessage.StatusMessageType.Info);
+			logger.Log(I18nUtils.GetString("Strings", "Done"), StatusMessage.StatusMessageType.Status);
 
 			return parseResult;
 		}
@@ -399,7 +398,7 @@ namespace PelteDex
 										outfile.Close();
 
 
-										logger.Log(new StatusMessage(string.Format("Imported snapshot {0}", entry.Name), StatusMessage.StatusMessageType.Info));
+										logger.Log(new StatusMessage(string.Format("Imported snapshot {0}", entry.Name), StatusMessage.StatusMessageType.Status));
 									}
 									else
 									{
@@ -412,7 +411,7 @@ namespace PelteDex
 										outfile.Close();
 
 
-										logger.Log(new StatusMessage(string.Format("Imported snapshot {0}", entry.Name), StatusMessage.StatusMessageType.Info));
+										logger.Log(new StatusMessage(string.Format("Imported snapshot {0}", entry.Name), StatusMessage.StatusMessageType.Status));
 									}
 
 
@@ -920,6 +919,7 @@ namespace PelteDex
 				RDAs = recommendedDailyAllowances
 			};
 		}
+	}
 
 		/// <summary>
 		/// Holds one file or zip entry read by ReadFiles: its name, its whole text, and the format
@@ -935,5 +935,4 @@ namespace PelteDex
 			/// </summary>
 			public Constants.DataType FileType { get; set; }
 		}
-	}
 }

@@ -14,7 +14,7 @@ using System.Text;
 using System.Xml;
 using PelteDex.Core;
 using PelteDex.Shared;
-using PelteDex.Shared.Constants;
+using static PelteDex.Shared.Constants;
 using PelteDex.Parsers;
 using Galrador;
 using PelteDex.DAL;

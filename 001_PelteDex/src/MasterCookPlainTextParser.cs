@@ -13,6 +13,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using PelteDex.Shared;
+using PelteDex.Core;
 using PelteDex.Parsers;
 using Galrador;
 using PelteDex.DAL;

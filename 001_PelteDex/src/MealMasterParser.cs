@@ -9,6 +9,7 @@
  */
 using System;
 using Galrador;
+using PelteDex.Core;
 using PelteDex.Shared;
 using System.Collections.Generic;
 using System.Linq;

@@ -10,6 +10,7 @@ using System.Xml.Linq;
 using System.ComponentModel;
 using System.Windows;
 using PelteDex.Core;
+using PelteDex.Shared;
 
 namespace PelteDex
 {

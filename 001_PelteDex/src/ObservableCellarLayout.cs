@@ -11,6 +11,7 @@ using System.Xml.Linq;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using PelteDex.Core;
+using PelteDex.Shared;
 
 namespace PelteDex
 {

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Xml.Linq;
 using System.ComponentModel;
 using PelteDex.Core;
+using PelteDex.Shared;
 
 namespace PelteDex
 {

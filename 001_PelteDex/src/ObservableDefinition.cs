@@ -77,7 +77,7 @@ namespace PelteDex
 			}
 			catch
 			{
-				throw new PelteDexException("Invalid Definition");
+				throw new Shared.PelteDexException("Invalid Definition");
 			}
 		}
 

@@ -178,6 +178,20 @@ namespace PelteDex
 			copy = null;
 		}
 
+		/// <summary>
+		/// Puts back every value of the given ingredient.
+		/// </summary>
+		private void CopyFrom(Shared.IIngredient ingredient)
+		{
+			RecipeID = ingredient.RecipeID;
+			Name = ingredient.Name;
+			Measurement = ingredient.Measurement;
+			Comment = ingredient.Comment;
+			Quantity = ingredient.Quantity;
+			SortOrder = ingredient.SortOrder;
+			SectionID = ingredient.SectionID;
+		}
+
 		public object Clone()
 		{
 			// The base copy is wrapped in a new ObservableIngredient, so the result raises change

@@ -288,7 +288,7 @@ namespace PelteDex
                 // is skipped.
                 switch (pair.ItemType)
                 {
-                    case PairingTypes.Beverage:
+                    case PairingTypes.Wine:
                         Pairings.Add(new ObservableWinePairing(pair));
                         break;
 

@@ -8,6 +8,7 @@ using System.ComponentModel;
 using System.Xml.Linq;
 
 using PelteDex.Shared;
+using PelteDex.Core;
 
 namespace PelteDex
 {

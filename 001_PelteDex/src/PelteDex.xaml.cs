@@ -131,10 +131,10 @@ namespace PelteDex
             switch (cboNameFilter.SelectedIndex)
             {
                 case 0:
-                    searchArgs.NameFilterType = Shared.SearchEventArgs.FilterType.Startswith;
+                    searchArgs.NameFilterType = Shared.SearchEventArgs.FilterType.StartsWith;
                     break;
                 case 1:
-                    searchArgs.NameFilterType = Shared.SearchEventArgs.FilterType.Endswith;
+                    searchArgs.NameFilterType = Shared.SearchEventArgs.FilterType.EndsWith;
                     break;
                 case 2:
                     searchArgs.NameFilterType = Shared.SearchEventArgs.FilterType.Contains;

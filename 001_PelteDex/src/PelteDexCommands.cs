@@ -15,7 +15,6 @@ using System.Collections.Generic;
 using Spark;
 using PelteDex.DAL;
 using PelteDex.Services;
-using PelteDex.Services.Hosting;
 using Galrador.WPF;
 
 namespace PelteDex

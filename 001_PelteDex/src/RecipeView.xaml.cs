@@ -88,7 +88,7 @@ namespace PelteDex
                 bw.DoWork += (s, dwe) =>
                 {
                     SqLiteDal dal = new SqLiteDal();
-                    dwe.Result = dal.GetPairingsForItem(newRecipe.ID, PairingTypes.Any);
+                    dwe.Result = dal.GetPairingsForItem(newRecipe.ID, PairingTypes.Recipe);
                 };
                 bw.RunWorkerCompleted += (s, rwe) =>
                 {
@@ -294,7 +294,7 @@ namespace PelteDex
                     SqLiteDal dal = new SqLiteDal();
                     IRecipe recipe = dal.GetRecipe(snapshot.RecipeID);
 
-                    string prevFilename = recipe.Name.SanitizeFilename();
+                    string prevFilename = WPFUtils.SanitizeFilename(recipe.Name);
                     var sfd = new Microsoft.Win32.SaveFileDialog
                     {
                         InitialDirectory = Properties.Settings.Default.LastExportPath,

@@ -39,7 +39,7 @@ namespace PelteDex {
 			// Opens the browser at the folder currently typed in.
 			dlg.SelectedPath = this.txtDBPath.Text;
 			dlg.Description = I18nUtils.GetString("Strings", "ChooseFolder");
-			if (dlg.ShowDialog() == DialogResult.OK) {
+			if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
 				this.txtDBPath.Text = dlg.SelectedPath;
 			}
 		}

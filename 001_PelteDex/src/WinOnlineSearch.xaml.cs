@@ -16,6 +16,7 @@ using PelteDex.Services.FatSecret;
 using PelteDex.Shared;
 using PelteDex.DAL;
 using Galrador.UI;
+using Galrador.WPF;
 
 namespace PelteDex
 {

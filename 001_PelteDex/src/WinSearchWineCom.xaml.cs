@@ -15,6 +15,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using PelteDex.Shared;
 using Galrador.UI;
+using Galrador.WPF;
 using PelteDex.Services.WineCom;
 using PelteDex.DAL;
 using PelteDex.Services.Snooth;

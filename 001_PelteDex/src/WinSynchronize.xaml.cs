@@ -243,7 +243,7 @@ namespace PelteDex
 			}
 			// Two-way automatic sync that prefers the server on conflicts; backup and restore
 			// below differ only in these two settings.
-			this.dropboxSync.SyncMode = Shared.Constants.DropboxSyncModes.AutomaticSync;
+			this.dropboxSync.SyncMode = Shared.Constants.DropboxSyncModes.Smart;
 			this.dropboxSync.LastSynced = Properties.Settings.Default.LastSyncedDropboxFiles;
 			this.dropboxSync.SyncResolution = Shared.Constants.DropBoxSyncResolution.PreferServer;
 
@@ -273,7 +273,7 @@ namespace PelteDex
 				return;
 			}
 			// Backup sets both the mode and the conflict resolution to prefer the local data.
-			this.dropboxSync.SyncMode = Shared.Constants.DropboxSyncModes.AlwaysPreferLocal;
+			this.dropboxSync.SyncMode = Shared.Constants.DropboxSyncModes.TwoWayKeep;
 			this.dropboxSync.SyncResolution = Shared.Constants.DropBoxSyncResolution.PreferLocal;
 			this.dropboxSync.LastSynced = Properties.Settings.Default.LastSyncedDropboxFiles;
 
@@ -300,7 +300,7 @@ namespace PelteDex
 			}
 			// Restore mirrors backup: both the mode and the conflict resolution prefer the server
 			// copy.
-			this.dropboxSync.SyncMode = Shared.Constants.DropboxSyncModes.AlwaysPreferServer;
+			this.dropboxSync.SyncMode = Shared.Constants.DropboxSyncModes.OneWayRemoteKeep;
 			this.dropboxSync.LastSynced = Properties.Settings.Default.LastSyncedDropboxFiles;
 			this.dropboxSync.SyncResolution = Shared.Constants.DropBoxSyncResolution.PreferServer;
 

@@ -7,9 +7,6 @@ using Galrador.WPF;
 using PelteDex.Core;
 using PelteDex.Shared;
 using PelteDex.Services;
-using PelteDex.Services.SpellCheck;
-using PelteDex.Controls;
-using PelteDex.WPF;
 
 namespace PelteDex {
     /// <summary>

@@ -21,6 +21,7 @@ using PelteDex.Shared;
 using PelteDex.Services;
 using PelteDex.DAL;
 using Galrador.UI;
+using Utils = Galrador.Utils;
 
 namespace PelteDex
 {
@@ -156,10 +157,10 @@ namespace PelteDex
                 bgWorker.DoWork += (s, dwe) =>
                 {
                     var dal = new SqLiteDal();
-                    // Both lookups pass the wine's WineID with PairingTypes.RECIPE as the item
+                    // Both lookups pass the wine's WineID with PairingTypes.Wine as the item
                     // type.
-                    basePairings = dal.GetPairingsForItem(newRecipe.WineID, PairingTypes.RECIPE);
-                    baseSuppliers = dal.GetSuppliers(newRecipe.WineID, PairingTypes.RECIPE);
+                    basePairings = dal.GetPairingsForItem(newRecipe.WineID, PairingTypes.Wine);
+                    baseSuppliers = dal.GetSuppliers(newRecipe.WineID, PairingTypes.Wine);
                 };
 
                 bgWorker.RunWorkerCompleted += (s, rwe) =>

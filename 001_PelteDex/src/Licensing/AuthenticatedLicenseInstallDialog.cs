@@ -701,7 +701,7 @@ namespace PelteDex.Licensing {
             XElement elem = XElement.Parse(serializedInfo);
             LiensedProductVersion = new Version(elem.Element("version").Value);
             DateTime expires;
-            XElement eExpires = elem.Element("exipres");
+            XElement eExpires = elem.Element("expires");
             // An expiry element that is missing or not a valid date leaves Expires null. A null
             // Expires never compares as earlier than now, so the license does not expire.
             if (eExpires != null && DateTime.TryParse(eExpires.Value, out expires))

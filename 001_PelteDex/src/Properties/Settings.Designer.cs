@@ -371,7 +371,7 @@ namespace PelteDex.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("Mass")]
+        [global::System.Configuration.DefaultSettingValueAttribute("Fractional")]
         public string MeasurementType {
             get {
                 return ((string)(this["MeasurementType"]));

@@ -1,0 +1,343 @@
+/*
+ * The main window. On load it performs the start duties: it configures the program from the
+ * settings, runs the first-run installer when there is no database yet, upgrades the database and
+ * checks the licence. It then fills one tab each for recipes, wines and cocktails from the data
+ * layer and shows the selected recipe or wine in its view. The quick search bar and the search
+ * windows filter the lists through their Search events; the views ask for another item through
+ * RequestNavigate. The window also answers Refresh, Delete and the fridge commands.
+ */
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using Galrador.UI;
+using PelteDex.Core;
+using PelteDex.DAL;
+using PelteDex.Licensing;
+using PelteDex.Shared;
+
+namespace PelteDex
+{
+    /// <summary>
+    /// Interaction logic for WinMain.xaml
+    /// </summary>
+    public partial class WinMain : Window
+    {
+        /// <summary>
+        /// Every wine, as last loaded; wine searches filter this list.
+        /// </summary>
+        private List<IWine> allWines = new List<IWine>();
+
+        public WinMain()
+        {
+            InitializeComponent();
+            qsbMain.DisplayMode = MainWindowDisplayModes.Recipes;
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            WPFConfiguration.LoadConfiguration();
+
+            // first run: no database yet
+            if (!File.Exists(WPFConfiguration.GetConfig().FilePath))
+            {
+                WinInstaller installer = new WinInstaller { Owner = this };
+                if (installer.ShowDialog() != true)
+                {
+                    Close();
+                    return;
+                }
+            }
+
+            try
+            {
+                new SqLiteDal().UpgradeIfRequired();
+            }
+            catch (Exception ex)
+            {
+                DialogBox.ShowAlert(this, I18nUtils.GetString("Errors", "ErrorCreatingDBFmt", ex.Message), I18nUtils.GetString("Errors", "Error"));
+            }
+
+            PelteDexLicense.CheckLicense(this);
+
+            LoadItems();
+        }
+
+        /// <summary>
+        /// Reads the recipes, wines, cocktails and fridge contents in the background and fills the
+        /// lists.
+        /// </summary>
+        private void LoadItems()
+        {
+            IList<IRecipe> recipes = null;
+            List<IWine> wines = null;
+            List<IMixedDrink> drinks = null;
+            List<string> fridge = null;
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.DoWork += (s, dwe) =>
+            {
+                SqLiteDal dal = new SqLiteDal();
+                recipes = dal.GetRecipes();
+                wines = dal.GetWines();
+                drinks = dal.GetMixedDrinks();
+                fridge = dal.GetFridgeContents();
+            };
+            worker.RunWorkerCompleted += (s, rwe) =>
+            {
+                if (rwe.Error != null)
+                {
+                    DialogBox.ShowAlert(this, rwe.Error.Message, I18nUtils.GetString("Errors", "Error"));
+                    return;
+                }
+                lstRecipes.ItemsSource = recipes;
+                allWines = wines;
+                lstWines.ItemsSource = wines;
+                lstCocktails.ItemsSource = drinks;
+                lstFridge.ItemsSource = fridge;
+                txtStatus.Text = string.Empty;
+            };
+            worker.RunWorkerAsync();
+        }
+
+        private void tbcMain_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // the lists inside the tabs raise SelectionChanged too
+            if (e.Source != tbcMain)
+                return;
+
+            if (tbcMain.SelectedItem == tabWines)
+                qsbMain.DisplayMode = MainWindowDisplayModes.Wines;
+            else if (tbcMain.SelectedItem == tabCocktails)
+                qsbMain.DisplayMode = MainWindowDisplayModes.Cocktails;
+            else
+                qsbMain.DisplayMode = MainWindowDisplayModes.Recipes;
+        }
+
+        private void lstRecipes_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            IRecipe selected = lstRecipes.SelectedItem as IRecipe;
+            if (selected == null)
+                return;
+
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.DoWork += (s, dwe) =>
+            {
+                dwe.Result = new SqLiteDal().GetRecipe(selected.ID);
+            };
+            worker.RunWorkerCompleted += (s, rwe) =>
+            {
+                if (rwe.Error != null)
+                    DialogBox.ShowAlert(this, rwe.Error.Message, I18nUtils.GetString("Errors", "Error"));
+                else if (rwe.Result != null)
+                    recipeView.Recipe = new ObservableRecipe((IRecipe)rwe.Result);
+            };
+            worker.RunWorkerAsync();
+        }
+
+        private void lstWines_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            IWine selected = lstWines.SelectedItem as IWine;
+            if (selected == null)
+                return;
+
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.DoWork += (s, dwe) =>
+            {
+                dwe.Result = new SqLiteDal().GetWine(selected.WineID);
+            };
+            worker.RunWorkerCompleted += (s, rwe) =>
+            {
+                if (rwe.Error != null)
+                    DialogBox.ShowAlert(this, rwe.Error.Message, I18nUtils.GetString("Errors", "Error"));
+                else if (rwe.Result != null)
+                    wineView.Wine = new ObservableWine((IWine)rwe.Result);
+            };
+            worker.RunWorkerAsync();
+        }
+
+        /// <summary>
+        /// Selects the recipe or wine a view asked for, showing its tab.
+        /// </summary>
+        private void View_RequestNavigate(object sender, PairingTypes itemType, string itemId)
+        {
+            switch (itemType)
+            {
+                case PairingTypes.Recipe:
+                    tbcMain.SelectedItem = tabRecipes;
+                    SelectItem(lstRecipes, itemId, r => ((IRecipe)r).ID);
+                    break;
+                case PairingTypes.Wine:
+                    tbcMain.SelectedItem = tabWines;
+                    lstWines.ItemsSource = allWines;
+                    SelectItem(lstWines, itemId, w => ((IWine)w).WineID);
+                    break;
+            }
+        }
+
+        private static void SelectItem(ListBox list, string itemId, Func<object, string> getId)
+        {
+            object item = list.Items.Cast<object>().FirstOrDefault(i => getId(i) == itemId);
+            if (item != null)
+            {
+                list.SelectedItem = item;
+                list.ScrollIntoView(item);
+            }
+        }
+
+        #region Commands
+        private void CloseWindow(object sender, ExecutedRoutedEventArgs e)
+        {
+            Close();
+        }
+
+        private void Refresh(object sender, ExecutedRoutedEventArgs e)
+        {
+            LoadItems();
+        }
+
+        /// <summary>
+        /// Opens the search window of the current tab.
+        /// </summary>
+        private void ShowSearch(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (tbcMain.SelectedItem == tabWines)
+            {
+                WinSearchWine win = new WinSearchWine { Owner = this };
+                win.Search += new SearchDelegate(Search);
+                win.Show();
+            }
+            else
+            {
+                tbcMain.SelectedItem = tabRecipes;
+                WinSearch win = new WinSearch { Owner = this };
+                win.Search += new SearchDelegate(Search);
+                win.Show();
+            }
+        }
+
+        /// <summary>
+        /// Shows the recipes or wines that meet the search from the quick search bar or a search
+        /// window.
+        /// </summary>
+        private void Search(object sender, SearchEventArgs e)
+        {
+            RecipeSearchEventArgs recipeArgs = e as RecipeSearchEventArgs;
+            WineSearchEventArgs wineArgs = e as WineSearchEventArgs;
+            if (recipeArgs != null)
+            {
+                BackgroundWorker worker = new BackgroundWorker();
+                worker.DoWork += (s, dwe) =>
+                {
+                    dwe.Result = new SqLiteDal().GetRecipes(recipeArgs);
+                };
+                worker.RunWorkerCompleted += (s, rwe) =>
+                {
+                    if (rwe.Error != null)
+                    {
+                        DialogBox.ShowAlert(this, rwe.Error.Message, I18nUtils.GetString("Errors", "Error"));
+                        return;
+                    }
+                    lstRecipes.ItemsSource = rwe.Result as IList<IRecipe>;
+                };
+                worker.RunWorkerAsync();
+            }
+            else if (wineArgs != null)
+            {
+                lstWines.ItemsSource = WineFilter.Filter(allWines, wineArgs);
+            }
+        }
+
+        private void CanDeleteItems(object sender, CanExecuteRoutedEventArgs e)
+        {
+            if (tbcMain.SelectedItem == tabRecipes)
+                e.CanExecute = lstRecipes.SelectedItems.Count > 0;
+            else if (tbcMain.SelectedItem == tabWines)
+                e.CanExecute = lstWines.SelectedItems.Count > 0;
+        }
+
+        /// <summary>
+        /// Deletes the selected recipes or wines after asking.
+        /// </summary>
+        private void DeleteItems(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (DialogBox.Show(this, I18nUtils.GetString("Strings", "DeleteItemPrompt"), I18nUtils.GetString("Strings", "ConfirmDeletion"),
+                DialogBoxType.YesNo, DialogBoxIcon.Question, DialogBoxButton.No) != DialogBoxButton.Yes)
+                return;
+
+            try
+            {
+                SqLiteDal dal = new SqLiteDal();
+                if (tbcMain.SelectedItem == tabRecipes)
+                    dal.DeleteRecipes(lstRecipes.SelectedItems.Cast<IRecipe>().ToList());
+                else if (tbcMain.SelectedItem == tabWines)
+                    dal.DeleteWines(lstWines.SelectedItems.Cast<IWine>().ToList());
+            }
+            catch (Exception ex)
+            {
+                DialogBox.ShowAlert(this, ex.Message, I18nUtils.GetString("Errors", "Error"));
+            }
+            LoadItems();
+        }
+
+        private void CanAddToFridge(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = !string.IsNullOrWhiteSpace(e.Parameter as string);
+        }
+
+        private void AddToFridge(object sender, ExecutedRoutedEventArgs e)
+        {
+            try
+            {
+                new SqLiteDal().AddToFridge(((string)e.Parameter).Trim());
+                txtFridgeItem.Text = string.Empty;
+                lstFridge.ItemsSource = new SqLiteDal().GetFridgeContents();
+            }
+            catch (Exception ex)
+            {
+                DialogBox.ShowAlert(this, ex.Message, I18nUtils.GetString("Errors", "Error"));
+            }
+        }
+
+        private void CanRemoveFromFridge(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = lstFridge.SelectedItems.Count > 0;
+        }
+
+        private void RemoveFromFridge(object sender, ExecutedRoutedEventArgs e)
+        {
+            try
+            {
+                new SqLiteDal().DeleteFromFridge(lstFridge.SelectedItems.Cast<string>().ToList());
+                lstFridge.ItemsSource = new SqLiteDal().GetFridgeContents();
+            }
+            catch (Exception ex)
+            {
+                DialogBox.ShowAlert(this, ex.Message, I18nUtils.GetString("Errors", "Error"));
+            }
+        }
+
+        /// <summary>
+        /// Shows the recipes that use any of the fridge's contents.
+        /// </summary>
+        private void FindFromFridge(object sender, ExecutedRoutedEventArgs e)
+        {
+            List<string> contents = lstFridge.Items.Cast<string>().ToList();
+            RecipeSearchEventArgs args = new RecipeSearchEventArgs();
+            args.Ingredients.AddRange(contents);
+            args.MinIngredients = 1;
+            args.MaxIngredients = contents.Count;
+            tbcMain.SelectedItem = tabRecipes;
+            Search(this, args);
+        }
+
+        private void Register(object sender, ExecutedRoutedEventArgs e)
+        {
+            PelteDexLicense.InstallLicense();
+        }
+        #endregion
+    }
+}
