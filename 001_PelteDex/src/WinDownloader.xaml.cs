@@ -14,6 +14,7 @@ using System.Net;
 using Galrador;
 using Galrador.UI;
 using PelteDex.Shared;
+using Utils = PelteDex.Shared.Utils;
 
 namespace PelteDex {
     /// <summary>

@@ -21,6 +21,8 @@ using PelteDex.Shared;
 using PelteDex.DAL;
 using Galrador;
 using Galrador.UI;
+using Galrador.WPF;
+using Utils = PelteDex.Core.Utils;
 using System.Data;
 using WPFLocalizeExtension.Engine;
 using System.Speech.Synthesis;
