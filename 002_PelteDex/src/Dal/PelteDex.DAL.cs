@@ -453,6 +453,7 @@ namespace PelteDex.DAL
 					var reader = cmd.ExecuteReader();
 					if (reader.Read())
 						food = GetFood(reader);
+					reader.Close();
 				}
 			});
 

@@ -227,6 +227,7 @@ namespace PelteDex.DAL
                     if (reader.Read())
                     {
                         drink = GetMixedDrink(reader);
+                        reader.Close();
                         var components = GetMixedComponents(conn, drinkId);
                         drink.Components = components;
                         drink.Categories = GetCategories(drink.DrinkID);

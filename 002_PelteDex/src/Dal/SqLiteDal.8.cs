@@ -124,6 +124,7 @@ namespace PelteDex.DAL
                     {
                         region = GetRegion(reader);
                     }
+                    reader.Close();
                 }
             });
             return region;
