@@ -75,7 +75,7 @@ namespace PelteDex
                     versionAttr.Value = "0.5";
                     root.Attributes.Append(versionAttr);
                     XmlAttribute generatorAttr = doc.CreateAttribute("generator");
-                    generatorAttr.Value = "PelteDex v" + PelteDex.Core.Constants.GetVersion().ToString(3);
+                    generatorAttr.Value = "PelteDex v" + PelteDex.Shared.Constants.GetVersion().ToString(3);
                     root.Attributes.Append(generatorAttr);
                     doc.AppendChild(root);
                     XmlElement recipe = doc.CreateElement("recipe");
@@ -197,12 +197,43 @@ namespace PelteDex
         }
 
         /// <summary>
+        /// Reads the whole database into the sections ExportToXML writes.
+        /// </summary>
+        public static Importer.Importer.XmlImportData GetBackupData(SqLiteDal dal)
+        {
+            return new Importer.Importer.XmlImportData
+            {
+                Recipes = dal.GetRecipes().Select(r => dal.GetRecipe(r.ID)).ToList(),
+                Substitutions = dal.GetSubstitutions(),
+                PlannedMeals = dal.GetPlannedMeals(),
+                ShoppingLists = dal.GetShoppingLists(),
+                Definitions = dal.GetDefinitions(),
+                Categories = dal.GetCategories(),
+                USDAMappings = dal.GetUSDAMappings(),
+                Wines = dal.GetWines(),
+                WineRegions = dal.GetRegions(),
+                Suppliers = dal.GetSuppliers(),
+                WineBottles = dal.GetWineBottles(),
+                CellarLayouts = dal.GetCellarLayouts(),
+                CellarLocations = dal.GetCellarLocations(),
+                Baskets = dal.GetSavedBaskets(),
+                MixComponents = dal.GetMixComponents(),
+                MixedDrinks = dal.GetMixedDrinks(),
+                Glasses = dal.GetGlasses(),
+                ItemImages = dal.GetItemImages(null, null),
+                Nutrients = dal.GetNutrients(null, null, null),
+                Foods = dal.GetFoods(null, null),
+                RDAs = dal.GetRDAs(null, null, null)
+            };
+        }
+
+        /// <summary>
         /// Builds the whole backup in memory. Image files are streamed into the zip as each item is
         /// met, and data.xml is added last, once every section has been built. Item failures are
         /// recorded and skipped, so the archive is still written, and the collected errors are
         /// thrown only afterwards.
         /// </summary>
-        public void ExportToXML(Importer.XmlImportData data)
+        public void ExportToXML(Importer.Importer.XmlImportData data)
         {
             List<Exception> exceptions = new List<Exception>();
 
@@ -214,7 +245,7 @@ namespace PelteDex
 
             // write out some metadata
             XElement meta = new XElement("meta",
-                new XElement("generator", "PelteDex " + PelteDex.Core.Constants.GetVersion().ToString(3)),
+                new XElement("generator", "PelteDex " + PelteDex.Shared.Constants.GetVersion().ToString(3)),
                 new XElement("date", DateTime.Now.ToUniversalTime().ToString("s"))
                 );
             // The date is the current time converted to UTC and formatted with the sortable "s"
@@ -845,7 +876,7 @@ namespace PelteDex
         {
             // Template packages are zip files in the "templates" folder under the application
             // path, named by the template's PackageName.
-            string templateFile = Path.Combine(WPFUtils.GetApplicationPath(), "templates\\" + template.PackageName);
+            string templateFile = Path.Combine(WPFUtils.GetApplicationPath(), "templates", template.PackageName);
 
             // The package is read into a dictionary of entry name to bytes. Both the template and
             // any referenced images or stylesheets are looked up in it by exact name.
@@ -871,7 +902,7 @@ namespace PelteDex
         /// </summary>
         public void ExportToHTML(IEnumerable<IRecipe> recipes, HtmlTemplate template, bool embedImages)
         {
-            string templateFile = Path.Combine(WPFUtils.GetApplicationPath(), "templates\\" + template.PackageName);
+            string templateFile = Path.Combine(WPFUtils.GetApplicationPath(), "templates", template.PackageName);
 
             Dictionary<string, byte[]> contents = WPFUtils.GetZipContents(templateFile);
 

@@ -137,9 +137,8 @@ namespace Importer
 
 		/// <summary>
 		/// Parses each ImportFile with the parser that matches its FileType and writes nothing to
-		/// the database. parseResult is reassigned per file, so the value returned is the result of
-		/// the last file whose parse did not throw. It is null when the sequence is empty or every
-		/// parse threw.
+		/// the database (AddParsedRecipes does). The value returned holds the recipes of every file
+		/// whose parse did not throw. It is null when the sequence is empty or every parse threw.
 		/// </summary>
 		public static RecipeParseResult Import(IEnumerable<ImportFile> selectedFiles, bool clearDatabaseFirst, bool autoAssignIcons, ILogProvider logger)
 		{
@@ -180,16 +179,21 @@ namespace Importer
 				{
 					// An exception from parsing or from icon assignment is logged with the file
 					// name and message, and the loop continues with the next file.
-					parseResult = parser.ParseRecipes(importFile.FileContents);
+					var fileResult = parser.ParseRecipes(importFile.FileContents);
 
 					// do some random icon assignment if the user requested it
 					if (autoAssignIcons)
-						foreach (SelectableRecipe recipe in parseResult.Recipes)
+						foreach (SelectableRecipe recipe in fileResult.Recipes)
 						{
 							// Each recipe gets its own draw from RandomSeed, so two recipes can
 							// share an icon, and any icon set by the parser is replaced.
 							recipe.Icon = Constants.Icons[RandomSeed.Next(Constants.Icons.Length)];
 						}
+
+					// every file's recipes are kept; a category already met in an earlier file is not added twice
+					parseResult = parseResult ?? new RecipeParseResult();
+					parseResult.Recipes.AddRange(fileResult.Recipes);
+					parseResult.Categories.AddRange(fileResult.Categories.Where(c => !parseResult.Categories.Any(k => k.Name == c.Name)));
 
 				}
 				catch (Exception ex)
@@ -204,6 +208,20 @@ namespace Importer
 			logger.Log(I18nUtils.GetString("Strings", "Done"), StatusMessage.StatusMessageType.Status);
 
 			return parseResult;
+		}
+
+		/// <summary>
+		/// Saves what Import parsed, as ImportXml saves a backup: the chosen new categories first,
+		/// then the chosen recipes.
+		/// </summary>
+		public static List<AddRecipeResult> AddParsedRecipes(RecipeParseResult parseResult, ILogProvider logger)
+		{
+			var sqLiteDal = new SqLiteDal();
+			StatusChangedEventHandler eventHandler =
+				message => logger.Log(message);
+
+			sqLiteDal.AddCategories(parseResult.Categories.Where(c => c.IsSelected).Cast<IRecipeCategory>(), eventHandler);
+			return sqLiteDal.AddRecipes(parseResult.Recipes.Where(r => r.IsSelected).Cast<IRecipe>(), eventHandler);
 		}
 
 		/// <summary>
