@@ -16,7 +16,6 @@ using PelteDex.Shared;
 using System.Collections.Generic;
 using Galrador;
 using Galrador.UI;
-using PelteDex.DAL.Model;
 using PelteDex.UserControls;
 
 namespace PelteDex

@@ -22,6 +22,8 @@ using PelteDex.DAL;
 using PelteDex.Shared;
 using PelteDex.Core;
 using Galrador.UI;
+using Galrador.WPF;
+using Utils = PelteDex.Core.Utils;
 
 namespace PelteDex
 {

@@ -54,7 +54,7 @@ namespace PelteDex {
             this.SelectedFiles = new List<ImportFile>();
 
             // set preferred data type
-            lstType.SelectedValue = type.ToString().ToLower();
+            if (type != Constants.DataType.Unknown) lstType.SelectedValue = type.ToString().ToLower();
 
             if (cboFilename.Items.Count > 0) cboFilename.SelectedIndex = cboFilename.Items.Count - 1;
         }
@@ -150,7 +150,7 @@ namespace PelteDex {
                 // build a list of filenames
                 var filenames = cboFilename.IsEnabled ? new[] { cboFilename.SelectedValue.ToString() } : dlgOpen.SafeFileNames;
 
-                if (dataType == "xml") {
+                if (dataType == "peltedexxml") {
                     this.SelectedFiles.Add(new ImportFile() { FileName = cboFilename.SelectedValue.ToString(), FileType = Constants.DataType.PelteDexXML });
                     this.DialogResult = true;
                 }

@@ -338,6 +338,66 @@ namespace PelteDex
         {
             PelteDexLicense.InstallLicense();
         }
+
+        /// <summary>
+        /// Imports the files chosen in WinImport: a backup is restored, any other format is parsed
+        /// and its recipes and new categories saved.
+        /// </summary>
+        private void Import(object sender, ExecutedRoutedEventArgs e)
+        {
+            WinImport win = new WinImport(Constants.DataType.Unknown) { Owner = this };
+            if (win.ShowDialog() != true) return;
+            var logger = new LegacyLogger(message => txtStatus.Text = message);
+            try
+            {
+                if (win.SelectedFiles.Any(f => f.FileType == Constants.DataType.PelteDexXML))
+                {
+                    Importer.Importer.ImportXml(win.SelectedFiles, false, win.AutoAssignIcons, logger);
+                }
+                else
+                {
+                    var parsed = Importer.Importer.Import(win.SelectedFiles, false, win.AutoAssignIcons, logger);
+                    if (parsed != null) Importer.Importer.AddParsedRecipes(parsed, logger);
+                }
+            }
+            catch (Exception ex)
+            {
+                DialogBox.ShowAlert(this, ex.Message, I18nUtils.GetString("Errors", "Error"));
+            }
+            LoadItems();
+        }
+
+        /// <summary>
+        /// Exports in the form the menu item names: "html" through WinExportHtml, "xml" a backup of
+        /// the whole database, else RecipeML of the recipes chosen in WinChooseRecipes.
+        /// </summary>
+        private void Export(object sender, ExecutedRoutedEventArgs e)
+        {
+            string format = e.Parameter as string;
+            try
+            {
+                if (format == "html")
+                {
+                    new WinExportHtml(null) { Owner = this, SaveAsFile = true }.ShowDialog();
+                }
+                else if (format == "xml")
+                {
+                    var dlg = new Microsoft.Win32.SaveFileDialog { DefaultExt = ".zip", Filter = "Zip (*.zip)|*.zip", FileName = "PelteDex backup.zip" };
+                    if (dlg.ShowDialog(this) == true)
+                        new Exporter(dlg.FileName).ExportToXML(Exporter.GetBackupData(new SqLiteDal()));
+                }
+                else
+                {
+                    WinChooseRecipes win = new WinChooseRecipes { Owner = this };
+                    if (win.ShowDialog() == true)
+                        new Exporter(win.SelectedPath).ExportToRecipeML(win.SelectedRecipes);
+                }
+            }
+            catch (Exception ex)
+            {
+                DialogBox.ShowAlert(this, ex.Message, I18nUtils.GetString("Errors", "Error"));
+            }
+        }
         #endregion
     }
 }

@@ -90,7 +90,7 @@ namespace PelteDex.UserControls
             worker.DoWork += (s, dwe) =>
             {
                 SqLiteDal dal = new SqLiteDal();
-                dwe.Result = dal.GetRecipes();
+                dwe.Result = dal.GetRecipes().Select(r => dal.GetRecipe(r.ID)).ToList();
             };
             worker.RunWorkerCompleted += (s, rwe) =>
             {
