@@ -113,7 +113,7 @@ namespace PelteDex
                             // Names are split on commas and semicolons but not trimmed, so lookups
                             // compare them with any surrounding spaces. Empty pieces, such as
                             // those from a trailing comma, are skipped.
-                            var categoryNames = StringParser.ExtractRight(":", data).Split(splitChars);
+                            var categoryNames = StringParser.ExtractRight(":", data).Split(splitChars).Select(n => n.Trim());
 
                             foreach (var catName in categoryNames)
                             {

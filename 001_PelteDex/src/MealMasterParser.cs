@@ -103,7 +103,7 @@ namespace PelteDex
                             {
                                 // The pieces are not trimmed and are matched with case-sensitive
                                 // Equals, so "Soups" and " Soups" count as different categories.
-                                var cats = StringParser.ExtractRight(":", tline).Split(',');
+                                var cats = StringParser.ExtractRight(":", tline).Split(',').Select(n => n.Trim());
                                 foreach (var cat in cats)
                                 {
                                     // Check to see if this category is already on the master list

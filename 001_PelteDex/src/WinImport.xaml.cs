@@ -148,7 +148,7 @@ namespace PelteDex {
                 string dataType = (lstType.SelectedValue ?? string.Empty).ToString();
 
                 // build a list of filenames
-                var filenames = cboFilename.IsEnabled ? new[] { cboFilename.SelectedValue.ToString() } : dlgOpen.SafeFileNames;
+                var filenames = cboFilename.IsEnabled ? new[] { cboFilename.SelectedValue.ToString() } : dlgOpen.FileNames;
 
                 if (dataType == "peltedexxml") {
                     this.SelectedFiles.Add(new ImportFile() { FileName = cboFilename.SelectedValue.ToString(), FileType = Constants.DataType.PelteDexXML });

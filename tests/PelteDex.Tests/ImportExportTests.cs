@@ -66,10 +66,10 @@ namespace PelteDex.Tests
 
             IRecipe soup = dal.GetRecipe(dal.GetRecipes().Single().ID);
             Assert.Equal("Tomato Soup", soup.Name);
-            Assert.Equal(new[] { "tomatoes", "water" }, soup.Ingredients.OrderBy(i => i.SortOrder).Select(i => i.Name.Trim()));
-            Assert.Equal(2, soup.Ingredients.First(i => i.Name.Trim() == "tomatoes").Quantity);
+            Assert.Equal(new[] { "tomatoes", "water" }, soup.Ingredients.OrderBy(i => i.SortOrder).Select(i => i.Name));
+            Assert.Equal(2, soup.Ingredients.First(i => i.Name == "tomatoes").Quantity);
             Assert.Contains("Simmer the tomatoes in the water", soup.Directions);
-            Assert.Contains(dal.GetCategories(), c => c.Name.Trim() == "Soups");
+            Assert.Equal("Soups", soup.Categories.Single().Name);
         }
 
         [Fact]
