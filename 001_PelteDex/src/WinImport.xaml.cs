@@ -54,7 +54,7 @@ namespace PelteDex {
             this.SelectedFiles = new List<ImportFile>();
 
             // set preferred data type
-            lstType.SelectedValue = type.ToString().ToLower();
+            if (type != Constants.DataType.Unknown) lstType.SelectedValue = type.ToString().ToLower();
 
             if (cboFilename.Items.Count > 0) cboFilename.SelectedIndex = cboFilename.Items.Count - 1;
         }
@@ -148,9 +148,9 @@ namespace PelteDex {
                 string dataType = (lstType.SelectedValue ?? string.Empty).ToString();
 
                 // build a list of filenames
-                var filenames = cboFilename.IsEnabled ? new[] { cboFilename.SelectedValue.ToString() } : dlgOpen.SafeFileNames;
+                var filenames = cboFilename.IsEnabled ? new[] { cboFilename.SelectedValue.ToString() } : dlgOpen.FileNames;
 
-                if (dataType == "xml") {
+                if (dataType == "peltedexxml") {
                     this.SelectedFiles.Add(new ImportFile() { FileName = cboFilename.SelectedValue.ToString(), FileType = Constants.DataType.PelteDexXML });
                     this.DialogResult = true;
                 }
