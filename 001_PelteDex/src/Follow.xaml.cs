@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Galrador.UI.Events;
 using System.Diagnostics;
 
 namespace PelteDex {

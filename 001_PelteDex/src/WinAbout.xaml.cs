@@ -11,6 +11,7 @@ using System.ComponentModel;
 using PelteDex.Core;
 using Spark;
 using System.Windows.Controls;
+using Utils = PelteDex.Core.Utils;
 
 namespace PelteDex {
     public partial class WinAbout : Window {

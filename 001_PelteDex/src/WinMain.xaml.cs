@@ -338,6 +338,36 @@ namespace PelteDex
         {
             PelteDexLicense.InstallLicense();
         }
+
+        private void ShowSynchronize(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinSynchronize { Owner = this }.ShowDialog();
+        }
+
+        private void ShowOptions(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinOptions { Owner = this }.ShowDialog();
+        }
+
+        private void ShowUpdater(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinUpdater { Owner = this }.ShowDialog();
+        }
+
+        private void ShowAbout(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinAbout { Owner = this }.ShowDialog();
+        }
+
+        private void ShowTip(object sender, RoutedEventArgs e)
+        {
+            new WinTip { Owner = this }.ShowDialog();
+        }
+
+        private void ShowFollow(object sender, RoutedEventArgs e)
+        {
+            new WinFollow { Owner = this }.ShowDialog();
+        }
         #endregion
     }
 }

@@ -31,6 +31,7 @@ using balticSD.WindowsMobile.IO;
 using I18n = PelteDex.Shared.I18nUtils;
 
 using IRecipe = PelteDex.Shared.IRecipe;
+using PelteDexException = PelteDex.Shared.PelteDexException;
 
 namespace PelteDex
 {
@@ -111,6 +112,20 @@ namespace PelteDex
 			// Written first so the log has a waiting line before any device or server activity
 			// appends to it.
 			LogText(I18n.GetString("DeviceSynchronization", "WaitingForConn") + "...", Shared.StatusMessage.StatusMessageType.Status);
+
+			// New device manager, and hook up events
+			this.man = new WindowsMobileDeviceManager();
+			this.man.DeviceConnected += new DeviceConnectionChangedEventHandler(man_DeviceConnected);
+			this.man.DeviceDisconnected += (delegate(DeviceConnectionChangedEventArgs dce)
+			{
+				this.LogText(I18n.GetString("DeviceSynchronization", "DeviceDisconnected"), Shared.StatusMessage.StatusMessageType.Status);
+			});
+
+			// If there's a device already connected, grab it
+			if (this.man.Devices.Count > 0)
+			{
+				man_DeviceConnected(new DeviceConnectionChangedEventArgs(man.Devices[0]));
+			}
 			try
 			{
 				// True only if SyncHost was explicitly set to null, since the registered default
@@ -219,9 +234,9 @@ namespace PelteDex
 		void PromptLinkDropbox()
 		{
 			Galrador.UI.DialogBox.Show(this, I18n.GetString("Strings", "YouMustLinkAccountFirst"), I18n.GetString("Errors", "Error"), DialogBoxType.OK, DialogBoxIcon.Information);
-			// The window is modal and owned by this one; its constructor argument is passed as it
-			// stands.
-			WinOptions winOptions = new WinOptions(5) { Owner = this };
+			// The window is modal and owned by this one; 7 is the index of the Dropbox tab in
+			// WinOptions.xaml.
+			WinOptions winOptions = new WinOptions(7) { Owner = this };
 			// Registered before ShowDialog, which returns only after the options window closes, so
 			// the fresh token and secret reach the engine before this method returns; the user
 			// must then run the command again.
@@ -479,7 +494,7 @@ namespace PelteDex
 					recipes = remoteDal.SynchronizeRecipes(localInfo.FullName);
 					tempRemoteDal.AddRecipes(recipes, null);
 					// The logged count is the number of merged recipes.
-					LogText(I18n.GetString("DeviceSynchronization", "MergedDbContentsFmt", recipes.Count.ToString()), Shared.StatusMessage.StatusMessageType.Complete);
+					LogText(I18n.GetString("DeviceSynchronization", "MergedDbContentsFmt", recipes.Count.ToString()), Shared.StatusMessage.StatusMessageType.Success);
 					var substitutions = remoteDal.SynchronizeSubstitutions(localInfo.FullName);
 					tempRemoteDal.AddSubstitutions(substitutions, null);
 					var plannedMeals = remoteDal.SynchronizePlannedMeals(localInfo.FullName);
@@ -507,7 +522,7 @@ namespace PelteDex
 					// any earlier step skips to the catch blocks and leaves the local database as
 					// it was.
 					File.Copy(tempRemotePath.FullName, localInfo.FullName, true);
-					LogText(I18n.GetString("DeviceSynchronization", "MergedLocalDb"), Shared.StatusMessage.StatusMessageType.Complete);
+					LogText(I18n.GetString("DeviceSynchronization", "MergedLocalDb"), Shared.StatusMessage.StatusMessageType.Success);
 					// Temporary files are removed on a best-effort basis; a failed delete is
 					// ignored so it cannot turn a finished merge into a logged error.
 					try
@@ -528,7 +543,7 @@ namespace PelteDex
 				string file = Path.Combine(syncedPath, String.Format("recipes{0:yyyyMMdd-HHmm}.db3", DateTime.Now));
 				File.Copy(localInfo.FullName, file, true);
 
-				LogText(I18n.GetString("DeviceSynchronization", "MergedRemoteDb"), Shared.StatusMessage.StatusMessageType.Complete);
+				LogText(I18n.GetString("DeviceSynchronization", "MergedRemoteDb"), Shared.StatusMessage.StatusMessageType.Success);
 			}
 			catch (PelteDexException cpe)
 			{
@@ -736,7 +751,7 @@ namespace PelteDex
 		/// </summary>
 		private void man_DeviceConnected(DeviceConnectionChangedEventArgs e)
 		{
-			LogText(I18n.GetString("DeviceSynchronization", "DeviceConnected"), Shared.StatusMessage.StatusMessageType.Complete);
+			LogText(I18n.GetString("DeviceSynchronization", "DeviceConnected"), Shared.StatusMessage.StatusMessageType.Success);
 
 			string deviceDatabasePath = string.Empty;
 			string deviceSnapshotsPath = string.Empty;
@@ -760,7 +775,7 @@ namespace PelteDex
 					deviceDatabasePath = key.GetValue("DBLocation", string.Empty).ToString();
 					cpMobileVersion = new Version(key.GetValue("CPMobileVersion", "1.0.0.0").ToString());
 
-					LogText(I18n.GetString("DeviceSynchronization", "ReadDBPathDevice"), Shared.StatusMessage.StatusMessageType.Complete);
+					LogText(I18n.GetString("DeviceSynchronization", "ReadDBPathDevice"), Shared.StatusMessage.StatusMessageType.Success);
 				}
 				catch { }
 				try
@@ -769,7 +784,7 @@ namespace PelteDex
 					// the same default in the catch.
 					deviceSnapshotsPath = key.GetValue("SnapshotsLocation", "\\My Documents\\Snapshots").ToString();
 
-					LogText(I18n.GetString("DeviceSynchronization", "ReadSnapshotsPathDevice"), Shared.StatusMessage.StatusMessageType.Complete);
+					LogText(I18n.GetString("DeviceSynchronization", "ReadSnapshotsPathDevice"), Shared.StatusMessage.StatusMessageType.Success);
 				}
 				catch
 				{
@@ -878,7 +893,7 @@ namespace PelteDex
 						// The merger writes its result to results.TemporaryPath and returns the
 						// merged recipes, which drive the snapshot copy.
 						Shared.DatabaseMergeResult results = DAL.DatabaseMerger.Merge(localPath.FullName, tempPath.FullName);
-						LogText(I18n.GetString("DeviceSynchronization", "MergedDbContentsFmt", results.Recipes.Count.ToString()), Shared.StatusMessage.StatusMessageType.Complete);
+						LogText(I18n.GetString("DeviceSynchronization", "MergedDbContentsFmt", results.Recipes.Count.ToString()), Shared.StatusMessage.StatusMessageType.Success);
 						if (chkWinMobileSnapshots.IsChecked == true)
 						{
 							SynchronizeSnapshots65(device, results.Recipes);
@@ -890,7 +905,7 @@ namespace PelteDex
 						// The local database is replaced only after the merge and the media copies
 						// have run; an exception before this point leaves it as it was.
 						File.Copy(results.TemporaryPath, localPath.FullName, true);
-						LogText(I18n.GetString("DeviceSynchronization", "MergedLocalDb"), Shared.StatusMessage.StatusMessageType.Complete);
+						LogText(I18n.GetString("DeviceSynchronization", "MergedLocalDb"), Shared.StatusMessage.StatusMessageType.Success);
 						try
 						{
 							tempPath.Delete();
@@ -900,14 +915,14 @@ namespace PelteDex
 					}
 					// Copy from local database to device
 					this.CopyLocalToDevice(device, localPath, remotePath, false);
-					LogText(I18n.GetString("DeviceSynchronization", "MergedRemoteDb"), Shared.StatusMessage.StatusMessageType.Complete);
+					LogText(I18n.GetString("DeviceSynchronization", "MergedRemoteDb"), Shared.StatusMessage.StatusMessageType.Success);
 				}
 				else if (e.OriginalSource == this.btnWinMobileToDevice)
 				{
 					// Copy to Device overwrites the device database and then uploads every local
 					// snapshot thumbnail.
 					this.CopyLocalToDevice(device, localPath, remotePath, true);
-					LogText(I18n.GetString("DeviceSynchronization", "CopiedLocalToDeviceFmt", config.FilePath, this.txtWinMobileDevicePath.Text), Shared.StatusMessage.StatusMessageType.Complete);
+					LogText(I18n.GetString("DeviceSynchronization", "CopiedLocalToDeviceFmt", config.FilePath, this.txtWinMobileDevicePath.Text), Shared.StatusMessage.StatusMessageType.Success);
 				}
 				else if (e.OriginalSource == this.btnWinMobileFromDevice)
 				{
@@ -926,7 +941,7 @@ namespace PelteDex
 							localCopy.Write(tempBytes, 0, read);
 						}
 						localCopy.Close();
-						LogText(I18n.GetString("DeviceSynchronization", "CopiedDeviceToLocalFmt", this.txtWinMobileDevicePath.Text, config.FilePath), Shared.StatusMessage.StatusMessageType.Complete);
+						LogText(I18n.GetString("DeviceSynchronization", "CopiedDeviceToLocalFmt", this.txtWinMobileDevicePath.Text, config.FilePath), Shared.StatusMessage.StatusMessageType.Success);
 						// After the database is written locally, recipes are read through a
 						// default-constructed DAL to decide which thumbnails to fetch.
 						CopySnapshotsFromDevice65(device, adoClass.GetRecipes());
@@ -1216,18 +1231,17 @@ namespace PelteDex
 			Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (System.Threading.ThreadStart)delegate()
 			{
 				Run run = new Run(text + "\n");
-				// Error lines get the red style, Complete the green one, and Status and Normal the
+				// Error lines get the red style, Success the green one, and Status the
 				// black one; any other type leaves the run unstyled.
 				switch (type)
 				{
 					case Shared.StatusMessage.StatusMessageType.Error:
 						run.Style = styError;
 						break;
-					case Shared.StatusMessage.StatusMessageType.Complete:
+					case Shared.StatusMessage.StatusMessageType.Success:
 						run.Style = stySuccess;
 						break;
 					case Shared.StatusMessage.StatusMessageType.Status:
-					case Shared.StatusMessage.StatusMessageType.Normal:
 						run.Style = styStatus;
 						break;
 				}

@@ -13,8 +13,8 @@ using Galrador.WPF;
 using PelteDex.Core;
 using PelteDex.Shared;
 using PelteDex.Properties;
-using PelteDex.WPF;
 using PelteDex.Controls;
+using Utils = PelteDex.Core.Utils;
 
 namespace PelteDex {
     /// <summary>
@@ -37,7 +37,7 @@ namespace PelteDex {
         private void Window_Loaded(object sender, RoutedEventArgs e) {
             // get the version info for PelteDex
             BackgroundWorker bw = new BackgroundWorker();
-            Version currentVersion = Core.Constants.GetVersion();
+            Version currentVersion = Shared.Constants.GetVersion();
 
             bw.DoWork += delegate(object s, DoWorkEventArgs dwe) {
                 dwe.Result = HttpRequestUtility.MakeGetRequest(Settings.Default.UpdateURL, "?app=peltedex&version=" + currentVersion.ToString(4));

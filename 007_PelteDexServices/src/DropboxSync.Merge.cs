@@ -257,6 +257,7 @@ namespace PelteDex.Services {
 						if( hasLocal ) {
 							if( hasRemote ) {
 								switch( this.SyncResolution ) {
+									case Constants.DropBoxSyncResolution.PreferServer:
 									case Constants.DropBoxSyncResolution.Timestamp:
 										var timeDiff = localFile.Modified - remoteFile.Modified;
 
@@ -302,6 +303,7 @@ namespace PelteDex.Services {
 						if( hasLocal ) {
 							if( hasRemote ) {
 								switch( this.SyncResolution ) {
+									case Constants.DropBoxSyncResolution.PreferLocal:
 									case Constants.DropBoxSyncResolution.Timestamp:
 										var timeDiff = localFile.Modified - remoteFile.Modified;
 
@@ -332,6 +334,7 @@ namespace PelteDex.Services {
 						if( hasLocal ) {
 							if( hasRemote ) {
 								switch( this.SyncResolution ) {
+									case Constants.DropBoxSyncResolution.PreferServer:
 									case Constants.DropBoxSyncResolution.Timestamp:
 										var timeDiff = localFile.Modified - remoteFile.Modified;
 
@@ -469,6 +472,7 @@ namespace PelteDex.Services {
 					if( hasLocal ) {
 						if( hasRemote ) {
 							switch( this.SyncResolution ) {
+								case Constants.DropBoxSyncResolution.PreferServer:
 								case Constants.DropBoxSyncResolution.Timestamp:
 									var timeDiff = localFile.Modified - remoteFile.Modified;
 
