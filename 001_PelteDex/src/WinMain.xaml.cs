@@ -398,6 +398,36 @@ namespace PelteDex
                 DialogBox.ShowAlert(this, ex.Message, I18nUtils.GetString("Errors", "Error"));
             }
         }
+
+        private void ShowSynchronize(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinSynchronize { Owner = this }.ShowDialog();
+        }
+
+        private void ShowOptions(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinOptions { Owner = this }.ShowDialog();
+        }
+
+        private void ShowUpdater(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinUpdater { Owner = this }.ShowDialog();
+        }
+
+        private void ShowAbout(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinAbout { Owner = this }.ShowDialog();
+        }
+
+        private void ShowTip(object sender, RoutedEventArgs e)
+        {
+            new WinTip { Owner = this }.ShowDialog();
+        }
+
+        private void ShowFollow(object sender, RoutedEventArgs e)
+        {
+            new WinFollow { Owner = this }.ShowDialog();
+        }
         #endregion
     }
 }
