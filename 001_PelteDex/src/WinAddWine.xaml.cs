@@ -58,7 +58,7 @@ namespace PelteDex
                 "AvailablePairingDisplayMode",
                 typeof(AvailablePairingsDisplayMode),
                 typeof(WinAddWine),
-                new UIPropertyMetadata(AvailablePairingsDisplayMode.AllPairings));
+                new UIPropertyMetadata(AvailablePairingsDisplayMode.All));
 
         /// <summary>
         /// Pairings shown in the Current list; the wine's own list holds clones of them.

@@ -820,13 +820,13 @@ namespace PelteDex
                 // UseTypeFilter keeps only Food items; any other value is treated as showing all.
                 switch (this.AvailablePairingDisplayMode)
                 {
-                    case AvailablePairingsDisplayMode.AllPairings:
+                    case AvailablePairingsDisplayMode.All:
                         return true;
 
-                    case AvailablePairingsDisplayMode.SameTypeAsWine:
+                    case AvailablePairingsDisplayMode.Beverage:
                         return (pairing.ItemType == PairingTypes.Wine);
 
-                    case AvailablePairingsDisplayMode.UseTypeFilter:
+                    case AvailablePairingsDisplayMode.Food:
                         return (pairing.ItemType == PairingTypes.Food);
                 }
 

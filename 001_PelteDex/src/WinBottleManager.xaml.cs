@@ -24,6 +24,7 @@ using Microsoft.Win32;
 using PelteDex.DAL;
 using PelteDex.Properties;
 using Galrador.UI;
+using Galrador.WPF;
 
 namespace PelteDex {
 	public partial class WinBottleManager : Window {

@@ -21,6 +21,7 @@ using System.ComponentModel;
 using PelteDex.DAL;
 using PelteDex.Shared;
 using Galrador.UI;
+using Galrador.WPF;
 using Microsoft.Win32;
 
 namespace PelteDex
@@ -101,7 +102,7 @@ namespace PelteDex
         /// </summary>
         public IEnumerable<WineTypes> WineTypes
         {
-            get { return _wineTypes ?? (_wineTypes = new ObservableCollection<WineTypes>() { PelteDex.Shared.WineTypes.Red, PelteDex.Shared.WineTypes.Rose, PelteDex.Shared.WineTypes.White, PelteDex.Shared.WineTypes.Blush, PelteDex.Shared.WineTypes.Sparkling, PelteDex.Shared.WineTypes.Dessert, PelteDex.Shared.WineTypes.Desert, PelteDex.Shared.WineTypes.Fortified, PelteDex.Shared.WineTypes.Mead, PelteDex.Shared.WineTypes.Misc, PelteDex.Shared.WineTypes.Port, PelteDex.Shared.WineTypes.Sherry, PelteDex.Shared.WineTypes.Sweet, PelteDex.Shared.WineTypes.Table, PelteDex.Shared.WineTypes.Wine, PelteDex.Shared.WineTypes.Fruit }); }
+            get { return _wineTypes ?? (_wineTypes = new ObservableCollection<WineTypes>() { PelteDex.Shared.WineTypes.Red, PelteDex.Shared.WineTypes.Rose, PelteDex.Shared.WineTypes.White, PelteDex.Shared.WineTypes.Sparkling, PelteDex.Shared.WineTypes.Dessert, PelteDex.Shared.WineTypes.Fortified, PelteDex.Shared.WineTypes.Mead, PelteDex.Shared.WineTypes.Unspecified, PelteDex.Shared.WineTypes.Port, PelteDex.Shared.WineTypes.Sherry, PelteDex.Shared.WineTypes.Fruit }); }
         }
 
         #endregion // Instance Properties

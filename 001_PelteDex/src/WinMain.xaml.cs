@@ -338,6 +338,54 @@ namespace PelteDex
         {
             PelteDexLicense.InstallLicense();
         }
+
+        /// <summary>
+        /// Answers the views' Properties command: an EditWineEventArgs opens WinAddWine on that wine.
+        /// </summary>
+        private void EditItem(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (e.Parameter is EditWineEventArgs)
+            {
+                ShowAddWine(new WinAddWine((EditWineEventArgs)e.Parameter), false);
+            }
+        }
+
+        private void AddWine(object sender, RoutedEventArgs e)
+        {
+            ShowAddWine(new WinAddWine(new ObservableWine()), true);
+        }
+
+        /// <summary>
+        /// WinAddWine returns the wine edited; it is stored here, as a new wine or over the old one.
+        /// </summary>
+        private void ShowAddWine(WinAddWine win, bool isNew)
+        {
+            win.Owner = this;
+            if (win.ShowDialog() != true)
+                return;
+            var dal = new SqLiteDal();
+            if (isNew)
+                dal.AddWines(new IWine[] { win.Wine }, null);
+            else
+                dal.EditWine(win.Wine);
+            tbcMain.SelectedItem = tabWines;
+            LoadItems();
+        }
+
+        private void ShowWineRegions(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinWineRegions { Owner = this }.ShowDialog();
+        }
+
+        private void ShowWineBottles(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinBottleManager { Owner = this }.ShowDialog();
+        }
+
+        private void ShowCellarManager(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinCellarManager { Owner = this }.ShowDialog();
+        }
         #endregion
     }
 }

@@ -11,7 +11,6 @@ using System.Windows.Input;
 using PelteDex.Core;
 using PelteDex.Shared;
 using Galrador.WPF;
-using Bounds = PelteDex.Core.Bounds;
 
 namespace PelteDex
 {
@@ -74,7 +73,7 @@ namespace PelteDex
             var view = (WineLocationView)d;
             // The cast targets the concrete CellarLayout, so any other ICellarLayout
             // implementation gives null here; SelectedCell_Changed treats CellarCell the same way.
-            var layout = e.NewValue as CellarLayout;
+            var layout = e.NewValue as CellarLayoutBase;
         }
 
         public ICellarLayout SelectedLayout
@@ -101,7 +100,7 @@ namespace PelteDex
             DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var view = (WineLocationView)d;
-            var value = e.NewValue as CellarCell;
+            var value = e.NewValue as ObservableCellarCell;
         }
 
         public ICellarCell SelectedCell

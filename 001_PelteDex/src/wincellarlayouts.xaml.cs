@@ -9,6 +9,8 @@
  */
 using Galrador;
 using Galrador.UI;
+using Galrador.WPF;
+using Utils = PelteDex.Core.Utils;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -21,7 +21,7 @@ namespace PelteDex.Core
         #region ISuppliedItem Members
 
         public string ItemID { get { return WineID; } set { WineID = value; } }
-        public PairingTypes ItemType { get { return PairingTypes.Recipe; } }
+        public PairingTypes ItemType { get { return PairingTypes.Wine; } }
         public virtual string Name { get; set; }
         public virtual IList<ISupplier> Suppliers { get; set; }
         public virtual IList<IWineImage> Images { get; set; }
