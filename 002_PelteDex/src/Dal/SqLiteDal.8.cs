@@ -118,11 +118,12 @@ namespace PelteDex.DAL
                     comm.CommandText = "SELECT * FROM WineRegions WHERE RegionID = @RegionID";
                     comm.Parameters.AddWithValue("@RegionID", regionId);
 
-                    var reader = comm.ExecuteReader();
-
-                    if (reader.Read())
+                    using (var reader = comm.ExecuteReader())
                     {
-                        region = GetRegion(reader);
+                        if (reader.Read())
+                        {
+                            region = GetRegion(reader);
+                        }
                     }
                 }
             });
