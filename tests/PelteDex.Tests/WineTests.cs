@@ -38,7 +38,7 @@ namespace PelteDex.Tests
                 Types = new List<WineTypes> { WineTypes.White }, Countries = new List<string> { "Germany" } };
             IWine found = WineFilter.Filter(Dal.GetWines(), args).Single();
             IWine stored = Dal.GetWine(found.WineID);
-            Assert.Equal("Saar", found.Region.SubRegionName);
+            Assert.Equal("Saar", stored.Region.SubRegionName);
             Assert.Equal("Label", stored.Images.Single().Caption);
             Assert.Equal("Trout", stored.Pairings.Single().Name);
             Assert.Equal("Weinhaus", Dal.GetSuppliers(wine.WineID, PairingTypes.Wine).Single().Company);

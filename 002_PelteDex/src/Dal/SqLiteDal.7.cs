@@ -388,6 +388,17 @@ namespace PelteDex.DAL
                 }
             }
 
+            // The wine row holds only the region's ID; the region itself is read as GetWines does.
+            if (w.Region != null)
+            {
+                cmd.CommandText = @"SELECT * FROM WineRegions WHERE RegionID = @RegionID";
+                cmd.Parameters.AddWithValue("@RegionID", w.Region.RegionID);
+                using (var reader = cmd.ExecuteReader())
+                {
+                    if (reader.Read())
+                        w.Region = GetRegion(reader);
+                }
+            }
 
             return w;
         }
