@@ -23,9 +23,8 @@ namespace PelteDex.DAL
             List<IIngredient> flattened = new List<IIngredient>();
             Dictionary<string, IIngredient> foo = new Dictionary<string, IIngredient>();
 
-            // Ingredients are merged by exact name only; the first occurrence of a name becomes
-            // the accumulator, and later quantities are added to it, so the first ingredient
-            // object is mutated in place.
+            // Ingredients are merged by exact name only; a copy of the first occurrence of a name
+            // becomes the accumulator, so the recipe's own ingredient is not changed.
             var list = meals.SelectMany(m => m.Recipe.Ingredients);
             foreach (IIngredient ing in list)
             {
@@ -41,12 +40,12 @@ namespace PelteDex.DAL
                     {
                         // The conversion uses "Water" as the substance for every ingredient, so
                         // any density-dependent conversion treats all ingredients alike.
-                        double converted = MeasurementConverter.ConvertMeasurement(ing.Quantity, "Water", meas1.Value, meas2.Value);
+                        double converted = MeasurementConverter.ConvertMeasurement(ing.Quantity, "Water", meas2.Value, meas1.Value);
                         foo[ing.Name].Quantity += converted;
                     }
                     else flattened.Add(ing);
                 }
-                else foo.Add(ing.Name, ing);
+                else foo.Add(ing.Name, ing.Clone());
             }
 
             // Unmerged duplicates come first, followed by one merged entry per distinct name; an
