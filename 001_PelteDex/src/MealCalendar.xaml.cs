@@ -65,6 +65,12 @@ namespace PelteDex
             get { return calendar.SelectedDates; }
         }
 
+        public CalendarSelectionMode SelectionMode
+        {
+            get { return calendar.SelectionMode; }
+            set { calendar.SelectionMode = value; }
+        }
+
         #region INotifyPropertyChanged Implementation
         public event PropertyChangedEventHandler PropertyChanged;
         protected virtual void OnPropertyChanged(string strPropertyName)

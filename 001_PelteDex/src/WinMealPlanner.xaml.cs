@@ -27,12 +27,13 @@ using Xceed.Wpf.DataGrid;
 using PelteDex.Core;
 using PelteDex.DAL;
 using PelteDex.Shared;
-using PelteDex.Shared.Constants;
+using static PelteDex.Shared.Constants;
 using PelteDex.Mobile;
 using PelteDex.Mobile.Sync;
 
 using Galrador;
 using Galrador.UI;
+using Galrador.WPF;
 
 namespace PelteDex
 {

@@ -25,6 +25,7 @@ using PelteDex.Services.Tesco;
 using PelteDex.Shared;
 using Galrador;
 using Galrador.UI;
+using Galrador.WPF;
 using Convert = System.Convert;
 using Binding = System.Windows.Data.Binding;
 using TescoProduct = PelteDex.Core.TescoSecureEndpoint.Product;

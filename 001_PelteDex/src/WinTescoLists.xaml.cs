@@ -14,6 +14,7 @@ using System.Windows.Input;
 using PelteDex.Core;
 using PelteDex.DAL;
 using PelteDex.Shared;
+using Galrador.WPF;
 
 namespace PelteDex
 {
