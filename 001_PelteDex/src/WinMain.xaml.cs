@@ -339,5 +339,22 @@ namespace PelteDex
             PelteDexLicense.InstallLicense();
         }
         #endregion
+
+        #region Meals and shopping
+        private void ShowMealPlanner(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinMealPlanner { Owner = this }.Show();
+        }
+
+        private void ShowShoppingList(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinShoppingList { Owner = this }.Show();
+        }
+
+        private void ShowShopTesco(object sender, RoutedEventArgs e)
+        {
+            new WinShopTesco { Owner = this }.Show();
+        }
+        #endregion
     }
 }
