@@ -33,6 +33,7 @@ namespace PelteDex {
 
         public TescoFoodGrid() {
             InitializeComponent();
+            FoodsSource.Source = Foods;
         }
 
         public static readonly DependencyProperty FoodsProperty = DependencyProperty.Register(
@@ -43,6 +44,7 @@ namespace PelteDex {
             new PropertyChangedCallback(Products_Changed)));
 
         private static void Products_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e) {
+            ((TescoFoodGrid)d).FoodsSource.Source = e.NewValue;
         }
 
         public ObservableCollection<ITescoProduct> Foods {
@@ -154,7 +156,7 @@ namespace PelteDex {
         /// The as-cast yields null when the lookup finds nothing of that type.
         /// </summary>
         public CollectionViewSource FoodsSource {
-            get { return FindName("FoodsSource") as CollectionViewSource; }
+            get { return Resources["FoodsSource"] as CollectionViewSource; }
         }
 
         /// <summary>

@@ -66,6 +66,16 @@ namespace PelteDex
 
         #region Events
 
+        private void calendar_SelectedDatesChanged(object sender, SelectionChangedEventArgs e)
+        {
+            List<DeliverySlot> slots = null;
+            if (calendar.SelectedDate.HasValue && Slots != null && Slots.ContainsKey(calendar.SelectedDate.Value.Date))
+            {
+                slots = Slots[calendar.SelectedDate.Value.Date];
+            }
+            lstSlots.ItemsSource = slots;
+        }
+
         /// <summary>
         /// Routing Refresh through the command system, with this window as target, runs
         /// RefreshSlots, so the first load and any later refresh share one path.

@@ -40,7 +40,7 @@ namespace PelteDex
         public static readonly DependencyProperty BasketsProperty =
             DependencyProperty.Register("Baskets",
                 typeof(ObservableCollection<TescoBasketBase>),
-                typeof(WinShopTesco),
+                typeof(WinTescoLists),
                 new UIPropertyMetadata(new ObservableCollection<TescoBasketBase>()));
 
         public ObservableCollection<TescoBasketBase> Baskets
@@ -52,7 +52,7 @@ namespace PelteDex
         public static readonly DependencyProperty SelectedBasketProperty =
             DependencyProperty.Register("SelectedBasket",
                 typeof(TescoBasketBase),
-                typeof(WinShopTesco),
+                typeof(WinTescoLists),
                 new UIPropertyMetadata(null));
 
         /// <summary>
