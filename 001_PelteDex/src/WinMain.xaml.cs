@@ -477,5 +477,22 @@ namespace PelteDex
             new WinCellarManager { Owner = this }.ShowDialog();
         }
         #endregion
+
+        #region Meals and shopping
+        private void ShowMealPlanner(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinMealPlanner { Owner = this }.Show();
+        }
+
+        private void ShowShoppingList(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinShoppingList { Owner = this }.Show();
+        }
+
+        private void ShowShopTesco(object sender, RoutedEventArgs e)
+        {
+            new WinShopTesco { Owner = this }.Show();
+        }
+        #endregion
     }
 }
