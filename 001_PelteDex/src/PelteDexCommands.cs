@@ -156,5 +156,12 @@ namespace PelteDex
         /// inert, and any control using it stays disabled, until some CommandBinding handles it.
         /// </summary>
         public static RoutedUICommand WineRegions = new RoutedUICommand("WineRegions", "WineRegions", typeof(PelteDexCommands));
+        public static RoutedUICommand ChangeRecipeSorting = new RoutedUICommand("ChangeRecipeSorting", "ChangeRecipeSorting", typeof(PelteDexCommands));
+        public static RoutedUICommand DeleteAllIngredients = new RoutedUICommand("DeleteAllIngredients", "DeleteAllIngredients", typeof(PelteDexCommands));
+        public static RoutedUICommand EditCaption = new RoutedUICommand("EditCaption", "EditCaption", typeof(PelteDexCommands));
+        public static RoutedUICommand ShowAvailablePairings = new RoutedUICommand("ShowAvailablePairings", "ShowAvailablePairings", typeof(PelteDexCommands));
+        public static RoutedUICommand ShowShortcuts = new RoutedUICommand("ShowShortcuts", "ShowShortcuts", typeof(PelteDexCommands));
+        public static RoutedUICommand UploadToFlickr = new RoutedUICommand("UploadToFlickr", "UploadToFlickr", typeof(PelteDexCommands));
+        public static RoutedUICommand UploadToPicasa = new RoutedUICommand("UploadToPicasa", "UploadToPicasa", typeof(PelteDexCommands));
     }
 }

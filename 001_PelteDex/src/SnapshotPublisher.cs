@@ -32,7 +32,7 @@ namespace PelteDex {
                 };
             } else {
                 f.OnUploadProgress += (object s, UploadProgressEventArgs e) => {
-                    logHandler(new StatusMessage(String.Format("Uploaded {0} / {1} bytes ({2}%)", e.Bytes, totalSize, (e.Bytes * 100 / totalSize).ToString()), StatusMessage.StatusMessageType.FINE));
+                    logHandler(new StatusMessage(String.Format("Uploaded {0} / {1} bytes ({2}%)", e.Bytes, totalSize, (e.Bytes * 100 / totalSize).ToString()), StatusMessage.StatusMessageType.Status));
                 };
             }
 
@@ -58,7 +58,7 @@ namespace PelteDex {
                 });
             } else {
                 service.AsyncOperationProgress += (((s, e) => {
-                    logHandler(new StatusMessage(String.Format("Uploaded {0} / {1} bytes ({2}%)", e.Position, e.CompleteSize, e.ProgressPercentage), StatusMessage.StatusMessageType.FINE));
+                    logHandler(new StatusMessage(String.Format("Uploaded {0} / {1} bytes ({2}%)", e.Position, e.CompleteSize, e.ProgressPercentage), StatusMessage.StatusMessageType.Status));
                 }));
             }
 

@@ -9,10 +9,8 @@ using PelteDex.Core;
 using PelteDex.Shared;
 using PelteDex.Services;
 using PelteDex.Services.Tesco;
-using PelteDex.Services.SpellCheck;
 using PelteDex.Properties;
 using PelteDex.DAL;
-using PelteDex.WPF;
 
 namespace PelteDex {
     public class WPFBLL {

@@ -40,6 +40,11 @@ namespace PelteDex
     /// </summary>
     public partial class WinAddRecipe : Window
     {
+        /// <summary>
+        /// The tabs of tbcTabs, in their order.
+        /// </summary>
+        public enum Tabs { RecipeDetails, Ingredients, Directions, Snapshots, Icon, Pairings }
+
         #region properties
 
         /// <summary>
@@ -339,7 +344,7 @@ namespace PelteDex
 
             // Fixed choices for the preheat unit combo box, whose SelectedItem is bound to
             // Recipe.TemperatureType.
-            cboTemperatureType.ItemsSource = new TemperatureTypes[] { TemperatureTypes.None, TemperatureTypes.Fahrenheit, TemperatureTypes.Celcius };
+            cboTemperatureType.ItemsSource = new TemperatureTypes[] { TemperatureTypes.Auto, TemperatureTypes.Fahrenheit, TemperatureTypes.Celcius };
 
             // An ObservableRecipe passed in is edited in place; any other IRecipe is wrapped in a
             // new ObservableRecipe.
@@ -853,7 +858,7 @@ namespace PelteDex
                         return true;
 
                     case Shared.AvailablePairingsDisplayMode.Beverage:
-                        return pairing.ItemType == PairingTypes.Beverage;
+                        return pairing.ItemType == PairingTypes.Wine;
 
                     case Shared.AvailablePairingsDisplayMode.Food:
                         return pairing.ItemType == PairingTypes.Food;
@@ -1707,7 +1712,7 @@ namespace PelteDex
 
             // Moving up needs order-based sorting and a sort order above 0, so the first
             // ingredient, whose sort order is 0, cannot move up.
-            e.CanExecute = ((ingredientForMovement != null) && Recipe.IngredientSorting == IngredientSortingOptions.Order && ingredientForMovement != null &&
+            e.CanExecute = ((ingredientForMovement != null) && Recipe.IngredientSorting == IngredientSortingOptions.SortOrder && ingredientForMovement != null &&
                 ingredientForMovement.SortOrder > 0);
         }
 
@@ -1728,7 +1733,7 @@ namespace PelteDex
 
                 // Moving down needs order-based sorting and a sort order below the last index;
                 // e.g. with four ingredients, sort order 3 disables Down.
-                e.CanExecute = (Recipe.IngredientSorting == IngredientSortingOptions.Order && ingredientForMovement != null && selectedSection != null &&
+                e.CanExecute = (Recipe.IngredientSorting == IngredientSortingOptions.SortOrder && ingredientForMovement != null && selectedSection != null &&
                     ingredientForMovement.SortOrder < selectedSection.Ingredients.Count - 1);
             }
         }
@@ -1834,7 +1839,7 @@ namespace PelteDex
                 case "name":
                     // The sorting choice is stored on the recipe; CanMoveUp and CanMoveDown enable
                     // moving only under Order.
-                    Recipe.IngredientSorting = IngredientSortingOptions.Ingredient;
+                    Recipe.IngredientSorting = IngredientSortingOptions.Name;
 
                     foreach (ObservableRecipeSection section in RecipeSections)
                     {
@@ -1844,7 +1849,7 @@ namespace PelteDex
 
                 //the order they were entered
                 case "order":
-                    Recipe.IngredientSorting = IngredientSortingOptions.Order;
+                    Recipe.IngredientSorting = IngredientSortingOptions.SortOrder;
 
                     foreach (ObservableRecipeSection section in RecipeSections)
                     {

@@ -14,6 +14,7 @@ using System.ComponentModel;
 using PelteDex.Shared;
 using PelteDex.DAL;
 using Galrador.UI;
+using Galrador.WPF;
 
 namespace PelteDex
 {

@@ -73,7 +73,7 @@ namespace PelteDex {
 					worker.ReportProgress(0, message);
 				};
 
-				report(new StatusMessage(I18nUtils.GetString("Strings", "UploadingFmt", filename) + "...", StatusMessage.StatusMessageType.Processing));
+				report(new StatusMessage(I18nUtils.GetString("Strings", "UploadingFmt", filename) + "...", StatusMessage.StatusMessageType.Status));
 				// If the upload throws, the worker stops here and nothing is saved; the error
 				// reaches RunWorkerCompleted through rwe.Error.
 				string flickrId = SnapshotPublisher.PublishToFlickr(report, filename, title, description, tags, isPublic, isFamily, isFriends);
@@ -81,7 +81,7 @@ namespace PelteDex {
 				this.initialSnapshot.FlickrID = flickrId;
 				report(new StatusMessage(I18nUtils.GetString("Strings", "PhotoUploadedFmt", flickrId), StatusMessage.StatusMessageType.Success));	
 				
-				report(new StatusMessage(I18nUtils.GetString("Strings", "SavingID") + "...", StatusMessage.StatusMessageType.Processing));
+				report(new StatusMessage(I18nUtils.GetString("Strings", "SavingID") + "...", StatusMessage.StatusMessageType.Status));
 				try {
 					SqLiteDal service = new SqLiteDal();
 					service.EditSnapshot(this.initialSnapshot);

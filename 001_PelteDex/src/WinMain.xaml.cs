@@ -338,6 +338,61 @@ namespace PelteDex
         {
             PelteDexLicense.InstallLicense();
         }
+
+        private void AddRecipe(object sender, ExecutedRoutedEventArgs e)
+        {
+            WinAddRecipe win = new WinAddRecipe(new RecipeBase());
+            win.Owner = this;
+            if (win.ShowDialog() == true)
+            {
+                LoadItems();
+            }
+        }
+
+        private void CanEditRecipe(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = e.Parameter is EditRecipeEventArgs;
+        }
+
+        /// <summary>
+        /// Opens the recipe editor a view asked for (ApplicationCommands.Properties with EditRecipeEventArgs).
+        /// </summary>
+        private void EditRecipe(object sender, ExecutedRoutedEventArgs e)
+        {
+            WinAddRecipe win = new WinAddRecipe((EditRecipeEventArgs)e.Parameter);
+            win.Owner = this;
+            if (win.ShowDialog() == true)
+            {
+                LoadItems();
+            }
+        }
+
+        private void ShowCategories(object sender, ExecutedRoutedEventArgs e)
+        {
+            WinCategories win = new WinCategories();
+            win.Owner = this;
+            win.ShowDialog();
+        }
+
+        private void ShowSnapshots(object sender, ExecutedRoutedEventArgs e)
+        {
+            WinSnapshots win = new WinSnapshots();
+            win.Owner = this;
+            win.RequestNavigate += View_RequestNavigate;
+            win.Show();
+        }
+
+        private void CanShowStickyFingers(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = lstRecipes.SelectedItem is IRecipe;
+        }
+
+        private void ShowStickyFingers(object sender, ExecutedRoutedEventArgs e)
+        {
+            WinStickyFingers win = new WinStickyFingers((IRecipe)lstRecipes.SelectedItem);
+            win.Owner = this;
+            win.Show();
+        }
         #endregion
     }
 }

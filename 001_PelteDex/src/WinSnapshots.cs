@@ -15,6 +15,7 @@ using System.Windows;
 using System.Windows.Input;
 using PelteDex.DAL;
 using Galrador.UI;
+using Galrador.WPF;
 
 namespace PelteDex
 {
@@ -145,7 +146,7 @@ namespace PelteDex
 			if (lstSnapshots.SelectedItem is ObservableSnapshot selectedSnapshot)
 			{
 				if (RequestNavigate != null)
-					RequestNavigate(this, Shared.PairingTypes.Unknown, selectedSnapshot.ItemID);
+					RequestNavigate(this, Shared.PairingTypes.Recipe, selectedSnapshot.ItemID);
 			}
 		}
 
