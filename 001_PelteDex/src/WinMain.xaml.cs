@@ -345,6 +345,7 @@ namespace PelteDex
             win.Owner = this;
             if (win.ShowDialog() == true)
             {
+                new SqLiteDal().AddRecipes(new IRecipe[] { win.Recipe }, null);
                 LoadItems();
             }
         }
@@ -363,6 +364,7 @@ namespace PelteDex
             win.Owner = this;
             if (win.ShowDialog() == true)
             {
+                new SqLiteDal().EditRecipe(win.Recipe);
                 LoadItems();
             }
         }

@@ -1,0 +1,72 @@
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using PelteDex.Core;
+using PelteDex.Shared;
+using Xunit;
+
+namespace PelteDex.Tests
+{
+    /// <summary>
+    /// The recipe editor's jobs through the classes under WinAddRecipe and WinCategories.
+    /// </summary>
+    public class RecipeWindowTests : DalTestBase
+    {
+        /// <summary>
+        /// As WinAddRecipe does: ingredients parsed from text, a snapshot stored by SnapshotBLL, the
+        /// ObservableRecipe saved by WinMain, then edited and saved again.
+        /// </summary>
+        [Fact]
+        public void ARecipeParsedFromTextWithASnapshotIsAddedEditedAndReloaded()
+        {
+            SharedConfigurationManager.SnapshotsPath = Path.Combine(Folder, "snapshots");
+            Directory.CreateDirectory(SharedConfigurationManager.SnapshotsPath);
+            string photo = Path.Combine(Folder, "photo.jpg");
+            using (var bitmap = new Bitmap(40, 30))
+            {
+                bitmap.Save(photo, System.Drawing.Imaging.ImageFormat.Jpeg);
+            }
+            var recipe = new ObservableRecipe(new RecipeBase { Name = "Pie" });
+            recipe.Sections.Clear();
+            foreach (IRecipeSection section in IngredientParser.ParseFromText("--Dough--\n2 cups flour\n\n--Filling--\n3 apples").Sections)
+            {
+                section.RecipeID = recipe.ID;
+                foreach (IIngredient ingredient in section.Ingredients) { ingredient.RecipeID = recipe.ID; }
+                recipe.Sections.Add(section);
+            }
+            string snapshotId = SnapshotBLL.AddSnapshot(recipe.ID, photo, "Golden").ID;
+            recipe.Snapshots.Add(new ObservableSnapshot(recipe.ID, snapshotId, "Golden"));
+
+            Dal.AddRecipes(new IRecipe[] { recipe }, null);
+            var edited = new ObservableRecipe(Dal.GetRecipe(recipe.ID));
+            edited.Name = "Apple pie";
+            edited.Sections.Single(s => s.Name == "Filling").Ingredients.Single().Quantity = 4;
+            Dal.EditRecipe(edited);
+            var stored = Dal.GetRecipe(recipe.ID);
+
+            Assert.Equal("Apple pie", stored.Name);
+            Assert.Equal(new[] { "Dough", "Filling" }, stored.Sections.Select(s => s.Name).OrderBy(n => n));
+            Assert.Equal(4, stored.Sections.Single(s => s.Name == "Filling").Ingredients.Single().Quantity);
+            Assert.Equal("Golden", stored.Snapshots.Single().Caption);
+            Assert.True(File.Exists(SnapshotBLL.GetFullsizePath(recipe.ID, snapshotId)));
+        }
+
+        /// <summary>
+        /// As WinAddRecipe's AddCategory does: a new category typed in the editor is stored at once,
+        /// then the recipe is saved with it.
+        /// </summary>
+        [Fact]
+        public void ACategoryAddedInTheEditorIsStoredAndAssigned()
+        {
+            var recipe = new ObservableRecipe(new RecipeBase { Name = "Pie" });
+            var category = new ObservableAssignedRecipeCategory { Name = "Baking", IsSelected = true, RecipeID = recipe.ID };
+            Dal.AddCategory(category);
+            recipe.Categories.Add(category);
+
+            Dal.AddRecipes(new IRecipe[] { recipe }, null);
+
+            Assert.Equal("Baking", Dal.GetCategoryByName("Baking").Name);
+            Assert.Equal("Baking", Dal.GetCategories(recipe.ID).Single().Name);
+        }
+    }
+}
