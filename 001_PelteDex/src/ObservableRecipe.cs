@@ -483,5 +483,16 @@ namespace PelteDex
 
             return recipe;
         }
+    
+
+        /// <summary>
+        /// The recipe element as shared under the given user name (WinShareRecipe).
+        /// </summary>
+        public XElement ToXElement(string user)
+        {
+            XElement element = ToXElement();
+            element.SetElementValue("user", HtmlUtils.HtmlEncode(user));
+            return element;
+        }
     }
 }

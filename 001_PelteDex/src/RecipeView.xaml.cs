@@ -260,7 +260,7 @@ namespace PelteDex
         }
         private void ShowAvailablePairings(object sender, ExecutedRoutedEventArgs e)
         {
-            ApplicationCommands.Properties.Execute(new EditRecipeEventArgs(this.Recipe, 5, 1), this.Parent as Window);
+            ApplicationCommands.Properties.Execute(new EditRecipeEventArgs(this.Recipe, 5, 1), Window.GetWindow(this));
         }
 
         private void lstPairings_MouseDoubleClick(object sender, MouseButtonEventArgs e)

@@ -21,6 +21,7 @@ using System.ComponentModel;
 using Galrador;
 using Galrador.UI;
 using Galrador.WPF;
+using PelteDex.Shared;
 using Xceed.Wpf.DataGrid;
 
 namespace PelteDex {

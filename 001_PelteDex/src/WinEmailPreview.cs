@@ -17,7 +17,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 
 using PelteDex.Core;
-using PelteDex.Core.Comparers;
+using static PelteDex.Core.Comparers;
 using PelteDex.Core.Emailers;
 using PelteDex.Properties;
 using PelteDex.Services;
@@ -25,6 +25,7 @@ using PelteDex.Shared;
 using FlickrNet;
 using Galrador;
 using Galrador.UI;
+using Utils = PelteDex.Core.Utils;
 
 namespace PelteDex
 {

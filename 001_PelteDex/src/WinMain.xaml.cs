@@ -384,16 +384,45 @@ namespace PelteDex
             win.Show();
         }
 
-        private void CanShowStickyFingers(object sender, CanExecuteRoutedEventArgs e)
+        private void CanUseRecipe(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = lstRecipes.SelectedItem is IRecipe;
+            e.CanExecute = tbcMain.SelectedItem == tabRecipes && recipeView.Recipe != null;
         }
 
         private void ShowStickyFingers(object sender, ExecutedRoutedEventArgs e)
         {
-            WinStickyFingers win = new WinStickyFingers((IRecipe)lstRecipes.SelectedItem);
+            WinStickyFingers win = new WinStickyFingers(recipeView.Recipe);
             win.Owner = this;
             win.Show();
+        }
+
+        private void PrintRecipe(object sender, ExecutedRoutedEventArgs e)
+        {
+            WinRecipePrintPreview win = new WinRecipePrintPreview(recipeView.Recipe);
+            win.Owner = this;
+            win.ShowDialog();
+        }
+
+        private void EmailRecipe(object sender, ExecutedRoutedEventArgs e)
+        {
+            WinEmailPreview win = new WinEmailPreview(recipeView.Recipe);
+            win.Owner = this;
+            win.ShowDialog();
+        }
+
+        private void ShareRecipe(object sender, ExecutedRoutedEventArgs e)
+        {
+            WinShareRecipe win = new WinShareRecipe(recipeView.Recipe);
+            win.Owner = this;
+            win.ShowDialog();
+        }
+
+        private void DownloadRecipes(object sender, ExecutedRoutedEventArgs e)
+        {
+            WinDownloadRecipes win = new WinDownloadRecipes();
+            win.Owner = this;
+            win.ShowDialog();
+            LoadItems();
         }
         #endregion
     }

@@ -25,6 +25,7 @@ using PelteDex.Core;
 using PelteDex.DAL;
 using PelteDex.Shared;
 using Galrador.WPF;
+using Utils = PelteDex.Core.Utils;
 
 namespace PelteDex
 {

@@ -164,6 +164,19 @@ namespace PelteDex.Core
         }
 
         /// <summary>
+        /// The element as an XmlDocument, for the web-service proxies that take XmlNode.
+        /// </summary>
+        public static System.Xml.XmlDocument ToXmlDocument(this XElement element)
+        {
+            var document = new System.Xml.XmlDocument();
+            using (var reader = element.CreateReader())
+            {
+                document.Load(reader);
+            }
+            return document;
+        }
+
+        /// <summary>
         /// Reads a temperature stored as the XML text of its ToXElement; anything unreadable gives
         /// an empty temperature.
         /// </summary>
