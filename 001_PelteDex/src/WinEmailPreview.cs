@@ -168,6 +168,7 @@ namespace PelteDex
                         EmailerBase emailer = EmailerBase.GetInstance(config.EmailParameters);
                         emailer.Recipe = recipe;
                         emailer.Message = message;
+                        emailer.Subject = subject;
                         emailer.SendMessage(subject, message, this.Recipients);
                     };
 
