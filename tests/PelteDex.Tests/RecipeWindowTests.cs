@@ -68,5 +68,27 @@ namespace PelteDex.Tests
             Assert.Equal("Baking", Dal.GetCategoryByName("Baking").Name);
             Assert.Equal("Baking", Dal.GetCategories(recipe.ID).Single().Name);
         }
+
+        // job 14: a snapshot published, as WinPicasa does, lands in the photo host's album
+        [Fact]
+        public void ASnapshotIsPublishedToThePhotoHostAlbum()
+        {
+            SharedConfigurationManager.SnapshotsPath = Path.Combine(Folder, "snapshots");
+            Directory.CreateDirectory(SharedConfigurationManager.SnapshotsPath);
+            Google.GData.Photos.PicasaService.PhotoFolder = Path.Combine(Folder, "picasa");
+            string photo = Path.Combine(Folder, "photo.jpg");
+            using (var bitmap = new Bitmap(40, 30))
+            {
+                bitmap.Save(photo, System.Drawing.Imaging.ImageFormat.Jpeg);
+            }
+            var recipe = new RecipeBase { Name = "Pie" };
+            string snapshotId = SnapshotBLL.AddSnapshot(recipe.ID, photo, "Golden").ID;
+
+            string address = SnapshotPublisher.PublishToPicasa(null, "ann", "secret", "Dinners", SnapshotBLL.GetFullsizePath(recipe.ID, snapshotId));
+
+            string stored = new System.Uri(address).LocalPath;
+            Assert.Equal(Path.Combine(Folder, "picasa", "ann", "Dinners"), Path.GetDirectoryName(stored));
+            Assert.Equal(new FileInfo(SnapshotBLL.GetFullsizePath(recipe.ID, snapshotId)).Length, new FileInfo(stored).Length);
+        }
     }
 }
