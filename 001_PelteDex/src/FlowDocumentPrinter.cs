@@ -1,7 +1,3 @@
-/*
- * Lays out shopping lists and planned meals as FlowDocuments for the print previews, and prints
- * them. Only the members the meal planner and shopping list windows call.
- */
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,94 +8,139 @@ using PelteDex.Shared;
 
 namespace PelteDex
 {
-    public static class FlowDocumentPrinter
+    /// <summary>
+    /// Builds the printable FlowDocuments of the print previews (recipe, shopping list, meals) and
+    /// prints a shopping list.
+    /// </summary>
+    public class FlowDocumentPrinter
     {
+        private static FlowDocument NewDocument()
+        {
+            return new FlowDocument { FontFamily = new System.Windows.Media.FontFamily("Segoe UI"), FontSize = 12, PagePadding = new Thickness(40) };
+        }
+
         /// <summary>
-        /// A title and one line an item; items already in the basket are struck through.
+        /// A recipe as a document: name, description, servings and time, each section's
+        /// ingredients, the directions and the note.
+        /// </summary>
+        public static FlowDocument GenerateRecipeView(IRecipe recipe)
+        {
+            var doc = NewDocument();
+            AddRecipe(doc.Blocks, recipe);
+            return doc;
+        }
+
+        private static void AddRecipe(BlockCollection blocks, IRecipe recipe)
+        {
+            blocks.Add(new Paragraph(new Bold(new Run(recipe.Name))) { FontSize = 20 });
+            if (!String.IsNullOrEmpty(recipe.Description))
+            {
+                blocks.Add(new Paragraph(new Italic(new Run(recipe.Description))));
+            }
+            blocks.Add(new Paragraph(new Run(String.Format("{0}: {1}    {2}: {3}",
+                I18nUtils.GetString("Strings", "Servings"), recipe.Servings,
+                I18nUtils.GetString("Strings", "PrepTime"), TimeSpan.FromSeconds(recipe.PrepTime)))));
+
+            foreach (IRecipeSection section in recipe.Sections)
+            {
+                if (section.Ingredients.Count == 0)
+                {
+                    continue;
+                }
+                blocks.Add(new Paragraph(new Bold(new Run(section.Name))) { FontSize = 14 });
+                blocks.Add(ItemList(section.Ingredients.Select(i => i.ToString())));
+            }
+
+            blocks.Add(new Paragraph(new Bold(new Run(I18nUtils.GetString("Strings", "Directions")))) { FontSize = 14 });
+            blocks.Add(new Paragraph(new Run(recipe.Directions)));
+            if (!String.IsNullOrEmpty(recipe.Note))
+            {
+                blocks.Add(new Paragraph(new Italic(new Run(recipe.Note))));
+            }
+        }
+
+        private static List ItemList(IEnumerable<string> lines)
+        {
+            var list = new List();
+            foreach (string line in lines)
+            {
+                list.ListItems.Add(new ListItem(new Paragraph(new Run(line))));
+            }
+            return list;
+        }
+
+        private static FlowDocument ShoppingListDocument(string title, IEnumerable<IShoppingListItem> items)
+        {
+            var doc = NewDocument();
+            doc.Blocks.Add(new Paragraph(new Bold(new Run(title))) { FontSize = 20 });
+            doc.Blocks.Add(ItemList(items.Select(i => i.ToString())));
+            return doc;
+        }
+
+        /// <summary>
+        /// A shopping list in columns of the given width.
         /// </summary>
         public static FlowDocument GenerateView(IShoppingList list, int columnWidth)
         {
-            FlowDocument doc = GenerateShoppingList(list.Items, list.Name);
+            var doc = ShoppingListDocument(list.Name, list.Items);
             doc.ColumnWidth = columnWidth;
             return doc;
         }
 
+        /// <summary>
+        /// Prints the items under the title through the print dialog.
+        /// </summary>
         public static void PrintShoppingList(IEnumerable<IShoppingListItem> items, string title)
         {
-            Print(GenerateShoppingList(items, title), title);
+            var dialog = new PrintDialog();
+            if (dialog.ShowDialog() == true)
+            {
+                var doc = ShoppingListDocument(title, items);
+                doc.PageWidth = dialog.PrintableAreaWidth;
+                doc.PageHeight = dialog.PrintableAreaHeight;
+                doc.ColumnWidth = dialog.PrintableAreaWidth;
+                dialog.PrintDocument(((IDocumentPaginatorSource)doc).DocumentPaginator, title);
+            }
         }
 
         /// <summary>
-        /// Every day in date order, its meal times, and the meals of each.
+        /// The meals of each day, by meal time; with includeRecipes, each meal's recipe scaled to
+        /// its servings follows.
         /// </summary>
         public static FlowDocument GenerateMealList(Dictionary<DateTime, IEnumerable<PlannedMealGroup>> meals, bool includeRecipes)
         {
-            FlowDocument doc = new FlowDocument();
+            var doc = NewDocument();
             foreach (var day in meals.OrderBy(d => d.Key))
             {
-                AddDay(doc, day.Key, day.Value, includeRecipes);
+                AddMealDay(doc.Blocks, day.Key, day.Value, includeRecipes);
             }
             return doc;
         }
 
-        public static FlowDocument GenerateMealDayView(DateTime day, IEnumerable<PlannedMealGroup> groups, bool includeRecipes)
+        /// <summary>
+        /// The meals of one day, by meal time; with includeRecipes, each meal's recipe follows.
+        /// </summary>
+        public static FlowDocument GenerateMealDayView(DateTime date, IEnumerable<PlannedMealGroup> groups, bool includeRecipes)
         {
-            FlowDocument doc = new FlowDocument();
-            AddDay(doc, day, groups, includeRecipes);
+            var doc = NewDocument();
+            AddMealDay(doc.Blocks, date, groups, includeRecipes);
             return doc;
         }
 
-        private static FlowDocument GenerateShoppingList(IEnumerable<IShoppingListItem> items, string title)
+        private static void AddMealDay(BlockCollection blocks, DateTime date, IEnumerable<PlannedMealGroup> groups, bool includeRecipes)
         {
-            FlowDocument doc = new FlowDocument();
-            doc.Blocks.Add(new Paragraph(new Run(title)) { FontSize = 18, FontWeight = FontWeights.Bold });
-            List list = new List { MarkerStyle = TextMarkerStyle.Box };
-            foreach (IShoppingListItem item in items)
-            {
-                Paragraph line = new Paragraph(new Run(String.Format("{0:0.##} {1} {2}", item.Quantity, item.Measurement, item.Name)));
-                if (item.IsInBasket)
-                {
-                    line.TextDecorations = TextDecorations.Strikethrough;
-                }
-                list.ListItems.Add(new ListItem(line));
-            }
-            doc.Blocks.Add(list);
-            return doc;
-        }
-
-        private static void AddDay(FlowDocument doc, DateTime day, IEnumerable<PlannedMealGroup> groups, bool includeRecipes)
-        {
-            doc.Blocks.Add(new Paragraph(new Run(day.ToLongDateString())) { FontSize = 18, FontWeight = FontWeights.Bold });
+            blocks.Add(new Paragraph(new Bold(new Run(date.ToLongDateString()))) { FontSize = 18 });
             foreach (PlannedMealGroup group in groups)
             {
-                doc.Blocks.Add(new Paragraph(new Run(group.ToString())) { FontSize = 14, FontWeight = FontWeights.Bold });
-                foreach (IPlannedMeal meal in group.Meals)
+                blocks.Add(new Paragraph(new Bold(new Run(group.MealTime.ToString()))) { FontSize = 14 });
+                blocks.Add(ItemList(group.Meals.Select(m => String.Format("{0} ({1})", m.Recipe.Name, m.Servings))));
+                if (includeRecipes)
                 {
-                    doc.Blocks.Add(new Paragraph(new Run(String.Format("{0} ({1:0.##})", meal.Recipe.Name, meal.Servings))));
-                    if (includeRecipes)
+                    foreach (IPlannedMeal meal in group.Meals)
                     {
-                        IRecipe recipe = meal.ScaledRecipe;
-                        List ingredients = new List();
-                        foreach (IIngredient ing in recipe.Ingredients)
-                        {
-                            ingredients.ListItems.Add(new ListItem(new Paragraph(new Run(ing.ToString()))));
-                        }
-                        doc.Blocks.Add(ingredients);
-                        doc.Blocks.Add(new Paragraph(new Run(recipe.Directions)));
+                        AddRecipe(blocks, meal.ScaledRecipe);
                     }
                 }
-            }
-        }
-
-        private static void Print(FlowDocument doc, string title)
-        {
-            PrintDialog dlg = new PrintDialog();
-            if (dlg.ShowDialog() == true)
-            {
-                doc.PageHeight = dlg.PrintableAreaHeight;
-                doc.PageWidth = dlg.PrintableAreaWidth;
-                doc.ColumnWidth = dlg.PrintableAreaWidth;
-                dlg.PrintDocument(((IDocumentPaginatorSource)doc).DocumentPaginator, title);
             }
         }
     }

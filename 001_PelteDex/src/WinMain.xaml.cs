@@ -430,13 +430,18 @@ namespace PelteDex
         }
 
         /// <summary>
-        /// Answers the views' Properties command: an EditWineEventArgs opens WinAddWine on that wine.
+        /// Answers the views' Properties command: an EditWineEventArgs opens WinAddWine on that wine,
+        /// an EditRecipeEventArgs WinAddRecipe on that recipe.
         /// </summary>
         private void EditItem(object sender, ExecutedRoutedEventArgs e)
         {
             if (e.Parameter is EditWineEventArgs)
             {
                 ShowAddWine(new WinAddWine((EditWineEventArgs)e.Parameter), false);
+            }
+            else if (e.Parameter is EditRecipeEventArgs)
+            {
+                EditRecipe(sender, e);
             }
         }
 
@@ -492,6 +497,87 @@ namespace PelteDex
         private void ShowShopTesco(object sender, RoutedEventArgs e)
         {
             new WinShopTesco { Owner = this }.Show();
+        }
+
+        private void AddRecipe(object sender, ExecutedRoutedEventArgs e)
+        {
+            WinAddRecipe win = new WinAddRecipe(new RecipeBase());
+            win.Owner = this;
+            if (win.ShowDialog() == true)
+            {
+                new SqLiteDal().AddRecipes(new IRecipe[] { win.Recipe }, null);
+                LoadItems();
+            }
+        }
+
+        /// <summary>
+        /// Opens the recipe editor a view asked for (ApplicationCommands.Properties with EditRecipeEventArgs).
+        /// </summary>
+        private void EditRecipe(object sender, ExecutedRoutedEventArgs e)
+        {
+            WinAddRecipe win = new WinAddRecipe((EditRecipeEventArgs)e.Parameter);
+            win.Owner = this;
+            if (win.ShowDialog() == true)
+            {
+                new SqLiteDal().EditRecipe(win.Recipe);
+                LoadItems();
+            }
+        }
+
+        private void ShowCategories(object sender, ExecutedRoutedEventArgs e)
+        {
+            WinCategories win = new WinCategories();
+            win.Owner = this;
+            win.ShowDialog();
+        }
+
+        private void ShowSnapshots(object sender, ExecutedRoutedEventArgs e)
+        {
+            WinSnapshots win = new WinSnapshots();
+            win.Owner = this;
+            win.RequestNavigate += View_RequestNavigate;
+            win.Show();
+        }
+
+        private void CanUseRecipe(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = tbcMain.SelectedItem == tabRecipes && recipeView.Recipe != null;
+        }
+
+        private void ShowStickyFingers(object sender, ExecutedRoutedEventArgs e)
+        {
+            WinStickyFingers win = new WinStickyFingers(recipeView.Recipe);
+            win.Owner = this;
+            win.Show();
+        }
+
+        private void PrintRecipe(object sender, ExecutedRoutedEventArgs e)
+        {
+            WinRecipePrintPreview win = new WinRecipePrintPreview(recipeView.Recipe);
+            win.Owner = this;
+            win.ShowDialog();
+        }
+
+        private void EmailRecipe(object sender, ExecutedRoutedEventArgs e)
+        {
+            WinEmailPreview win = new WinEmailPreview(recipeView.Recipe);
+            win.Owner = this;
+            win.ShowDialog();
+        }
+
+        private void ShareRecipe(object sender, ExecutedRoutedEventArgs e)
+        {
+            WinShareRecipe win = new WinShareRecipe(recipeView.Recipe);
+            win.Owner = this;
+            win.ShowDialog();
+        }
+
+        private void DownloadRecipes(object sender, ExecutedRoutedEventArgs e)
+        {
+            WinDownloadRecipes win = new WinDownloadRecipes();
+            win.Owner = this;
+            win.ShowDialog();
+            LoadItems();
         }
         #endregion
     }
