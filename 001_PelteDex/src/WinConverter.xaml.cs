@@ -126,7 +126,7 @@ namespace PelteDex {
         /// <summary>
         /// Maps a unit to the box that shows it. Units without a case return null, and callers then
         /// skip filling a box. Volume units with separate metric and imperial boxes map to
-        /// different controls, for example Cup to mcup and CupDry to cup.
+        /// different controls, for example Mcup to mcup and CupDry to cup.
         /// </summary>
         private TextBox GetControlForUnit(MeasurementConverter.Unit unit) {
             TextBox control = null;
@@ -138,7 +138,7 @@ namespace PelteDex {
                 case MeasurementConverter.Unit.Tablespoon:
                     control = mtbsp;
                     break;
-                case MeasurementConverter.Unit.Cup:
+                case MeasurementConverter.Unit.Mcup:
                     control = mcup;
                     break;
                 case MeasurementConverter.Unit.Milliliter:

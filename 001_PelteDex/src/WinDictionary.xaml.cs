@@ -18,6 +18,7 @@ using System.Windows.Controls.Primitives;
 using PelteDex.DAL;
 using PelteDex.Shared;
 using Galrador.UI;
+using Galrador.WPF;
 using Xceed.Wpf.DataGrid;
 
 namespace PelteDex

@@ -338,6 +338,31 @@ namespace PelteDex
         {
             PelteDexLicense.InstallLicense();
         }
+
+        private void ShowConverter(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinConverter { Owner = this }.Show();
+        }
+
+        private void ShowBmi(object sender, RoutedEventArgs e)
+        {
+            new WinBmi { Owner = this }.Show();
+        }
+
+        private void ShowTimer(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinTimer { Owner = this }.Show();
+        }
+
+        private void ShowDictionary(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinDictionary { Owner = this }.Show();
+        }
+
+        private void ShowSubstitutions(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinSubstitutions { Owner = this }.Show();
+        }
         #endregion
     }
 }
