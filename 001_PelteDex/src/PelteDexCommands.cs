@@ -156,5 +156,7 @@ namespace PelteDex
         /// inert, and any control using it stays disabled, until some CommandBinding handles it.
         /// </summary>
         public static RoutedUICommand WineRegions = new RoutedUICommand("WineRegions", "WineRegions", typeof(PelteDexCommands));
+        public static RoutedUICommand ShowShortcuts = new RoutedUICommand("ShowShortcuts", "ShowShortcuts", typeof(PelteDexCommands));
+        public static RoutedUICommand JumpToTab = new RoutedUICommand("JumpToTab", "JumpToTab", typeof(PelteDexCommands));
     }
 }

@@ -17,6 +17,7 @@ using PelteDex.DAL;
 using PelteDex.Shared;
 using Galrador.UI;
 using SD = System.Diagnostics;
+using Utils = PelteDex.Core.Utils;
 
 namespace PelteDex
 {

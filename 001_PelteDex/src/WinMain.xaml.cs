@@ -363,6 +363,29 @@ namespace PelteDex
         {
             new WinSubstitutions { Owner = this }.Show();
         }
+
+        private void ShowMixComponents(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinMixComponentManager { Owner = this }.ShowDialog();
+        }
+
+        private void ShowSuppliers(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinManageSuppliers { Owner = this }.ShowDialog();
+        }
+
+        private void AddCocktail(object sender, RoutedEventArgs e)
+        {
+            if (new WinAddMixedDrink(new ObservableMixedDrink()) { Owner = this }.ShowDialog() == true)
+                LoadItems();
+        }
+
+        private void EditCocktail(object sender, MouseButtonEventArgs e)
+        {
+            IMixedDrink drink = lstCocktails.SelectedItem as IMixedDrink;
+            if (drink != null && new WinAddMixedDrink(drink) { Owner = this }.ShowDialog() == true)
+                LoadItems();
+        }
         #endregion
     }
 }

@@ -15,6 +15,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Galrador.UI;
+using Galrador.WPF;
 using PelteDex.DAL;
 using PelteDex.Properties;
 using PelteDex.Shared;

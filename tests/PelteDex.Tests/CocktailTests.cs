@@ -1,0 +1,46 @@
+using System.IO;
+using System.Linq;
+using PelteDex.DAL;
+using PelteDex.Shared;
+using Xunit;
+
+namespace PelteDex.Tests
+{
+    // job 33: WinAddMixedDrink saves through PelteDexBLL, which copies the image into the data
+    // directory and gives the drink and its components the new ID. (Mix components go through
+    // PelteDexBLL.AddMixComponent, whose image copy reaches System.Windows.Application, which
+    // Mono cannot load.) The BLL opens the configured
+    // database, shared with the Services collection.
+    [Collection("Services")]
+    public class CocktailTests : DalTestBase
+    {
+        public CocktailTests()
+        {
+            DalConfigurationManager.DataDirectory = Folder;
+            DalConfigurationManager.FilePath = Path.Combine(Folder, "peltedex.db3");
+        }
+
+        private string NewImage(string name)
+        {
+            string path = Path.Combine(Path.GetTempPath(), Galrador.Utils.GenID(true) + name);
+            File.WriteAllBytes(path, new byte[] { 1, 2, 3 });
+            return path;
+        }
+
+        [Fact]
+        public void MixedDrinksAreStoredWithComponentsAndGlass()
+        {
+            var glass = new GlassBase("g1", "Highball", "Tall glass", "highball.png");
+            Dal.AddGlasses(new[] { glass }, null);
+            var drink = new MixedDrinkBase(string.Empty, "Mojito", "Minty", "Stir", NewImage("mojito.png"), MixMethod.Stir, "Ice") { Glass = glass };
+            drink.Components.Add(new MixedComponentBase("c1", "Rum", "White rum", "rum.png", 80, string.Empty, 40));
+
+            PelteDexBLL.AddMixedDrink(drink);
+
+            var stored = Dal.GetMixedDrinkByID(drink.DrinkID);
+            Assert.Equal("Highball", stored.Glass.Name);
+            Assert.Equal(drink.DrinkID, stored.Components.Single().DrinkID);
+            Assert.True(File.Exists(Path.Combine(Folder, stored.ImageName)));
+        }
+    }
+}
