@@ -21,6 +21,7 @@ using System.Threading;
 using PelteDex.Shared;
 using PelteDex.Services;
 using Galrador.UI;
+using Galrador.WPF;
 
 namespace PelteDex
 {
@@ -165,7 +166,7 @@ namespace PelteDex
                             {
                                 // Math.Round rounds halves to even, so a conversion of 283.5 g
                                 // gives 284 and 282.5 g gives 282.
-                                newAmount = Math.Round(MeasurementConverter.ConvertMeasurement(ingredient.RecipeIngredient.Quantity, ingMeasure, recipeMeasurement.Value, MeasurementConverter.Unit.grams));
+                                newAmount = Math.Round(MeasurementConverter.ConvertMeasurement(ingredient.RecipeIngredient.Quantity, ingMeasure, recipeMeasurement.Value, MeasurementConverter.Unit.g));
                             }
 
                             defaultAmount.Amount = newAmount;

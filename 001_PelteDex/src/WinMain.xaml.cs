@@ -386,6 +386,17 @@ namespace PelteDex
             if (drink != null && new WinAddMixedDrink(drink) { Owner = this }.ShowDialog() == true)
                 LoadItems();
         }
+
+        private void ShowNutrition(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinUSDANutrition { Owner = this }.Show();
+        }
+
+        private void ShowRecipeNutrition(object sender, RoutedEventArgs e)
+        {
+            if (recipeView.Recipe != null)
+                new WinUSDANutritionMultiple(recipeView.Recipe) { Owner = this }.Show();
+        }
         #endregion
     }
 }

@@ -24,6 +24,7 @@ using PelteDex.Services.Nutrition.USDA;
 using PelteDex.Shared;
 using PelteDex.Shared.USDA;
 using Galrador.UI;
+using Galrador.WPF;
 using Convert = System.Convert;
 
 namespace PelteDex
