@@ -15,6 +15,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using PelteDex.Shared;
 using Galrador.UI;
+using Galrador.WPF;
 using System.Collections;
 using System.Collections.Generic;
 using Xceed.Wpf.Toolkit;

@@ -22,6 +22,7 @@ using PelteDex.Shared;
 using GMap.NET;
 using Galrador.UI;
 using GMap.NET.WindowsPresentation;
+using Utils = PelteDex.Core.Utils;
 
 namespace PelteDex
 {

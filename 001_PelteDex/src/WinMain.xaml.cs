@@ -397,6 +397,11 @@ namespace PelteDex
             if (recipeView.Recipe != null)
                 new WinUSDANutritionMultiple(recipeView.Recipe) { Owner = this }.Show();
         }
+
+        private void ShowFindRestaurants(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinFindRestaurants { Owner = this }.Show();
+        }
         #endregion
     }
 }
