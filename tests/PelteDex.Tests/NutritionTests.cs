@@ -1,0 +1,33 @@
+using System.IO;
+using System.Linq;
+using PelteDex.Services;
+using PelteDex.Services.Nutrition.USDA;
+using PelteDex.Shared;
+using PelteDex.StandInServer;
+using Xunit;
+
+namespace PelteDex.Tests
+{
+    // job 25: WinUSDANutritionMultiple adds up the nutrition USDADatabase gives for each
+    // ingredient's chosen measurement and amount into one RecipeNutritionData.
+    [Collection("Services")]
+    public class NutritionTests
+    {
+        [Fact]
+        public void WholeRecipeNutritionFromTheLocalDatabase()
+        {
+            string db = Path.Combine(ServicesStandIn.NewFolder(), "nutrition.db3");
+            UsdaData.Load().WriteNutritionDatabase(db);
+            ServiceConfigurationManager.USDANutritionDatabasePath = db;
+            var usda = new USDADatabase();
+
+            var butter = usda.GetMeasurements(usda.SearchFoods("butter").First()).Single(m => m.Name == "tbsp");
+            var banana = usda.GetMeasurements(usda.SearchFoods("Bananas, raw").First()).Single(m => m.Name == "cup, mashed");
+            var recipe = new RecipeNutritionData();
+            recipe.IngredientNutrition.Add(usda.GetNutrition(butter, 1));
+            recipe.IngredientNutrition.Add(usda.GetNutrition(banana, 2));
+
+            Assert.Equal(717 * 0.142 + 89 * 4.5, recipe.Calories, 6);
+        }
+    }
+}
