@@ -227,9 +227,11 @@ namespace PelteDex {
                     throw new PelteDexException(I18nUtils.GetString("Errors", "MustBeNumberFmt", I18nUtils.GetString("Strings", "Quantity")));
                 }
 
-                // The box's name identifies its unit. A name that does not resolve leaves
+                // The box's name identifies its unit by the unit's own name (tsp is the imperial
+                // teaspoon, mtsp the metric one). A name that does not resolve leaves
                 // MeasurementValues unchanged.
-                MeasurementConverter.Unit? unit = MeasurementConverter.GetSupportedMeasurement(txt.Name);
+                MeasurementConverter.Unit parsed;
+                MeasurementConverter.Unit? unit = Enum.TryParse(txt.Name, true, out parsed) ? parsed : (MeasurementConverter.Unit?)null;
                 if (unit != null) {
                     // A null ingredient selection is passed on as an empty string.
                     var result = new Galrador.WPF.ObservableDictionary<string, double>(

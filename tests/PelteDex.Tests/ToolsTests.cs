@@ -5,15 +5,13 @@ namespace PelteDex.Tests
 {
     public class ToolsTests
     {
-        // job 20: WinConverter reads the unit from the typed box's name and fills every box from
-        // MeasurementConverter.Convert; weight to volume goes through the ingredient's multiplier.
+        // job 20: WinConverter fills every box from MeasurementConverter.Convert for the typed
+        // box's unit; weight to volume goes through the ingredient's multiplier.
         [Fact]
         public void ConvertsFromTheTypedBoxToEveryUnit()
         {
-            MeasurementConverter.Unit? unit = MeasurementConverter.GetSupportedMeasurement("kg");
-
-            var water = MeasurementConverter.Convert(2, "Water", unit.Value);
-            var almonds = MeasurementConverter.Convert(2, "Almonds, ground", unit.Value);
+            var water = MeasurementConverter.Convert(2, "Water", MeasurementConverter.Unit.Kg);
+            var almonds = MeasurementConverter.Convert(2, "Almonds, ground", MeasurementConverter.Unit.Kg);
 
             Assert.Equal(2, water["kg"]);
             Assert.Equal(2000, water["g"], 3);
