@@ -163,5 +163,6 @@ namespace PelteDex
         public static RoutedUICommand ShowShortcuts = new RoutedUICommand("ShowShortcuts", "ShowShortcuts", typeof(PelteDexCommands));
         public static RoutedUICommand UploadToFlickr = new RoutedUICommand("UploadToFlickr", "UploadToFlickr", typeof(PelteDexCommands));
         public static RoutedUICommand UploadToPicasa = new RoutedUICommand("UploadToPicasa", "UploadToPicasa", typeof(PelteDexCommands));
+        public static RoutedUICommand JumpToTab = new RoutedUICommand("JumpToTab", "JumpToTab", typeof(PelteDexCommands));
     }
 }

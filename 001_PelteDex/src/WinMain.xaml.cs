@@ -579,6 +579,70 @@ namespace PelteDex
             win.ShowDialog();
             LoadItems();
         }
+
+        private void ShowConverter(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinConverter { Owner = this }.Show();
+        }
+
+        private void ShowBmi(object sender, RoutedEventArgs e)
+        {
+            new WinBmi { Owner = this }.Show();
+        }
+
+        private void ShowTimer(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinTimer { Owner = this }.Show();
+        }
+
+        private void ShowDictionary(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinDictionary { Owner = this }.Show();
+        }
+
+        private void ShowSubstitutions(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinSubstitutions { Owner = this }.Show();
+        }
+
+        private void ShowMixComponents(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinMixComponentManager { Owner = this }.ShowDialog();
+        }
+
+        private void ShowSuppliers(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinManageSuppliers { Owner = this }.ShowDialog();
+        }
+
+        private void AddCocktail(object sender, RoutedEventArgs e)
+        {
+            if (new WinAddMixedDrink(new ObservableMixedDrink()) { Owner = this }.ShowDialog() == true)
+                LoadItems();
+        }
+
+        private void EditCocktail(object sender, MouseButtonEventArgs e)
+        {
+            IMixedDrink drink = lstCocktails.SelectedItem as IMixedDrink;
+            if (drink != null && new WinAddMixedDrink(drink) { Owner = this }.ShowDialog() == true)
+                LoadItems();
+        }
+
+        private void ShowNutrition(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinUSDANutrition { Owner = this }.Show();
+        }
+
+        private void ShowRecipeNutrition(object sender, RoutedEventArgs e)
+        {
+            if (recipeView.Recipe != null)
+                new WinUSDANutritionMultiple(recipeView.Recipe) { Owner = this }.Show();
+        }
+
+        private void ShowFindRestaurants(object sender, ExecutedRoutedEventArgs e)
+        {
+            new WinFindRestaurants { Owner = this }.Show();
+        }
         #endregion
     }
 }
