@@ -61,7 +61,7 @@ namespace PelteDex
                 new UIPropertyMetadata(AvailablePairingsDisplayMode.All));
 
         /// <summary>
-        /// Pairings shown in the Current list; the wine's own list holds clones of them.
+        /// Pairings shown in the Current list; the wine's own list holds copies of them.
         /// </summary>
         public static readonly DependencyProperty PairingsProperty =
             DependencyProperty

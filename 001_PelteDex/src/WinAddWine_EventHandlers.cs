@@ -195,6 +195,10 @@ namespace PelteDex
         private void EnsureRegionSelected(IWineRegion region)
         {
             var currentRegion = this.Wine.Region;
+
+            // The region box shows the wine's region and hands it back to ValidateWine on save.
+            this.txtRegionAuto.Text = currentRegion.ToString();
+            this.txtRegionAuto.SelectedItem = currentRegion;
         }
 
         private void txt_GotFocus(Object sender, EventArgs e)
@@ -491,8 +495,8 @@ namespace PelteDex
 
             if (result == DialogBoxButton.Yes)
             {
-                // The displayed collection is changed by reference. Wine.Suppliers holds clones
-                // made when the wine was loaded, so it is searched by SupplierID and only the
+                // The displayed collection is changed by reference. Wine.Suppliers holds the
+                // wine's own copies (from GetWine), so it is searched by SupplierID and only the
                 // first match is removed.
                 this
                     .Suppliers
@@ -723,8 +727,8 @@ namespace PelteDex
 
             if (result == DialogBoxButton.Yes)
             {
-                // Pairings shows the loaded originals while Wine.Pairings holds clones, so the
-                // wine's list is searched by ItemID, not by reference.
+                // Pairings shows the loaded originals while Wine.Pairings holds the wine's own
+                // copies, so the wine's list is searched by ItemID, not by reference.
                 this
                     .Pairings
                     .Remove(pairing);
@@ -1528,8 +1532,9 @@ namespace PelteDex
                             new SqLiteDal();
 
                         // Reads the pairings and suppliers already linked to this wine. On
-                        // success, the displayed collections get the originals and the wine's
-                        // lists get clones, which is why the remove handlers compare IDs.
+                        // success, the displayed collections get them; the wine's own lists
+                        // already hold their copies (from GetWine), which is why the remove
+                        // handlers compare IDs.
                         basePairings =
                             dal.GetPairingsForItem(value.WineID, PairingTypes.Wine);
 
@@ -1544,10 +1549,8 @@ namespace PelteDex
                         if (rwe.Error == null)
                         {
                             this.Pairings = new System.Collections.ObjectModel.ObservableCollection<IDbPairing>(basePairings);
-                            basePairings.ForEach(p => this.Wine.Pairings.Add(p.Clone()));
 
                             this.Suppliers = new System.Collections.ObjectModel.ObservableCollection<ISupplier>(baseSuppliers);
-                            baseSuppliers.ForEach(p => this.Wine.Suppliers.Add(p.Clone()));
 
                             if (value.Region != null)
                             {

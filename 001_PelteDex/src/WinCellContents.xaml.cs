@@ -149,7 +149,7 @@ namespace PelteDex {
 				FlowDocument doc = PelteDexBLL.GetWineLocationSummary(currentLocations, cell.Contents);
 
 				// The summary dialog defaults to No, and only Yes writes the cell.
-				DialogBoxButton result = DialogBox.Show(this, doc, I18nUtils.GetString("StockWarning", "Strings"), false, DialogBoxType.YesNo, DialogBoxIcon.Warning, DialogBoxButton.No);
+				DialogBoxButton result = DialogBox.Show(this, doc, I18nUtils.GetString("Strings", "StockWarning"), false, DialogBoxType.YesNo, DialogBoxIcon.Warning, DialogBoxButton.No);
 
 				if (result == DialogBoxButton.Yes) {
 					Save();

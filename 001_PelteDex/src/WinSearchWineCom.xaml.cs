@@ -341,6 +341,18 @@ namespace PelteDex
 				                  		// thread.
 				                  		var sqlite = new SqLiteDal();
 
+				                  		// AddWines keeps only the region's ID, so a region the database doesn't
+				                  		// know is stored first; a stored one of the same name is taken instead.
+				                  		// This runs before the overwrite prompt, so both paths find it stored.
+				                  		if (wine.Region != null && sqlite.GetWineRegionByID(wine.Region.RegionID) == null)
+				                  		{
+				                  			var known = sqlite.GetRegions().FirstOrDefault(r => r.RegionName == wine.Region.RegionName && r.SubRegionName == wine.Region.SubRegionName && r.Country == wine.Region.Country);
+				                  			if (known != null)
+				                  				wine.Region = known;
+				                  			else
+				                  				sqlite.AddWineRegions(new[] {wine.Region}, null);
+				                  		}
+
 				                  		try
 				                  		{
 				                  			//check if the wine already exists

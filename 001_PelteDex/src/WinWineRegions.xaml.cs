@@ -221,7 +221,6 @@ namespace PelteDex {
             worker.RunWorkerAsync();
         }
         private void AddCachedRegion(IWineRegion region) {
-            Regions.Add(region);
             WaitForWorker();
             worker = new BackgroundWorker();
             worker.DoWork += delegate(object s, DoWorkEventArgs dwe) {

@@ -456,8 +456,8 @@ namespace PelteDex
         /// <summary>
         /// The current tab is mapped to a number for EditWineEventArgs: the pairings tab gives 5,
         /// the suppliers tab gives 2, and every other tab gives 0. The wine and the value 1 are
-        /// passed alongside it, and the Properties command is executed with the parent as its
-        /// target when that parent is a Window.
+        /// passed alongside it, and the Properties command is executed with the view's window as its
+        /// target.
         /// </summary>
         private void ShowAvailablePairings(object sender, ExecutedRoutedEventArgs e)
         {
@@ -466,7 +466,7 @@ namespace PelteDex
                 selectedTab = 5;
             else if (tbcSnapshots.SelectedItem == tabSuppliers)
                 selectedTab = 2;
-            ApplicationCommands.Properties.Execute(new EditWineEventArgs(Wine, selectedTab, 1), Parent as Window);
+            ApplicationCommands.Properties.Execute(new EditWineEventArgs(Wine, selectedTab, 1), Window.GetWindow(this));
         }
 
         private void lstPairings_MouseDoubleClick(object sender, MouseButtonEventArgs e)

@@ -31,8 +31,8 @@ namespace PelteDex.Tests
             Dal.AddWines(new[] { wine }, null);
             Dal.AddWines(new[] { new WineBase { Name = "Rioja", Country = "Spain", Type = WineTypes.Red } }, null);
 
-            wine.Name = "Riesling Kabinett";
-            Dal.EditWine(wine);
+            // WinMain's editor gets the wine GetWine read and EditWine stores what it returns.
+            Dal.EditWine(new ObservableWine(Dal.GetWine(wine.WineID)) { Name = "Riesling Kabinett" });
 
             var args = new WineSearchEventArgs { Name = "kabinett", NameFilterType = SearchEventArgs.FilterType.EndsWith,
                 Types = new List<WineTypes> { WineTypes.White }, Countries = new List<string> { "Germany" } };
@@ -113,10 +113,14 @@ namespace PelteDex.Tests
 
             // WinSearchWineCom stores the download once: a second save finds it by its ID.
             Assert.Throws<PelteDexException>(() => Dal.GetWine(wine.WineID));
+            // AddWines keeps only the region's ID, so SaveWine stores first a region the database doesn't know.
+            Assert.Null(Dal.GetWineRegionByID(wine.Region.RegionID));
+            Dal.AddWineRegions(new[] { wine.Region }, null);
             Dal.AddWines(new[] { wine }, null);
             IWine stored = Dal.GetWine(wine.WineID);
             Assert.Equal("Louis Jadot Chablis 2009", stored.Name);
             Assert.True(stored.Images.Single().IsBottleLabel);
+            Assert.Equal("Burgundy", stored.Region.RegionName);
         }
     }
 }

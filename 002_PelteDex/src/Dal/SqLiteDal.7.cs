@@ -330,6 +330,7 @@ namespace PelteDex.DAL
 
                     var pairings = GetPairingsForItem(wine.WineID, PairingTypes.Wine);
                     pairings.ForEach(p => wine.Pairings.Add(p));
+                    GetSuppliers(wine.WineID, PairingTypes.Wine).ForEach(s => wine.Suppliers.Add(s));
                 }
             });
 

@@ -1475,6 +1475,15 @@ namespace PelteDex.Shared.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Stock warning.
+        /// </summary>
+        public static string StockWarning {
+            get {
+                return ResourceManager.GetString("StockWarning", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Success.
         /// </summary>
         public static string Success {
