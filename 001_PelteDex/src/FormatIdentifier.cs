@@ -43,6 +43,7 @@ namespace PelteDex
                     XmlNode recipeml = doc.SelectSingleNode("recipeml");
                     XmlNode fdx = doc.SelectSingleNode("fdx");
                     XmlNode reml = doc.SelectSingleNode("reml");
+                    XmlNode peltedex = doc.SelectSingleNode("peltedex");
 
                     // An unrecognized root throws, so it reaches the same text checks as malformed
                     // XML.
@@ -54,6 +55,8 @@ namespace PelteDex
                         resultType = DataType.FoodDataExchange;
                     else if (reml != null)
                         resultType = DataType.REML;
+                    else if (peltedex != null)
+                        resultType = DataType.PelteDexXML;
                     else
                         throw new PelteDexException();
                 }

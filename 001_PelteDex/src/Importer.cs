@@ -85,11 +85,13 @@ namespace Importer
 								string t = streamReader.ReadToEnd();
 
 								// FileName is the entry's path inside the archive, e.g.
-								// "recipes/a.txt", not the name of the zip.
+								// "recipes/a.txt", not the name of the zip; only a backup's
+								// data.xml is named by the zip, which ImportXml restores whole.
 								importFile = new ImportFile { FileName = entry.Name, FileContents = t };
 								if (forceDataType == "auto")
 								{
 									importFile.FileType = FormatIdentifier.DetectFileType(importFile);
+									if (importFile.FileType == Constants.DataType.PelteDexXML) importFile.FileName = fileName;
 								}
 								else
 								{
@@ -114,6 +116,7 @@ namespace Importer
 								if (forceDataType == "auto")
 								{
 									importFile.FileType = FormatIdentifier.DetectFileType(importFile);
+									if (importFile.FileType == Constants.DataType.PelteDexXML) importFile.FileName = fileName;
 								}
 								else
 								{

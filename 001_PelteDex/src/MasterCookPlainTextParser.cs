@@ -51,11 +51,11 @@ namespace PelteDex
             // and a colon leaves every group unmatched, which gives a time of 0.
             var rgxPrepTimeHHmmss = new Regex(@"^(\d{1,2}):(\d{1,2})?:?(\d{1,2})?");
             var rgxIngredientHeader = new Regex(@"Amount\s+Measure\s+Ingredient", RegexOptions.IgnoreCase);
-            // For "  1 1/2  cups  flour -- sifted" the groups are quantity "1 1/2  " with its
-            // trailing spaces, measurement "cups", ingredient "flour " and comment "sifted". The
-            // name and measurement are trimmed below, and the ingredient text always stops at the
-            // first hyphen or semicolon.
-            var rgxIngredient = new Regex(@"^\s*(?<quantity>(?:[\d\. /]*)\s+)?(?<measurement>(?:\w+\.?))?\s*(?<ingredient>[^;-]+)(?:\s*-+\s*(?<comment>.*))?");
+            // The export's columns are fixed: eight characters of amount, twelve of measure, then
+            // the ingredient and " -- " before the preparation. For "   1 1/2  cups          flour -- sifted"
+            // the groups are quantity "   1 1/2", measurement "cups" with its trailing spaces,
+            // ingredient "flour" and comment "sifted". The name and measurement are trimmed below.
+            var rgxIngredient = new Regex(@"^(?<quantity>[\d\. /]{8})  (?<measurement>.{12})  (?<ingredient>.+?)(?: -- (?<comment>.*))?$");
 
             // Declared outside the recipe loop and reset after each recipe, so each recipe's
             // ingredients are numbered from 0.

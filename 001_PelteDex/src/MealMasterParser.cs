@@ -35,7 +35,8 @@ namespace PelteDex
             var result = new Parsers.RecipeParseResult();
 
             // MasterCook sometimes uses "-----\n \n-----" to delimit recipes (The different space is lost when loading into an XML string)...
-            var recipeStrings = recipeXml.Replace(Environment.NewLine, "\n").Split(new string[]{"-----\n\n-----","-----\n \n-----", "MMMMM\n\nMMMMM-----"}, StringSplitOptions.RemoveEmptyEntries);
+            // The split falls between the closing line and the next header, so both stay whole and are skipped as junk.
+            var recipeStrings = Regex.Split(recipeXml.Replace(Environment.NewLine, "\n"), "(?<=-----\n\n|-----\n \n)(?=-----)|(?<=MMMMM\n\n)(?=MMMMM-----)");
 
             // The quantity column is exactly seven characters of digits, spaces, slashes or dots.
             // It is followed by a space, a two-character unit column (two word characters, one
@@ -156,11 +157,9 @@ namespace PelteDex
                                 // named or non-capturing and named groups are numbered in order.
                                 double quantity = m.Groups["quantity"].Success ? IngredientParser.ParseQuantity(m.Groups[1].Value) : 1;
 
-                                // When there is no comment, the quantity formatted with up to two
-                                // decimals is passed in the comment position; 0.333 becomes
-                                // "0.33".
+                                // When there is no comment, the comment is left empty.
                                 ObservableIngredient ingredient = new ObservableIngredient(String.Empty, ingName.Trim(), m.Groups["measurement"].Value.Trim(), 
-                                    m.Groups["comment"].Success ? m.Groups["comment"].Value : quantity.ToString("0.##"), quantity, ++sortOrder, mainSection.SectionID);
+                                    m.Groups["comment"].Success ? m.Groups["comment"].Value : String.Empty, quantity, ++sortOrder, mainSection.SectionID);
                                 mainSection.Ingredients.Add(ingredient);
 
                                 continue;

@@ -1,8 +1,8 @@
 /*
- * Builds a single recipe from a RecipeML XML string and returns it inside a parse result, together
- * with any categories not already in the database. It reads the name, description, yield, prep
- * time and categories from the head of the first recipe element. It gathers every ing element in
- * the document into one main section, then adds the note and the direction steps. Categories are
+ * Builds one recipe for each recipe element of a RecipeML XML string and returns them inside a
+ * parse result, together with any categories not already in the database. For each it reads the
+ * name, description, yield, prep time and categories from the head. It gathers the recipe's own ing
+ * elements into one main section, then adds the note and the direction steps. Categories are
  * matched by exact name against the database list, which grows as new ones are found, so a
  * repeated name is reported once. The method returns null when there is no recipe element under
  * the root.
@@ -32,11 +32,9 @@ namespace PelteDex
             doc.XmlResolver = null;
             doc.LoadXml(recipeXml);
 
-            // Only the first recipe element is read; any others contribute nothing but their ing
-            // elements.
-            XmlNode recipeNode = doc.SelectSingleNode("recipeml/recipe");
+            XmlNodeList recipeNodes = doc.SelectNodes("recipeml/recipe");
 
-            if (recipeNode == null)
+            if (recipeNodes.Count == 0)
             {
                 return null;
             }
@@ -44,6 +42,18 @@ namespace PelteDex
             var sqlite = new SqLiteDal();
             var knownCategories = sqlite.GetCategories();
 
+            foreach (XmlNode recipeNode in recipeNodes)
+            {
+                ParseRecipe(recipeNode, knownCategories, result);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Adds the recipe of one recipe element, and the categories it names that are not yet known, to the result.
+        /// </summary>
+        private void ParseRecipe(XmlNode recipeNode, List<IRecipeCategory> knownCategories, RecipeParseResult result)
+        {
             RecipeBase recipe = new RecipeBase();
 
             // Load header info
@@ -137,9 +147,9 @@ namespace PelteDex
             RecipeSectionBase mainSection = new RecipeSectionBase(recipe.ID, I18nUtils.GetString("Strings", "Main"));
             recipe.Sections.Add(mainSection);
 
-            // Searches the whole document rather than only recipeNode, so ing elements at any
-            // depth are flattened into this one section in document order.
-            XmlNodeList ings = doc.GetElementsByTagName("ing");
+            // Searches only recipeNode, at any depth, so its ing elements are flattened into this
+            // one section in document order.
+            XmlNodeList ings = recipeNode.SelectNodes(".//ing");
             List<IIngredient> ingredients = new List<IIngredient>();
             int sortOrder = -1;
 
@@ -254,16 +264,15 @@ namespace PelteDex
             // Directions
             XmlNodeList directionsNodeList = recipeNode.SelectNodes("directions/step");
             var directionsBuilder = new System.Text.StringBuilder();
-            // The step texts are joined with no separator between them.
+            // The step texts are joined one to a line.
             foreach (XmlNode dirNode in directionsNodeList)
             {
+                if (directionsBuilder.Length > 0) directionsBuilder.AppendLine();
                 directionsBuilder.Append(HtmlUtils.HtmlDecode(dirNode.InnerText));
             }
             recipe.Directions = directionsBuilder.ToString();
 
-            // A successful call always holds exactly one recipe.
             result.Recipes.Add(new SelectableRecipe(recipe));
-            return result;
         }
     }
 }

@@ -151,7 +151,7 @@ namespace PelteDex {
                 var filenames = cboFilename.IsEnabled ? new[] { cboFilename.SelectedValue.ToString() } : dlgOpen.FileNames;
 
                 if (dataType == "peltedexxml") {
-                    this.SelectedFiles.Add(new ImportFile() { FileName = cboFilename.SelectedValue.ToString(), FileType = Constants.DataType.PelteDexXML });
+                    this.SelectedFiles.Add(new ImportFile() { FileName = filenames[0], FileType = Constants.DataType.PelteDexXML });
                     this.DialogResult = true;
                 }
                 else {
@@ -174,7 +174,7 @@ namespace PelteDex {
             var valid = true;
             var filename = (cboFilename.SelectedValue ?? string.Empty).ToString();
 
-            if (string.IsNullOrEmpty(filename)) {
+            if (string.IsNullOrEmpty(filename) && cboFilename.IsEnabled) {
                 Galrador.UI.DialogBox.ShowAlert(this, I18nUtils.GetString("Errors", "FilenameRequired"), I18nUtils.GetString("Errors", "Error"));
                 valid = false;
             }

@@ -352,7 +352,7 @@ namespace PelteDex
             {
                 if (win.SelectedFiles.Any(f => f.FileType == Constants.DataType.PelteDexXML))
                 {
-                    Importer.Importer.ImportXml(win.SelectedFiles, false, win.AutoAssignIcons, logger);
+                    Importer.Importer.ImportXml(win.SelectedFiles.Where(f => f.FileType == Constants.DataType.PelteDexXML), false, win.AutoAssignIcons, logger);
                 }
                 else
                 {

@@ -142,10 +142,6 @@ namespace PelteDex.DAL
                                              Status = AddRecipeResult.ResultStatus.Success
                                          };
 
-                            // first clear all child recipe rows of this record
-                            delRecStmt.Parameters["@RecipeID"].Value = r.ID;
-                            delRecStmt.ExecuteNonQuery();
-
                             try
                             {
                                 // first check if name is being used - use either the name or any newly generated one
@@ -170,7 +166,19 @@ namespace PelteDex.DAL
                                     numRecs = Convert.ToInt32(cntRecipeIDStmt.ExecuteScalar());
                                 }
 
+                                // a recipe given a new ID gets new sections too, since the kept recipe holds the old ones
+                                if (r.ID != cntRecipeIDStmt.Parameters["@ID"].Value.ToString())
+                                {
+                                    foreach (var s in r.Sections)
+                                    {
+                                        s.SectionID = Utils.GenID(true, 10);
+                                    }
+                                }
                                 r.ID = cntRecipeIDStmt.Parameters["@ID"].Value.ToString();
+
+                                // first clear all child recipe rows of this record
+                                delRecStmt.Parameters["@RecipeID"].Value = r.ID;
+                                delRecStmt.ExecuteNonQuery();
 
                                 // now store the recipe itself
                                 insRecStmt.Parameters["@ID"].Value = r.ID;
