@@ -64,12 +64,29 @@ namespace PelteDex.Tests
 
             Importer.Importer.AddParsedRecipes(Importer.Importer.Import(files, false, false, Logger), Logger);
 
-            IRecipe soup = dal.GetRecipe(dal.GetRecipes().Single().ID);
+            IRecipe soup = dal.GetRecipe(dal.GetRecipes().Single(r => r.Name == "Tomato Soup").ID);
             Assert.Equal("Tomato Soup", soup.Name);
             Assert.Equal(new[] { "tomatoes", "water" }, soup.Ingredients.OrderBy(i => i.SortOrder).Select(i => i.Name));
             Assert.Equal(2, soup.Ingredients.First(i => i.Name == "tomatoes").Quantity);
             Assert.Contains("Simmer the tomatoes in the water", soup.Directions);
             Assert.Equal("Soups", soup.Categories.Single().Name);
+        }
+
+        [Theory]
+        [InlineData("soup.mmf", "tb")]
+        [InlineData("soup.txt", "tablespoons")]
+        [InlineData("soup.xml", "tablespoons")]
+        public void TheSecondRecipeOfAFileComesInWithItsOwnIngredientsAndDirections(string file, string tablespoons)
+        {
+            var dal = NewDatabase(NewFolder());
+
+            var files = Importer.Importer.ReadFiles(new[] { Path.Combine(Samples, file) }, "auto");
+            Importer.Importer.AddParsedRecipes(Importer.Importer.Import(files, false, false, Logger), Logger);
+
+            IRecipe bread = dal.GetRecipe(dal.GetRecipes().Single(r => r.Name == "Garlic Bread").ID);
+            Assert.Equal(new[] { "1||baguette|", "2|" + tablespoons + "|semi-salted butter|", "2||garlic cloves|crushed" },
+                bread.Ingredients.OrderBy(i => i.SortOrder).Select(i => string.Join("|", i.Quantity, i.Measurement, i.Name, i.Comment)));
+            Assert.Equal("Slice the baguette." + Environment.NewLine + "Spread with the butter and garlic.", bread.Directions);
         }
 
         [Fact]
@@ -118,6 +135,23 @@ namespace PelteDex.Tests
             Assert.Contains(restored.GetWines(), w => w.Name == "Rioja");
             Assert.Equal(1, restored.GetCellarLayoutByID(layout.LayoutID).Cells.Count);
             Assert.Equal("Cellar", restored.GetCellarLocations().Single().Name);
+        }
+
+        [Fact]
+        public void ABackupFoundByDetectionRestoresIntoItsOwnDatabaseWithNothingLost()
+        {
+            string folder = NewFolder();
+            var dal = NewDatabase(folder);
+            dal.AddRecipes(new[] { Recipe("Pancakes", "flour", "milk"), Recipe("Porridge", "oats") }, null);
+            string backup = Path.Combine(folder, "backup.zip");
+            new Exporter(backup).ExportToXML(Exporter.GetBackupData(dal));
+
+            // as WinMain restores what WinImport read with "Detect the format"
+            var files = Importer.Importer.ReadFiles(new[] { backup }, "auto");
+            Importer.Importer.ImportXml(files.Where(f => f.FileType == Constants.DataType.PelteDexXML), false, false, Logger);
+
+            Assert.Equal(new[] { "flour,milk", "flour,milk", "oats", "oats" },
+                dal.GetRecipes().Select(r => string.Join(",", dal.GetRecipe(r.ID).Ingredients.Select(i => i.Name).OrderBy(n => n))).OrderBy(n => n));
         }
 
         [Fact]
