@@ -52,9 +52,10 @@ namespace PelteDex
             var rgxPrepTimeHHmmss = new Regex(@"^(\d{1,2}):(\d{1,2})?:?(\d{1,2})?");
             var rgxIngredientHeader = new Regex(@"Amount\s+Measure\s+Ingredient", RegexOptions.IgnoreCase);
             // The export's columns are fixed: eight characters of amount, twelve of measure, then
-            // the ingredient and " -- " before the preparation. For "   1 1/2  cups          flour -- sifted"
-            // the groups are quantity "   1 1/2", measurement "cups" with its trailing spaces,
-            // ingredient "flour" and comment "sifted". The name and measurement are trimmed below.
+            // the ingredient and " -- " before the preparation. For
+            // "   1 1/2  cups          flour -- sifted" the groups are quantity "   1 1/2",
+            // measurement "cups" with its trailing spaces, ingredient "flour" and comment "sifted".
+            // The name and measurement are trimmed below.
             var rgxIngredient = new Regex(@"^(?<quantity>[\d\. /]{8})  (?<measurement>.{12})  (?<ingredient>.+?)(?: -- (?<comment>.*))?$");
 
             // Declared outside the recipe loop and reset after each recipe, so each recipe's
