@@ -132,6 +132,9 @@ namespace PelteDex
 
         public ObservableMixedDrink()
         {
+            // A new drink has no ID until PelteDexBLL.AddMixedDrink gives it one, so
+            // WinAddMixedDrink takes its add path for it.
+            DrinkID = string.Empty;
             Components = new ObservableCollection<IMixedComponent>();
         }
 

@@ -257,10 +257,12 @@ namespace PelteDex
                 e.CanExecute = lstRecipes.SelectedItems.Count > 0;
             else if (tbcMain.SelectedItem == tabWines)
                 e.CanExecute = lstWines.SelectedItems.Count > 0;
+            else if (tbcMain.SelectedItem == tabCocktails)
+                e.CanExecute = lstCocktails.SelectedItem != null;
         }
 
         /// <summary>
-        /// Deletes the selected recipes or wines after asking.
+        /// Deletes the selected recipes, wines or cocktail after asking.
         /// </summary>
         private void DeleteItems(object sender, ExecutedRoutedEventArgs e)
         {
@@ -275,6 +277,8 @@ namespace PelteDex
                     dal.DeleteRecipes(lstRecipes.SelectedItems.Cast<IRecipe>().ToList());
                 else if (tbcMain.SelectedItem == tabWines)
                     dal.DeleteWines(lstWines.SelectedItems.Cast<IWine>().ToList());
+                else if (tbcMain.SelectedItem == tabCocktails)
+                    PelteDexBLL.DeleteMixedDrink((IMixedDrink)lstCocktails.SelectedItem);
             }
             catch (Exception ex)
             {

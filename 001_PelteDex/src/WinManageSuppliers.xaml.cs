@@ -61,9 +61,7 @@ namespace PelteDex
             if (win.ShowDialog() != true)
                 return;
 
-            string errors = new SqLiteDal().AddSuppliers(new ISupplier[] { win.Supplier }, null);
-            if (!String.IsNullOrEmpty(errors))
-                DialogBox.ShowAlert(this, errors, I18nUtils.GetString("Errors", "Error"));
+            new SqLiteDal().AddSuppliers(new ISupplier[] { win.Supplier }, null);
             LoadSuppliers();
         }
 

@@ -3,8 +3,9 @@
  * ObservableMixComponent objects sorted by name and binds them to a list for editing. Saving goes
  * through PelteDexBLL as an add or an edit, depending on whether the component has an ID, and
  * then reloads the list. Adding first saves the current component and waits for the _pendingSave
- * flag, which only Save's completion clears, before it appends an untitled entry. The single
- * worker field is passed to WPFUtils.WaitForWorker before each new load or save replaces it.
+ * flag, which Save clears when it has nothing valid to save or when it completes, before it
+ * appends an untitled entry. The single worker field is passed to WPFUtils.WaitForWorker before
+ * each new load or save replaces it.
  */
 using System;
 using System.ComponentModel;
@@ -201,8 +202,8 @@ namespace PelteDex
         }
 
         /// <summary>
-        /// Set by AddComponent before it saves and cleared at the end of Save's completion handler;
-        /// AddComponent's polling loop waits on it.
+        /// Set by AddComponent before it saves and cleared by Save when it has nothing valid to save
+        /// or at the end of its completion handler; AddComponent's polling loop waits on it.
         /// </summary>
         private bool _pendingSave = false;
         private void AddComponent(object sender, RoutedEventArgs e)
@@ -276,6 +277,7 @@ namespace PelteDex
         {
             if (this.SelectedComponent == null || !this.ValidateComponent())
             {
+                this._pendingSave = false;
                 return;
             }
             WPFUtils.WaitForWorker(this.worker);

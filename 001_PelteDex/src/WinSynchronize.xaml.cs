@@ -478,31 +478,14 @@ namespace PelteDex
 					#endregion
 
 					#region Open Temp
-					// A second temporary file receives a freshly created database; merged rows are
-					// written there rather than into the live local file, which is replaced only
-					// once every section has merged.
-					FileInfo tempRemotePath = new FileInfo(Path.GetTempFileName());
-					DAL.SqLiteDal tempRemoteDal = new DAL.SqLiteDal(tempRemotePath.FullName);
-					tempRemoteDal.CreateDatabase(false);
-					// Each Synchronize call on the remote copy is given the local database path
-					// and returns the merged set for one group of tables, which is then added to
-					// the new database.
-					DAL.SqLiteDal remoteDal = new DAL.SqLiteDal(tempPath.FullName);
-					// copy categories first, as recipes require them
-					var categories = remoteDal.SynchronizeCategories(localInfo.FullName);
-					tempRemoteDal.AddCategories(categories, null);
-					recipes = remoteDal.SynchronizeRecipes(localInfo.FullName);
-					tempRemoteDal.AddRecipes(recipes, null);
+					// The merger writes every kind of data, the local database's wines, drinks and
+					// the rest included, to a freshly created temporary database rather than into
+					// the live local file, which is replaced only once every section has merged.
+					Shared.DatabaseMergeResult results = DAL.DatabaseMerger.Merge(localInfo.FullName, tempPath.FullName);
+					FileInfo tempRemotePath = new FileInfo(results.TemporaryPath);
+					recipes = results.Recipes;
 					// The logged count is the number of merged recipes.
 					LogText(I18n.GetString("DeviceSynchronization", "MergedDbContentsFmt", recipes.Count.ToString()), Shared.StatusMessage.StatusMessageType.Success);
-					var substitutions = remoteDal.SynchronizeSubstitutions(localInfo.FullName);
-					tempRemoteDal.AddSubstitutions(substitutions, null);
-					var plannedMeals = remoteDal.SynchronizePlannedMeals(localInfo.FullName);
-					tempRemoteDal.AddPlannedMeals(plannedMeals);
-					var lists = remoteDal.SynchronizeShoppingLists(localInfo.FullName);
-					tempRemoteDal.AddShoppingLists(lists);
-					var fridgeContents = remoteDal.SynchronizeFridgeContents(localInfo.FullName);
-					tempRemoteDal.SetFridgeContents(fridgeContents);
 
 
 					// Snapshots are considered only for recipes in the merged set.

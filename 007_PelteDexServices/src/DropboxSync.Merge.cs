@@ -338,7 +338,7 @@ namespace PelteDex.Services {
 									case Constants.DropBoxSyncResolution.Timestamp:
 										var timeDiff = localFile.Modified - remoteFile.Modified;
 
-										if( timeDiff.TotalSeconds > 2 ) {
+										if( Math.Abs( timeDiff.TotalSeconds ) > 2 ) {
 											this.Todo.Add( new SyncTodoItem( remoteRel, SyncTodoType.DownloadFile ) );
 										}
 										break;

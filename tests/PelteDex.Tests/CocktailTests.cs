@@ -27,20 +27,53 @@ namespace PelteDex.Tests
             return path;
         }
 
-        [Fact]
-        public void MixedDrinksAreStoredWithComponentsAndGlass()
+        // WinMain's New cocktail opens WinAddMixedDrink on a new ObservableMixedDrink; Save adds a
+        // drink without an ID and edits any other.
+        private ObservableMixedDrink SaveNewDrink(string name, string imageName)
         {
             var glass = new GlassBase("g1", "Highball", "Tall glass", "highball.png");
             Dal.AddGlasses(new[] { glass }, null);
-            var drink = new MixedDrinkBase(string.Empty, "Mojito", "Minty", "Stir", NewImage("mojito.png"), MixMethod.Stir, "Ice") { Glass = glass };
+            var drink = new ObservableMixedDrink { Name = name, Glass = glass };
+            if (imageName != null)
+                drink.ImageName = imageName;
             drink.Components.Add(new MixedComponentBase("c1", "Rum", "White rum", "rum.png", 80, string.Empty, 40));
+            if (string.IsNullOrWhiteSpace(drink.DrinkID))
+                PelteDexBLL.AddMixedDrink(drink);
+            else
+                PelteDexBLL.EditMixedDrink(drink);
+            return drink;
+        }
 
-            PelteDexBLL.AddMixedDrink(drink);
+        [Fact]
+        public void MixedDrinksAreStoredWithComponentsAndGlass()
+        {
+            var drink = SaveNewDrink("Mojito", NewImage("mojito.png"));
 
             var stored = Dal.GetMixedDrinkByID(drink.DrinkID);
             Assert.Equal("Highball", stored.Glass.Name);
             Assert.Equal(drink.DrinkID, stored.Components.Single().DrinkID);
             Assert.True(File.Exists(Path.Combine(Folder, stored.ImageName)));
+        }
+
+        [Fact]
+        public void ACocktailWithoutAPictureKeepsItsImageName()
+        {
+            var drink = SaveNewDrink("Daiquiri", null);
+
+            Assert.Equal("cocktail", Dal.GetMixedDrinkByID(drink.DrinkID).ImageName);
+        }
+
+        [Fact]
+        public void ACocktailIsDeletedWithItsPicture()
+        {
+            SaveNewDrink("Mojito", NewImage("mojito.png"));
+
+            // as WinMain's Delete on the cocktails tab, with the drink the tab lists
+            IMixedDrink listed = Dal.GetMixedDrinks().Single();
+            PelteDexBLL.DeleteMixedDrink(listed);
+
+            Assert.Empty(Dal.GetMixedDrinks());
+            Assert.False(File.Exists(Path.Combine(Folder, listed.ImageName)));
         }
     }
 }

@@ -83,6 +83,8 @@ namespace PelteDex.Tests
             string localDb, remoteDb;
             var sync = NewDropboxSync(out localDb, out remoteDb);
             File.WriteAllText(Path.Combine(Path.GetDirectoryName(localDb), "new.txt"), "gone");
+            // the Dropbox copy changed after the local one
+            File.SetLastWriteTimeUtc(localDb, DateTime.UtcNow.AddHours(-2));
 
             // as WinSynchronize.DropBoxRestore
             sync.SyncMode = Constants.DropboxSyncModes.OneWayRemoteKeep;
@@ -95,29 +97,28 @@ namespace PelteDex.Tests
         }
 
         [Fact]
-        public void PhoneDatabaseIsMergedThroughTheSynchronizeCalls()
+        public void PhoneDatabaseIsMergedKeepingTheLocalWinesAndDrinks()
         {
             string folder = ServicesStandIn.NewFolder();
             string local = NewDatabase(folder, "recipes.db3", "Pea soup");
             new SqLiteDal(local).SetFridgeContents(new[] { "eggs" });
+            var glass = new GlassBase("g1", "Highball", "Tall glass", string.Empty);
+            new SqLiteDal(local).AddGlasses(new[] { glass }, null);
+            new SqLiteDal(local).AddWines(new IWine[] { new WineBase { Name = "Rioja" } }, null);
+            new SqLiteDal(local).AddMixedDrinks(new IMixedDrink[] { new MixedDrinkBase { Name = "Mojito", Glass = glass } }, null);
             string uploaded = NewDatabase(folder, "uploaded.db3", "Beef stew");
             new SqLiteDal(uploaded).SetFridgeContents(new[] { "milk" });
 
-            // as WinSynchronize.Synchronize7: the uploaded copy's Synchronize calls against the local file fill a new database
-            string tempRemotePath = Path.GetTempFileName();
-            var tempRemoteDal = new SqLiteDal(tempRemotePath);
-            tempRemoteDal.CreateDatabase(false);
-            var remoteDal = new SqLiteDal(uploaded);
-            tempRemoteDal.AddCategories(remoteDal.SynchronizeCategories(local), null);
-            tempRemoteDal.AddRecipes(remoteDal.SynchronizeRecipes(local), null);
-            tempRemoteDal.AddSubstitutions(remoteDal.SynchronizeSubstitutions(local), null);
-            tempRemoteDal.AddPlannedMeals(remoteDal.SynchronizePlannedMeals(local));
-            tempRemoteDal.AddShoppingLists(remoteDal.SynchronizeShoppingLists(local));
-            tempRemoteDal.SetFridgeContents(remoteDal.SynchronizeFridgeContents(local));
-            File.Copy(tempRemotePath, local, true);
+            // as WinSynchronize.Synchronize7: the uploaded file is read into a temporary copy, merged, and the result replaces the local file
+            string tempPath = Path.GetTempFileName();
+            File.Copy(uploaded, tempPath, true);
+            DatabaseMergeResult results = DatabaseMerger.Merge(local, tempPath);
+            File.Copy(results.TemporaryPath, local, true);
 
             Assert.Equal(new[] { "Beef stew", "Pea soup" }, RecipeNames(local));
             Assert.Equal(new[] { "eggs", "milk" }, new SqLiteDal(local).GetFridgeContents().OrderBy(f => f));
+            Assert.Equal("Rioja", new SqLiteDal(local).GetWines().Single().Name);
+            Assert.Equal("Highball", new SqLiteDal(local).GetMixedDrinks().Single().Glass.Name);
         }
     }
 }

@@ -541,8 +541,12 @@ namespace PelteDex.DAL
 				else
 				{
 					// A bare name is resolved against the data directory; if that file is absent
-					// too, File.Copy throws.
+					// too (no picture was chosen), the drink keeps its image name.
 					string srcPath = Path.Combine(DalConfigurationManager.DataDirectory, drink.ImageName);
+					if (!File.Exists(srcPath))
+					{
+						return drink.ImageName;
+					}
 					File.Copy(srcPath, imagePath);
 				}
 				drink.ImageName = imageName;
