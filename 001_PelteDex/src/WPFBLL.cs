@@ -52,11 +52,13 @@ namespace PelteDex {
 
         private static TescoSearch _tescoService;
         /// <summary>
-        /// Creates a login to the Tesco search service
+        /// Creates a login to the Tesco search service, again when the account in the settings has
+        /// changed or the last login failed
         /// </summary>
         /// <returns>A TescoSearch instance</returns>
         public static TescoSearch GetTescoSearchProvider(Window context) {
-            if (_tescoService == null) {
+            if (_tescoService == null || _tescoService.Username != Settings.Default.TescoUsername || _tescoService.Password != Settings.Default.TescoPassword) {
+                _tescoService = null;
                 if (string.IsNullOrWhiteSpace(Settings.Default.TescoUsername) || string.IsNullOrWhiteSpace(Settings.Default.TescoPassword)) {
                     DialogBox.ShowAlert(context, I18nUtils.GetString("Errors", "TescoCredentialsRequiredPrompt"), I18nUtils.GetString("Errors", "Error"));
                 }
@@ -70,6 +72,7 @@ namespace PelteDex {
                     };
                     bwt.RunWorkerCompleted += delegate(object s, RunWorkerCompletedEventArgs rwe) {
                         if (rwe.Error != null) {
+                            _tescoService = null;
                             DialogBox.ShowAlert(context, rwe.Error.Message, I18nUtils.GetString("Errors", "Error"));
                             return;
                         }

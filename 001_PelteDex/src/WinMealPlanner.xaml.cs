@@ -1362,8 +1362,8 @@ namespace PelteDex
         /// From the calendar, saves one new shopping list built from every meal in the selected
         /// date range. From the all-meals grid, it either saves a new list for the selected meals
         /// or appends their ingredients to an existing list. The grid path reads the target from an
-        /// AddToShoppingListEventArgs command parameter, and an empty ShoppingListID means a new
-        /// list is created.
+        /// AddToShoppingListEventArgs command parameter or the list ID its menu passes, and an empty
+        /// ShoppingListID means a new list is created.
         /// </summary>
         private void CreateShoppingList(object sender, ExecutedRoutedEventArgs e)
         {
@@ -1420,7 +1420,7 @@ namespace PelteDex
                 // An empty selection returns before any worker is created.
                 if (!meals.Any()) return;
 
-                AddToShoppingListEventArgs args = e.Parameter as AddToShoppingListEventArgs;
+                AddToShoppingListEventArgs args = e.Parameter as AddToShoppingListEventArgs ?? new AddToShoppingListEventArgs(e.Parameter as string);
 
                 // create a new list if we don't have an id
                 WaitForWorker();
@@ -1478,10 +1478,10 @@ namespace PelteDex
                         // Add the items to the existing shopping list
                         SqLiteDal dal = new SqLiteDal();
 
-                        // Every ingredient of every selected meal's recipe becomes an item tied to
-                        // the chosen list ID. Two meals that share an ingredient therefore add it
-                        // twice.
-                        IEnumerable<IShoppingListItem> items = from ing in (from m in meals from ing in m.Recipe.Ingredients select ing)
+                        // Every ingredient of every selected meal's recipe, scaled to the meal's
+                        // servings, becomes an item tied to the chosen list ID. Two meals that
+                        // share an ingredient therefore add it twice.
+                        IEnumerable<IShoppingListItem> items = from ing in (from m in meals from ing in m.ScaledRecipe.Ingredients select ing)
                                 select ing.ToShoppingListItem(args.ShoppingListID);
                         dal.AddShoppingListItems(items);
                     };

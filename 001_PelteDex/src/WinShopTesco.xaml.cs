@@ -339,13 +339,6 @@ namespace PelteDex
 		/// </summary>
 		private void DeleteAll(object sender, ExecutedRoutedEventArgs e)
 		{
-			IShoppingList list = dgLists.SelectedItem as IShoppingList;
-
-			if(list == null)
-            {
-				return;
-            }
-
 			// Only an explicit Yes continues; No, Cancel and closing the dialog all leave the
 			// basket unchanged.
 			if (DialogBox.Show(this,
@@ -450,17 +443,9 @@ namespace PelteDex
 				return;
 			}
 
-			// The server is sent the difference between the typed value and the quantity the list
-			// already holds. For example, a line with Quantity 3 edited to 5 goes out with
-			// NewQuantity 2.
+			// The server is sent the typed value as the line's new quantity. For example, a line
+			// with Quantity 3 edited to 5 goes out with NewQuantity 5.
 			Product actualProd = (Product)selected.ToProduct();
-			ObservableTescoProduct oldProd =
-				this.ListItems.FirstOrDefault(p => p.ProductId == actualProd.ProductId);
-
-			if (oldProd != null)
-			{
-				actualProd.NewQuantity = actualProd.NewQuantity - oldProd.Quantity;
-			}
 
 			Basket newBasket = null;
 
@@ -583,6 +568,8 @@ namespace PelteDex
 
 		private void ShowBasket(Basket basket)
 		{
+			// No basket comes back when there is no Tesco account to ask.
+			if (basket == null) return;
 			// A missing guide price shows as a zero total.
 			this.BasketTotal = basket.BasketGuidePrice ?? 0;
 			this.ClubcardPoints = basket.BasketTotalClubcardPoints;
@@ -631,8 +618,8 @@ namespace PelteDex
 
 			win.ShowDialog();
 
-			// Logging in will take care of itself
-			this.svc = null;
+			// Logging in will take care of itself; the basket shown is the one of the account now set
+			NavigationCommands.Refresh.Execute(null, this);
 		}
 
 		private void BrowseProducts(object sender, ExecutedRoutedEventArgs e)
@@ -754,9 +741,9 @@ namespace PelteDex
 
 					if (newItem != null)
 					{
-						// An existing line has its Quantity raised by one; in the example above, B
-						// goes from 1 to 2.
-						newItem.Quantity = newItem.Quantity + 1;
+						// An existing line is sent its Quantity plus one as NewQuantity, so a line
+						// at 1 goes to 2.
+						newItem.NewQuantity = newItem.Quantity + 1;
 					}
 					else // Add a new item
 					{

@@ -683,7 +683,7 @@ namespace PelteDex
 		/// </summary>
 		private void DeleteList(object sender, DataGridRemovingItemEventArgs e)
 		{
-			if (DialogBox.Show(this, I18nUtils.GetString("Strings", "DeleteShoppingListConfirm"), I18nUtils.GetString("Strings", "ConfirmDeletion"), DialogBoxType.PlainText, DialogBoxIcon.Question, DialogBoxButton.YesNo) == DialogBoxButton.YesNo)
+			if (DialogBox.Show(this, I18nUtils.GetString("Strings", "DeleteShoppingListConfirm"), I18nUtils.GetString("Strings", "ConfirmDeletion"), DialogBoxType.PlainText, DialogBoxIcon.Question, DialogBoxButton.YesNo) != DialogBoxButton.Yes)
 			{
 				e.Cancel = true;
 				e.Handled = true;

@@ -256,6 +256,8 @@ namespace PelteDex
 			// The provider is obtained on the UI thread before the worker starts, because the call
 			// takes the window.
 			var service = WPFBLL.GetTescoSearchProvider(this);
+			// Without a Tesco account there are no categories to show.
+			if (service == null) return;
 			var worker = new BackgroundWorker();
 			worker.DoWork += delegate
 			                 	{
@@ -474,6 +476,7 @@ namespace PelteDex
 			var pageNum = this.PageNumber;
 
 			var service = WPFBLL.GetTescoSearchProvider(this);
+			if (service == null) return;
 			// Replacing the field makes the CanExecute handlers track this search from now on.
 			_worker = new BackgroundWorker();
 			_worker.DoWork += delegate

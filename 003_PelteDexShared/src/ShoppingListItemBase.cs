@@ -180,9 +180,8 @@ namespace PelteDex.Shared
 		
 		public override string ToString()
 		{
-			return string.Format("{0}{1}{2}{3}",
+			return string.Format("{0}{1}{2}",
 		                     quantityString,
-		                     Measurement.Length == 0 ? "" : Measurement + ' ',
 		                     Name.Length == 0 ? "" : Name + (Comment.Length == 0 ? "" : ", "),
 		                     Comment.Length == 0 ? "" : Comment);
 		}

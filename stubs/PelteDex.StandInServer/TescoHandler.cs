@@ -12,9 +12,11 @@ namespace PelteDex.StandInServer
 {
     /// <summary>
     /// The Tesco grocery SOAP service (techfortesco.com, SOAP 1.1 document/literal): Login, ProductSearch,
-    /// GetBasket and ChangeBasket, read and written with the service's own data contracts. Shoppers,
-    /// categories and products come from Data/tesco.xml; each login opens a session and each shopper
-    /// keeps one basket while the stand-in runs. Other operations answer a SOAP fault.
+    /// ListProductCategories, ListProductsByCategory, GetExtendedProductInfo, GetBasket, ChangeBasket,
+    /// ListDeliverySlots and ChooseDeliverySlot, read and written with the service's own data contracts.
+    /// Shoppers, categories and products come from Data/tesco.xml; each login opens a session and each
+    /// shopper keeps one basket while the stand-in runs. The delivery slots are two a day (9-11 and
+    /// 18-20) for the next seven days. Other operations answer a SOAP fault.
     /// </summary>
     public class TescoHandler : IHostHandler
     {
@@ -44,6 +46,21 @@ namespace PelteDex.StandInServer
                         break;
                     case "ProductSearch":
                         response = ProductSearch(Read<ProductSearchRequestBody>(request));
+                        break;
+                    case "ListProductCategories":
+                        response = ListProductCategories(Read<ListProductCategoriesRequestBody>(request));
+                        break;
+                    case "ListProductsByCategory":
+                        response = ListProductsByCategory(Read<ListProductsByCategoryRequestBody>(request));
+                        break;
+                    case "GetExtendedProductInfo":
+                        response = GetExtendedProductInfo(Read<GetExtendedProductInfoRequestBody>(request));
+                        break;
+                    case "ListDeliverySlots":
+                        response = ListDeliverySlots(Read<ListDeliverySlotsRequestBody>(request));
+                        break;
+                    case "ChooseDeliverySlot":
+                        response = ChooseDeliverySlot(Read<ChooseDeliverySlotRequestBody>(request));
                         break;
                     case "GetBasket":
                         response = GetBasket(Read<GetBasketRequestBody>(request));
@@ -93,6 +110,71 @@ namespace PelteDex.StandInServer
             int page = Math.Max(request.pageNumber, 1);
             Product[] products = found.Skip((page - 1) * PageSize).Take(PageSize).Select(p => ToProduct(p, 0)).ToArray();
             return new ProductSearchResponseBody(Status(0, null), products, (found.Count + PageSize - 1) / PageSize, found.Count);
+        }
+
+        private ListProductCategoriesResponseBody ListProductCategories(ListProductCategoriesRequestBody request)
+        {
+            if (!sessions.ContainsKey(request.session.SessionKey))
+                return new ListProductCategoriesResponseBody(NoSession(), null);
+            return new ListProductCategoriesResponseBody(Status(0, null), data.Elements("category")
+                .Select(c => new Category { Id = (string)c.Attribute("id"), Name = (string)c.Attribute("name") }).ToArray());
+        }
+
+        private ListProductsByCategoryResponseBody ListProductsByCategory(ListProductsByCategoryRequestBody request)
+        {
+            if (!sessions.ContainsKey(request.session.SessionKey))
+                return new ListProductsByCategoryResponseBody(NoSession(), null);
+            XElement shelf = data.Elements("category").FirstOrDefault(c => request.shelf != null && (string)c.Attribute("id") == request.shelf.Id);
+            if (shelf == null)
+                return new ListProductsByCategoryResponseBody(Status(200, "Unknown category"), null);
+            return new ListProductsByCategoryResponseBody(Status(0, null), shelf.Elements("product").Select(p => ToProduct(p, 0)).ToArray());
+        }
+
+        private GetExtendedProductInfoResponseBody GetExtendedProductInfo(GetExtendedProductInfoRequestBody request)
+        {
+            if (!sessions.ContainsKey(request.session.SessionKey))
+                return new GetExtendedProductInfoResponseBody(NoSession(), null);
+            var found = new List<Product>();
+            foreach (Product item in request.products ?? new Product[0])
+            {
+                XElement product = Products().FirstOrDefault(p => (string)p.Attribute("id") == item.ProductId);
+                if (product == null)
+                    return new GetExtendedProductInfoResponseBody(Status(200, "Unknown product " + item.ProductId), null);
+                found.Add(ToProduct(product, 0));
+            }
+            return new GetExtendedProductInfoResponseBody(Status(0, null), found.ToArray());
+        }
+
+        private ListDeliverySlotsResponseBody ListDeliverySlots(ListDeliverySlotsRequestBody request)
+        {
+            if (!sessions.ContainsKey(request.session.SessionKey))
+                return new ListDeliverySlotsResponseBody(NoSession(), null);
+            return new ListDeliverySlotsResponseBody(Status(0, null), Slots(request.TrueIfThisWeekOnly).ToArray());
+        }
+
+        /// <summary>
+        /// Books one of the slots ListDeliverySlots offers; any other slot id is refused.
+        /// </summary>
+        private ChooseDeliverySlotResponseBody ChooseDeliverySlot(ChooseDeliverySlotRequestBody request)
+        {
+            if (!sessions.ContainsKey(request.session.SessionKey))
+                return new ChooseDeliverySlotResponseBody(NoSession());
+            string id = request.deliverySlot == null ? null : request.deliverySlot.DeliverySlotId;
+            if (!Slots(false).Any(s => s.DeliverySlotId == id))
+                return new ChooseDeliverySlotResponseBody(Status(300, "Unknown delivery slot " + id));
+            return new ChooseDeliverySlotResponseBody(Status(0, null));
+        }
+
+        private static IEnumerable<DeliverySlot> Slots(bool thisWeekOnly)
+        {
+            for (int day = 1; day <= 7; day++)
+            {
+                DateTime date = DateTime.Today.AddDays(day);
+                if (thisWeekOnly && date.DayOfWeek == DayOfWeek.Monday)
+                    yield break;
+                foreach (int hour in new[] { 9, 18 })
+                    yield return new DeliverySlot { DeliverySlotId = date.ToString("yyyyMMdd") + hour.ToString("00"), SlotDateTimeStart = date.AddHours(hour), SlotDateTimeEnd = date.AddHours(hour + 2) };
+            }
         }
 
         private GetBasketResponseBody GetBasket(GetBasketRequestBody request)

@@ -31,6 +31,9 @@ namespace PelteDex.Tests
             var stored = Dal.GetShoppingListByName("Weekend");
             Assert.Equal(3, stored.Items.Single(i => i.Name == "flour").Quantity);
             Assert.True(stored.Items.Single(i => i.Name == "milk").IsInBasket);
+            // a printed line (FlowDocumentPrinter.PrintShoppingList) names the unit once, in its quantity
+            var flour = (ShoppingListItemBase)stored.Items.Single(i => i.Name == "flour");
+            Assert.Equal(flour.DisplayedQuantity + "flour", flour.ToString());
 
             Dal.DeleteShoppingListItem(milk);
             list.Name = "Monday";
@@ -60,13 +63,14 @@ namespace PelteDex.Tests
             Dal.AddPlannedMeals(new IPlannedMeal[]
             {
                 new PlannedMealBase(bread) { Date = monday },
-                new PlannedMealBase(cake) { Date = monday.AddDays(1) },
+                new PlannedMealBase(cake) { Date = monday.AddDays(1), Servings = 2 },
                 new PlannedMealBase(soup) { Date = monday.AddDays(7) }
             });
 
             var list = PelteDexBLL.CreateShoppingList(Dal.GetPlannedMeals(monday, monday.AddDays(6)));
 
-            Assert.Equal(2, list.Single(i => i.Name == "flour").Quantity);
+            Assert.Equal(3, list.Single(i => i.Name == "flour").Quantity);
+            Assert.Equal(2, list.Single(i => i.Name == "sugar").Quantity);
             Assert.Equal(new[] { "flour", "sugar" }, list.Select(i => i.Name).OrderBy(n => n));
         }
 
@@ -101,6 +105,17 @@ namespace PelteDex.Tests
             Dal.DeleteFromFridge(new[] { "Butter" });
 
             Assert.Equal(new[] { "Eggs" }, Dal.GetFridgeContents());
+
+            // as WinMain.FindFromFridge: a recipe listing a fridge ingredient twice is found
+            var pie = NewRecipe("Apple pie", "butter", "flour", "eggs");
+            pie.Sections[0].Ingredients.Add(new IngredientBase(pie.ID, "butter", "tbsp", string.Empty, 2, 3, pie.Sections[0].SectionID));
+            Dal.AddRecipes(new IRecipe[] { pie }, null);
+            Dal.SetFridgeContents(new[] { "butter", "eggs", "flour" });
+            var args = new RecipeSearchEventArgs();
+            args.Ingredients.AddRange(Dal.GetFridgeContents());
+            args.MinIngredients = 1;
+            args.MaxIngredients = args.Ingredients.Count;
+            Assert.Equal("Apple pie", Dal.GetRecipes(args).Single().Name);
         }
 
         [Fact]

@@ -25,7 +25,7 @@ namespace PelteDex.DAL
 
             // Ingredients are merged by exact name only; a copy of the first occurrence of a name
             // becomes the accumulator, so the recipe's own ingredient is not changed.
-            var list = meals.SelectMany(m => m.Recipe.Ingredients);
+            var list = meals.SelectMany(m => m.ScaledRecipe.Ingredients);
             foreach (IIngredient ing in list)
             {
                 if (foo.ContainsKey(ing.Name))

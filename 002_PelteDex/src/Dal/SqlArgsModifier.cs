@@ -6,7 +6,7 @@ namespace PelteDex.DAL
 {
     /// <summary>
     /// Finishes the recipe search SQL that SqLiteDal.GetRecipes builds: counts only the searched
-    /// ingredients and keeps the recipes whose count lies between @minIngredients and
+    /// ingredients, each once, and keeps the recipes whose count lies between @minIngredients and
     /// @maxIngredients, adds the sort order and the page (@limit, @offset), and wraps the name,
     /// author and global search terms in the LIKE wildcards of their filter types.
     /// </summary>
@@ -24,7 +24,7 @@ namespace PelteDex.DAL
             if (!string.IsNullOrEmpty(ingredients))
             {
                 builder.Replace("LEFT JOIN ingredients i ON i.recipe = r.RecipeID ", "LEFT JOIN ingredients i ON i.recipe = r.RecipeID " + ingredients);
-                builder.Append(" GROUP BY r.RecipeID HAVING COUNT(i.Ingredient) BETWEEN @minIngredients AND @maxIngredients ");
+                builder.Append(" GROUP BY r.RecipeID HAVING COUNT(DISTINCT i.Ingredient) BETWEEN @minIngredients AND @maxIngredients ");
             }
 
             if (!string.IsNullOrWhiteSpace(sortExpression) && Regex.IsMatch(sortExpression, @"^[A-Za-z0-9_\., ]+$"))

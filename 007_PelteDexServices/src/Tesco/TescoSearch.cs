@@ -292,6 +292,9 @@ namespace PelteDex.Services.Tesco
             }
             SOAPServiceSoapClient proxy = NewProxy();
 
+            var status = proxy.ChooseDeliverySlot(Session, slot);
+            if (status.StatusCode != 0)
+                throw new Exception(status.StatusInfo);
             Console.WriteLine("Slot booked: {0} - {1}", slot.DeliverySlotId, slot.SlotDateTimeStart.ToString("R"));
         }
 
