@@ -1407,6 +1407,9 @@ namespace PelteDex
                             DialogBox.ShowAlert(this, rwe.Error, I18nUtils.GetString("Errors", "ErrorLoadingMeals"));
                         }
                         CommandManager.InvalidateRequerySuggested();
+
+                        // refresh the lists, so the grid's menu offers the new one
+                        this.LoadShoppingLists();
                     };
                     SetStatus(I18nUtils.GetString("Strings", "Loading"));
                     calendar.IsEnabled = false;
