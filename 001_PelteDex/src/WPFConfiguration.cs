@@ -73,7 +73,8 @@ namespace PelteDex
                 Password = settings.EmailPassword,
                 Address = settings.EmailAddress,
                 Host = settings.EmailHost,
-                Port = settings.EmailPort
+                Port = settings.EmailPort,
+                UseAuth = !string.IsNullOrEmpty(settings.EmailUser)
             };
             return config;
         }

@@ -407,6 +407,7 @@ namespace PelteDex
         private void ShowOptions(object sender, ExecutedRoutedEventArgs e)
         {
             new WinOptions { Owner = this }.ShowDialog();
+            LoadItems();
         }
 
         private void ShowUpdater(object sender, ExecutedRoutedEventArgs e)

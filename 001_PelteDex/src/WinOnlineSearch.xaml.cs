@@ -360,6 +360,7 @@ namespace PelteDex
 						var existingRecipe = dal.GetRecipe(recipe.ID);
 						if (existingRecipe != null) // recipe exists, so ask before overwriting
 							throw new PelteDexException(509, I18nUtils.GetString("Strings", "RecipeExists"));
+						dal.AddRecipes(new IRecipe[] { recipe }, null); // no recipe exists, so save
 					}
 					catch (PelteDexException ex) // no recipe exists, so save
 					{

@@ -1,7 +1,8 @@
 /*
  * Uploads a recipe snapshot's full-size photo to the Picasa album named in the settings (or the one
  * typed in), with the Picasa user and password from the settings, on a worker shown in a
- * WinWorkerLog dialog; in the form of WinFlickr.
+ * WinWorkerLog dialog, and stores the address the upload returns on the snapshot; in the form of
+ * WinFlickr.
  */
 using System;
 using System.ComponentModel;
@@ -12,6 +13,7 @@ using Galrador.UI;
 using Galrador.WPF;
 
 using PelteDex.Core;
+using PelteDex.DAL;
 using PelteDex.Shared;
 
 namespace PelteDex {
@@ -39,7 +41,9 @@ namespace PelteDex {
                 };
                 report(new StatusMessage(I18nUtils.GetString("Strings", "UploadingFmt", filename) + "...", StatusMessage.StatusMessageType.Status));
                 string address = SnapshotPublisher.PublishToPicasa(report, user, password, album, filename);
+                this.initialSnapshot.PicasaUri = address;
                 report(new StatusMessage(I18nUtils.GetString("Strings", "PhotoUploadedFmt", address), StatusMessage.StatusMessageType.Success));
+                new SqLiteDal().EditSnapshot(this.initialSnapshot);
             };
             worker.RunWorkerCompleted += (s, rwe) => {
                 if (rwe.Error != null) {

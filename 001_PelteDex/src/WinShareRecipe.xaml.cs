@@ -109,12 +109,11 @@ namespace PelteDex
                     {
                         foreach (var result in results)
                         {
-                            // Only successful results that carry no URL get a view link built from
-                            // their recipe ID, which is then saved to the local recipe.
-                            if (result.Status == AddRecipeResult.ResultStatus.Success &&
-                                string.IsNullOrEmpty(result.Url))
+                            // A successful result's URL is saved to the local recipe; one that
+                            // carries no URL gets a view link built from its recipe ID.
+                            if (result.Status == AddRecipeResult.ResultStatus.Success)
                             {
-                                recipe.Url = UrlHelper.GetViewRecipeUrl(result.RecipeID);
+                                recipe.Url = string.IsNullOrEmpty(result.Url) ? UrlHelper.GetViewRecipeUrl(result.RecipeID) : result.Url;
                                 db.EditRecipe(recipe);
                             }
                         }

@@ -215,6 +215,7 @@ namespace PelteDex
 				{
 					SqLiteDal dal = new SqLiteDal();
 					dal.DeleteSnapshot(selectedSnapshot);
+					Core.SnapshotBLL.DeleteSnapshot(selectedSnapshot.ItemID, selectedSnapshot.ID);
 				});
 
 				worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler((s, rwe) =>

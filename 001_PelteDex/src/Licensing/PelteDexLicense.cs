@@ -92,7 +92,7 @@ namespace PelteDex.Licensing
             // above. The loop below treats a null result as no license.
             License = keyValidator.GetLicense(LICENSE_PARAMETERS, LicenseFile);
             // The loop repeats until License is non-null and ValidateLicense returns no error
-            // message, or until the user picks Continue and the method returns.
+            // message, or until the user picks Continue or Exit and the method returns.
             while (License == null || ValidateLicense(License) != null)
             {
                 EvaluationMonitor monitor = GetEvaluationMonitor();
@@ -118,7 +118,7 @@ namespace PelteDex.Licensing
                     case EvaluationDialog.EvaluationDialogResult.Exit:
                         // Close the application
                         Application.Current.Shutdown();
-                        break;
+                        return;
                 }
             }
         }

@@ -31,7 +31,7 @@ namespace PelteDex.Core.Emailers
             set
             {
                 var msg = value.Split(new[] {"\r\n", "\n"}, StringSplitOptions.RemoveEmptyEntries);
-                HtmlMessage = "<p>" + msg.Aggregate((theLines, line) => theLines + string.Format("</p>\n<p>{0}", line)) + "</p>";
+                HtmlMessage = msg.Length == 0 ? string.Empty : "<p>" + msg.Aggregate((theLines, line) => theLines + string.Format("</p>\n<p>{0}", line)) + "</p>";
             }
         }
 
