@@ -9,6 +9,7 @@ using System.Xml;
 using System.Xml.Linq;
 using PelteDex.Core;
 using PelteDex.Core.Emailers;
+using PelteDex.DAL;
 using PelteDex.PelteDexDownload;
 using PelteDex.Shared;
 using Xunit;
@@ -29,16 +30,23 @@ namespace PelteDex.Tests
             this.standIn = standIn;
         }
 
-        // job 10: share a recipe, find it and download it, as the two windows call the service
+        // job 10: share a recipe, find it and download it, as the two windows call the service;
+        // the shared recipe keeps the address the service gives (as WinShareRecipe.Upload)
         [Fact]
         public void ASharedRecipeIsFoundAndDownloaded()
         {
             var service = new RecipeService { Url = standIn.Server.BaseAddress + "/RecipeService.asmx" };
             var recipe = new ObservableRecipe(new RecipeBase { Name = "Shared pie", Directions = "Bake." });
             recipe.Sections[0].Ingredients.Add(new IngredientBase(recipe.ID, "apples", string.Empty, string.Empty, 3, 0, recipe.Sections[0].SectionID));
+            var dal = new SqLiteDal(Path.Combine(ServicesStandIn.NewFolder(), "recipes.db3"));
+            dal.CreateDatabase(false);
+            dal.AddRecipes(new IRecipe[] { recipe }, null);
 
             XmlNode put = service.PutRecipe(recipe.ToXElement("Ann").ToXmlDocument(), new byte[0][]);
             var result = XDocument.Parse(put.OuterXml).ToMultipleAddRecipeResults().Single();
+            recipe.Url = result.Url;
+            dal.EditRecipe(recipe);
+            string page = new WebClient().DownloadString(dal.GetRecipe(recipe.ID).Url);
             XDocument found = XDocument.Load(new XmlNodeReader(service.FindRecipes("shared", 0, 30)));
             string id = found.Element("peltedex").Element("recipes").Elements("recipe").Single(r => r.Element("name").Value == "Shared pie").Element("id").Value;
             XDocument got = XDocument.Load(new XmlNodeReader(service.GetRecipe(id)));
@@ -48,9 +56,11 @@ namespace PelteDex.Tests
             Assert.True(service.GetRecipeCount() >= 1);
             Assert.Equal("Shared pie", downloaded.Name);
             Assert.Equal("apples", downloaded.Ingredients.Single().Name);
+            Assert.Contains("<h1>Shared pie</h1>", page);
         }
 
-        // job 9: the e-mail reaches the SMTP host of the settings
+        // job 9: the e-mail, its message left empty, reaches the SMTP host of the settings, which
+        // wants a login (as WinEmailPreview.SendEmail)
         [Fact]
         public void TheEmailReachesTheSmtpHost()
         {
@@ -59,21 +69,30 @@ namespace PelteDex.Tests
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             Task<string> received = Task.Run(() => ReceiveOneMessage(listener));
             var recipe = new RecipeBase { Name = "Soup", Directions = "Boil." };
-            EmailerBase emailer = EmailerBase.GetInstance(new EmailParameters { Provider = EmailProviders.Generic, Address = "cook@example.org", Host = "127.0.0.1", Port = port });
+            var settings = PelteDex.Properties.Settings.Default;
+            settings.EmailProvider = "Generic";
+            settings.EmailAddress = "cook@example.org";
+            settings.EmailUser = "cook";
+            settings.EmailPassword = "secret";
+            settings.EmailHost = "127.0.0.1";
+            settings.EmailPort = port;
+            EmailerBase emailer = EmailerBase.GetInstance(WPFConfiguration.GetConfig().EmailParameters);
             emailer.Recipe = recipe;
-            emailer.Message = "Try this";
+            emailer.Message = string.Empty;
             emailer.Subject = "Soup";
 
-            emailer.SendMessage("Soup", "Try this", new[] { "friend@example.org" });
+            emailer.SendMessage("Soup", string.Empty, new[] { "friend@example.org" });
             string data = received.Result;
             listener.Stop();
 
+            Assert.Contains("AUTH PLAIN", data);
             Assert.Contains("RCPT TO:<friend@example.org>", data);
             Assert.Contains("Subject: Soup", data);
         }
 
         /// <summary>
-        /// A minimal SMTP listener: answers one session and gives back all it was sent.
+        /// A minimal SMTP listener that wants a login before the mail: answers one session and gives
+        /// back all it was sent.
         /// </summary>
         private static string ReceiveOneMessage(TcpListener listener)
         {
@@ -84,7 +103,7 @@ namespace PelteDex.Tests
             using (var writer = new StreamWriter(stream, Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true })
             {
                 writer.WriteLine("220 localhost SMTP");
-                bool inData = false;
+                bool inData = false, loggedIn = false;
                 string line;
                 while ((line = reader.ReadLine()) != null)
                 {
@@ -99,7 +118,21 @@ namespace PelteDex.Tests
                         continue;
                     }
                     string verb = line.Split(' ')[0].ToUpperInvariant();
-                    if (verb == "DATA")
+                    if (verb == "EHLO")
+                    {
+                        writer.WriteLine("250-localhost");
+                        writer.WriteLine("250 AUTH PLAIN");
+                    }
+                    else if (verb == "AUTH")
+                    {
+                        loggedIn = true;
+                        writer.WriteLine("235 OK");
+                    }
+                    else if (verb == "MAIL" && !loggedIn)
+                    {
+                        writer.WriteLine("530 Authentication required");
+                    }
+                    else if (verb == "DATA")
                     {
                         inData = true;
                         writer.WriteLine("354 Go ahead");

@@ -1,4 +1,6 @@
+using System.IO;
 using System.Linq;
+using PelteDex.DAL;
 using PelteDex.Services;
 using PelteDex.Services.FatSecret;
 using PelteDex.Shared;
@@ -26,6 +28,12 @@ namespace PelteDex.Tests
 
             SearchResult found = provider.FindRecipes("lemon", 1, 2);
             IRecipe recipe = provider.DownloadRecipe(found.Recipes.Single().ID);
+            // as WinOnlineSearch.SaveRecipe: a recipe the database doesn't hold is stored
+            var dal = new SqLiteDal(Path.Combine(ServicesStandIn.NewFolder(), "recipes.db3"));
+            dal.CreateDatabase(false);
+            if (dal.GetRecipe(recipe.ID) == null)
+                dal.AddRecipes(new IRecipe[] { recipe }, null);
+            IRecipe stored = dal.GetRecipe(recipe.ID);
 
             Assert.Equal(3, found.TotalResults);
             Assert.Equal(1, found.PageNumber);
@@ -35,6 +43,8 @@ namespace PelteDex.Tests
             Assert.Equal(new[] { "Butter", "Sugar", "Egg", "Self-Raising Flour", "Lemon" }, recipe.Ingredients.Select(i => i.Name));
             Assert.Equal(225, recipe.Ingredients.First().Quantity);
             Assert.StartsWith("Cream the butter", recipe.Directions);
+            Assert.Equal("Lemon Drizzle Cake", stored.Name);
+            Assert.Equal(recipe.Ingredients.Select(i => i.Name), stored.Ingredients.Select(i => i.Name));
         }
 
         [Fact]
