@@ -147,10 +147,12 @@ namespace PelteDex
                             // use a default measurement (medium whatever)
                             var defaultAmount = foundMeasures.FirstOrDefault(m => m.Name.ToLowerInvariant().Contains("medium"));
 
-                            // The "medium" serving keeps its own Amount, since a blank recipe unit
-                            // gives no quantity to copy.
+                            // The "medium" serving takes the recipe's quantity when one is given
+                            // ("2 Bananas" are two medium bananas).
                             if (defaultAmount != null)
                             {
+                                if (ingredient.RecipeIngredient.Quantity > 0)
+                                    defaultAmount.Amount = ingredient.RecipeIngredient.Quantity;
                                 ingredient.SelectedMeasurement = defaultAmount;
                             }
                         }

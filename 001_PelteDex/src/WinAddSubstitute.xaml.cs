@@ -48,13 +48,13 @@ namespace PelteDex
             bool valid = true;
             if (String.IsNullOrEmpty(txtIngredient.Text))
             {
-                DialogBox.Show(this, I18nUtils.GetString("Errors", "IngredientRequired"), I18nUtils.GetString("Errors", "Error"));
+                DialogBox.Show(this, I18nUtils.GetString("Errors", "IngredientNameRequired"), I18nUtils.GetString("Errors", "Error"));
                 txtIngredient.Focus();
                 valid = false;
             }
             else if (String.IsNullOrEmpty(txtSubstitutes.Text))
             {
-                DialogBox.Show(this, I18nUtils.GetString("Errors", "SubstitutesRequired"), I18nUtils.GetString("Errors", "Error"));
+                DialogBox.Show(this, I18nUtils.GetString("Errors", "SubstitutionRequired"), I18nUtils.GetString("Errors", "Error"));
                 txtSubstitutes.Focus();
                 valid = false;
             }

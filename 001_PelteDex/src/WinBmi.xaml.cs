@@ -1,7 +1,8 @@
 /*
  * Small BMI window: on load it builds a BmiCalculator and restores its unit system, height and
- * weight from the user settings. Whenever a metric text box changes, it parses height and weight
- * and saves any readable value back to settings, which the next load reads into the calculator.
+ * weight from the user settings into the calculator and the boxes. Whenever a metric text box
+ * changes, it parses height and weight, saves any readable value back to settings and gives them
+ * to the calculator (height in metres), whose Bmi the metric tab shows.
  * The selected tab sets the calculator's unit system.
  */
 using System;
@@ -38,8 +39,10 @@ namespace PelteDex
 			// Parsing ignores case but throws if the stored string is not a UnitSystems name.
 			this.Converter.UnitSystem = (UnitSystems)Enum.Parse(typeof(UnitSystems),
 					Settings.Default.BmiUnitSystem, true);
-			this.Converter.Height = Settings.Default.BmiHeight;
+			this.Converter.Height = Settings.Default.BmiHeight / 100;
 			this.Converter.Weight = Settings.Default.BmiWeight;
+			this.txtHeightCm.Text = Settings.Default.BmiHeight.ToString();
+			this.txtWeightKg.Text = Settings.Default.BmiWeight.ToString();
 		}
 
 		private void CloseWindow(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
@@ -73,6 +76,8 @@ namespace PelteDex
 						Settings.Default.BmiWeight = weight;
 
 					Settings.Default.Save();
+					this.Converter.Height = Settings.Default.BmiHeight / 100;
+					this.Converter.Weight = Settings.Default.BmiWeight;
 					break;
 			}
 		}

@@ -193,7 +193,7 @@ namespace PelteDex
             worker.DoWork += (s, dwe) =>
             {
                 SqLiteDal db = new SqLiteDal();
-                db.AddSubstitutions(new SubstitutionBase[] { sub }, null);
+                dwe.Result = db.AddSubstitutions(new SubstitutionBase[] { sub }, null);
             };
 
             worker.RunWorkerCompleted += (s, rwe) =>

@@ -12,7 +12,7 @@ using System.ComponentModel;
 
 namespace PelteDex.Core
 {
-    public class BmiCalculator:DependencyObject
+    public class BmiCalculator:DependencyObject, INotifyPropertyChanged
     {
         /// <summary>
         /// Multiplier applied to pounds divided by inches squared in the imperial branch.

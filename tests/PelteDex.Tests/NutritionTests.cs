@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using PelteDex.DAL;
 using PelteDex.Services;
 using PelteDex.Services.Nutrition.USDA;
 using PelteDex.Shared;
@@ -28,6 +29,14 @@ namespace PelteDex.Tests
             recipe.IngredientNutrition.Add(usda.GetNutrition(banana, 2));
 
             Assert.Equal(717 * 0.142 + 89 * 4.5, recipe.Calories, 6);
+
+            // a saved food choice (USDAMappings keeps the NDB number as an integer) finds its food again
+            var dal = new SqLiteDal(Path.Combine(Path.GetDirectoryName(db), "peltedex.db3"));
+            dal.CreateDatabase(false);
+            var pie = new RecipeBase { Name = "Apple pie" };
+            pie.Sections[0].Ingredients.Add(new IngredientBase(pie.ID, "apple", string.Empty, string.Empty, 3, 0, pie.Sections[0].SectionID));
+            dal.UpdateUSDAMapping(pie.Ingredients.Single(), "09003");
+            Assert.Equal("Apples, raw, with skin", usda.GetFoodByID(dal.GetUSDAMappings(pie)["apple"]).Name);
         }
     }
 }

@@ -28,6 +28,7 @@ namespace PelteDex.Tests
             Assert.Equal("Fruits and Fruit Juices", banana.CategoryName);
             Assert.Equal(89 * 4.5, nutrition.Calories, 6);
             Assert.Equal(1.09 * 4.5, nutrition.Protein.Amount, 6);
+            Assert.Equal("2 x cup, mashed (450g)", nutrition.ServingSize);
         }
 
         [Fact]
@@ -43,6 +44,7 @@ namespace PelteDex.Tests
             Assert.Equal(225, cup.GramWeightPerServing);
             Assert.Equal(2.45 * 2, nutrition.Protein.Amount, 6);
             Assert.Equal(2.45, cup.Protein.Amount, 6);
+            Assert.Equal(168.55, cup.GetNutrient("Water").Amount, 6);
         }
 
         [Fact]

@@ -18,6 +18,7 @@ namespace PelteDex.Services.Nutrition.USDA
         public USDAFood GetFoodByID(string foodId)
         {
             USDAFood food = null;
+            foodId = foodId.PadLeft(5, '0'); // saved mappings keep the NDB number as an integer
             Execute(conn => {
                 using (SQLiteCommand c = conn.CreateCommand())
                 {
@@ -111,6 +112,7 @@ namespace PelteDex.Services.Nutrition.USDA
                 throw new Exception("Invalid food");
 
             foodMeasurement.Amount = amount;
+            nutrition.Amount = amount;
 
             Execute(conn =>
             {

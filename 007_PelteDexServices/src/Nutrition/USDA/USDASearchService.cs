@@ -2077,7 +2077,7 @@ handler: function() {this.cancel();},
                                     }
                                     servings[j] = new USDAServiceServing(1, unit, quantity) { Food = food };
                                 }
-                                else if (i > 1) {
+                                if (servings.ContainsKey(j)) {
                                     double val = 0;
                                     if (double.TryParse(cols[j].InnerText, out val) && nutrientId != null) {
                                         servings[j].NutritionProperties.Add(nutrientId, new ServingNutrient(nutrientId, nutrientName, val));
