@@ -32,12 +32,21 @@ namespace PelteDex
         public PelteDexCommands()
         {
         }
+
+        /// <summary>
+        /// F2 in any text box raises ShowFullEditor from that text box, so the editors' handlers
+        /// open WinFullEditor on it.
+        /// </summary>
+        static PelteDexCommands()
+        {
+            CommandManager.RegisterClassInputBinding(typeof(System.Windows.Controls.TextBox), new KeyBinding(ShowFullEditor, Key.F2, ModifierKeys.None));
+        }
         /// <summary>
         /// Each constructor call passes the display text first, then the name, then the owner type.
         /// Because the text equals the name, a menu item that takes its header from the command
         /// shows the raw identifier, such as AddToShoppingList with no spaces, unless the markup
         /// supplies its own header. No input gestures are passed, so none of these commands gets a
-        /// keyboard shortcut here; any shortcut must come from an InputBinding elsewhere.
+        /// keyboard shortcut here; any shortcut must come from an InputBinding (as ShowFullEditor's below).
         /// </summary>
         public static RoutedUICommand Abort = new RoutedUICommand("Abort", "Abort", typeof(PelteDexCommands));
         public static RoutedUICommand Add = new RoutedUICommand("Add", "Add", typeof(PelteDexCommands));

@@ -41,7 +41,7 @@ namespace PelteDex
         public static readonly DependencyProperty ShowDirectionsContextMenuProperty = DependencyProperty.Register(
             "ShowDirectionsContextMenu", typeof(bool), typeof(RecipeView), new UIPropertyMetadata(true));
         public static readonly DependencyProperty RequiredServingsProperty = DependencyProperty.Register(
-            "RequiredServings", typeof(double), typeof(RecipeView), new UIPropertyMetadata(1.0));
+            "RequiredServings", typeof(double), typeof(RecipeView), new UIPropertyMetadata(1.0, (d, e) => ((RecipeView)d).ShowIngredients()));
         public static readonly DependencyProperty AvailableShoppingListsProperty = DependencyProperty.Register(
             "AvailableShoppingLists", typeof(IEnumerable<IShoppingList>), typeof(RecipeView),
             new UIPropertyMetadata(new List<IShoppingList>()));
@@ -102,6 +102,16 @@ namespace PelteDex
 
             // update command CanExecutes
             ctl.RefreshCanExecute();
+            ctl.ShowIngredients();
+        }
+
+        /// <summary>
+        /// Lists the recipe's ingredients scaled from its own servings to RequiredServings.
+        /// </summary>
+        private void ShowIngredients()
+        {
+            if (this.Recipe != null)
+                lstIngredients.ItemsSource = IngredientBase.ScaleIngredients(this.Recipe.Ingredients, this.Recipe.Servings, this.RequiredServings);
         }
 
         private void RefreshCanExecute()

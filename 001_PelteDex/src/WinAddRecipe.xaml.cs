@@ -102,11 +102,11 @@ namespace PelteDex
                 delegate(object s, DoWorkEventArgs dwe)
                 {
                     // A new data-access object is created on the worker thread, and the lookup
-                    // asks only for food-type pairings of this recipe's ID.
+                    // asks for the pairings of this recipe's ID, stored with the Recipe type.
                     SqLiteDal dal = new SqLiteDal();
 
                     //pairings
-                    dwe.Result = dal.GetPairingsForItem(newRecipe.ID, PairingTypes.Food);                    
+                    dwe.Result = dal.GetPairingsForItem(newRecipe.ID, PairingTypes.Recipe);                    
                 }
             );
 
@@ -118,10 +118,9 @@ namespace PelteDex
                     if (rwe.Error == null)
                     {
                         List<IDbPairing> pairings = rwe.Result as List<IDbPairing>;
-                        // The Current list holds the loaded objects while the recipe receives a
-                        // clone of each, so the two lists share no instances after loading.
+                        // The Current list holds the loaded objects; the recipe already holds its
+                        // own copies of them.
                         dlg.Pairings = new ObservableCollection<IDbPairing>(pairings);
-                        pairings.ForEach(p => newRecipe.Pairings.Add(p.Clone()));                        
                     }
                     else
                     {

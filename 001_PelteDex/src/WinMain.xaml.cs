@@ -77,6 +77,7 @@ namespace PelteDex
             List<IWine> wines = null;
             List<IMixedDrink> drinks = null;
             List<string> fridge = null;
+            List<IShoppingList> shoppingLists = null;
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += (s, dwe) =>
             {
@@ -85,6 +86,7 @@ namespace PelteDex
                 wines = dal.GetWines();
                 drinks = dal.GetMixedDrinks();
                 fridge = dal.GetFridgeContents();
+                shoppingLists = dal.GetShoppingLists();
             };
             worker.RunWorkerCompleted += (s, rwe) =>
             {
@@ -98,6 +100,7 @@ namespace PelteDex
                 lstWines.ItemsSource = wines;
                 lstCocktails.ItemsSource = drinks;
                 lstFridge.ItemsSource = fridge;
+                recipeView.AvailableShoppingLists = shoppingLists;
                 txtStatus.Text = string.Empty;
             };
             worker.RunWorkerAsync();
@@ -521,6 +524,39 @@ namespace PelteDex
             {
                 new SqLiteDal().EditRecipe(win.Recipe);
                 LoadItems();
+            }
+        }
+
+        /// <summary>
+        /// Edits the recipe shown for the list's selection, as the recipe view's pairings link does.
+        /// </summary>
+        private void EditSelectedRecipe(object sender, RoutedEventArgs e)
+        {
+            IRecipe selected = lstRecipes.SelectedItem as IRecipe;
+            if (selected != null && recipeView.Recipe != null && recipeView.Recipe.ID == selected.ID)
+                ApplicationCommands.Properties.Execute(new EditRecipeEventArgs(recipeView.Recipe, null, null), this);
+        }
+
+        private void CanAddToShoppingList(object sender, CanExecuteRoutedEventArgs e)
+        {
+            e.CanExecute = e.Parameter is IShoppingList && lstRecipes.SelectedItem != null;
+        }
+
+        /// <summary>
+        /// Adds the shown recipe's ingredients to the shopping list chosen in the recipe view's
+        /// toolbar, as the meal planner adds a meal's.
+        /// </summary>
+        private void AddToShoppingList(object sender, ExecutedRoutedEventArgs e)
+        {
+            try
+            {
+                string listId = ((IShoppingList)e.Parameter).ID;
+                new SqLiteDal().AddShoppingListItems(recipeView.Recipe.Ingredients.Select(i => i.ToShoppingListItem(listId)));
+                txtStatus.Text = I18nUtils.GetString("Strings", "Success");
+            }
+            catch (Exception ex)
+            {
+                DialogBox.ShowAlert(this, ex.Message, I18nUtils.GetString("Errors", "Error"));
             }
         }
 

@@ -223,9 +223,10 @@ namespace PelteDex
                 args.Ingredients.Add(ingrd);
             }
 
-            // An emptied up-down box has a null Value, which is sent as 0.
-            args.MinIngredients = nudMinIngredients.Value ?? 0;
-            args.MaxIngredients = nudMaxIngredients.Value ?? 0;
+            // An emptied up-down box has a null Value: at least 1 and at most all of the listed
+            // ingredients, as the fridge search asks.
+            args.MinIngredients = nudMinIngredients.Value ?? 1;
+            args.MaxIngredients = nudMaxIngredients.Value ?? args.Ingredients.Count;
 
 
             // Each checked diet ORs in one flag, so Dairy free plus Nut free gives Dairy | Nuts;

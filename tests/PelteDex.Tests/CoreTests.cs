@@ -57,21 +57,21 @@ namespace PelteDex.Tests
             Assert.Equal(2.75, IngredientParser.ParseQuantity("2 3/4"));
         }
 
-        // job 7: scaling a recipe
+        // job 7: scaling a recipe, as RecipeView lists the shown recipe's ingredients from its
+        // servings to RequiredServings
         [Fact]
         public void ScalesIngredientsToTheWantedServings()
         {
-            var ingredients = new IIngredient[]
-            {
-                new IngredientBase("r1", "flour", "g", string.Empty, 300, 0, "s1"),
-                new IngredientBase("r1", "eggs", string.Empty, string.Empty, 1, 1, "s1")
-            };
+            var recipe = new ObservableRecipe(new RecipeBase { Servings = 4 });
+            string sectionId = recipe.Sections[0].SectionID;
+            recipe.Sections[0].Ingredients.Add(new IngredientBase(recipe.ID, "flour", "g", string.Empty, 300, 0, sectionId));
+            recipe.Sections[0].Ingredients.Add(new IngredientBase(recipe.ID, "eggs", string.Empty, string.Empty, 1, 1, sectionId));
 
-            var scaled = IngredientBase.ScaleIngredients(ingredients, 4, 6).ToList();
+            var scaled = IngredientBase.ScaleIngredients(recipe.Ingredients, recipe.Servings, 6).ToList();
 
             Assert.Equal(450, scaled[0].Quantity);
             Assert.Equal(1.5, scaled[1].Quantity);
-            Assert.Equal("s1", scaled[1].SectionID);
+            Assert.Equal(sectionId, scaled[1].SectionID);
         }
 
         [Fact]

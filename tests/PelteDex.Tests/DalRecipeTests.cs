@@ -92,6 +92,10 @@ namespace PelteDex.Tests
             Assert.Equal(new[] { "Bread", "Salad", "Tomato Soup" }, search(new RecipeSearchEventArgs { GlobalSearch = "A" }));
             Assert.Equal(2, Dal.GetRecipeCount(new RecipeSearchEventArgs { Ingredients = new List<string> { "tomato" }, MinIngredients = 1, MaxIngredients = 1 }));
             Assert.Equal(1, Dal.GetRecipeCount(new RecipeSearchEventArgs { Name = "Bre", NameFilterType = SearchEventArgs.FilterType.StartsWith }));
+            // as WinSearch sends them: its categories, and a listed ingredient with the Min/Max boxes empty
+            Func<RecipeSearchEventArgs> withCategory = () => new RecipeSearchEventArgs { Categories = new List<string> { category.CategoryID }, Ingredients = new List<string> { "tomato" }, MinIngredients = 1, MaxIngredients = 1 };
+            Assert.Equal(new[] { "Tomato Soup" }, search(withCategory()));
+            Assert.Equal(1, Dal.GetRecipeCount(withCategory()));
         }
 
         [Fact]

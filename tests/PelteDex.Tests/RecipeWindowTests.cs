@@ -69,6 +69,27 @@ namespace PelteDex.Tests
             Assert.Equal("Baking", Dal.GetCategories(recipe.ID).Single().Name);
         }
 
+        /// <summary>
+        /// WinAddRecipe offers every recipe and wine to pair; the one picked is saved by WinMain,
+        /// loaded again by the editor with the Recipe type, and not doubled by a second save.
+        /// </summary>
+        [Fact]
+        public void APairingPickedInTheEditorIsSavedOnceAndLoadedAgain()
+        {
+            var soup = AddRecipe("Soup", "water");
+            AddRecipe("Salad", "lettuce");
+            Dal.AddWines(new[] { new WineBase { Name = "Rioja" } }, null);
+
+            var offered = Dal.GetPairings();
+            var recipe = new ObservableRecipe(Dal.GetRecipe(soup.ID));
+            recipe.Pairings.Add(offered.Single(p => p.Name == "Rioja"));
+            Dal.EditRecipe(recipe);
+            Dal.EditRecipe(new ObservableRecipe(Dal.GetRecipe(soup.ID)));
+
+            Assert.Equal(new[] { "Rioja", "Salad", "Soup" }, offered.Select(p => p.Name).OrderBy(n => n));
+            Assert.Equal("Rioja", Dal.GetPairingsForItem(soup.ID, PairingTypes.Recipe).Single().Name);
+        }
+
         // job 14: a snapshot published, as WinPicasa does, lands in the photo host's album
         [Fact]
         public void ASnapshotIsPublishedToThePhotoHostAlbum()

@@ -521,19 +521,17 @@ namespace PelteDex.DAL {
 		}
 
 		/// <summary>
-		/// Gets all pairings on the database
+		/// Gets every recipe and wine on the database as an item that can be paired
 		/// </summary>
-		/// <returns>All pairings on the database</returns>
+		/// <returns>All recipes and wines on the database, as pairings</returns>
 		/// <exception cref="PelteDex.Shared.Exceptions.PelteDexException">
 		/// Thrown when the connection string is invalid, connecting to the database fails, no pairings is found, or the query fails
 		/// </exception>
 		public List<IDbPairing> GetPairings() {
 			List<IDbPairing> pairings = new List<IDbPairing>();
 
-			Execute(conn => {
-				pairings.AddRange(GetPairingsForItem(conn, Guid.Empty.ToString(), PairingTypes.Recipe));
-				pairings.AddRange(GetPairingsForItem(conn, Guid.Empty.ToString(), PairingTypes.Wine));
-			});
+			pairings.AddRange(GetRecipes().Select(r => new RecipePairing(r)));
+			pairings.AddRange(GetWines().Select(w => new WinePairing(w)));
 
 			return pairings;
 		}

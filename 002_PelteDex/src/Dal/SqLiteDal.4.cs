@@ -487,6 +487,7 @@ namespace PelteDex.DAL
                                 sql.Append(" (SELECT COUNT(*) FROM RecipeCategories rc WHERE rc.RecipeID = r.RecipeID) = 0");
                             }
                             sql.Append(" ) ");
+                            first = false;
                         }
                     }
                     else
@@ -776,6 +777,7 @@ namespace PelteDex.DAL
                                 sqlText.Append(" (SELECT COUNT(*) FROM RecipeCategories rc WHERE rc.RecipeID = allrecipes.RecipeID) = 0");
                             }
                             sqlText.Append(" ) ");
+                            first = false;
                         }
                     }
                     else
