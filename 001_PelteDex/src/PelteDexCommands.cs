@@ -46,7 +46,7 @@ namespace PelteDex
         /// Because the text equals the name, a menu item that takes its header from the command
         /// shows the raw identifier, such as AddToShoppingList with no spaces, unless the markup
         /// supplies its own header. No input gestures are passed, so none of these commands gets a
-        /// keyboard shortcut here; any shortcut must come from an InputBinding (as ShowFullEditor's below).
+        /// keyboard shortcut here; any shortcut must come from an InputBinding (as ShowFullEditor's F2, above).
         /// </summary>
         public static RoutedUICommand Abort = new RoutedUICommand("Abort", "Abort", typeof(PelteDexCommands));
         public static RoutedUICommand Add = new RoutedUICommand("Add", "Add", typeof(PelteDexCommands));
