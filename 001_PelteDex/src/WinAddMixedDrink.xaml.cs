@@ -385,6 +385,9 @@ namespace PelteDex
                 // Ingredients are sorted by name; assigning the source makes the filtered view
                 // rebuild.
                 this.AvailableComponents = new ObservableCollection<IMixComponent>(availableComponents.OrderBy(c => c.Name));
+                // An edited drink's glass becomes the loaded glass with its GlassID, so the box finds it.
+                if (SelectedDrink.Glass != null)
+                    SelectedDrink.Glass = glasses.FirstOrDefault(g => g.GlassID == SelectedDrink.Glass.GlassID) ?? SelectedDrink.Glass;
                 this.Glasses = new ObservableCollection<IGlass>(glasses);
 
                 // new drink

@@ -246,12 +246,12 @@ namespace PelteDex
 				return;
             }
 
-			// Answering No reloads the basket and stops without contacting the server for a
+			// Any answer but Yes reloads the basket and stops without contacting the server for a
 			// delete.
 			if (DialogBox.Show(this,
 				I18nUtils.GetString("Strings", "DeleteItemPrompt"),
                 I18nUtils.GetString("Strings", "ConfirmDeletion"),
-				DialogBoxType.YesNoCancel, DialogBoxIcon.Question, DialogBoxButton.No) == DialogBoxButton.No)
+				DialogBoxType.YesNoCancel, DialogBoxIcon.Question, DialogBoxButton.No) != DialogBoxButton.Yes)
 			{
 				if (e != null)
 				{
@@ -417,10 +417,24 @@ namespace PelteDex
 
 		private void Print(object sender, ExecutedRoutedEventArgs e)
 		{
+			FlowDocumentPrinter.PrintShoppingList(BasketAsShoppingList().Items, this.Title);
 		}
 
 		private void PrintPreview(object sender, ExecutedRoutedEventArgs e)
 		{
+			new WinShoppingListPrintPreview(BasketAsShoppingList()) { Owner = this }.ShowDialog();
+		}
+
+		/// <summary>
+		/// The basket's lines as a shopping list, which prints as WinShoppingList prints a list.
+		/// </summary>
+		private IShoppingList BasketAsShoppingList()
+		{
+			return new ShoppingListBase
+			{
+				Name = this.Title,
+				Items = this.ListItems.Select(i => (IShoppingListItem)new ShoppingListItemBase { Name = i.Name, Quantity = i.Quantity }).ToList()
+			};
 		}
 
 		/// <summary>
@@ -580,8 +594,8 @@ namespace PelteDex
 			foreach (BasketLine line in basket.Items)
 			{
 				// Each server line is wrapped in an ObservableTescoProduct, which the grid's
-				// Quantity and NewQuantity bindings read.
-				this.ListItems.Add(new ObservableTescoProduct(line.Item));
+				// Quantity and NewQuantity bindings read; NewQuantity starts at the line's Quantity.
+				this.ListItems.Add(new ObservableTescoProduct(line.Item) { NewQuantity = line.Item.Quantity });
 			}
         }
 

@@ -437,26 +437,26 @@ namespace PelteDex
 			switch (DisplayMode)
 			{
 				case Tabs.Browse:
-					var cvs = dgSearch.FoodsSource;
+					var cvs = dgBrowse.FoodsSource;
 
-					var selected = dgSearch.SelectedIndex;
+					var selected = dgBrowse.SelectedIndex;
 
 					var searchTerm = txtFilter.Text.Trim();
 					// A blank term shows every row, while string.Contains is ordinal and
 					// case-sensitive, so "milk" does not match "Milk".
 					cvs.View.Filter = delegate(object obj)
 					                  	{
-					                  		var product = obj as TescoProduct;
+					                  		var product = obj as ITescoProduct;
 					                  		if (string.IsNullOrWhiteSpace(searchTerm)) return true;
 					                  		return product.Name.Contains(searchTerm);
 					                  	};
 
 					// Restores the earlier index only while it is below the Foods count: index 7
 					// with 5 items selects row 0.
-					if (dgSearch.Foods.Count > selected)
-						dgSearch.SelectedIndex = selected;
+					if (dgBrowse.Foods.Count > selected)
+						dgBrowse.SelectedIndex = selected;
 					else
-						dgSearch.SelectedIndex = 0;
+						dgBrowse.SelectedIndex = 0;
 					break;
 				case Tabs.Search:
 				default:
@@ -583,10 +583,12 @@ namespace PelteDex
 			this.ClearValue(DetailedSelectedProductProperty);
 			if (tbcMain.SelectedItem == this.tabSearch)
 			{
+				this.DisplayMode = Tabs.Search;
 				this.SetBinding(DetailedSelectedProductProperty, new Binding("DetailedSelectedProduct") { Source = this.dgSearch });
 			}
 			else if (tbcMain.SelectedItem == this.tabBrowse)
 			{
+				this.DisplayMode = Tabs.Browse;
 				this.SetBinding(DetailedSelectedProductProperty, new Binding("DetailedSelectedProduct") { ElementName = "dgBrowse" });
 			}
 		}

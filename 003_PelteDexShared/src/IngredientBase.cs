@@ -167,6 +167,7 @@ namespace PelteDex.Shared
                                                        double originalServings, double desiredServings)
         {
             if (originalServings == 0) originalServings = 1;
+            if (desiredServings == 0) desiredServings = originalServings;
 
             double ratio = desiredServings / originalServings;
 

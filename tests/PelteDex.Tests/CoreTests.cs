@@ -72,6 +72,8 @@ namespace PelteDex.Tests
             Assert.Equal(450, scaled[0].Quantity);
             Assert.Equal(1.5, scaled[1].Quantity);
             Assert.Equal(sectionId, scaled[1].SectionID);
+            // a recipe stored with 0 servings (shown at its own servings) keeps its amounts
+            Assert.Equal(300, IngredientBase.ScaleIngredients(recipe.Ingredients, 0, 0).First().Quantity);
         }
 
         [Fact]

@@ -104,8 +104,14 @@ namespace PelteDex.Tests
             soup.Categories.Add(new AssignedRecipeCategoryBase(Galrador.Utils.GenID(true), "Starters", null));
             Dal.AddRecipes(new[] { soup }, null);
             Dal.AddDefinitions(new[] { new DefinitionBase(0, "braise", "cook slowly") }, null);
+            var rioja = new WineBase { Name = "Rioja" };
+            rioja.Suppliers.Add(new SupplierBase { SupplierID = "s1", Company = "Vine Cellars", Address1 = "", Address2 = "", City = "" });
+            Dal.AddWines(new[] { rioja }, null);
+            Dal.AddMixComponents(new[] { new MixComponentBase("c1", "Lime", "Juice", "lime.png", 0) }, null);
             var other = NewDatabase("other.db3");
             other.AddRecipes(new[] { NewRecipe("Stew", "beef") }, null);
+            other.AddSuppliers(new[] { new SupplierBase { SupplierID = "s1", Company = "Vine Cellars", Address1 = "", Address2 = "", City = "" },
+                new SupplierBase { SupplierID = "s2", Company = "Bottle Shop", Address1 = "", Address2 = "", City = "" } }, null);
 
             DatabaseMergeResult result = DatabaseMerger.Merge(Dal.FileName, other.FileName);
 
@@ -115,6 +121,10 @@ namespace PelteDex.Tests
             var mergedSoup = merged.GetRecipe(soup.ID);
             Assert.Equal(new[] { "salt", "water" }, mergedSoup.Ingredients.Select(i => i.Name).OrderBy(n => n));
             Assert.Equal("Starters", mergedSoup.Categories.Single().Name);
+            // suppliers, the wine's supplier and a component no drink uses come through once each
+            Assert.Equal(new[] { "Bottle Shop", "Vine Cellars" }, merged.GetSuppliers().Select(s => s.Company).OrderBy(n => n));
+            Assert.Equal("Vine Cellars", merged.GetSuppliers(rioja.WineID, PairingTypes.Wine).Single().Company);
+            Assert.Equal("Lime", merged.GetMixComponents().Single().Name);
             merged.Dispose();
         }
 

@@ -30,12 +30,14 @@ namespace PelteDex.Tests
 
             Assert.Equal(717 * 0.142 + 89 * 4.5, recipe.Calories, 6);
 
-            // a saved food choice (USDAMappings keeps the NDB number as an integer) finds its food again
+            // a saved food choice (USDAMappings keeps the NDB number as an integer) finds its food again,
+            // also for an ingredient the recipe names twice
             var dal = new SqLiteDal(Path.Combine(Path.GetDirectoryName(db), "peltedex.db3"));
             dal.CreateDatabase(false);
             var pie = new RecipeBase { Name = "Apple pie" };
             pie.Sections[0].Ingredients.Add(new IngredientBase(pie.ID, "apple", string.Empty, string.Empty, 3, 0, pie.Sections[0].SectionID));
             dal.UpdateUSDAMapping(pie.Ingredients.Single(), "09003");
+            pie.Sections[0].Ingredients.Add(new IngredientBase(pie.ID, "apple", string.Empty, string.Empty, 1, 1, pie.Sections[0].SectionID));
             Assert.Equal("Apples, raw, with skin", usda.GetFoodByID(dal.GetUSDAMappings(pie)["apple"]).Name);
         }
     }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using PelteDex.Shared;
 
 namespace PelteDex.DAL
@@ -47,7 +48,16 @@ namespace PelteDex.DAL
             retval.WineBottles = dal.SynchronizeWineBottles(sourceDb);
             tmpDal.AddWineBottles(retval.WineBottles, null);
 
+            // Suppliers, each wine's suppliers and the mix components of both sides, once each
+            // (by the company or name that AddWines and AddMixedDrinks match them by).
+            SqLiteDal sourceDal = new SqLiteDal(sourceDb);
+            tmpDal.AddSuppliers(dal.GetSuppliers().Concat(sourceDal.GetSuppliers()).GroupBy(s => s.Company).Select(g => g.First()), null);
+            tmpDal.AddMixComponents(dal.GetMixComponents().Concat(sourceDal.GetMixComponents()).GroupBy(c => c.Name).Select(g => g.First()), null);
+
             retval.Wines = dal.SynchronizeWines(sourceDb);
+            foreach (IWine wine in retval.Wines)
+                foreach (ISupplier supplier in dal.GetSuppliers(wine.WineID, PairingTypes.Wine).Concat(sourceDal.GetSuppliers(wine.WineID, PairingTypes.Wine)).GroupBy(s => s.Company).Select(g => g.First()))
+                    wine.Suppliers.Add(supplier);
             tmpDal.AddWines(retval.Wines, null);
 
             retval.Glasses = dal.SynchronizeGlasses(sourceDb);

@@ -341,7 +341,7 @@ namespace PelteDex.DAL
                         var o = cmd.ExecuteScalar();
                         if (o != null && o != DBNull.Value)
                         {
-                            mappings.Add(ingredient.Name, Convert.ToString(o));
+                            mappings[ingredient.Name] = Convert.ToString(o);
                         }
                     }
                 }
