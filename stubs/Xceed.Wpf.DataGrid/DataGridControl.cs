@@ -2,8 +2,8 @@
  * Stand-in for Xceed DataGrid for WPF's DataGridControl, built on WPF's own DataGrid. Rows are DataRow
  * containers whose cells are DataCell, so row and cell styles written for the Xceed types apply. The
  * View's settings map onto the WPF grid: ShowRowSelectorPane onto the row headers, an InsertionRow in
- * FixedHeaders onto the new-item row, and UseDefaultHeadersFooters=False without a ColumnManagerRow onto
- * hidden column headers. The Delete command raises DeletingSelectedItems, which may cancel, and then
+ * FixedHeaders onto the new-item row (made from that template), and UseDefaultHeadersFooters=False
+ * without a ColumnManagerRow onto hidden column headers. The Delete command raises DeletingSelectedItems, which may cancel, and then
  * removes the selected items through the items' view (a DataGridCollectionView raises RemovingItem).
  * Row.EditEnding is raised on the row before a row edit is committed, and cancelling it keeps the edit open.
  */
@@ -24,6 +24,8 @@ namespace Xceed.Wpf.DataGrid
     public class DataGridControl : System.Windows.Controls.DataGrid
     {
         private ViewBase view;
+        private DataTemplate insertionRowTemplate;
+        private object itemForContainer;
 
         static DataGridControl()
         {
@@ -74,8 +76,19 @@ namespace Xceed.Wpf.DataGrid
             ApplyView();
         }
 
+        // ItemsControl asks IsItemItsOwnContainerOverride for an item just before it asks for its
+        // container, so the new-item row can be made from the FixedHeaders' InsertionRow template
+        // (with the handlers the template names, such as Loaded).
+        protected override bool IsItemItsOwnContainerOverride(object item)
+        {
+            itemForContainer = item;
+            return base.IsItemItsOwnContainerOverride(item);
+        }
+
         protected override DependencyObject GetContainerForItemOverride()
         {
+            if (insertionRowTemplate != null && itemForContainer == CollectionView.NewItemPlaceholder)
+                return insertionRowTemplate.LoadContent();
             return new DataRow();
         }
 
@@ -96,12 +109,13 @@ namespace Xceed.Wpf.DataGrid
         {
             TableView table = view as TableView ?? new TableView();
 
-            bool insertionRow = false;
+            insertionRowTemplate = null;
             bool columnManagerRow = false;
             foreach (DataTemplate template in table.FixedHeaders)
             {
                 object content = template.LoadContent();
-                insertionRow |= content is InsertionRow;
+                if (content is InsertionRow)
+                    insertionRowTemplate = template;
                 columnManagerRow |= content is ColumnManagerRow;
             }
 
@@ -111,7 +125,7 @@ namespace Xceed.Wpf.DataGrid
             if (table.ShowRowSelectorPane)
                 headers |= DataGridHeadersVisibility.Row;
             HeadersVisibility = headers;
-            CanUserAddRows = insertionRow;
+            CanUserAddRows = insertionRowTemplate != null;
         }
 
         private static void OnCanExecuteDelete(object sender, CanExecuteRoutedEventArgs e)

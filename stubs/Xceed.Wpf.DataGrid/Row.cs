@@ -63,7 +63,7 @@ namespace Xceed.Wpf.DataGrid
     {
     }
 
-    public class InsertionRow : Row
+    public class InsertionRow : DataRow
     {
     }
 
