@@ -3,8 +3,9 @@
  * containers whose cells are DataCell, so row and cell styles written for the Xceed types apply. The
  * View's settings map onto the WPF grid: ShowRowSelectorPane onto the row headers, an InsertionRow in
  * FixedHeaders onto the new-item row (made from that template), and UseDefaultHeadersFooters=False
- * without a ColumnManagerRow onto hidden column headers. The Delete command raises DeletingSelectedItems, which may cancel, and then
- * removes the selected items through the items' view (a DataGridCollectionView raises RemovingItem).
+ * without a ColumnManagerRow onto hidden column headers. The Delete command raises DeletingSelectedItems,
+ * which may cancel, and then removes the selected items through the items' view (a DataGridCollectionView
+ * raises RemovingItem).
  * Row.EditEnding is raised on the row before a row edit is committed, and cancelling it keeps the edit open.
  */
 using System;
