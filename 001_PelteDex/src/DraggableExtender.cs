@@ -198,9 +198,12 @@ namespace PelteDex
                 return;
             // Capture is released and both flags cleared before the Canvas and ListBox lookups, so
             // the gesture ends even if those lookups fail.
+            bool wasCaptured = elem.IsMouseCaptured;
             elem.ReleaseMouseCapture();
             isDragging = false;
             isBoxDragging = false;
+            if (!wasCaptured)
+                return;
 
             Canvas canvas = WPFUtils.GetParentOfType(elem, typeof(Canvas)) as Canvas;
             if (canvas == null)
@@ -280,7 +283,6 @@ namespace PelteDex
                 return;
 
             Point m = e.GetPosition(lstCells);
-            m.Offset(-offset.X, -offset.Y);
             // A pointer over any element skips the update for this move event.
             UIElement element = lstCells.InputHitTest(m) as UIElement;
             if (element != null)
@@ -328,7 +330,6 @@ namespace PelteDex
                 if (lbi != null)
                     return;
             }
-            boxEnd.Offset(-offset.X, -offset.Y);
             Rect r = new Rect(boxStart, boxEnd);
             foreach (var c in lstCells.Items)
             {
