@@ -83,12 +83,12 @@ namespace PelteDex
                     XmlElement head = doc.CreateElement("head");
                     recipe.AppendChild(head);
                     XmlElement title = doc.CreateElement("title");
-                    title.InnerText = HtmlUtils.HtmlEncode(r.Name);
+                    title.InnerText = r.Name;
                     head.AppendChild(title);
                     if (!string.IsNullOrEmpty(r.Description))
                     {
                         XmlElement description = doc.CreateElement("description");
-                        description.InnerText = HtmlUtils.HtmlEncode(r.Description);
+                        description.InnerText = r.Description;
                         head.AppendChild(description);
                     }
                     // The categories element is added even when the recipe has no categories, so
@@ -98,7 +98,7 @@ namespace PelteDex
                     foreach (IRecipeCategory cat in r.Categories)
                     {
                         XmlElement category = doc.CreateElement("cat");
-                        category.InnerText = HtmlUtils.HtmlEncode(cat.Name);
+                        category.InnerText = cat.Name;
                         categories.AppendChild(category);
                     }
                     XmlElement yield = doc.CreateElement("yield");
@@ -131,7 +131,7 @@ namespace PelteDex
                             {
                                 XmlElement unit = doc.CreateElement("unit");
                                 amount.AppendChild(unit);
-                                unit.InnerText = HtmlUtils.HtmlEncode(i.Measurement);
+                                unit.InnerText = i.Measurement;
                             }
                         }
                         // The ingredient comment becomes a modifier placed before item, so each
@@ -140,11 +140,11 @@ namespace PelteDex
                         {
                             XmlElement comment = doc.CreateElement("modifier");
                             ingredient.AppendChild(comment);
-                            comment.InnerText = HtmlUtils.HtmlEncode(i.Comment);
+                            comment.InnerText = i.Comment;
                         }
                         XmlElement itm = doc.CreateElement("item");
                         ingredient.AppendChild(itm);
-                        itm.InnerText = HtmlUtils.HtmlEncode(i.Name);
+                        itm.InnerText = i.Name;
                     }
                     XmlElement directions = doc.CreateElement("directions");
                     recipe.AppendChild(directions);
@@ -160,7 +160,7 @@ namespace PelteDex
                     // instead of being split into one step per instruction.
                     XmlElement dirs = doc.CreateElement("step");
                     directions.AppendChild(dirs);
-                    dirs.InnerText = HtmlUtils.HtmlEncode(r.Directions.Trim());
+                    dirs.InnerText = r.Directions.Trim();
                     // The output name comes from the sanitised recipe name. When sanitising leaves
                     // nothing, a name of "PelteDex " plus the first five characters of a new
                     // GUID is used, such as "PelteDex 3f2a1".
@@ -664,12 +664,12 @@ namespace PelteDex
                         // ImageName.
                         string path = Path.Combine(DalConfigurationManager.DataDirectory, c.ImageName);
                         
-                        // Unlike bottles, this check runs before the XML is built. A mix component
-                        // whose image file is missing is left out of both the XML and the archive.
-                        if(!File.Exists(path)) continue;
-
                         XElement component = ((MixComponentBase)c).ToXElement();
                         mixComponents.Add(component);
+
+                        // As with bottles, this check runs after the XML is built. A mix component
+                        // whose image file is missing is still backed up, without an image.
+                        if(!File.Exists(path)) continue;
 
                         // The name of a built-in icon is derived from the image name. For example,
                         // ImageName "lime" gives "lime_32.png", which is looked up under
@@ -887,10 +887,19 @@ namespace PelteDex
             string stylesheet = System.Text.Encoding.UTF8.GetString(contents["recipe.spark"]);
 
             // Every line-break style is first normalised to "\r", then each "\r" becomes "<br/>".
-            // For example, "a\r\nb\nc" becomes "a<br/>b<br/>c". This assigns back to the recipe
-            // object, so the caller's recipe is changed too.
+            // For example, "a\r\nb\nc" becomes "a<br/>b<br/>c". The caller's Directions is
+            // restored after rendering.
+            var originalDirections = recipe.Directions;
             recipe.Directions = recipe.Directions.Replace("\r\n", "\r").Replace("\n", "\r").Replace("\r", "<br/>");
-            var html = FormatTemplate(stylesheet, recipe);
+            string html;
+            try
+            {
+                html = FormatTemplate(stylesheet, recipe);
+            }
+            finally
+            {
+                recipe.Directions = originalDirections;
+            }
 
             return html;
         }
@@ -910,10 +919,19 @@ namespace PelteDex
 
             foreach (IRecipe r in recipes)
             {
-                // As in ToHtml, the recipe's Directions is rewritten in place with "<br/>" tags
-                // before rendering.
+                // The recipe's Directions is rewritten with "<br/>" tags for rendering and
+                // restored afterwards.
+                var originalDirections = r.Directions;
                 r.Directions = r.Directions.Replace("\r\n", "\r").Replace("\n", "\r").Replace("\r", "<br/>");
-                var html = FormatTemplate(stylesheet, r);
+                string html;
+                try
+                {
+                    html = FormatTemplate(stylesheet, r);
+                }
+                finally
+                {
+                    r.Directions = originalDirections;
+                }
 
                 if (embedImages)
                 {
@@ -1044,6 +1062,7 @@ namespace PelteDex
                         }
                         // All package files are written again for every recipe, overwriting the
                         // copies left by the previous one.
+                        Directory.CreateDirectory(Path.GetDirectoryName(path));
                         File.WriteAllBytes(path, file.Value);
                     }
 
@@ -1114,6 +1133,7 @@ namespace PelteDex
             finally
             {
                 engine.ReleaseInstance(instance);
+                File.Delete(filename);
             }
 
             // After rendering, each "@Generator" marker in the output is replaced with a "Created
