@@ -123,7 +123,7 @@ namespace PelteDex
                     // The chapter's ID becomes the dictionary key that recipes look up through
                     // CookbookChapterID. Only its Name is read later, to pick the recipe's
                     // category.
-                    var chapter = new CookBookChapter() { ID = bookId, Name = name, BookID = parentId };
+                    var chapter = new CookBookChapter() { ID = bookId, Name = name, BookID = cookbookId };
                     logger.Log(string.Format("Found chapter: {0}", name));
 
                     chapters.Add(bookId, chapter);
@@ -313,7 +313,8 @@ namespace PelteDex
                     }
 
                     // add the category to this recipe
-                    recipe.Categories.Add(new AssignedRecipeCategoryBase(addCategory.Clone()));
+                    if (addCategory != null)
+                        recipe.Categories.Add(new AssignedRecipeCategoryBase(addCategory.Clone()));
 
                     //
                     // Photo
@@ -332,10 +333,12 @@ namespace PelteDex
                             {
                                 // AddSnapshot is called inside the using block, while the stream
                                 // behind the image is still open.
-                                var img = System.Drawing.Image.FromStream(ms);
-                                var itemImage = Core.SnapshotBLL.AddSnapshot(recipe.ID, img, string.Empty);
-                                recipe.Snapshots.Add(new SnapshotBase(itemImage));
-                                logger.Log(System.String.Format("Snapshot added for '{0}'", name));
+                                using (var img = System.Drawing.Image.FromStream(ms))
+                                {
+                                    var itemImage = Core.SnapshotBLL.AddSnapshot(recipe.ID, img, string.Empty);
+                                    recipe.Snapshots.Add(new SnapshotBase(itemImage));
+                                    logger.Log(System.String.Format("Snapshot added for '{0}'", name));
+                                }
                             }
                         }
                         catch (Exception ex)
