@@ -67,8 +67,9 @@ namespace Importer
 
 						if (extension == ".zip")
 						{
-							var fs = fileInfo.OpenRead();
-							var zis = new ZipInputStream(fs);
+							using (var fs = fileInfo.OpenRead())
+							using (var zis = new ZipInputStream(fs))
+							{
 							ZipEntry entry;
 							// Each GetNextEntry positions zis at the next entry, and reading zis
 							// stops at that entry's end, so ReadToEnd below returns one archived
@@ -104,6 +105,7 @@ namespace Importer
 								}
 
 								result.Add(importFile);
+							}
 							}
 						}
 						else
@@ -410,26 +412,30 @@ namespace Importer
 									var dirName = Path.GetDirectoryName(entry.Name);
 									if (string.IsNullOrEmpty(dirName) || dirName == "snapshots" || dirName == "wineimages")
 									{
-										var outfile = new FileStream(Path.Combine(wpfConfig.SnapshotsPath, fileName), FileMode.OpenOrCreate, FileAccess.Write);
-										int len;
-										while ((len = zis.Read(buf, 0, buf.Length)) > 0)
+										using (var outfile = new FileStream(Path.Combine(wpfConfig.SnapshotsPath, fileName), FileMode.Create, FileAccess.Write))
 										{
-											outfile.Write(buf, 0, len);
+											int len;
+											while ((len = zis.Read(buf, 0, buf.Length)) > 0)
+											{
+												outfile.Write(buf, 0, len);
+											}
+											outfile.Close();
 										}
-										outfile.Close();
 
 
 										logger.Log(new StatusMessage(string.Format("Imported snapshot {0}", entry.Name), StatusMessage.StatusMessageType.Status));
 									}
 									else
 									{
-										var outfile = new FileStream(Path.Combine(DalConfigurationManager.DataDirectory, fileName), FileMode.OpenOrCreate, FileAccess.Write);
-										int len;
-										while ((len = zis.Read(buf, 0, buf.Length)) > 0)
+										using (var outfile = new FileStream(Path.Combine(DalConfigurationManager.DataDirectory, fileName), FileMode.Create, FileAccess.Write))
 										{
-											outfile.Write(buf, 0, len);
+											int len;
+											while ((len = zis.Read(buf, 0, buf.Length)) > 0)
+											{
+												outfile.Write(buf, 0, len);
+											}
+											outfile.Close();
 										}
-										outfile.Close();
 
 
 										logger.Log(new StatusMessage(string.Format("Imported snapshot {0}", entry.Name), StatusMessage.StatusMessageType.Status));
@@ -464,6 +470,7 @@ namespace Importer
 			if (node == null)
 			{
 				logger.Log(new StatusMessage(string.Format("Error #503: {0}", "No data was found in the backup"), StatusMessage.StatusMessageType.Error));
+				throw new InvalidDataException("No data was found in the backup");
 			}
 
 			// Every section below is looked up as a direct child of this root element.
@@ -471,6 +478,7 @@ namespace Importer
 			if (backupElement == null)
 			{
 				logger.Log(new StatusMessage(string.Format("Error #504: {0}", "Invalid data in XML backup"), StatusMessage.StatusMessageType.Error));
+				throw new InvalidDataException("Invalid data in XML backup");
 			}
 
 			// ?? substitutes an empty element for a missing section, so its loop runs zero times
