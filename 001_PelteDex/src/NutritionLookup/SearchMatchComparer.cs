@@ -28,6 +28,7 @@ namespace PelteDex.NutritionLookup
         public int Compare(USDAFood x, USDAFood y)
         {
             // Null items or names are ordered before the other item, and x is checked first.
+            if ((x == null || x.Name == null) && (y == null || y.Name == null)) return 0;
             if (x == null || x.Name == null) return -1;
             if (y == null || y.Name == null) return 1;
 
