@@ -35,6 +35,7 @@ namespace PelteDex.NutritionLookup
             {
                 this.amount = value;
                 OnPropertyChanged("Amount");
+                OnPropertyChanged("GramWeight");
                 OnPropertyChanged("ServingSize");
             }
         }
