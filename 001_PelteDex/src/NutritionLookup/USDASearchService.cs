@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Web;
 using System.Xml.XPath;
@@ -297,7 +298,7 @@ Click <a href = ""../search/index.html"">here</a> to enter a new query.
                         string value = StringParser.Parse(@""" VALUE=""", @""" alt=""", rows[0]).Trim();
                         int resultNumber = int.Parse(StringParser.Parse(@"NAME=""", @""" value",rows[1]));
                         string name = HtmlUtils.HtmlDecode(StringParser.RemoveAll("<", ">", StringParser.ExtractRight(">", rows[2])).Trim()).Replace("&quot","\"");
-                        double grams = double.Parse(StringParser.RemoveAll("<",">",StringParser.ExtractRight(">", rows[3])));
+                        double grams = double.Parse(StringParser.RemoveAll("<",">",StringParser.ExtractRight(">", rows[3])), CultureInfo.InvariantCulture);
                         USDAServiceMeasurement meas = new USDAServiceMeasurement(1, name, grams, value, resultNumber)
                         {
                             Food = food,
@@ -320,7 +321,7 @@ Click <a href = ""../search/index.html"">here</a> to enter a new query.
             {
                 throw new PelteDexException("Food must be specified");
             }
-            else if (food.Amount <= 0)
+            else if (amount <= 0)
             {
                 throw new PelteDexException(I18nUtils.GetString("ErrorStrings", "QuantityRequired"));
             }
@@ -334,12 +335,12 @@ Click <a href = ""../search/index.html"">here</a> to enter a new query.
                 { "NDB_NO", usdaFood.ID.ToString() },
                 { "FDGP_CD", usdaFood.Category.ToString() },
                 { "MSRE_NO" + selectIndex, food.IDString },
-                { food.ResultNumber.ToString(), food.Amount.ToString()},
+                { food.ResultNumber.ToString(), food.Amount.ToString(CultureInfo.InvariantCulture)},
                 { "NUMBER_OF_CHECKBOXES", food.ResultNumber.ToString() }
             };
             if (selectIndex == 0)
             {
-                parms.Add("GRAMS_100", (food.Amount / 100.0).ToString());
+                parms.Add("GRAMS_100", (food.Amount / 100.0).ToString(CultureInfo.InvariantCulture));
             }
             else
             {
@@ -1033,7 +1034,7 @@ Theobromine
                     {
                         string name = HtmlUtils.HtmlDecode(StringParser.RemoveAll("<", ">", columns[1]).Trim());
                         string unit = StringParser.RemoveAll("<", ">", columns[2]).Trim();
-                        double amt = double.Parse(StringParser.RemoveAll("<", ">", columns[3]));
+                        double amt = double.Parse(StringParser.RemoveAll("<", ">", columns[3]), CultureInfo.InvariantCulture);
 
                         NutrientUnit nut = new NutrientUnit(unit, amt);
 
