@@ -239,6 +239,9 @@ namespace PelteDex
 			Shared.ICellarCell cell = new ObservableCellarCell(CellID, LayoutID, X, Y, Rotation, Width, Height)
 				{ RowIndex = RowIndex };
 			
+			if(BottleType != null)
+				cell.BottleType = new ObservableWineBottle(BottleType);
+			
 			if(Contents != null)
 				cell.Contents = Contents.Clone();
 			
