@@ -144,10 +144,10 @@ namespace PelteDex
 		
 		public override Shared.ICellarLocation Clone()
 		{
-			// The clone is built from the ID, name and description, and RowIndex is then set
-			// through the initializer.
+			// The clone is built from the ID, name and description, and RowIndex and a copy of the
+			// layout are then set through the initializer.
 			Shared.ICellarLocation location = new ObservableCellarLocation(LocationID, Name, Description)
-				{ RowIndex = RowIndex };
+				{ RowIndex = RowIndex, Layout = Layout != null ? new ObservableCellarLayout(Layout) : null };
 			
 			return location;
 		}
