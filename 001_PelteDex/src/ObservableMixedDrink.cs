@@ -149,7 +149,12 @@ namespace PelteDex
 
         public ObservableMixedDrink(string drinkId, string name, string description, string notes, string imageName,
             MixMethod mixMethod, string extras)
-            : base(drinkId, name, description, notes, imageName, mixMethod, extras) {}
+            : base(drinkId, name, description, notes, imageName, mixMethod, extras)
+        {
+            Components = base.Components == null
+                ? new ObservableCollection<IMixedComponent>()
+                : new ObservableCollection<IMixedComponent>(base.Components);
+        }
 
         public static ObservableMixedDrink FromXElement(XElement element)
         {
