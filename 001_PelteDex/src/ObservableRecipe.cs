@@ -397,7 +397,7 @@ namespace PelteDex
                 // For the text "Soup,Vegan" this yields two assigned categories named Soup and
                 // Vegan, each marked selected and tied to the recipe's ID, which was already set
                 // above. The query is lazy and runs once in the foreach below.
-                var cats = from c in xCategories.Value.Split(',')
+                var cats = from c in xCategories.Value.Split(new[] {','}, StringSplitOptions.RemoveEmptyEntries)
                            select new ObservableAssignedRecipeCategory
                                       {
                                           Name = HtmlUtils.HtmlDecode(c),
