@@ -49,7 +49,7 @@ namespace PelteDex
 			get { return base.Quantity; }
 			// UpdateQuantityString runs before the notification, so a handler reacting to
 			// "Quantity" already reads the new DisplayedQuantity text.
-			set { base.Quantity = value; UpdateQuantityString(); OnPropertyChanged("Quantity"); }
+			set { base.Quantity = value; UpdateQuantityString(); OnPropertyChanged("Quantity"); OnPropertyChanged("DisplayedQuantity"); }
 		}
 
 		public string DisplayedQuantity {
@@ -110,6 +110,9 @@ namespace PelteDex
 
 		public void BeginEdit()
 		{
+			if (copy != null) {
+				return;
+			}
 			if (copy == null) {
 				copy = new ObservableShoppingListItem();
 			}
@@ -122,6 +125,7 @@ namespace PelteDex
 		public void CancelEdit()
 		{
 			CopyFrom(copy);
+			copy = null;
 		}
 
 		public void EndEdit()
