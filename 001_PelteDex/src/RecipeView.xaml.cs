@@ -92,6 +92,8 @@ namespace PelteDex
                 };
                 bw.RunWorkerCompleted += (s, rwe) =>
                 {
+                    if (!ReferenceEquals(ctl.Recipe, newRecipe))
+                        return;
                     if (rwe.Error == null)
                         ctl.Pairings = new ObservableCollection<IDbPairing>(rwe.Result as List<IDbPairing>);
                     else
