@@ -39,12 +39,15 @@ namespace PelteDex.Services.Nutrition.USDA
             if (owner == null)
                 throw new ArgumentNullException("owner");
 
+            String downloadLocation = null;
+            String accessDb = null;
+
             try
             {
                 //Construct destination file names
-                String downloadLocation = Path.GetTempFileName();
+                downloadLocation = Path.GetTempFileName();
                 // GetTempFileName creates each name as an empty file on disk.
-                String accessDb = Path.GetTempFileName();
+                accessDb = Path.GetTempFileName();
 
                 //Download the file
                 PelteDex.WinDownloader win = new WinDownloader(new Uri(UsdaDatabaseUrl, UriKind.Absolute), downloadLocation);
@@ -77,13 +80,15 @@ namespace PelteDex.Services.Nutrition.USDA
                                 {
                                     // Writes into the empty temp file, reading the current entry's
                                     // bytes until Read returns 0.
-                                    FileStream writer = new FileStream(accessDb, FileMode.OpenOrCreate, FileAccess.Write);
-                                    int size;
-                                    while ((size = zs.Read(data, 0, data.Length)) > 0)
+                                    using (FileStream writer = new FileStream(accessDb, FileMode.OpenOrCreate, FileAccess.Write))
                                     {
-                                        writer.Write(data, 0, size);
+                                        int size;
+                                        while ((size = zs.Read(data, 0, data.Length)) > 0)
+                                        {
+                                            writer.Write(data, 0, size);
+                                        }
+                                        writer.Close();
                                     }
-                                    writer.Close();
                                 }
                             }
                         }
@@ -127,13 +132,31 @@ namespace PelteDex.Services.Nutrition.USDA
                     success = log.Success;
 
                 }
+                else
+                {
+                    DeleteTempFile(downloadLocation);
+                    DeleteTempFile(accessDb);
+                }
 
             }
             catch (Exception ex)
             {
                 DialogBox.ShowAlert(owner, ex,  I18nUtils.GetString("Errors", "Error"));
+                DeleteTempFile(downloadLocation);
+                DeleteTempFile(accessDb);
             }
             return success;
+        }
+
+        private static void DeleteTempFile(string path)
+        {
+            try
+            {
+                if (path != null)
+                    File.Delete(path);
+            }
+            catch (IOException) { }
+            catch (UnauthorizedAccessException) { }
         }
 
         public static bool NutritionDatabaseExists()
