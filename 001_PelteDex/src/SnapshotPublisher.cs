@@ -79,8 +79,9 @@ namespace PelteDex {
 
             // The album name is appended to the default user's album feed, and the file name is
             // passed as the user state.
-            service.InsertAsync(new Uri("http://picasaweb.google.com/data/feed/api/user/default/album/" + albumName), entry, fileName);
+            service.InsertAsync(new Uri("https://picasaweb.google.com/data/feed/api/user/default/album/" + albumName), entry, fileName);
             queue.WaitOne();
+            stream.Dispose();
 
             // uploadedEntry is the Atom entry sent back from Picasa Web Albums
             if (uploadedEntry != null)
