@@ -193,7 +193,7 @@ namespace PelteDex
                 // A blank Email does nothing. Any exception raised here, including one from the
                 // shell when Process.Start hands it the mailto URI, is shown as an error dialog
                 // instead of propagating.
-                if (Supplier.Email.Length > 0)
+                if (!string.IsNullOrEmpty(Supplier.Email))
                 {
                     SD.Process.Start("mailto:" + Supplier.Email);
                 }
