@@ -86,12 +86,13 @@ namespace PelteDex {
             }
 
             ObservableTescoProduct detailedProduct = null;
+            var parentWindow = ctl.Parent as Window;
             var worker = new BackgroundWorker();
             worker.DoWork += (s, dwe) => {
                 // DoWork runs off the UI thread. The control's parent is passed only when it is a
                 // Window; otherwise null is passed. A null provider leaves detailedProduct null,
                 // so completion then sets DetailedSelectedProduct to null.
-                var tescoSearch = WPFBLL.GetTescoSearchProvider(ctl.Parent as Window);
+                var tescoSearch = WPFBLL.GetTescoSearchProvider(parentWindow);
                 if (tescoSearch == null)
                 {
                     return;
@@ -106,6 +107,9 @@ namespace PelteDex {
             // dependency properties here is permitted.
             worker.RunWorkerCompleted += (s, rwe) => {
                 ctl._numWorkers--;
+                if (ctl.SelectedProduct != newProductSummary) {
+                    return; // a newer selection owns DetailedSelectedProduct now
+                }
 
                 // An exception thrown inside DoWork arrives here as rwe.Error instead of
                 // propagating to the caller.
