@@ -75,6 +75,7 @@ namespace PelteDex
 
 			worker.RunWorkerCompleted += delegate(object s, RunWorkerCompletedEventArgs rwe)
 			                             	{
+			                             		if (!ReferenceEquals(ctl.Food, newFood)) return;
 			                             		if (rwe.Error != null)
 			                             		{
 													DialogBox.ShowAlert(ctl.Parent as Window, I18nUtils.GetString("Errors", "ErrorDeletingFmt", rwe.Error.Message), I18nUtils.GetString("Errors", "Error"));
@@ -122,6 +123,7 @@ namespace PelteDex
 		}
 		#region Instance variables
 		private TescoSearch svc;
+		private readonly object svcLock = new object();
 
 		#endregion
 
@@ -136,24 +138,26 @@ namespace PelteDex
 		/// </summary>
 		private TescoSearch GetProvider()
 		{
+			lock (svcLock)
 			if (svc == null)
 			{
 				// Both username and password must be non-blank, otherwise the prompt is shown and
 				// no service is created.
 				if (string.IsNullOrWhiteSpace(Settings.Default.TescoUsername) || string.IsNullOrWhiteSpace(Settings.Default.TescoPassword))
 				{
-					DialogBox.ShowAlert(this.Parent as Window, I18nUtils.GetString("Errors", "TescoCredentialsRequiredPrompt"), I18nUtils.GetString("Errors", "Error"));
+					Dispatcher.Invoke(new Action(() => DialogBox.ShowAlert(this.Parent as Window, I18nUtils.GetString("Errors", "TescoCredentialsRequiredPrompt"), I18nUtils.GetString("Errors", "Error"))));
 				}
 				else
 				{
 					try
 					{
-						svc = new TescoSearch {Username = Settings.Default.TescoUsername, Password = Settings.Default.TescoPassword};
-						svc.Login();
+						var search = new TescoSearch {Username = Settings.Default.TescoUsername, Password = Settings.Default.TescoPassword};
+						search.Login();
+						svc = search;
 					}
 					catch (Exception ex)
 					{
-						DialogBox.ShowAlert(this.Parent as Window, ex.Message, I18nUtils.GetString("Errors", "Error"));
+						Dispatcher.Invoke(new Action(() => DialogBox.ShowAlert(this.Parent as Window, ex.Message, I18nUtils.GetString("Errors", "Error"))));
 					}
 				}
 			}
