@@ -15,6 +15,7 @@ using System.Linq;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Documents;
 using System.Threading;
@@ -589,7 +590,7 @@ namespace PelteDex
         {
             // Recomputes the selected label once a cell edit ends, which picks up a changed
             // quantity.
-            UpdateSelectedNutrition();
+            Dispatcher.BeginInvoke(new Action(UpdateSelectedNutrition), System.Windows.Threading.DispatcherPriority.Background);
         }
 
         // allow a single click to start editing
@@ -699,6 +700,14 @@ namespace PelteDex
                 default:
                     e.Column.SortDirection = ListSortDirection.Ascending;
                     break;
+            }
+
+            e.Handled = true;
+            ICollectionView view = CollectionViewSource.GetDefaultView(((DataGrid)sender).ItemsSource);
+            view.SortDescriptions.Clear();
+            if (e.Column.SortDirection != null)
+            {
+                view.SortDescriptions.Add(new SortDescription(e.Column.SortMemberPath, e.Column.SortDirection.Value));
             }
         }
     }
