@@ -157,12 +157,12 @@ namespace PelteDex.UserControls
         }
 
         /// <summary>
-        /// Reassigns DisplayMode to itself; the combo boxes are filled only by DisplayMode_Changed.
+        /// Reassigns DisplayMode to itself, or to Recipes when unset; the combo boxes are filled only by DisplayMode_Changed.
         /// </summary>
         private void quickSearchBar_Loaded(object sender, RoutedEventArgs e)
         {
             // trip the binders
-            DisplayMode = DisplayMode;
+            DisplayMode = DisplayMode ?? MainWindowDisplayModes.Recipes;
         }
 
         private void SavePreferences(object sender, RoutedEventArgs e)
