@@ -20,6 +20,7 @@ namespace PelteDex {
         /// <returns>True if valid</returns>
         public static bool CheckExistingCategory(Window owner, string name, string existingCategoryId) {
             var valid = true;
+            var failed = false;
 
             // check the database for a category by that name, perhaps already in the system
             BackgroundWorker bw = new BackgroundWorker();
@@ -38,11 +39,14 @@ namespace PelteDex {
             bw.RunWorkerCompleted += delegate(object s, RunWorkerCompletedEventArgs rwe) {
                 if (rwe.Error != null) {
                     DialogBox.ShowAlert(owner, rwe.Error.Message, I18nUtils.GetString("Errors", "Error"));
+                    failed = true;
                     return;
                 }
             };
             bw.RunWorkerAsync();
             WPFUtils.WaitForWorker(bw);
+            if (failed)
+                return false;
 
             if (!valid) {
                 DialogBox.ShowAlert(owner, I18nUtils.GetString("Errors", "CategoryExists"), I18nUtils.GetString("Errors", "Error"));
@@ -65,10 +69,11 @@ namespace PelteDex {
                 else {
                     var bwt = new BackgroundWorker();
                     bwt.DoWork += delegate(object s, DoWorkEventArgs dwe) {
-                        _tescoService = new TescoSearch();
-                        _tescoService.Username = Settings.Default.TescoUsername;
-                        _tescoService.Password = Settings.Default.TescoPassword;
-                        _tescoService.Login();
+                        var service = new TescoSearch();
+                        service.Username = Settings.Default.TescoUsername;
+                        service.Password = Settings.Default.TescoPassword;
+                        service.Login();
+                        _tescoService = service;
                     };
                     bwt.RunWorkerCompleted += delegate(object s, RunWorkerCompletedEventArgs rwe) {
                         if (rwe.Error != null) {
