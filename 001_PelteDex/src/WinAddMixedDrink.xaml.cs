@@ -772,7 +772,7 @@ namespace PelteDex
                 Percentage = percentage <= 0 ? 0 : percentage
             });
 
-            dgExistingComponents.SelectedItem = DraggedItem;
+            dgExistingComponents.SelectedItem = SelectedDrink.Components.Last();
 
             // Clears the drag state and closes the popup; the refresh then hides the dropped
             // ingredient from the available list.
