@@ -92,7 +92,7 @@ namespace PelteDex
 
             // PrepTime is held in seconds and split into its parts, e.g. 5400 becomes 1, 30 and 0;
             // ValidateRecipe later rebuilds the seconds from these same boxes.
-            dlg.txtHours.Text = ts.Hours.ToString();
+            dlg.txtHours.Text = ((int)ts.TotalHours).ToString();
             dlg.txtMinutes.Text = ts.Minutes.ToString();
             dlg.txtSeconds.Text = ts.Seconds.ToString();
 
@@ -1251,7 +1251,8 @@ namespace PelteDex
                             }
                             catch (Exception ex)
                             {
-                                DialogBox.Show(this, ex.Message, I18nUtils.GetString("Errors", "Error"), DialogBoxType.Ok, DialogBoxIcon.Warning);
+                                this.Dispatcher.Invoke(new Action(() =>
+                                    DialogBox.Show(this, ex.Message, I18nUtils.GetString("Errors", "Error"), DialogBoxType.Ok, DialogBoxIcon.Warning)));
                             }
                         });
                     });
@@ -1861,6 +1862,17 @@ namespace PelteDex
                 default:
                     return;
             }
+
+            DataGridRow openRow = dgSections.GetSelectedRow();
+            if (openRow != null)
+            {
+                DataGrid openGrid = openRow.GetVisualChild<DataGrid>();
+                IRecipeSection openSection = openRow.Item as IRecipeSection;
+                if (openGrid != null && openSection != null)
+                {
+                    BindIngredientsGrid(openGrid, openSection, new ObservableCollection<ObservableIngredient>(openSection.Ingredients.Cast<ObservableIngredient>()));
+                }
+            }
         }
 
         private void PasteIngredients(object sender, ExecutedRoutedEventArgs e)
@@ -2027,9 +2039,8 @@ namespace PelteDex
             foreach (IRecipeSection section in Recipe.Sections)
             {
                 // Walks backwards so that removals do not shift entries not yet visited. The loop
-                // stops above index 0, so the first ingredient is kept even when its name is
-                // blank.
-                for (int i = section.Ingredients.Count - 1; i > 0; i--)
+                // checks every index down to 0, so a blank first ingredient is removed too.
+                for (int i = section.Ingredients.Count - 1; i >= 0; i--)
                 {
                     IIngredient ingredientToRemove = section.Ingredients[i];
 
@@ -2044,12 +2055,13 @@ namespace PelteDex
             int minutes = 0;
             int seconds = 0;
 
-            //validate that the prep times are positive values between 0 and 59/24
+            //validate that the prep times are positive values, minutes and seconds up to 59
             if (txtHours.Text.Length > 0)
             {
-                // Each box may be blank, which counts as 0; hours must be 0 to 24, and minutes and
-                // seconds 0 to 59.
-                if (!int.TryParse(txtHours.Text, out hours) || hours < 0 || hours > 24)
+                // Each box may be blank, which counts as 0; hours may pass 24 (a prep time of days
+                // shows as its total hours) while the seconds fit PrepTime, and minutes and seconds
+                // must be 0 to 59.
+                if (!int.TryParse(txtHours.Text, out hours) || hours < 0 || hours >= int.MaxValue / 3600)
                 {
                     DialogBox.ShowAlert(this, I18nUtils.GetString("Errors", "HoursBetweenRequiredFmt", "0", "24"), I18nUtils.GetString("Errors", "Error"));
                     txtHours.Focus();
