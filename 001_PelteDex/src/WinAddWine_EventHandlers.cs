@@ -1228,13 +1228,16 @@ namespace PelteDex
                                 }
                                 catch (Exception ex)
                                 {
-                                    DialogBox
-                                        .Show(
-                                            this,
-                                            ex.Message,
-                                            I18nUtils.GetString("Errors", "Error"),
-                                            DialogBoxType.OK,
-                                            DialogBoxIcon.Error);
+                                    this.Dispatcher.BeginInvoke(
+                                        new Action(
+                                            () =>
+                                                DialogBox
+                                                    .Show(
+                                                        Application.Current.MainWindow,
+                                                        ex.Message,
+                                                        I18nUtils.GetString("Errors", "Error"),
+                                                        DialogBoxType.OK,
+                                                        DialogBoxIcon.Error)));
                                 }
                             });
                 };
