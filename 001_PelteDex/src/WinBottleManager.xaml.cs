@@ -61,6 +61,7 @@ namespace PelteDex {
 		BackgroundWorker worker;
 
 		public WinBottleManager() {
+			Bottles = new ObservableCollection<IWineBottle>();
 			InitializeComponent();
 		}
 
@@ -131,7 +132,7 @@ namespace PelteDex {
 				// Acts only when the command's source is txtImage, which the browse button sets
 				// through CommandTarget.
 				SaveFileDialog sfd = new SaveFileDialog();
-				sfd.DefaultExt = ".db3";
+				sfd.DefaultExt = string.Empty;
 				sfd.Filter = string.Format("{0}|*.*", I18nUtils.GetString("Strings", "AllFiles"));
 				sfd.FilterIndex = 1;
 
