@@ -166,8 +166,8 @@ namespace PelteDex
             bgw.RunWorkerCompleted += delegate(object s, RunWorkerCompletedEventArgs rwe)
             {
                 // A List<IRecipeCategory> result replaces the list, and any other outcome shows
-                // the worker's error message.
-                if (rwe.Result != null && rwe.Result is List<IRecipeCategory>)
+                // an error message.
+                if (rwe.Error == null && rwe.Result != null && rwe.Result is List<IRecipeCategory>)
                 {
                     List<IRecipeCategory> cats = rwe.Result as List<IRecipeCategory>;
                     // New objects replace the old ones, so the previous selection is dropped and
@@ -176,7 +176,7 @@ namespace PelteDex
                 }
                 else
                 {
-                    DialogBox.ShowAlert(this, rwe.Error.Message, I18nUtils.GetString("Errors", "Error"));
+                    DialogBox.ShowAlert(this, rwe.Error != null ? rwe.Error.Message : I18nUtils.GetString("Errors", "Error"), I18nUtils.GetString("Errors", "Error"));
                 }
             };
             bgw.RunWorkerAsync();
