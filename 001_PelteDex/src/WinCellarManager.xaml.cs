@@ -152,13 +152,13 @@ namespace PelteDex
                     {
                         if (layout != null)
                         {
-                            // The loaded layout is wrapped and put on both newLocation and the
-                            // window's current SelectedLocation; by the time this runs the latter
-                            // may be a different object than newLocation.
+                            // The loaded layout is wrapped and put on newLocation, and also on the
+                            // window's current SelectedLocation when that still has the same ID.
                             var olayout = new ObservableCellarLayout(layout);
                             newLocation.Layout = olayout;
 
-                            ctl.SelectedLocation.Layout = olayout;
+                            if (ctl.SelectedLocation != null && ctl.SelectedLocation.LocationID == newLocation.LocationID)
+                                ctl.SelectedLocation.Layout = olayout;
 
                             // Makes the rack view and the location combo box read their bound
                             // sources again, so they show the newly assigned layout.
@@ -321,9 +321,11 @@ namespace PelteDex
                         // Otherwise, set an initial location if one exists
                         else if (baseLocations.Any())
                             SelectedLocation = Locations.First();
+                        else
+                            SelectedLocation = null;
 
                         // Select the current cell
-                        if (selectedCell != null && SelectedLocation.Layout != null)
+                        if (selectedCell != null && SelectedLocation != null && SelectedLocation.Layout != null)
                         {
                             // Update the layout of the selected location, then retry selecting the current cell
                             SelectedLocation.Layout = Layouts.First(l => l.LayoutID == SelectedLocation.Layout.LayoutID);
@@ -357,12 +359,12 @@ namespace PelteDex
 
             if (SelectedLocation == null)
             {
-                DialogBox.ShowAlert(this, I18nUtils.GetString("NoLocationSelected", "Error"), I18nUtils.GetString("Errors", "Error"));
+                DialogBox.ShowAlert(this, I18nUtils.GetString("Errors", "LocationRequired"), I18nUtils.GetString("Errors", "Error"));
                 valid = false;
             }
             else if (string.IsNullOrWhiteSpace(SelectedLocation.Name))
             {
-                DialogBox.ShowAlert(this, I18nUtils.GetString("NameIsRequired", "Error"), I18nUtils.GetString("Errors", "Error"));
+                DialogBox.ShowAlert(this, I18nUtils.GetString("Errors", "NameIsRequired"), I18nUtils.GetString("Errors", "Error"));
                 valid = false;
             }
 
@@ -418,7 +420,7 @@ namespace PelteDex
         {
             ICellarCell cell = wineLocationView.SelectedCell;
 
-            if (cell == null || SelectedLocationProperty == null)
+            if (cell == null || SelectedLocation == null)
                 return;
 
             // The dialog gets the result of Clone rather than the displayed cell, along with the
