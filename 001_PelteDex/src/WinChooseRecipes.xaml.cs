@@ -85,7 +85,7 @@ namespace PelteDex
         private void SaveAndClose(object sender, RoutedEventArgs e)
         {
             // make sure they chose a file if they're exporting
-            if (string.IsNullOrEmpty(txtExportPath.Text))
+            if (string.IsNullOrWhiteSpace(txtExportPath.Text))
             {
                 DialogBox.ShowAlert(this,
                     I18nUtils.GetString("Errors", "FilenameRequired"),
