@@ -226,9 +226,9 @@ namespace PelteDex
 
         private void view_ItemRemoved(object sender, DataGridRemovingItemEventArgs e)
         {
-            // The item is read at the index the view reports, and that definition is handed to the
+            // The item the view reports as removed is handed to the
             // background delete.
-            ObservableDefinition term = dgItems.Items[e.Index] as ObservableDefinition;
+            ObservableDefinition term = e.Item as ObservableDefinition;
             DeleteTerm(term);
         }
 
