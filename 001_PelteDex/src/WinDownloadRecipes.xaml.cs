@@ -254,7 +254,7 @@ namespace PelteDex {
          Shared.IRecipe requestedRecipe = dgRecipes.SelectedItem as Shared.IRecipe;
          if(requestedRecipe == null) return;
 
-         BackgroundWorker worker = new BackgroundWorker();
+         BackgroundWorker worker = downloadWorker = new BackgroundWorker();
          worker.DoWork += (s, dwe) => {
             var dataAccess = new DAL.SqLiteDal();
             // A RecipeBase result means the recipe already exists locally. Any other result with
