@@ -58,6 +58,11 @@ namespace PelteDex {
             // Closing by any route, including the title-bar button, reports the recorded outcome
             // to the caller.
             DialogResult = downloadSuccessful;
+            if (client != null && client.IsBusy) {
+                client.DownloadFileCompleted -= client_DownloadFileCompleted;
+                client.DownloadProgressChanged -= client_DownloadProgressChanged;
+                client.CancelAsync();
+            }
         }
 
         private void client_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e) {
