@@ -163,13 +163,14 @@ namespace PelteDex
                 string message = this.txtMessage.Text;
                 string subject = this.txtSubject.Text;
                 IRecipe recipe = this.Recipe;
+                var recipients = new System.Collections.ObjectModel.ObservableCollection<string>(this.Recipients);
                 _worker.DoWork += (s, dwe) =>
                     {
                         EmailerBase emailer = EmailerBase.GetInstance(config.EmailParameters);
                         emailer.Recipe = recipe;
                         emailer.Message = message;
                         emailer.Subject = subject;
-                        emailer.SendMessage(subject, message, this.Recipients);
+                        emailer.SendMessage(subject, message, recipients);
                     };
 
                 // This runs on the UI thread. An exception thrown in DoWork arrives here as
