@@ -59,7 +59,7 @@ namespace PelteDex
             {
                 // For Auto rows the number passed to GridLength is ignored.
                 win.grdRoot.RowDefinitions[2].Height = new GridLength(0, GridUnitType.Auto);
-                win.grdRoot.RowDefinitions[3].Height = new GridLength(0, GridUnitType.Star);
+                win.grdRoot.RowDefinitions[3].Height = new GridLength(1, GridUnitType.Star);
                 win.grdRoot.RowDefinitions[4].Height = new GridLength(0, GridUnitType.Auto);
 
                 win.btnExport.Content =  I18nUtils.GetString("Strings", "Export");
