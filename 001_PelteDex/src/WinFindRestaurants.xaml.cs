@@ -34,6 +34,10 @@ namespace PelteDex
 		/// </summary>
 		private BackgroundWorker _worker;
 		private int _numPages;
+		/// <summary>
+		/// Term and position of the latest search, so a new search starts again from page 1.
+		/// </summary>
+		private string _lastSearch;
 
 		/// <summary>
 		/// The default is page 1. Every change to the value calls PageNumber_Changed, which runs
@@ -206,6 +210,19 @@ namespace PelteDex
 			if (provider == null)
 				return;
 
+			// A new term or position goes back to page 1; setting PageNumber runs Find again for
+			// that page.
+			string search = SearchTerm + "|" + lat + "|" + lng;
+			if (search != _lastSearch)
+			{
+				_lastSearch = search;
+				if (PageNumber != 1)
+				{
+					PageNumber = 1;
+					return;
+				}
+			}
+
 			// Asynchronously load in background
 			_worker = new BackgroundWorker();
 			// The term, page and size are read now on the UI thread, because controls and
@@ -231,6 +248,8 @@ namespace PelteDex
 
 				// Transfer to observable collection
 				Restaurants = new ObservableCollection<ILocation>(restaurants);
+				// A full page means another page may follow
+				_numPages = restaurants.Count >= pageSize ? pageNum + 1 : pageNum;
 			};
 
 			// The status is shown before the worker starts. While it is busy, the paging commands
