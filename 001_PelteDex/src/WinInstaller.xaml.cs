@@ -55,7 +55,7 @@ namespace PelteDex {
 					break;
 				case "tbfinish":
 					this.tbStart.IsSelected = true;
-					this.btnPrevious.Visibility = Visibility.Visible;
+					this.btnPrevious.Visibility = Visibility.Hidden;
 					break;
 			}
 			// Puts back the Next label, which the finish step replaced with Finish.
