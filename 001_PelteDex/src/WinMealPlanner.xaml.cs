@@ -673,6 +673,7 @@ namespace PelteDex
             DateTime selectedDate = this.calendar.SelectedDate ?? DateTime.Now;
 
             // Add recipe to the target
+            WaitForWorker();
             worker = new BackgroundWorker();
             if (e.Data.GetDataPresent(typeof(ObservableRecipe)))
             {
@@ -768,7 +769,7 @@ namespace PelteDex
         /// </summary>
         private void tre_MouseDoubleClick(object sender, MouseEventArgs e)
         {
-            if (treMealTimes.SelectedItem != null)
+            if (treMealTimes.SelectedItem is IPlannedMeal)
             {
                 IPlannedMeal meal = treMealTimes.SelectedItem as IPlannedMeal;
                 WinViewRecipe win = new WinViewRecipe(new ObservableRecipe(meal.Recipe), meal.Servings);
@@ -973,7 +974,7 @@ namespace PelteDex
         {
             bool abort = false; // proceed unless the user changes this
 
-            IEnumerable<PlannedMealBase> meals = this.dgAllMeals.SelectedItems.Cast<PlannedMealBase>();
+            IEnumerable<PlannedMealBase> meals = this.dgAllMeals.SelectedItems.Cast<PlannedMealBase>().ToList();
 
             if (!meals.Any())
                 return;
@@ -1090,9 +1091,9 @@ namespace PelteDex
         private void recipeView_ItemRemoved(object sender, DataGridRemovingItemEventArgs e)
         {
             WaitForWorker();
-            // The recipe is read on the UI thread from the grid's current items, before the worker
+            // The recipe the view reports as removed is read on the UI thread, before the worker
             // starts and before any reload replaces the collection.
-            ObservableRecipe recipe = this.dgRecipes.Items[e.Index] as ObservableRecipe;
+            ObservableRecipe recipe = e.Item as ObservableRecipe;
 
             worker = new BackgroundWorker();
             // Each snapshot is deleted separately and its failure is swallowed, so a failing
@@ -1419,7 +1420,7 @@ namespace PelteDex
             }
             else if (e.Source == dgAllMeals)
             {
-                var meals = dgAllMeals.SelectedItems.Cast<IPlannedMeal>();
+                var meals = dgAllMeals.SelectedItems.Cast<IPlannedMeal>().ToList();
                 // An empty selection returns before any worker is created.
                 if (!meals.Any()) return;
 
