@@ -250,12 +250,13 @@ namespace PelteDex
                     this.lstCurrentView.IsEnabled = true;       // disabled before
                 }
                 
+                this.lstCurrentView.IsEnabled = true;
                 // Makes WPF re-query command availability now that the document has changed.
                 CommandManager.InvalidateRequerySuggested();
             };
 
-            // Keeps the view type from changing while a load is running; the success branch above
-            // turns the list back on.
+            // Keeps the view type from changing while a load is running; the completion handler
+            // above turns the list back on.
             lstCurrentView.IsEnabled = false;
             _worker.RunWorkerAsync();
         }
