@@ -35,6 +35,10 @@ namespace PelteDex
 		/// NextPage disabled.
 		/// </summary>
 		int _numPages;
+		/// <summary>
+		/// Term of the latest search, so a different term starts again from page 1.
+		/// </summary>
+		string _lastSearchTerm;
 
 		/// <summary>
 		/// One-based page shown to the user, default 1. Search subtracts 1 before calling the
@@ -168,6 +172,17 @@ namespace PelteDex
 			{
 				DialogBox.ShowAlert(this, I18nUtils.GetString("Errors", "RecipeNameRequired"), I18nUtils.GetString("Errors", "Error"));
 				return;
+			}
+
+			// A new term goes back to page 1; setting PageNumber runs Find again for that page.
+			if (searchTerm != _lastSearchTerm)
+			{
+				_lastSearchTerm = searchTerm;
+				if (PageNumber != 1)
+				{
+					PageNumber = 1;
+					return;
+				}
 			}
 
 			// Read on the UI thread before the worker starts, because a DependencyObject's values
