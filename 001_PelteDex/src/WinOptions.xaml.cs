@@ -64,15 +64,17 @@ namespace PelteDex
             // load available voices.
             try
             {
-                SpeechSynthesizer ss = new SpeechSynthesizer();
-                IEnumerable<VoiceInfo> voices = ss.GetInstalledVoices().Select(v => v.VoiceInfo);
-                cboVoices.ItemsSource = voices;
-
-                // select the first one if none is chosen.
-                if (string.IsNullOrEmpty(Properties.Settings.Default.SpeechVoice) && cboVoices.HasItems)
+                using (SpeechSynthesizer ss = new SpeechSynthesizer())
                 {
-                    Properties.Settings.Default.SpeechVoice = voices.First().Name;
-                    Properties.Settings.Default.Save();
+                    IEnumerable<VoiceInfo> voices = ss.GetInstalledVoices().Select(v => v.VoiceInfo).ToList();
+                    cboVoices.ItemsSource = voices;
+
+                    // select the first one if none is chosen.
+                    if (string.IsNullOrEmpty(Properties.Settings.Default.SpeechVoice) && cboVoices.HasItems)
+                    {
+                        Properties.Settings.Default.SpeechVoice = voices.First().Name;
+                        Properties.Settings.Default.Save();
+                    }
                 }
             }
             catch (Exception ex)
@@ -402,7 +404,6 @@ namespace PelteDex
                 try
                 {
                     Properties.Settings.Default.LastIconExportFile = dlgExport.FileName;
-                    Properties.Settings.Default.Save();
 
                     _worker = new BackgroundWorker();
                     _worker.DoWork += delegate(object s, DoWorkEventArgs dwe)
@@ -455,7 +456,6 @@ namespace PelteDex
                 try
                 {
                     Properties.Settings.Default.LastIconImportFile = dlgImport.FileName;
-                    Properties.Settings.Default.Save();
 
                     _worker = new BackgroundWorker();
                     _worker.DoWork += delegate(object s, DoWorkEventArgs dwe)
@@ -547,7 +547,6 @@ namespace PelteDex
                 Properties.Settings.Default.MeasurementType = Convert.ToString(cboMeasurements.SelectedItem);
                 Properties.Settings.Default.UnitSystem = Convert.ToString(cboUnits.SelectedItem);
                 Properties.Settings.Default.Language = Convert.ToString(cboLanguage.SelectedValue);
-                Properties.Settings.Default.Save();
             }
             catch
             {
