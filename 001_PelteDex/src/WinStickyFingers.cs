@@ -82,6 +82,11 @@ namespace PelteDex
 			// Initialize speech
 			sentences = new string[] {};
 			speaker = new SpeechSynthesizer();
+			Closed += (closedSender, closedArgs) =>
+			{
+				speaker.SpeakAsyncCancelAll();
+				speaker.Dispose();
+			};
 			// The rate and volume come from the user's settings.
 			speaker.Rate = Properties.Settings.Default.SpeechRate;
 			speaker.Volume = Properties.Settings.Default.SpeechVolume;
