@@ -283,9 +283,8 @@ namespace PelteDex
 
         private void view_ItemRemoved(object sender, DataGridRemovingItemEventArgs e)
         {
-            // Index lookup happens while the item is still in the grid's Items, before the view
-            // removes it.
-            ObservableSubstitution sub = dgSubs.Items[e.Index] as ObservableSubstitution;
+            // The item is read from the event, before the view removes it.
+            ObservableSubstitution sub = e.Item as ObservableSubstitution;
             DeleteSubstitution(sub);
         }
 
@@ -357,7 +356,7 @@ namespace PelteDex
             string ingredient = txtIngredientFilter.Text.Trim();
             // Captured once per call, while the match mode is read from cboIngredientFilter inside
             // the filter each time it runs.
-            string measurement = Convert.ToString(cboMeasurement.SelectedValue);
+            string measurement = Convert.ToString(cboMeasurement.SelectedValue).ToLowerInvariant();
 
             view.Filter = (obj) =>
             {
@@ -397,8 +396,8 @@ namespace PelteDex
                 // quantity, and 2 tbsp fails on measurement.
                 if (sub.Quantity != null && quantity != null)
                 {
-                    // The row's measurement is lowercased and must contain the selected
-                    // measurement text.
+                    // The row's measurement is lowercased and must contain the lowercased
+                    // selected measurement text.
                     if (sub.Measurement.ToLowerInvariant().Contains(measurement))
                     {
                         if (sub.Quantity.Value != quantity.Value)
