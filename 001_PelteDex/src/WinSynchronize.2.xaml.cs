@@ -179,14 +179,18 @@ namespace PelteDex
                     {
                         // Copy database from device to tempfile
                         FileInfo deviceInfo = new FileInfo(Path.GetTempFileName());
+                        FileInfo newInfo = null;
+                        try
+                        {
 
                         // GetTempFileName has already created an empty file, so FileMode.Open
                         // succeeds, and the device bytes are written from offset 0.
-                        FileStream deviceFile = deviceInfo.Open(FileMode.Open, FileAccess.ReadWrite);
+                        using (FileStream deviceFile = deviceInfo.Open(FileMode.Open, FileAccess.ReadWrite))
 
                         // Copy device file to temp file
-                        CeFileStream localFile = remoteInfo.Open
-                            (CeFileAccess.GENERIC_READ, CeFileMode.OPEN_EXISTING, CeShareMode.None);
+                        using (CeFileStream localFile = remoteInfo.Open
+                            (CeFileAccess.GENERIC_READ, CeFileMode.OPEN_EXISTING, CeShareMode.None))
+                        {
                         byte[] buffer = new byte[2048];
                         int bytesRead = 0;
                         // Copies in 2048-byte chunks until Read returns 0. For example, a
@@ -200,9 +204,10 @@ namespace PelteDex
 
                         deviceFile.Close();
                         localFile.Close();
+                        }
 
                         // Create database to hold new recipes after merging local and device
-                        FileInfo newInfo = new FileInfo(Path.GetTempFileName());
+                        newInfo = new FileInfo(Path.GetTempFileName());
                         // The merge is written into a fresh temp database rather than the live
                         // local file. The local file is only replaced after every table has been
                         // merged.
@@ -236,24 +241,29 @@ namespace PelteDex
                         if (chkSnapshots.IsChecked == true) SynchronizeSnapshots(device, mergedRecipes);
 
                         // Overwrites the local database with the merged one. Anything thrown
-                        // earlier leaves the local database untouched, but the temp files are then
-                        // never deleted.
+                        // earlier leaves the local database untouched, and the temp files are
+                        // still deleted.
                         File.Copy(newInfo.FullName, localInfo.FullName, true);
 
                         LogText(I18nUtils.GetString("DeviceSynchronization", "MergedLocalDb"), StatusMessage.StatusMessageType.Success);
 
+                        }
+                        finally
+                        {
                         deviceInfo.Delete();
-                        newInfo.Delete();
+                        if (newInfo != null) newInfo.Delete();
+                        }
                     }
                     else
                     {
                         // If remote file doesn't exist, don't bother doing merge
                         mergedRecipes = PelteDexDAL.GetRecipes();
+                        if (chkSnapshots.IsChecked == true) SynchronizeSnapshots(device, mergedRecipes);
                     }
 
                     // Runs in both branches. After a merge, localInfo now holds the merged data,
                     // so the device receives the result. Snapshots are not copied again here
-                    // because the merge branch already handled them.
+                    // because each branch already handled them.
                     CopyLocalToDevice(device, localInfo, remoteInfo, false);
 
                     LogText(I18nUtils.GetString("DeviceSynchronization", "MergedRemoteDb"), StatusMessage.StatusMessageType.Success);
@@ -273,9 +283,9 @@ namespace PelteDex
                             I18nUtils.GetString("DeviceSynchronization", "Err_FileOnDeviceDoesNotExist"));
                     }
 
-                    // OpenWrite does not truncate. If the device file is shorter than the local
-                    // one, the old trailing bytes of the local file remain after the copy.
-                    using (FileStream localFile = File.OpenWrite(localInfo.FullName))
+                    // Create truncates the local file, so no old trailing bytes of the local
+                    // file remain after the copy.
+                    using (FileStream localFile = File.Create(localInfo.FullName))
                     {
                         using (CeFileStream deviceFile = remoteInfo.Open(CeFileAccess.GENERIC_READ, CeFileMode.OPEN_EXISTING, CeShareMode.None))
                         {
@@ -338,6 +348,7 @@ namespace PelteDex
         private void SynchronizeSnapshots(WindowsMobileDevice device, IEnumerable<IRecipe> recipes)
         {
             CeDirectoryInfo snapshotsDirectory = new CeDirectoryInfo(device, txtSnapshotsPath.Text);
+            if (!snapshotsDirectory.Exists) snapshotsDirectory.Create();
 
             CeFileInfo deviceFile = null;
             FileInfo computerFile = null;
