@@ -202,7 +202,7 @@ namespace PelteDex
                                      };
 
                 // Only a failure gets a message, built from the ErrorDeletingFmt string and the
-                // exception text; a success just hides the status.
+                // exception text; a success hides the status and removes the basket from the list.
                 worker.RunWorkerCompleted += (s, rwe) =>
                                                  {
                                                      SetStatus(null);
@@ -214,6 +214,10 @@ namespace PelteDex
                                                                                            rwe.Error.Message),
                                                                                        I18nUtils.GetString("Errors",
                                                                                                            "Error"));
+                                                     }
+                                                     else
+                                                     {
+                                                         Baskets.Remove(item);
                                                      }
                                                  };
                 SetStatus(I18nUtils.GetString("Errors", "Loading"));
