@@ -102,6 +102,7 @@ namespace PelteDex
             timer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromSeconds(1);
             timer.Tick += new EventHandler(timer_Tick);
+            this.Closed += delegate { timer.Stop(); NotificationPlayer.Stop(); };
 
             string mediaLocation = String.Empty;
             try
@@ -152,12 +153,19 @@ namespace PelteDex
                     {
                         try
                         {
-                            // Notify the user
-                            NotificationPlayer.PlayLooping();
                             // Set before ShowDialog because the timer keeps ticking inside the
                             // dialog's nested message loop; without the flag each later tick would
                             // open another notice.
                             isNotifying = true;
+                            // Notify the user
+                            try
+                            {
+                                NotificationPlayer.PlayLooping();
+                            }
+                            catch (Exception playEx)
+                            {
+                                DialogBox.ShowAlert(this, playEx.Message, I18nUtils.GetString("Errors", "MediaError"));
+                            }
 
                             // Create a WinTimerNotify that notifies the user when triggered 
                             WinTimerNotify winTimerNotify = new WinTimerNotify(txtDescription.Text, chkFullScreen.IsChecked == true);
