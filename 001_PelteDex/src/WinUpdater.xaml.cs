@@ -127,6 +127,9 @@ namespace PelteDex {
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e) {
             this.DialogResult = this.downloadSuccessful;
+            if (this.client.IsBusy) {
+                this.client.CancelAsync();
+            }
         }
 
         private void client_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e) {
@@ -139,9 +142,9 @@ namespace PelteDex {
 
         private void client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e) {
             this.prgProgress.Value = this.prgProgress.Maximum;
-            if (e.Cancelled) {
+            if (e.Cancelled || e.Error != null) {
                 this.downloadSuccessful = false;
-                this.txtProgress.Text = string.Empty;
+                this.txtProgress.Text = e.Error != null && !e.Cancelled ? string.Format("Invalid response: {0}", e.Error.Message) : string.Empty;
             }
             else {
                 this.downloadSuccessful = true;
