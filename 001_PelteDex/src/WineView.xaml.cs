@@ -165,6 +165,7 @@ namespace PelteDex
 
                 bgWorker.RunWorkerCompleted += (s, rwe) =>
                 {
+                    if (!ReferenceEquals(instance.Wine, newRecipe)) return;
                     // If either query throws, the exception arrives here as rwe.Error. Neither
                     // collection is replaced, and the message is shown instead.
                     if (rwe.Error == null)
