@@ -438,7 +438,10 @@ namespace PelteDex
             bwork.DoWork += (s, dwe) =>
             {
                 var db = new SqLiteDal();
-                db.CreateCellarLayoutCopy(layout);
+                Dispatcher.Invoke((Action)(() =>
+                {
+                    db.CreateCellarLayoutCopy(layout);
+                }));
             };
 
             bwork.RunWorkerCompleted += (s, rwe) =>
@@ -480,7 +483,15 @@ namespace PelteDex
                         // An empty LayoutID marks an unsaved layout; it gets a generated ID before
                         // it is inserted, so later saves take the edit path.
                         layout.LayoutID = Utils.GenID(true);
-                        db.AddCellarLayouts(new[] { layout });
+                        try
+                        {
+                            db.AddCellarLayouts(new[] { layout });
+                        }
+                        catch
+                        {
+                            layout.LayoutID = string.Empty;
+                            throw;
+                        }
                     }
                     else
                     {
