@@ -110,7 +110,7 @@ namespace PelteDex.DAL
 				zipStream.Finish();
 
 				FileInfo fileInfo = new FileInfo(exportPath);
-				using (FileStream outputStream = fileInfo.OpenWrite())
+				using (FileStream outputStream = fileInfo.Create())
 				{
 					// GetBuffer returns the whole backing array, which can be longer than the
 					// data, so only Position bytes are written.
@@ -472,7 +472,7 @@ namespace PelteDex.DAL
 		public static string GetMixComponentImageFilename(string imageBaseName, int size)
 		{
 			string dataDir = String.Format(String.Format("{0}_{1}.png", Path.GetFileName(imageBaseName), size));
-			string sizedAbsolutePath = File.Exists(dataDir) ? dataDir : DalConfigurationManager.DataDirectory + '/' + imageBaseName;
+			string sizedAbsolutePath = File.Exists(dataDir) ? dataDir : DalConfigurationManager.DataDirectory + '/' + dataDir;
 			
 			string biggerImage = imageBaseName + ".png";
 			string biggerAbsolutePath = File.Exists(biggerImage) ? biggerImage : DalConfigurationManager.DataDirectory + '/' + biggerImage;
@@ -581,7 +581,12 @@ namespace PelteDex.DAL
 		/// </summary>
 		public static void ClearDataDirectory()
 		{
-			IEnumerable<string> files = Directory.EnumerateFiles(Path.Combine(DalConfigurationManager.DataDirectory, "snapshots"), "*.jpg", SearchOption.AllDirectories);
+			string snapshotsDir = Path.Combine(DalConfigurationManager.DataDirectory, "snapshots");
+			if (!Directory.Exists(snapshotsDir))
+			{
+				return;
+			}
+			IEnumerable<string> files = Directory.EnumerateFiles(snapshotsDir, "*.jpg", SearchOption.AllDirectories);
 			foreach (string f in files)
 			{
 				try
