@@ -1250,10 +1250,12 @@ namespace PelteDex.DAL
                     cmd2.Parameters.AddWithValue("@comment", string.Empty);
                     cmd2.Parameters.AddWithValue("@sortorder", 0);
 
-                    cmd4.CommandText = "INSERT INTO snapshots (recipeid, filename, caption) VALUES (@recipe, @filename, @caption)";
+                    cmd4.CommandText = "INSERT INTO snapshots (recipeid, filename, caption, flickrid, picasauri) VALUES (@recipe, @filename, @caption, @flickrid, @picasauri)";
                     cmd4.Parameters.AddWithValue("@recipe", string.Empty);
                     cmd4.Parameters.AddWithValue("@filename", string.Empty);
                     cmd4.Parameters.AddWithValue("@caption", string.Empty);
+                    cmd4.Parameters.AddWithValue("@flickrid", string.Empty);
+                    cmd4.Parameters.AddWithValue("@picasauri", string.Empty);
 
                     cmdExists.CommandText = "SELECT COUNT(name) FROM recipes WHERE name = @name";
                     cmdExists.Parameters.AddWithValue("@name", string.Empty);
@@ -1270,9 +1272,17 @@ namespace PelteDex.DAL
                             int hasName = Convert.ToInt32(cmdExists.ExecuteScalar());
                             if (hasName > 0)
                             {
-                                // The replacement name is looked up through a separate connection
-                                // to the current configuration database, outside this transaction.
-                                recipe.Name = GetNextAvailableRecipeName(recipe.Name);
+                                // The replacement name is looked up on this connection, inside
+                                // this transaction, by adding a number to the end.
+                                string baseName = recipe.Name;
+                                int n = 1;
+                                while (hasName > 0)
+                                {
+                                    n++;
+                                    cmdExists.Parameters["@name"].Value = baseName + n;
+                                    hasName = Convert.ToInt32(cmdExists.ExecuteScalar());
+                                }
+                                recipe.Name = baseName + n;
                                 if (logHandler != null)
                                 {
                                     logHandler(new StatusMessage(string.Format("Recipe name taken, generated new name: '{0}'", recipe.Name),
@@ -1383,6 +1393,8 @@ namespace PelteDex.DAL
                                     {
                                         cmd4.Parameters["@filename"].Value = snapshot.ID;
                                         cmd4.Parameters["@caption"].Value = snapshot.Caption;
+                                        cmd4.Parameters["@flickrid"].Value = snapshot.FlickrID;
+                                        cmd4.Parameters["@picasauri"].Value = snapshot.PicasaUri;
                                         cmd4.ExecuteNonQuery();
                                     }
                                     catch (Exception ex)
@@ -2014,6 +2026,7 @@ namespace PelteDex.DAL
                             ingredients.Add(current);
                         }
                     }
+                    reader.Close();
                 }
             }
             catch
@@ -2229,6 +2242,7 @@ namespace PelteDex.DAL
                             reader["filename"].ToString(), reader["caption"].ToString(), 
                             reader["flickrid"].ToString(), reader["picasauri"].ToString()));
                     }
+                    reader.Close();
                 }
             }
             catch
@@ -2719,6 +2733,7 @@ namespace PelteDex.DAL
                             items.Add(name);
                         }
                     }
+                    reader.Close();
                 }
             }
             finally
