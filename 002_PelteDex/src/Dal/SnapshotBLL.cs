@@ -58,9 +58,10 @@ namespace PelteDex.DAL
             }
 
             // Image.FromFile keeps the file open until the image is disposed.
-            Image snapshot = Image.FromFile(filename);
-
-            return AddSnapshot(recipeId, snapshot, caption);
+            using (Image snapshot = Image.FromFile(filename))
+            {
+                return AddSnapshot(recipeId, snapshot, caption);
+            }
         }
 
         public static SnapshotBase AddSnapshotFromURL(string recipeId,
@@ -80,7 +81,10 @@ namespace PelteDex.DAL
             {
                 snapshot = Image.FromStream(stream);
             }
-            return AddSnapshot(recipeId, snapshot, caption);
+            using (snapshot)
+            {
+                return AddSnapshot(recipeId, snapshot, caption);
+            }
         }
 
         public static SnapshotBase AddSnapshot(string recipeId, Image snapshot,
@@ -131,19 +135,18 @@ namespace PelteDex.DAL
         public static void CreateThumbnail(string outputFilename, Image source,
             int snapshotWidth, int snapshotHeight)
         {
-            // The new bitmap takes the pixel format of the source, so the drawing surface matches
-            // how the source stores its colours.
-            Bitmap bmp = new Bitmap(snapshotWidth, snapshotHeight, source.PixelFormat);
-            Graphics graphics = Graphics.FromImage(bmp);
-            graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
-            graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-            // The whole source is stretched onto the target rectangle; the aspect ratio is kept
-            // only if the caller passes matching dimensions.
-            graphics.DrawImage(source, 0, 0, bmp.Width, bmp.Height);
-            bmp.Save(outputFilename, System.Drawing.Imaging.ImageFormat.Jpeg);
-
-            bmp.Dispose();
-            graphics.Dispose();
+            // The new bitmap uses a 24-bit RGB pixel format, so a drawing surface can be created
+            // whatever format the source stores its colours in.
+            using (Bitmap bmp = new Bitmap(snapshotWidth, snapshotHeight, PixelFormat.Format24bppRgb))
+            using (Graphics graphics = Graphics.FromImage(bmp))
+            {
+                graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
+                graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+                // The whole source is stretched onto the target rectangle; the aspect ratio is kept
+                // only if the caller passes matching dimensions.
+                graphics.DrawImage(source, 0, 0, bmp.Width, bmp.Height);
+                bmp.Save(outputFilename, System.Drawing.Imaging.ImageFormat.Jpeg);
+            }
         }
 
         public static void DeleteSnapshot(string recipeId, string snapshotId)
