@@ -108,9 +108,14 @@ namespace PelteDex.DAL
 								{
 									c.ExecuteNonQuery();
 								}
-								catch
+								catch(Exception ex)
 								{
-									throw new PelteDexException(507, "Ingredient already exists");
+									string msg = ex.Message.ToLowerInvariant();
+									if(msg.Contains("duplicate") || msg.Contains("constraint"))
+									{
+										throw new PelteDexException(507, "Ingredient already exists");
+									}
+									throw;
 								}
 							}
 			        	});
@@ -174,7 +179,7 @@ namespace PelteDex.DAL
 							{
 								c.CommandText = "SELECT Ingredient FROM frIDge ORDER BY Ingredient";
 
-								SQLiteDataReader r = c.ExecuteReader();
+								using(SQLiteDataReader r = c.ExecuteReader())
 								while(r.Read())
 								{
 									string item = Convert.ToString(r[0]);
