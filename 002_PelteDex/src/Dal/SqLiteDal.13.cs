@@ -230,9 +230,14 @@ namespace PelteDex.DAL
                     cmdUpdateServingNutrient.Parameters.AddWithValue("@NewNutrientID", string.Empty);
                     cmdUpdateServingNutrient.Parameters.AddWithValue("@OldNutrientID", string.Empty);
 
+                    var usedKeys = new HashSet<string>(nutrients.Keys);
                     foreach (var kvp in nutrients)
                     {
-                        kvp.Value.NutrientID = Utils.TrimText(kvp.Value.Name.ToLower().Replace(")", string.Empty).Replace("(", string.Empty).Replace(";", string.Empty).Replace(":",string.Empty).Replace("-",string.Empty).Replace(",", string.Empty).Replace(" ",string.Empty), 20, string.Empty);
+                        var newKey = Utils.TrimText(kvp.Value.Name.ToLower().Replace(")", string.Empty).Replace("(", string.Empty).Replace(";", string.Empty).Replace(":",string.Empty).Replace("-",string.Empty).Replace(",", string.Empty).Replace(" ",string.Empty), 20, string.Empty);
+                        if (newKey != kvp.Key && usedKeys.Contains(newKey)) continue;
+                        usedKeys.Remove(kvp.Key);
+                        usedKeys.Add(newKey);
+                        kvp.Value.NutrientID = newKey;
                         cmdUpdateServingNutrient.Parameters["@OldNutrientID"].Value = kvp.Key;
                         cmdUpdateServingNutrient.Parameters["@NewNutrientID"].Value = kvp.Value.NutrientID;
                         cmdUpdateServingNutrient.ExecuteNonQuery();
@@ -281,7 +286,7 @@ namespace PelteDex.DAL
 
 		public static string AddParameters(string message, object commandParametersAndValues)
 		{
-            return commandParametersAndValues.GetType().GetProperties().Select(property => new { Key = property.Name, Value = property.GetValue(commandParametersAndValues, new object[0]) as string }).Aggregate(message, (current, token) => current.Replace(token.Key, token.Value));
+            return commandParametersAndValues.GetType().GetProperties().Select(property => new { Key = property.Name, Value = Convert.ToString(property.GetValue(commandParametersAndValues, new object[0])) }).Aggregate(message, (current, token) => current.Replace(token.Key, token.Value));
         }
     }
 }
