@@ -196,7 +196,8 @@ namespace PelteDex.DAL {
 
                                             wcmdRecipeCategories.Parameters["@CategoryID"].Value = ric.CategoryID;
                                             wcmdRecipeCategories.ExecuteNonQuery();
-                                        } catch (Exception) {
+                                        } catch (Exception ex) {
+                                            errors.Add(string.Format("Could not add category '{0}' to wine {1} ({2})", ric.Name, Wine.Name, ex.Message));
                                         }
                                     }
                                 }
@@ -265,7 +266,9 @@ namespace PelteDex.DAL {
                                                     s.Company, s.SupplierID, ex.Message));
                                             }
                                         }
-                                    } catch (Exception) {
+                                    } catch (Exception ex) {
+                                        errors.Add(string.Format("Could not add supplier '{0}' - {1} ({2})",
+                                            s.Company, s.SupplierID, ex.Message));
                                     }
                                 }
 
