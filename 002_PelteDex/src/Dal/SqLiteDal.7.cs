@@ -136,8 +136,10 @@ namespace PelteDex.DAL
                                 cmdCategoryAssignInsert.Parameters["@CategoryID"].Value = category.CategoryID;
                                 cmdCategoryAssignInsert.ExecuteNonQuery();
                             }
-                            catch (Exception)
+                            catch (Exception e)
                             {
+                                errors.Add(new Exception(string.Format("Could not add category '{0}' ({1})",
+                                        category.Name, e.Message), e));
                             }
                         }
 
@@ -168,7 +170,7 @@ namespace PelteDex.DAL
                                             pairing.ItemID, pairing.ItemType.ToString(), wine.Name)));
                                 else
                                     errors.Add(new Exception(string.Format("Could not add Pairing '{0}' - {1} ({2})",
-                                            pairing.ItemType, pairing.ItemType, e.Message)));
+                                            pairing.ItemID, pairing.ItemType, e.Message)));
                             }
                         }
 
@@ -635,7 +637,6 @@ namespace PelteDex.DAL
                             var country = Convert.ToString(reader["Country"]).Trim();
                             var code = Convert.ToString(reader["CountryCode"]).Trim();
                             if (!String.IsNullOrWhiteSpace(country) &&
-                                String.IsNullOrWhiteSpace(code) &&
                                 !countries.ContainsKey(country) &&
                                 !countries.ContainsValue(code))
                             {
