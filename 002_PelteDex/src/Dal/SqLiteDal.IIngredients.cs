@@ -226,8 +226,13 @@ namespace PelteDex.DAL
                                                                           RecipeID = recipe.ID
                                                                       });
                                         }
-                                        catch (Exception)
+                                        catch (Exception ex)
                                         {
+                                            Console.WriteLine(
+                                                string.Format("Error adding category to recipe '{0}': {1}",
+                                                              recipe.Name,
+                                                              ex.Message)
+                                                );
                                         }
                                     }
 
