@@ -126,7 +126,7 @@ namespace PelteDex.DAL
             using (var check = conn.CreateCommand())
             {
                 check.CommandText = "SELECT DISTINCT Ingredient FROM Ingredients ORDER BY Ingredient";
-                var reader = check.ExecuteReader();
+                using (var reader = check.ExecuteReader())
                 while (reader.Read())
                 {
                     string ingredient = (reader[0] ?? String.Empty).ToString();
@@ -254,8 +254,7 @@ namespace PelteDex.DAL
                 {
                     cmd.CommandText = "SELECT * FROM snapshots";
 
-                    SQLiteDataReader reader = cmd.ExecuteReader();
-
+                    using (SQLiteDataReader reader = cmd.ExecuteReader())
                     while (reader.Read())
                     {
                         snapshots.Add(GetSnapshot(reader));
@@ -376,8 +375,7 @@ namespace PelteDex.DAL
                     }
 
                     cmd.CommandText = query.ToString();
-                    SQLiteDataReader reader = cmd.ExecuteReader();
-
+                    using (SQLiteDataReader reader = cmd.ExecuteReader())
                     while (reader.Read())
                     {
                         imgs.Add(GetItemImage(reader));
