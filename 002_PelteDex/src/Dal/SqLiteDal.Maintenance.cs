@@ -559,8 +559,9 @@ namespace PelteDex.DAL
                                 addRecCat.Parameters["@CategoryID"].Value = cat.CategoryID;
                                 addRecCat.ExecuteNonQuery();
                             }
-                            catch (Exception)
+                            catch (Exception catEx)
                             {
+                                logger.Log(new StatusMessage(I18nUtils.GetString("Errors", "ErrorAddingItem") + ": " + drink.Name + " / " + cat.Name + ": " + catEx.Message, StatusMessage.StatusMessageType.Error));
                                 continue;
                             }
                         }
