@@ -177,7 +177,7 @@ namespace PelteDex.Shared
 
 			// Push nulls to the back
 			if (x == null){
-				return 1;
+				return y == null ? 0 : 1;
 			}else if (y == null){
 				return -1;
 			}
