@@ -28,8 +28,7 @@ namespace PelteDex.Shared
 		private IList<ISnapshot> images;
 		private IList<CommonFoodServing> servings;
 		/// <summary>
-		/// Left null by the constructor, yet Clone calls RDA.Clone on it, so it must be set before
-		/// cloning.
+		/// Left null by the constructor; Clone copies it as null when it was never set.
 		/// </summary>
 		private RDA rda;
 
@@ -183,7 +182,7 @@ namespace PelteDex.Shared
 				Description = description,
 				URL = url,
 				Sources = sources,
-				RDA = RDA.Clone()
+				RDA = RDA != null ? RDA.Clone() : null
 			};
 
 			// The copy gets new lists, but they hold the same snapshot and serving objects, so an
