@@ -95,7 +95,7 @@ namespace PelteDex.Shared
 					if (Amount > 0)
 						s = string.Format("{0} x {1}", Amount, Name);
 					else
-						s = Food.Name;
+						s = (Food == null) ? Name : Food.Name;
 				}
 
 				// Without a label the grams stand alone, for example "0g" when Amount is 0.
@@ -214,7 +214,7 @@ namespace PelteDex.Shared
 		{
 			Amount = measurement.amount;
 			Calories = measurement.Calories;
-			Food = measurement.Food.Clone();
+			Food = (measurement.Food == null) ? null : measurement.Food.Clone();
 			GramWeightPerServing = measurement.gramWeightPerServing;
 			Name = measurement.name;
 			NutritionProperties = measurement.NutritionProperties;
@@ -271,7 +271,7 @@ namespace PelteDex.Shared
 			// generated ID, zero Calories and an empty nutrient dictionary.
 			return new CommonFoodServing(Amount, Name, GramWeightPerServing)
 			{
-				Food = Food.Clone()
+				Food = (Food == null) ? null : Food.Clone()
 			};
 		}
 	}
