@@ -29,12 +29,14 @@ namespace PelteDex.Shared
 
 		public void AddProvider(ILogProvider provider)
 		{
-			loggers.Add(provider);
+			loggers = new List<ILogProvider>(loggers) { provider };
 		}
 
 		public void RemoveProvider(ILogProvider provider)
 		{
-			loggers.Remove(provider);
+			var newLoggers = new List<ILogProvider>(loggers);
+			newLoggers.Remove(provider);
+			loggers = newLoggers;
 		}
 
 		public void RemoveAllProviders(Type providerType)
