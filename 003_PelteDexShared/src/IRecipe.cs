@@ -124,6 +124,7 @@ namespace PelteDex.Shared
 		public RecipeBase(IRecipe recipe): this()
 		{
 			this.ID = recipe.ID;
+			this.Sections[0].RecipeID = this.ID;
 			this.Author = recipe.Author;
 			this.Created = recipe.Created;
 			this.Description = recipe.Description;
@@ -168,6 +169,7 @@ namespace PelteDex.Shared
 			string author, IngredientSortingOptions sortMethod, string url, bool isRated, bool isFavorite, Allergens allergens):this()
 		{
 			this.ID = id;
+			this.Sections[0].RecipeID = this.ID;
 			this.Name = name;
 			this.Description = description;
 			this.Note = note;
@@ -504,8 +506,13 @@ namespace PelteDex.Core
 		}
 
 		public IDbPairing Clone() {
-			IRecipe item = base.Clone();
-			return new RecipePairing(item);
+			RecipeBase item = (RecipeBase)base.Clone();
+			var pairing = new RecipePairing(item);
+			pairing.Sections = item.Sections;
+			pairing.Categories = item.Categories;
+			pairing.Snapshots = item.Snapshots;
+			pairing.Pairings = new List<IDbPairing>(this.Pairings);
+			return pairing;
 		}
 	}
 }
