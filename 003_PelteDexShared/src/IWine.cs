@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using Galrador;
@@ -150,7 +151,10 @@ namespace PelteDex.Shared
 			this.BottleCost = wine.BottleCost;
 			this.BottleSize = wine.BottleSize;
 			this.Country = wine.Country;
-			this.Categories = wine.Categories;
+			this.Categories = new List<IAssignedRecipeCategory>(wine.Categories);
+			this.Suppliers = new List<ISupplier>(wine.Suppliers);
+			this.Images = new List<IWineImage>(wine.Images);
+			this.Pairings = new List<IDbPairing>(wine.Pairings);
 			this.DrinkFrom = wine.DrinkFrom;
 			this.DrinkTo = wine.DrinkTo;
 			this.Vintage = wine.Vintage;
@@ -203,8 +207,8 @@ namespace PelteDex.Shared
 					Name = HtmlUtils.HtmlDecode(element.Element("name").Value),
 					Attributes = (WineAttributes)Convert.ToInt32(element.Element("attributes").Value),
 					BestWith = HtmlUtils.HtmlDecode(element.Element("bestwith").Value),
-					BottleSize = Convert.ToDouble(element.Element("bottlesize").Value),
-					BottleCost = Convert.ToDouble(element.Element("bottlecost").Value),
+					BottleSize = Convert.ToDouble(element.Element("bottlesize").Value, CultureInfo.InvariantCulture),
+					BottleCost = Convert.ToDouble(element.Element("bottlecost").Value, CultureInfo.InvariantCulture),
 					Country = HtmlUtils.HtmlDecode(element.Element("country").Value),
 					DrinkFrom = Convert.ToDateTime(element.Element("drinkfrom").Value),
 					DrinkTo = Convert.ToDateTime(element.Element("drinkto").Value),
@@ -217,7 +221,7 @@ namespace PelteDex.Shared
 					LastModified = DateTime.Parse(element.Element("lastmod").Value),
 					Created = DateTime.Parse(element.Element("created").Value),
 					Notes = HtmlUtils.HtmlDecode(element.Element("notes").Value),
-					StockQuantity = Convert.ToDouble(element.Element("stockquantity").Value),
+					StockQuantity = Convert.ToDouble(element.Element("stockquantity").Value, CultureInfo.InvariantCulture),
 					Temperature = (WineTemperature)Convert.ToInt32(element.Element("temperature").Value),
 					Style = HtmlUtils.HtmlDecode(element.Element("style").Value),
 					Type = (WineTypes)Enum.Parse(typeof(WineTypes), element.Element("type").Value, true),
