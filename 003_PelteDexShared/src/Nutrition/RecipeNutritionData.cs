@@ -29,7 +29,7 @@ namespace PelteDex.Shared.Nutrition
                         }
                         else
                         {
-                            properties.Add(pair.Key, pair.Value);
+                            properties.Add(pair.Key, new NutrientUnit(pair.Value.Unit, pair.Value.Quantity));
                         }
                     }
                 }
