@@ -28,6 +28,7 @@ namespace PelteDex.Shared
         public PelteDexException(string message, Exception innerException)
             : base(message, innerException)
         {
+            Code = -1;
         }
 
         public PelteDexException(int code)
