@@ -14,7 +14,7 @@ namespace PelteDex.Shared
 					return string.Compare(x.Substitutes, y.Substitutes, StringComparison.CurrentCultureIgnoreCase);
 			} else {
 				if (x == null) {
-					return 1;
+					return y == null ? 0 : 1;
 				} else if (y == null) {
 					return -1;
 				}
