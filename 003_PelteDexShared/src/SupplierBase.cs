@@ -89,6 +89,10 @@ namespace PelteDex.Shared
 		{
 			var s = new SupplierBase(SupplierID, Company, Address1, Address2, City,
 			                         PostCode, Country, Phone, Email, Notes, Url);
+			s.RowIndex = RowIndex;
+			foreach (ISuppliedItem item in SuppliedItems) {
+				s.SuppliedItems.Add(item);
+			}
 			return s;
 		}
 
