@@ -25,7 +25,7 @@ namespace PelteDex.Shared
 			} else if (size != null) {
 				// The Cloud Files API returns formatted results e.g. "12.1 kB" although the
 				// formatting can vary by language
-				if ( Int64.TryParse(Regex.Replace(size, @"[\w\s\.]+", String.Empty, RegexOptions.CultureInvariant),
+				if ( Int64.TryParse(Regex.Replace(size, @"[\p{L}\s\.]+", String.Empty, RegexOptions.CultureInvariant),
 					out result)) {
 					this.Size = result;
 				}
