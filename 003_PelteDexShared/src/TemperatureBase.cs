@@ -83,14 +83,14 @@ namespace PelteDex.Shared
 						if (temps.TryGetValue(SharedConfigurationManager.TemperatureDisplay, out result)) {
 							temperatureString = GetLongDescription(result, SharedConfigurationManager.TemperatureDisplay);
 						} else {
-							temperatureString = String.Concat(Value + 32, UnitType.ToString());
+							temperatureString = String.Concat(Value, UnitType.ToString());
 						}
 					}
 				} else {
 					temperatureString = string.Empty;
 				}
 			} catch {
-				temperatureString = String.Concat(Value + 32, GetUnitAbbreviation(UnitType));
+				temperatureString = String.Concat(Value, GetUnitAbbreviation(UnitType));
 			}
 		}
 		#endregion
