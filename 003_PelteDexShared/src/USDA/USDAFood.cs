@@ -81,7 +81,7 @@ namespace PelteDex.Shared.USDA
 
 		public override IFood Clone()
 		{
-			return new USDAFood(FoodID, Name, CategoryID) { Refuse = Refuse, ServingSize = ServingSize };
+			return new USDAFood(this);
 		}
 	}
 }
