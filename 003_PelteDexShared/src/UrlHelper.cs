@@ -31,7 +31,7 @@ namespace PelteDex.Shared
         public static string UrlDecode(string str)
         {
             return System.Text.RegularExpressions.Regex.Replace(str.Replace('+',
-                    ' '), "%[0-9a-zA-Z][0-9a-zA-Z]",
+                    ' '), "%[0-9a-fA-F][0-9a-fA-F]",
                         new MatchEvaluator(DecodeEvaluator));
         }
 
