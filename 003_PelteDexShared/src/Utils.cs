@@ -40,12 +40,12 @@ namespace PelteDex.Shared
             int whole = (int)value;
             int numerator;
 
-            if (value >= 0.31 && value <= 0.36)
+            if (value - whole >= 0.31 && value - whole <= 0.36)
             {
                 numerator = 1;
                 denominator = 3;
             }
-            else if (value >= 0.62 && value <= 0.69)
+            else if (value - whole >= 0.62 && value - whole <= 0.69)
             {
                 numerator = 2;
                 denominator = 3;
@@ -110,7 +110,7 @@ namespace PelteDex.Shared
                     slashLoc = strippedPath.IndexOf('\\');
 
                 // get the substring from the first slash
-                string finalShortenedPath = strippedPath.Substring(slashLoc);
+                string finalShortenedPath = slashLoc < 0 ? strippedPath : strippedPath.Substring(slashLoc);
 
                 // return the path minus the root
                 return finalShortenedPath;
