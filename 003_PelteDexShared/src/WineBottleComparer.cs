@@ -9,13 +9,13 @@ namespace PelteDex.Shared
 		{
 			if (a != null && b != null) {
 				try {
-					int result = a.Name.CompareTo(b.Name);
+					int result = string.Compare(a.Name, b.Name);
 					return result;
 				} catch (Exception ) {
 				}
 			} else {
 				if (a == null) {
-					return 1;
+					return b == null ? 0 : 1;
 				} else if (b == null) {
 					return -1;
 				}
