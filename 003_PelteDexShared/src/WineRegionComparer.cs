@@ -9,23 +9,23 @@ namespace PelteDex.Shared
 		{
 			if (x != null && y != null) {
 				try {
-					int result = x.Country.ToLowerInvariant().CompareTo(y.Country.ToLowerInvariant());
+					int result = string.Compare(x.Country?.ToLowerInvariant(), y.Country?.ToLowerInvariant());
 					if (result != 0) {
 						return result;
 					}
 					
-					result = x.RegionName.ToLowerInvariant().CompareTo(y.RegionName.ToLowerInvariant());
+					result = string.Compare(x.RegionName?.ToLowerInvariant(), y.RegionName?.ToLowerInvariant());
 					if (result != 0) {
 						return result;
 					}
 					
-					result = x.SubRegionName.CompareTo(y.SubRegionName);
+					result = string.Compare(x.SubRegionName, y.SubRegionName);
 					return result;
 				} catch (Exception ) {
 				}
 			} else {
 				if (x == null) {
-					return 1;
+					return y == null ? 0 : 1;
 				} else if (y == null) {
 					return -1;
 				}
