@@ -62,9 +62,9 @@ namespace Galrador
                 return string.Format("{0} seconds", Math.Round(time.TotalSeconds, 1));
 
             if (time.TotalSeconds < 3600)
-                return string.Format("{0} minutes, {1} seconds", Math.Round(time.TotalMinutes, 1), time.Seconds, 1);
+                return string.Format("{0} minutes, {1} seconds", Math.Floor(time.TotalMinutes), time.Seconds, 1);
 
-            return string.Format("{0} hours, {1} minutes, {2} seconds", Math.Round(time.TotalHours), time.Minutes, time.Seconds);
+            return string.Format("{0} hours, {1} minutes, {2} seconds", Math.Floor(time.TotalHours), time.Minutes, time.Seconds);
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace Galrador
 
             if (bytes < (1024 * 1024))
             { // b to kb
-                return Math.Round((double)(bytes / 1024)) + "KB";
+                return Math.Round((double)bytes / 1024) + "KB";
             }
 
             if (bytes < (1024 * 1024 * 1024))
@@ -95,7 +95,7 @@ namespace Galrador
 
             if (bytes < ((long)1024 * 1024 * 1024 * 1024))
             { // mb to gb
-                return Math.Round((double)(bytes / (1024 * 1024 * 1024))) + "GB";
+                return Math.Round((double)bytes / (1024 * 1024 * 1024)) + "GB";
             }
 
             return "Too damn big";
