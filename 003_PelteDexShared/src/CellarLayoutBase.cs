@@ -146,8 +146,8 @@ namespace PelteDex.Shared
                                                           LayoutID = Galrador.HtmlUtils.HtmlDecode(element.Element("id").Value),
                                                           Name = Galrador.HtmlUtils.HtmlDecode(element.Element("name").Value),
                                                           Description = Galrador.HtmlUtils.HtmlDecode(element.Element("description").Value),
-                                                          Width = Convert.ToDouble(element.Element("width").Value),
-                                                          Height = Convert.ToDouble(element.Element("height").Value)
+                                                          Width = Convert.ToDouble(element.Element("width").Value, CultureInfo.InvariantCulture),
+                                                          Height = Convert.ToDouble(element.Element("height").Value, CultureInfo.InvariantCulture)
                                                       };
 
                 XElement cellElements = element.Element("cells") ?? new XElement("cells");
