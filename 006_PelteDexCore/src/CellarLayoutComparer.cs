@@ -18,7 +18,7 @@ namespace PelteDex.Core
                 }
 
             if (x == null)
-                return 1;
+                return y == null ? 0 : 1;
 
             return -1;
         }
