@@ -33,14 +33,14 @@ namespace PelteDex.Core
         {
             #region IEqualityComparer<string> Members
 
-            public bool Equals(string x, string y) => x.ToLowerInvariant().Equals(y.ToLowerInvariant());
+            public bool Equals(string x, string y) => x == null || y == null ? x == y : x.ToLowerInvariant().Equals(y.ToLowerInvariant());
             
 
             /// <summary>
             /// Hashes the lower-invariant form, matching Equals, so strings that differ only in
             /// case produce the same hash.
             /// </summary>
-            public int GetHashCode(string obj) => obj.ToLowerInvariant().GetHashCode();
+            public int GetHashCode(string obj) => obj?.ToLowerInvariant().GetHashCode() ?? 0;
 
             #endregion
 
@@ -64,7 +64,7 @@ namespace PelteDex.Core
                     }
                 }
                 else if (x == null)
-                    return 1;
+                    return y == null ? 0 : 1;
                 else if (y == null)
                     return -1;
                 return -1;
