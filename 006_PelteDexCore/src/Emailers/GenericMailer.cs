@@ -30,6 +30,8 @@ namespace PelteDex.Core.Emailers
 
         public override void SendMessage(string subject, string message, IEnumerable<string> to)
         {
+            Subject = subject;
+            Message = message;
             Recipients = to;
             using (var client = new SmtpClient(ServerName, PortNo))
             {
