@@ -12,7 +12,7 @@ namespace PelteDex.Core
 	public class Ingredient
 	{
 		public string Name { get { return name; } set { name = value; } }
-		public string Measurement { get { return measurement; } set { measurement = value; } }
+		public string Measurement { get { return measurement; } set { measurement = value; UpdateQuantityString(); } }
 		public double Quantity
 		{
 			get { return quantity; }
@@ -94,7 +94,7 @@ namespace PelteDex.Core
 			}
 			catch
 			{
-				quantityString = (32 + quantity) + measurement;
+				quantityString = quantity.ToString("0.##") + ' ' + measurement + ' ';
 			}
 		}
 		public ShoppingListItem ToShoppingListItem()
