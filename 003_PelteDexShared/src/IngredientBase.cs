@@ -159,7 +159,7 @@ namespace PelteDex.Shared
             }
             catch
             {
-                quantityString = ((Quantity + 32) + Measurement);
+                quantityString = Quantity.ToString("0.##") + " " + Measurement + " ";
             }
         }
 
