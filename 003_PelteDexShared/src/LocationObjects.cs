@@ -103,7 +103,12 @@ namespace PelteDex.Shared
 
         public virtual ILocation Clone()
         {
-            ILocation loc = new LocationBase(LocationID, Name, Description, Url, Latitude, Longitude, Address, County, Country, PostCode);
+            LocationBase loc = new LocationBase(LocationID, Name, Description, Url, Latitude, Longitude, Address, County, Country, PostCode);
+            loc.RowIndex = RowIndex;
+            loc.Phone = Phone;
+            loc.Email = Email;
+            loc.Image_Url = Image_Url;
+            loc.OpeningTimes = OpeningTimes == null ? null : new Dictionary<DayOfWeek, OpeningTime>(OpeningTimes);
             return loc;
         }
 
@@ -214,7 +219,7 @@ namespace PelteDex.Shared
             LocationID = location.LocationID;
             Name = location.Name;
             Description = location.Description;
-            Layout = location.Layout.Clone();
+            Layout = location.Layout == null ? null : location.Layout.Clone();
         }
 
         public override string ToString()
@@ -225,7 +230,7 @@ namespace PelteDex.Shared
         public virtual ICellarLocation Clone()
         {
             ICellarLocation loc = new CellarLocationBase(LocationID, Name, Description);
-            loc.Layout = Layout.Clone();
+            loc.Layout = Layout == null ? null : Layout.Clone();
             return loc;
         }
 
@@ -328,7 +333,7 @@ namespace PelteDex.Shared
                 }
             }
             if (x == null)
-                return 1;
+                return y == null ? 0 : 1;
             if (y == null)
                 return -1;
             return -1;
