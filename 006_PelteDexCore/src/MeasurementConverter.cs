@@ -623,6 +623,16 @@ namespace PelteDex.Core
 
         public static string ClosestIngredient(string ingredientName)
         {
+            if (ingredientName.Length == 0)
+            {
+                return "Water";
+            }
+
+            if (IngredientMultipliers.ContainsKey(ingredientName))
+            {
+                return ingredientName;
+            }
+
             // Attempt to match quantified "portion" of an ingredient
             var match = IngredientMultipliers.FirstOrDefault(
                 ing =>
