@@ -62,7 +62,7 @@ namespace PelteDex.Shared
             RowIndex = drink.RowIndex;
 			ImageName = drink.ImageName;
 			Extras = drink.Extras;
-            Glass = drink.Glass.Clone();
+            Glass = drink.Glass == null ? null : drink.Glass.Clone();
             
             foreach (IMixedComponent component in drink.Components)
             {
@@ -95,7 +95,7 @@ namespace PelteDex.Shared
 				clone.Categories.Add(cat.Clone());
 			}
 
-		    clone.Glass = Glass.Clone();
+		    clone.Glass = Glass == null ? null : Glass.Clone();
 
 			return clone;
 		}
@@ -192,7 +192,7 @@ namespace PelteDex.Shared
                 new XElement("notes", Notes.HtmlEncode()),
                 new XElement("extras", Extras.HtmlEncode()),
                 new XElement("imagename", ImageName.HtmlEncode()),
-                new XElement("glass", Glass.GlassID.HtmlEncode()),
+                new XElement("glass", Glass == null ? string.Empty : Glass.GlassID.HtmlEncode()),
                 new XElement("mixmethod", MixMethod),
                 components,
                 cats);
@@ -249,7 +249,7 @@ namespace PelteDex.Shared
 			}
 
 			if (x == null)
-				return 1;
+				return y == null ? 0 : 1;
 			else if (y == null)
 				return -1;
 
