@@ -25,6 +25,7 @@ namespace PelteDex
         public PelteDexException(string message, Exception innerException)
             : base(message, innerException)
         {
+            Code = -1;
         }
 
         /// <summary>
