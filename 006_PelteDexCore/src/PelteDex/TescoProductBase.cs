@@ -7,6 +7,7 @@
  * quantity and leaves the current one unchanged.
  */
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 using System.Windows;
 using PelteDex.Shared;
@@ -166,14 +167,14 @@ namespace PelteDex
         /// Chains to the default constructor, so every field not read here stays empty or zero.
         /// Each of the four child elements must exist, or .Value throws. Quantity goes through
         /// Convert.ToInt32, so a fractional value such as "2.5" throws even though the property is
-        /// a double. Price is parsed with the current culture. For example, name "Milk", quantity
+        /// a double. Price is parsed with the invariant culture. For example, name "Milk", quantity
         /// "2", productid "123" and price "0.89" give Quantity 2.0 and Price 0.89.
         /// </summary>
         public TescoProductBase(XElement element) : this() {
             Name                               = element.Element("name").Value.HtmlDecode();
             Quantity                           = Convert.ToInt32(element.Element("quantity").Value);
-            ProductId                          = element.Element("productid").Value.HtmlDecode();
-            Price                              = Convert.ToDouble(element.Element("price").Value);
+            ProductId                          = (element.Element("id") ?? element.Element("productid")).Value.HtmlDecode();
+            Price                              = Convert.ToDouble(element.Element("price").Value, CultureInfo.InvariantCulture);
         }
 
         /// <summary>
