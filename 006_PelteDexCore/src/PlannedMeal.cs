@@ -79,7 +79,9 @@ namespace PelteDex.Core
 					if (mealTimeCompare != 0) return mealTimeCompare;
 					int dateCompare = Date.CompareTo(other.Date);
 					if (dateCompare != 0) return dateCompare;
-					int nameCompare = this.Recipe.Name.ToLower(CultureInfo.InvariantCulture).CompareTo(other.Recipe.Name.ToLower(CultureInfo.InvariantCulture));
+					string thisName = this.Recipe.Name == null ? null : this.Recipe.Name.ToLower(CultureInfo.InvariantCulture);
+					string otherName = other.Recipe.Name == null ? null : other.Recipe.Name.ToLower(CultureInfo.InvariantCulture);
+					int nameCompare = string.Compare(thisName, otherName);
 					if (nameCompare != 0) return nameCompare;
 					return this.GetHashCode().CompareTo(other.GetHashCode());
 				}
