@@ -78,9 +78,9 @@ namespace PelteDex.Shared
                 if (i != 0) { return i; }
                 i = Date.CompareTo(other.Date);
                 if (i != 0) { return i; }
-                i = Recipe.Name.ToLower(CultureInfo.InvariantCulture).CompareTo(other.Recipe.Name.ToLower(CultureInfo.InvariantCulture));
+                i = string.Compare(Recipe == null ? null : Recipe.Name.ToLower(CultureInfo.InvariantCulture), other.Recipe == null ? null : other.Recipe.Name.ToLower(CultureInfo.InvariantCulture));
                 if (i != 0) { return i; }
-                GetHashCode().CompareTo(other.GetHashCode());
+                return GetHashCode().CompareTo(other.GetHashCode());
             }
             catch (Exception ex)
             {
@@ -143,7 +143,7 @@ namespace PelteDex.Shared
             }
             if (x == null)
             {
-                return 1;
+                return y == null ? 0 : 1;
             }
             if (y == null)
             {
