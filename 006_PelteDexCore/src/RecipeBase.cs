@@ -181,6 +181,8 @@ namespace PelteDex.Core {
 				clone.Ingredients.Add(i.Clone());
 			foreach (IAssignedRecipeCategory c in Categories)
 				clone.Categories.Add(c.Clone());
+			foreach (IDbPairing p in Pairings)
+				clone.Pairings.Add(p);
 			return clone;
 		}
 		#endregion
@@ -201,7 +203,7 @@ namespace PelteDex.Core {
 					Servings = Convert.ToDouble(element.Element("servings").Value),
 					Rating = Convert.ToInt32(element.Element("rating").Value),
 					Icon = HtmlUtils.HtmlDecode(element.Element("icon").Value),
-					LastModified = DateTime.Parse((element.Element("lastmod") ?? new XElement("lastmod", DateTime.Now.ToString("R"))).Value),
+					LastModified = DateTime.Parse((element.Element("lastmod") ?? new XElement("lastmod", DateTime.UtcNow.ToString("R"))).Value),
 					Author = HtmlUtils.HtmlDecode((element.Element("user") ?? new XElement("user", string.Empty)).Value),
 					Preheat = TemperatureBase.SafeParse(element.Element("preheat").Value),
 					Url = HtmlUtils.HtmlDecode((element.Element("url") ?? new XElement("url", string.Empty)).Value),
@@ -256,7 +258,7 @@ namespace PelteDex.Core {
 						}
 					}
 				} else {
-					string[] names = cats.Value.Split(',');
+					string[] names = cats.Value.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 					IEnumerable<AssignedRecipeCategoryBase> assignedCats = (from n in names
 						select new AssignedRecipeCategoryBase() {
 							IsSelected = true,
@@ -331,8 +333,8 @@ namespace PelteDex.Core {
 				new XElement("rating", HtmlUtils.HtmlEncode(Rating.ToString())),
 				new XElement("preheat", ((TemperatureBase)Preheat).ToXElement().ToString()),
 				new XElement("icon", HtmlUtils.HtmlEncode(Icon)),
-				new XElement("created", Created.ToString("R")),
-				new XElement("lastmod", LastModified.ToString("R")),
+				new XElement("created", Created.ToUniversalTime().ToString("R")),
+				new XElement("lastmod", LastModified.ToUniversalTime().ToString("R")),
 				new XElement("user", HtmlUtils.HtmlEncode(Author)),
 				new XElement("ingredientsorting", IngredientSorting),
 				new XElement("url", HtmlUtils.HtmlEncode(Url)),
