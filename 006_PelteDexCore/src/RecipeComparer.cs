@@ -17,6 +17,8 @@ namespace PelteDex.Core {
 					Console.WriteLine(ex.Message);
 				}
 			} else {
+				if (x == null && y == null)
+					return 0;
 				if (x == null)
 					return 1;
 				if (y == null)
