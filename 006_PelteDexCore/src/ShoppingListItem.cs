@@ -120,7 +120,7 @@ namespace PelteDex.Core
       {
         // Any exception from conversion or formatting is swallowed here, so building the display
         // text never throws.
-        quantityString = (quantity + 32.0) + measurement; // Give end user some indication of a problem
+        quantityString = quantity.ToString("0.##") + ' ' + measurement + ' ';
       }
     }
 
@@ -131,7 +131,7 @@ namespace PelteDex.Core
 
     public override string ToString()
     {
-      return String.Format("{0}{1}{2}{3}", quantityString, measurement.Length == 0 ? "" : measurement + ' ', ingredient.Length == 0 ? "" : ingredient + (comment.Length == 0 ? "" : ", "), comment.Length == 0 ? "" : comment);
+      return String.Format("{0}{1}{2}{3}", quantityString, measurement.Length == 0 || !String.IsNullOrEmpty(quantityString) ? "" : measurement + ' ', ingredient.Length == 0 ? "" : ingredient + (comment.Length == 0 ? "" : ", "), comment.Length == 0 ? "" : comment);
     }
 
     public int CompareTo(object obj)
