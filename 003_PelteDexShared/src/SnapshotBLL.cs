@@ -49,9 +49,11 @@ namespace PelteDex.Core
             {
                 throw new PelteDexException(I18nUtils.GetString("Errors", "FileDoesNotExist"));
             }
-            var snapshot = Image.FromFile(filename);
-            var dbo = AddSnapshot(itemId, snapshot, caption);
-            return new SnapshotBase(dbo);
+            using (var snapshot = Image.FromFile(filename))
+            {
+                var dbo = AddSnapshot(itemId, snapshot, caption);
+                return new SnapshotBase(dbo);
+            }
         }
 
         public static IItemImage AddSnapshotFromURL(string itemId, string imageUrl, string caption)
@@ -63,13 +65,11 @@ namespace PelteDex.Core
                                 ".NET CLR 2.0.50727)";
             request.KeepAlive = true;
             request.Timeout = 20000; // 20 seconds
-            Image source;
             using (Stream sr = request.GetResponse().GetResponseStream())
+            using (Image source = Image.FromStream(sr))
             {
-                source = Image.FromStream(sr);
+                return AddSnapshot(itemId, source, caption);
             }
-
-            return AddSnapshot(itemId, source, caption);
         }
 
         public static IItemImage AddSnapshot(string itemId, Image snapshot, string caption)
@@ -105,17 +105,16 @@ namespace PelteDex.Core
 
 		public static void CreateThumbnail(string outputFilename, Image source, int snapshotWidth, int snapshotHeight)
 		{
-			var bmp = new Bitmap(snapshotWidth, snapshotHeight, source.PixelFormat);
-			var g = Graphics.FromImage(bmp);
+			var pixelFormat = (source.PixelFormat & PixelFormat.Indexed) != 0 ? PixelFormat.Format24bppRgb : source.PixelFormat;
+			using (var bmp = new Bitmap(snapshotWidth, snapshotHeight, pixelFormat))
+			using (var g = Graphics.FromImage(bmp))
+			{
+				g.SmoothingMode = SmoothingMode.HighQuality;
+				g.InterpolationMode = InterpolationMode.HighQualityBicubic;
 
-			g.SmoothingMode = SmoothingMode.HighQuality;
-			g.InterpolationMode = InterpolationMode.HighQualityBicubic;
-
-			g.DrawImage(source, 0, 0, bmp.Width, bmp.Height);
-			bmp.Save(outputFilename, ImageFormat.Jpeg);
-
-			bmp.Dispose();
-			g.Dispose();
+				g.DrawImage(source, 0, 0, bmp.Width, bmp.Height);
+				bmp.Save(outputFilename, ImageFormat.Jpeg);
+			}
 		}
 
 		public static void DeleteSnapshot(String itemId, String snapshotId)
