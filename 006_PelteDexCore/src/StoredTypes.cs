@@ -85,7 +85,7 @@ namespace PelteDex.Core
         public override string ToString()
         {
             return string.Format("Section {0} ({1} ingredient{2})",
-                Name, Ingredients.Count, (Ingredients.Count == 0) ? "" : "s");
+                Name, Ingredients.Count, (Ingredients.Count == 1) ? "" : "s");
         }
 
         public virtual IRecipeSection Clone()
