@@ -106,7 +106,7 @@ namespace PelteDex.Core
         /// </summary>
         public virtual XElement ToXElement() => new XElement("substitution",
                 new XElement("ingredient", HtmlUtils.HtmlEncode(Ingredient)),
-                new XElement("quantity", HtmlUtils.HtmlEncode(Quantity.ToString())),
+                new XElement("quantity", HtmlUtils.HtmlEncode(Quantity.HasValue ? Quantity.Value.ToString(CultureInfo.InvariantCulture) : string.Empty)),
                 new XElement("measurement", HtmlUtils.HtmlEncode(Measurement)),
                 new XElement("substitutes", HtmlUtils.HtmlEncode(Substitutes)));
         #endregion
@@ -131,7 +131,7 @@ namespace PelteDex.Core
                             CultureInfo.InvariantCulture);
                 }
                 else if (x == null)
-                    return 1;
+                    return y == null ? 0 : 1;
                 else
                     return -1;
             }
