@@ -108,8 +108,7 @@ namespace PelteDex.Core
         public virtual ISupplier Clone()
         {
 
-            ISupplier newsupplier = new SupplierBase(SupplierID, Company, Address1, Address2, City, PostCode, Country, Phone,
-                                                                Email, Notes, Url);
+            ISupplier newsupplier = new SupplierBase(this);
             return newsupplier ;
         }
 		
@@ -252,7 +251,7 @@ namespace PelteDex.Core
             }
             if(x==null)
             {
-                return 1;
+                return y==null ? 0 : 1;
             }
             if(y==null)
             {
