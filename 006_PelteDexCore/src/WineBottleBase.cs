@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using PelteDex.Shared;
 using Galrador;
@@ -77,9 +78,9 @@ namespace PelteDex.Core
                                      BottleID = winebottle.Element("bottleid").Value.HtmlDecode(),
                                      Name = winebottle.Element("name").Value.HtmlDecode(),
                                      ImageName = winebottle.Element("image").Value.HtmlDecode(),
-                                     Rotation = Convert.ToDouble(winebottle.Element("rotation").Value),
-                                     Width = Convert.ToDouble(winebottle.Element("width").Value),
-                                     Height = Convert.ToDouble(winebottle.Element("height").Value)
+                                     Rotation = Convert.ToDouble(winebottle.Element("rotation").Value, CultureInfo.InvariantCulture),
+                                     Width = Convert.ToDouble(winebottle.Element("width").Value, CultureInfo.InvariantCulture),
+                                     Height = Convert.ToDouble(winebottle.Element("height").Value, CultureInfo.InvariantCulture)
                                  };
 
                 return bottle;
@@ -132,7 +133,7 @@ namespace PelteDex.Core
 			{
 				try
 				{
-					int result = a.Name.CompareTo(b.Name);
+					int result = string.Compare(a.Name, b.Name);
 					return result;
 				}
 				catch (Exception ex)
@@ -142,7 +143,7 @@ namespace PelteDex.Core
 			}
 
 			if (a == null)
-				return 1;
+				return b == null ? 0 : 1;
 			else if (b == null)
 				return -1;
 
