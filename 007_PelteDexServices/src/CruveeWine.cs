@@ -1,6 +1,7 @@
 using PelteDex.Shared;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace PelteDex.Services {
@@ -28,7 +29,9 @@ namespace PelteDex.Services {
 
             if (double.TryParse
                  (serialized.Element
-                     ("PriceRetail").Value, out cost)) {
+                     ("PriceRetail").Value,
+                  NumberStyles.Float | NumberStyles.AllowThousands,
+                  CultureInfo.InvariantCulture, out cost)) {
                 BottleCost = cost;
             }
 
@@ -37,7 +40,7 @@ namespace PelteDex.Services {
             if (int.TryParse(serialized
                                 .Element("Vintage")
                                 .Value,
-                             out vintage)) {
+                             out vintage) && vintage >= 1 && vintage <= 9999) {
                 Vintage = new DateTime
                                 (vintage, 1, 1);
             }
