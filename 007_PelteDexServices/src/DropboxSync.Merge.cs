@@ -66,8 +66,8 @@ namespace PelteDex.Services {
 		private void RaiseSyncComplete() {
 
 			this.GetLocalFileStatus();
-			this.LastSyncedFiles = this.LocalFiles;
-			this.LastSyncedFolders = this.LocalFolders;
+			this.LastSyncedFiles = new Dictionary<string, SyncItem>( this.LocalFiles );
+			this.LastSyncedFolders = new Dictionary<string, SyncItem>( this.LocalFolders );
 
 			var l = this.LastSynced;
 
@@ -116,7 +116,7 @@ namespace PelteDex.Services {
 				foreach( var folder in folders ) {
 					var fi = new DirectoryInfo( folder );
 					var i = new SyncItem<DirectoryInfo>() {
-						IsDirectory = false,
+						IsDirectory = true,
 						IsRemote = false,
 						Path = fi.FullName,
 						Modified = fi.LastWriteTimeUtc,
@@ -451,6 +451,11 @@ namespace PelteDex.Services {
 
 			var r = DatabaseMerger.Merge( DalConfigurationManager.FilePath, temp );
 			File.Copy( r.TemporaryPath, DalConfigurationManager.FilePath, true );
+			try {
+				File.Delete( temp );
+				File.Delete( r.TemporaryPath );
+			}
+			catch { }
 
 			this.Todo = new List<SyncTodoItem>();
 			this.Todo.Add( new SyncTodoItem( this.GetLocalRelativePath( DalConfigurationManager.FilePath ), SyncTodoType.UploadFile ) );
@@ -610,10 +615,10 @@ namespace PelteDex.Services {
 						var mod = DateTime.Parse( v.Attribute( "lastmod" ).Value );
 						var size = v.Attribute( "size" ).Value;
 
-						return new SyncItem( path, true, remote, mod, size );
+						return new KeyValuePair<string, SyncItem>( x.Element( "key" ).Value, new SyncItem( path, true, remote, mod, size ) );
 					} );
 					foreach( var item in folderItems ) {
-						this.LastSyncedFolders.Add( item.Path, item );
+						this.LastSyncedFolders.Add( item.Key, item.Value );
 					}
 				}
 			}
