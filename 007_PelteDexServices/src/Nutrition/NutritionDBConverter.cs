@@ -59,7 +59,13 @@ namespace PelteDex.Services.Nutrition
 
               log(new StatusMessage("Creating tables", StatusMessage.StatusMessageType.Status));
 
-              sqliteCmd.CommandText = @"CREATE TABLE FD_GROUP (
+              sqliteCmd.CommandText = @"DROP TABLE IF EXISTS FD_GROUP;
+                                    DROP TABLE IF EXISTS FOOD_DES;
+                                    DROP TABLE IF EXISTS NUTR_DEF;
+                                    DROP TABLE IF EXISTS NUT_DATA;
+                                    DROP TABLE IF EXISTS WEIGHT;
+
+                                    CREATE TABLE FD_GROUP (
                                       FdGrp_CD    text PRIMARY KEY,
                                       FdGrp_Desc  text
                                     );
