@@ -25,7 +25,7 @@ namespace PelteDex.Services.Nutrition.USDA
                     c.CommandText = "SELECT Long_Desc, FdGrp_Cd FROM FOOD_DES WHERE NDB_No = @foodId";
                     c.Parameters.AddWithValue("@foodId", foodId);
 
-                    SQLiteDataReader r = c.ExecuteReader();
+                    using (SQLiteDataReader r = c.ExecuteReader())
                     if (r.Read())
                         food = new USDAFood(foodId, Convert.ToString(r["Long_Desc"]), Convert.ToString(r["FdGrp_Cd"]));
                 }
@@ -56,7 +56,7 @@ namespace PelteDex.Services.Nutrition.USDA
                         c.Parameters.AddWithValue("@category", categoryId);
                     }
                     
-                    SQLiteDataReader r = c.ExecuteReader();
+                    using (SQLiteDataReader r = c.ExecuteReader())
                     while (r.Read())
                         matches.Add(new USDAFood(Convert.ToString(r["NDB_No"]), r["Long_Desc"].ToString(), Convert.ToString(r["FdGrp_Cd"])));
                 }
@@ -82,7 +82,7 @@ namespace PelteDex.Services.Nutrition.USDA
                     c.CommandText = "SELECT * FROM WEIGHT WHERE NDB_No = @foodId";
                     c.Parameters.AddWithValue("@foodId", foodId.ToString("00000"));
 
-                    SQLiteDataReader r = c.ExecuteReader();
+                    using (SQLiteDataReader r = c.ExecuteReader())
                     while (r.Read())
                         matches.Add(new USDAServiceServing(
                             Convert.ToDouble(r["Amount"]),
@@ -111,7 +111,6 @@ namespace PelteDex.Services.Nutrition.USDA
             if (!Int32.TryParse(food.FoodID, out foodId))
                 throw new Exception("Invalid food");
 
-            foodMeasurement.Amount = amount;
             nutrition.Amount = amount;
 
             Execute(conn =>
@@ -121,14 +120,15 @@ namespace PelteDex.Services.Nutrition.USDA
                     c.CommandText = "SELECT Nutr_Val, Units, NutrDesc FROM nut_data AS n LEFT JOIN NUTR_DEF AS d ON n.Nutr_No = d.Nutr_No WHERE NDB_No = @foodId";
                     c.Parameters.AddWithValue("@foodId", foodId.ToString("00000"));
 
-                    SQLiteDataReader r = c.ExecuteReader();
+                    using (SQLiteDataReader r = c.ExecuteReader())
+                    {
 
                     double multiplier = 1;
 
                     if (foodMeasurement.Name == "grams")
-                        multiplier = foodMeasurement.Amount / 100;
+                        multiplier = amount / 100;
                     else
-                        multiplier = foodMeasurement.Amount * (foodMeasurement.GramWeightPerServing / 100); // they're normalized to 100g
+                        multiplier = amount * (foodMeasurement.GramWeightPerServing / 100); // they're normalized to 100g
 
                     Dictionary<string, PelteDex.Shared.ServingNutrient> p = new Dictionary<string, PelteDex.Shared.ServingNutrient>();
                     while (r.Read())
@@ -158,6 +158,7 @@ namespace PelteDex.Services.Nutrition.USDA
                             p.Add(nutName, nut);
                     }
                     nutrition.NutritionProperties = p.OrderBy(o => o.Key).ToDictionary(o => o.Key, o => o.Value);
+                    }
                 }
             });
 
