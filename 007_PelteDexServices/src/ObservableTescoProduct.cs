@@ -411,13 +411,13 @@ namespace PelteDex.Services
 
         /// <summary>
         /// Returns 1 when obj is null or is not an ITescoProduct, so such values sort before this
-        /// product. Otherwise it hands the comparison to the base class, not to the overload below.
+        /// product. Otherwise it hands the comparison to the typed overload below.
         /// </summary>
         public int CompareTo(object obj)
         {
             var product = obj as PelteDex.Shared.ITescoProduct;
             if(product == null) return 1;
-            return base.CompareTo(product);
+            return CompareTo(product);
         }
 
         /// <summary>
