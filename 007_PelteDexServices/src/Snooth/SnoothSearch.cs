@@ -55,13 +55,15 @@ namespace PelteDex.Services.Snooth
 
         public WineSearchResult FindWines(string searchExpression, int? pageNumber, int? maxResults)
         {
-            // f is the starting offset: page 2 with 10 per page gives "20", and no page gives "1".
+            // f is the first result, counting from 1: page 1 (pages count from 0) with 10 per page
+            // gives "11", and no page gives "1".
             // n is the page size, taken from maxResults only when it is below 40, so 25 stays 25
             // while 50 or null falls back to 10.
             var parms = new Dictionary<string, string> { {"format", "xml"}, {"q", searchExpression} };
 
             // f
-            parms.Add("f", pageNumber == null ? "1" : (pageNumber * maxResults).ToString());
+            int pageSize = (maxResults != null && maxResults < 40) ? maxResults.Value : 10;
+            parms.Add("f", pageNumber == null ? "1" : (pageNumber.Value * pageSize + 1).ToString());
             // n
             parms.Add("n", (maxResults != null && maxResults < 40 && maxResults != null) ? maxResults.Value.ToString() : "10");
 
