@@ -6,6 +6,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 using PelteDex.Shared;
 using Galrador;
@@ -61,14 +62,14 @@ namespace PelteDex.Services.Snooth
             int vintage = 0;
 
             // An unparseable price leaves BottleCost at 0, while "12.99" gives 12.99.
-            if (double.TryParse(serialized.Element("price").Value, out price))
+            if (double.TryParse(serialized.Element("price").Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out price))
             {
                 this.BottleCost = price;
             }
 
             // A vintage of "2005" becomes 1 January 2005; text that is not a number leaves the
             // default DateTime.
-            if (int.TryParse(serialized.Element("vintage").Value, out vintage))
+            if (int.TryParse(serialized.Element("vintage").Value, out vintage) && vintage >= 1 && vintage <= 9999)
             {
                 this.Vintage = new DateTime(vintage, 1, 1);
             }
