@@ -323,6 +323,10 @@ namespace PelteDex.Services.Tesco
             }
 
             var output = proxy.ChangeBasket(Session, retBasket.Items.Select(i => i.Item).ToArray(), out resBasket);
+            if (output.StatusCode != 0)
+            {
+                throw new Exception(output.StatusInfo);
+            }
             Product[] products = selectedBasket.Items.Select(i => new Product { ProductId = i.ProductId, Name = i.Name, NewQuantity = i.Quantity, Price = i.Price }).ToArray();
             status = proxy.ChangeBasket(Session, products, out basket);
             if (status.StatusCode == 0)
