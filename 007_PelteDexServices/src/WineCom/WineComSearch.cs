@@ -38,7 +38,8 @@ namespace PelteDex.Services.WineCom
             searchCriteria.Add("search", searchExpression);
             // The offset is the page number times the page size, so page 2 with no maxResults
             // gives 2 × 40 = 80, and no page number gives 0.
-            searchCriteria.Add("offset", pageNumber.HasValue ? (pageNumber.Value * maxResults.GetValueOrDefault(_defaultMaxResults)).ToString() : "0");
+            int pageSize = Math.Min(maxResults.GetValueOrDefault(_defaultMaxResults), _defaultMaxResults);
+            searchCriteria.Add("offset", pageNumber.HasValue ? (pageNumber.Value * pageSize).ToString() : "0");
             // The size is maxResults only when it is below 40, so a request for 100 still sends
             // 40.
             searchCriteria.Add("size", maxResults.HasValue && maxResults.GetValueOrDefault() < _defaultMaxResults ? maxResults.Value.ToString() : _defaultMaxResults.ToString());
@@ -52,8 +53,8 @@ namespace PelteDex.Services.WineCom
             int numResults = int.Parse(results.Element("Products").Element("Total").Value);
             // The page is worked out again from the offset the service returns, so an offset of 80
             // at 40 per page gives page 2.
-            int currentPage = offset / maxResults.GetValueOrDefault(_defaultMaxResults);
-            int perPage = maxResults.GetValueOrDefault(_defaultMaxResults);
+            int currentPage = offset / pageSize;
+            int perPage = pageSize;
 
             // create Wine Objects
             var wines = from x in results.Element("Products").Element("List").Elements("Product")
