@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using PelteDex.Shared;
 
@@ -36,12 +37,12 @@ namespace PelteDex.Services.WineCom
             this.Url = serialized.Element("Url").Value;
 
             double cost = 0;
-            if (double.TryParse(serialized.Element("PriceRetail").Value, out cost)) {
+            if (double.TryParse(serialized.Element("PriceRetail").Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out cost)) {
                 this.BottleCost = cost;
             }
 
             int year = 0;
-            if (int.TryParse(serialized.Element("Vintage").Value, out year)) {
+            if (int.TryParse(serialized.Element("Vintage").Value, out year) && year >= 1 && year <= 9999) {
                 this.Vintage = new DateTime(year, 1, 1);
             }
 
