@@ -122,6 +122,8 @@ namespace PelteDex.Tests
             layout.Cells.Add(new CellarCellBase(Galrador.Utils.GenID(true), layout.LayoutID, 0, 0, 0, 10, 10));
             dal.AddCellarLayouts(new[] { layout });
             dal.AddCellarLocations(new[] { new CellarLocationBase(Galrador.Utils.GenID(true), "Cellar", "Under the stairs") { Layout = layout } }, null);
+            // a mix component whose image is no file in the data folder
+            dal.AddMixComponents(new[] { new MixComponentBase(Galrador.Utils.GenID(true), "Lime juice", string.Empty, "lime", 0) }, null);
             string backup = Path.Combine(folder, "backup.zip");
 
             new Exporter(backup).ExportToXML(Exporter.GetBackupData(dal));
@@ -135,6 +137,7 @@ namespace PelteDex.Tests
             Assert.Contains(restored.GetWines(), w => w.Name == "Rioja");
             Assert.Equal(1, restored.GetCellarLayoutByID(layout.LayoutID).Cells.Count);
             Assert.Equal("Cellar", restored.GetCellarLocations().Single().Name);
+            Assert.Contains(restored.GetMixComponents(), c => c.Name == "Lime juice");
         }
 
         [Fact]
