@@ -173,6 +173,23 @@ namespace PelteDex.Tests
         }
 
         [Fact]
+        public void RecipeMLExportHoldsTheRecipesTextNotEntities()
+        {
+            string folder = NewFolder();
+            NewDatabase(folder);
+            var recipe = Recipe("Fish & Chips", "salt & vinegar");
+            recipe.Directions = "Fry & serve.";
+
+            new Exporter(folder).ExportToRecipeML(new IRecipe[] { recipe });
+
+            var doc = new System.Xml.XmlDocument();
+            doc.Load(Directory.GetFiles(folder, "*.xml").Single());
+            Assert.Equal("Fish & Chips", doc.SelectSingleNode("//title").InnerText);
+            Assert.Equal("salt & vinegar", doc.SelectSingleNode("//item").InnerText);
+            Assert.Equal("Fry & serve.", doc.SelectSingleNode("//step").InnerText);
+        }
+
+        [Fact]
         public void HtmlExportWritesAPageWithTheRecipesNameAndIngredients()
         {
             string folder = NewFolder();
