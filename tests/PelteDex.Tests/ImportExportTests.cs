@@ -190,6 +190,22 @@ namespace PelteDex.Tests
         }
 
         [Fact]
+        public void HtmlExportLeavesTheRecipesDirectionsAsTheyWere()
+        {
+            string folder = NewFolder();
+            NewDatabase(folder);
+            HtmlTemplate template = PelteDexBLL.GetHtmlTemplates().Single(t => t.Name == "Plain");
+            var recipe = Recipe("Pancakes", "flour");
+            recipe.Directions = "Mix.\nFry.";
+
+            new Exporter(folder).ExportToHTML(new IRecipe[] { recipe }, template, true);
+            string copied = new Exporter(null).ToHtml(recipe, template);
+
+            Assert.Equal("Mix.\nFry.", recipe.Directions);
+            Assert.Contains("Mix.<br/>Fry.", copied);
+        }
+
+        [Fact]
         public void HtmlExportWritesAPageWithTheRecipesNameAndIngredients()
         {
             string folder = NewFolder();
