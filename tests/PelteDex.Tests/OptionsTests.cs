@@ -55,6 +55,24 @@ namespace PelteDex.Tests
         }
 
         [Fact]
+        public void IconsExportedOverAnEarlierExportMakeAWholeZip()
+        {
+            string folder = ServicesStandIn.NewFolder();
+            DalConfigurationManager.DataDirectory = folder;
+            Directory.CreateDirectory(Path.Combine(folder, "icons"));
+            foreach (int size in new[] { 16, 24, 32 })
+                File.WriteAllText(Path.Combine(folder, "icons", "glass_" + size + ".png"), "png");
+            string export = Path.Combine(folder, "icons.zip");
+            File.WriteAllBytes(export, new byte[100000]);
+
+            // as WinOptions.ExportIcons, to the last export file again
+            PelteDexBLL.ExportIcons(export);
+
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(export))
+                Assert.Equal(3, zip.Count);
+        }
+
+        [Fact]
         public void SavingANewDatabasePathCreatesAnEmptyDatabase()
         {
             string folder = Configure();
