@@ -69,6 +69,9 @@ namespace PelteDex.Tests
             Assert.Equal("Cima Corgo", Dal.GetWineRegionByID(region.RegionID).SubRegionName);
             Dal.AddWines(new[] { new WineBase { Name = "Port", Country = "Atlantis" } }, null);
             Assert.True(Dal.GetCountries().ContainsKey("Atlantis"));
+            // a region's country with its own code is listed with that code
+            Dal.AddWineRegions(new[] { new WineRegionBase(Galrador.Utils.GenID(true), "Yamanashi", "", "Japan", "JP") }, null);
+            Assert.Equal("JP", Dal.GetCountries()["Japan"]);
 
             Dal.DeleteWineRegion(region);
             Assert.Throws<PelteDexException>(() => Dal.DeleteWineRegion(region));
