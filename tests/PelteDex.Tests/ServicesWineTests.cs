@@ -1,5 +1,7 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using PelteDex.Core;
 using PelteDex.Services.Snooth;
 using PelteDex.Services.WineCom;
@@ -26,6 +28,18 @@ namespace PelteDex.Tests
         }
 
         [Fact]
+        public void SnoothPagesFollowOneAnother()
+        {
+            var snooth = new SnoothSearch();
+
+            // as WinSearchWineCom, which counts pages from 0
+            var first = snooth.FindWines("penfolds", 0, 1).Wines.Single();
+            var second = snooth.FindWines("penfolds", 1, 1).Wines.Single();
+
+            Assert.NotEqual(first.Name, second.Name);
+        }
+
+        [Fact]
         public void WineComFindsWinesAndDownloadsOneWithItsLabel()
         {
             var wineCom = new WineComSearch();
@@ -37,6 +51,22 @@ namespace PelteDex.Tests
             Assert.Equal("Louis Jadot Chablis 2009", wine.Name);
             Assert.Equal(2009, wine.Vintage.Year);
             Assert.Equal("Burgundy", wine.Region.RegionName);
+        }
+
+        [Fact]
+        public void WinePricesAreReadAlikeInEveryCulture()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(21.50, new WineComSearch().FindWines("chablis", null, null).Wines.Single().BottleCost);
+                Assert.Equal(499.00, new SnoothSearch().FindWines("grange", null, null).Wines.Single().BottleCost);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         /// <summary>
