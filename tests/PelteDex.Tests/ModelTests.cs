@@ -111,6 +111,28 @@ namespace PelteDex.Tests
         }
 
         [Fact]
+        public void WineAndLayoutNumbersSurviveTheXmlRoundTripWhereTheCommaIsTheDecimalMark()
+        {
+            var wine = new WineBase { Name = "Rioja", BottleSize = 37.5, BottleCost = 12.5, StockQuantity = 1.5 };
+            var layout = new CellarLayoutBase("l1", "Rack", string.Empty, 100.5, 50.25);
+            string wineXml = wine.ToXElement().ToString(), layoutXml = layout.ToXElement().ToString();
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                WineBase wineCopy = XElement.Parse(wineXml).ToWine();
+                CellarLayoutBase layoutCopy = XElement.Parse(layoutXml).ToCellarLayout();
+
+                Assert.Equal(new[] { 37.5, 12.5, 1.5 }, new[] { wineCopy.BottleSize, wineCopy.BottleCost, wineCopy.StockQuantity });
+                Assert.Equal(new[] { 100.5, 50.25 }, new[] { layoutCopy.Width, layoutCopy.Height });
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void RecipeWithoutSectionsHasItsIngredientsReadIntoTheMainSection()
         {
             var element = XElement.Parse(@"<recipe><id>r1</id><name>Tea</name><description/><note/><directions/>
