@@ -51,6 +51,23 @@ namespace PelteDex.Tests
             Assert.True(File.Exists(SnapshotBLL.GetFullsizePath(recipe.ID, snapshotId)));
         }
 
+        // a GIF (an indexed-colour image) larger than a thumbnail is stored with its thumbnail
+        [Fact]
+        public void AGifSnapshotIsStoredWithItsThumbnail()
+        {
+            SharedConfigurationManager.SnapshotsPath = Path.Combine(Folder, "snapshots");
+            Directory.CreateDirectory(SharedConfigurationManager.SnapshotsPath);
+            string photo = Path.Combine(Folder, "photo.gif");
+            using (var bitmap = new Bitmap(400, 300))
+            {
+                bitmap.Save(photo, System.Drawing.Imaging.ImageFormat.Gif);
+            }
+
+            string snapshotId = SnapshotBLL.AddSnapshot("r1", photo, "Golden").ID;
+
+            Assert.True(File.Exists(SnapshotBLL.GetThumbnailPath("r1", snapshotId)));
+        }
+
         /// <summary>
         /// As WinAddRecipe's AddCategory does: a new category typed in the editor is stored at once,
         /// then the recipe is saved with it.
