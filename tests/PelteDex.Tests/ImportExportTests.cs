@@ -158,6 +158,27 @@ namespace PelteDex.Tests
         }
 
         [Fact]
+        public void ABackupsTescoBasketKeepsItsPricesAndTheOlderProductIdElement()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var basket = new PelteDex.Core.TescoBasketBase { BasketID = "b1", Name = "Weekly" };
+                basket.Items.Add(new TescoProductBase { ProductId = "p1", Name = "Milk", Quantity = 2, Price = 0.89 });
+                Assert.Equal(0.89, PelteDex.Core.TescoBasketBase.FromXElement(basket.ToXElement()).Items.Single().Price);
+
+                // older backups name the product id "id"
+                var older = System.Xml.Linq.XElement.Parse("<basket><id>b1</id><name>Weekly</name><items><item><id>p1</id><quantity>2</quantity><price>0.89</price><name>Milk</name></item></items></basket>");
+                Assert.Equal("p1", PelteDex.Core.TescoBasketBase.FromXElement(older).Items.Single().ProductId);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void RecipeMLExportReadsBackThroughTheRecipeMLImporter()
         {
             string folder = NewFolder();
