@@ -12,7 +12,7 @@ namespace PelteDex.Shared
 				return i;
 			} else {
 				if (x == null) {
-					return 1;
+					return y == null ? 0 : 1;
 				} else if (y == null) {
 					return -1;
 				}
