@@ -65,7 +65,7 @@ namespace PelteDex.Shared
                 return string.Compare(x.Term, y.Term, StringComparison.CurrentCultureIgnoreCase);
             }
             if (x == null) {
-                return 1;
+                return y == null ? 0 : 1;
             }
             return -1;
         }
