@@ -85,7 +85,7 @@ namespace PelteDex.Shared
                 return string.Compare(x.Name, y.Name, StringComparison.CurrentCultureIgnoreCase);
             }
             if (x == null) {
-                return 1;
+                return y == null ? 0 : 1;
             }
             return -1;
         }
