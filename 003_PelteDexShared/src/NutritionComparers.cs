@@ -18,7 +18,7 @@ namespace PelteDex.Shared
                 return string.Compare(x.Name, y.Name, StringComparison.CurrentCultureIgnoreCase);
             }
             if (x == null) {
-                return 1;
+                return y == null ? 0 : 1;
             }
             return -1;
         }
@@ -35,7 +35,7 @@ namespace PelteDex.Shared
                 return string.Compare(x.RDAID, y.RDAID, StringComparison.Ordinal);
             }
             if (x == null) {
-                return 1;
+                return y == null ? 0 : 1;
             }
             return -1;
         }
