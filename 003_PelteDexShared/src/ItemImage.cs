@@ -99,7 +99,7 @@ namespace PelteDex.Shared
                 return string.Compare(x.Filename, y.Filename, StringComparison.OrdinalIgnoreCase);
             }
             if (x == null) {
-                return 1;
+                return y == null ? 0 : 1;
             }
             return -1;
         }
