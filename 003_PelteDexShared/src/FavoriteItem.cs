@@ -42,7 +42,7 @@ namespace PelteDex.Shared
                 return string.Compare(x.ItemID, y.ItemID, StringComparison.Ordinal);
             }
             if (x == null) {
-                return 1;
+                return y == null ? 0 : 1;
             }
             return -1;
         }
