@@ -94,7 +94,7 @@ namespace PelteDex.Core
                     return string.Compare(x.Substitutes, y.Substitutes, true, CultureInfo.InvariantCulture);
             }
             else if (x == null)
-                return 1;
+                return y == null ? 0 : 1;
             else if (y == null)
                 return -1;
             else
