@@ -20,7 +20,7 @@ namespace PelteDex.Core
             }
             else
             {
-                if (x == null) return 1;
+                if (x == null) return y == null ? 0 : 1;
                 if (y == null) return -1;
             }
             return -1;
