@@ -138,7 +138,7 @@ namespace PelteDex.Core
             BottleCost = wine.BottleCost;
             BottleSize = wine.BottleSize;
             Country = wine.Country;
-            Categories = wine.Categories;
+            Categories = new List<IAssignedRecipeCategory>(wine.Categories);
             DrinkFrom = wine.DrinkFrom;
             DrinkTo = wine.DrinkTo;
             Vintage = wine.Vintage;
@@ -204,7 +204,7 @@ namespace PelteDex.Core
                     Attributes = (WineAttributes)Convert.ToInt32(element.Element("attributes").Value),
                     BestWith = HtmlUtils.HtmlDecode(element.Element("bestwith").Value),
                     BottleSize = Convert.ToInt32(element.Element("bottlesize").Value),
-                    BottleCost = Convert.ToDouble(element.Element("bottlecost").Value),
+                    BottleCost = Convert.ToDouble(element.Element("bottlecost").Value, CultureInfo.InvariantCulture),
                     Country = HtmlUtils.HtmlDecode(element.Element("country").Value),
                     DrinkFrom = Convert.ToDateTime(element.Element("drinkfrom").Value),
                     DrinkTo = Convert.ToDateTime(element.Element("drinkto").Value),
@@ -356,16 +356,16 @@ namespace PelteDex.Core
                     new XElement("bottlesize", BottleSize),
                     new XElement("bottlecost", BottleCost),
                     new XElement("country", HtmlUtils.HtmlEncode(Country)),
-                    new XElement("drinkfrom", DrinkFrom.ToString("R")),
-                    new XElement("drinkto", DrinkTo.ToString("R")),
-                    new XElement("vintage", Vintage.ToString("R")),
+                    new XElement("drinkfrom", DrinkFrom.ToUniversalTime().ToString("R")),
+                    new XElement("drinkto", DrinkTo.ToUniversalTime().ToString("R")),
+                    new XElement("vintage", Vintage.ToUniversalTime().ToString("R")),
                     new XElement("howtoserve", HtmlUtils.HtmlEncode(HowToServe)),
                     new XElement("icon", HtmlUtils.HtmlEncode(Icon)),
                     new XElement("israted", IsRated),
                     new XElement("rating", HtmlUtils.HtmlEncode(Rating.ToString())),
                     new XElement("servings", HtmlUtils.HtmlEncode(Servings.ToString())),
-                    new XElement("created", Created.ToString("R")),
-                    new XElement("lastmod", LastModified.ToString("R")),
+                    new XElement("created", Created.ToUniversalTime().ToString("R")),
+                    new XElement("lastmod", LastModified.ToUniversalTime().ToString("R")),
                     new XElement("notes", HtmlUtils.HtmlEncode(Notes)),
                     new XElement("stockquantity", StockQuantity),
                     new XElement("temperature", (int)Temperature),
@@ -449,7 +449,7 @@ namespace PelteDex.Core
                 }
             }
             if (x == null)
-                return 1;
+                return y == null ? 0 : 1;
             if (y == null)
                 return -1;
             return -1;
