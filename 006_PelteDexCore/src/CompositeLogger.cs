@@ -25,17 +25,19 @@ namespace PelteDex.Core
 
     public void AddProvider(ILogProvider provider)
     {
-      loggers.Add(provider);
+      loggers = new List<ILogProvider>(loggers) { provider };
     }
     public void RemoveProvider(ILogProvider provider)
     {
-      loggers.Remove(provider);
+      var newLoggers = new List<ILogProvider>(loggers);
+      newLoggers.Remove(provider);
+      loggers = newLoggers;
     }
 
     public void RemoveAllProviders(Type providerType)
     {
       // Matches the exact type only, so providers of derived types stay registered.
-      loggers.RemoveAll(p => p.GetType() == providerType);
+      loggers = loggers.Where(p => p.GetType() != providerType).ToList();
     }
 
     public IEnumerable<TResult> GetProviders<TResult>()
