@@ -18,7 +18,12 @@ namespace PelteDex.Core {
 		public new IDbPairing Clone()
 		{
 			IRecipe recipe = base.Clone();
-			return new RecipePairing(recipe);
+			var pairing = new RecipePairing(recipe);
+			pairing.Ingredients = recipe.Ingredients;
+			pairing.Categories = recipe.Categories;
+			pairing.Snapshots = recipe.Snapshots;
+			pairing.Pairings = recipe.Pairings;
+			return pairing;
 		}
 
 		#endregion
