@@ -22,6 +22,8 @@ namespace PelteDex.Core.Emailers {
 
 		public override void SendMessage(string subject, string message, IEnumerable<string> to)
 		{
+			this.Subject = subject;
+			this.Message = message;
 			this.Recipients = to;
 			using (var client = new SmtpClient(ServerName, PortNo)) {
 				client.EnableSsl = true;
