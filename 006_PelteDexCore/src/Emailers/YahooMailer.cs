@@ -18,6 +18,8 @@ namespace PelteDex.Core.Emailers
         public override void SendMessage(string subject, string message, IEnumerable<string> to)
         {
             //Assign the message properties values
+            Subject = subject;
+            Message = message;
             Recipients = to;
 
             using (System.Net.Mail.SmtpClient client =
