@@ -74,14 +74,10 @@ namespace PelteDex.DAL
             webRequest.KeepAlive = true;
             webRequest.Timeout = 20*1000;
 
-            Image snapshot;
             // GetResponse throws a WebException on HTTP errors or when the 20 second timeout
             // passes, so no snapshot files are written in that case.
             using (Stream stream = webRequest.GetResponse().GetResponseStream())
-            {
-                snapshot = Image.FromStream(stream);
-            }
-            using (snapshot)
+            using (Image snapshot = Image.FromStream(stream))
             {
                 return AddSnapshot(recipeId, snapshot, caption);
             }
