@@ -150,7 +150,7 @@ namespace PelteDex.Shared
 					quantityString = String.Empty;
 				}
 			} catch {
-				quantityString = String.Concat(Quantity + 32, Measurement);
+				quantityString = String.Concat(Quantity.ToString("0.##"), ' ', Measurement, ' ');
 			}
 		}
 
@@ -205,7 +205,7 @@ namespace PelteDex.Shared
 				new XElement("comment", Comment.HtmlEncode()),
 				new XElement("quantity", Quantity.ToString(CultureInfo.InvariantCulture)),
 				new XElement("isinbasket", IsInBasket),
-				new XElement("lastmod", LastModified.ToString("R")));
+				new XElement("lastmod", LastModified.ToUniversalTime().ToString("R")));
 		}
 	}
 }
