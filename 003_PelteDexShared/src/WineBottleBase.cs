@@ -1,5 +1,6 @@
 using System.Xml.Linq;
 using System;
+using System.Globalization;
 using Galrador;
 
 namespace PelteDex.Shared
@@ -99,9 +100,9 @@ namespace PelteDex.Shared
 									 BottleID = winebottle.Element("bottleid").Value.HtmlDecode(),
 									 Name = winebottle.Element("name").Value.HtmlDecode(),
 									 ImageName = winebottle.Element("image").Value.HtmlDecode(),
-									 Rotation = Convert.ToDouble(winebottle.Element("rotation").Value),
-									 Width = Convert.ToDouble(winebottle.Element("width").Value),
-									 Height = Convert.ToDouble(winebottle.Element("height").Value)
+									 Rotation = Convert.ToDouble(winebottle.Element("rotation").Value, CultureInfo.InvariantCulture),
+									 Width = Convert.ToDouble(winebottle.Element("width").Value, CultureInfo.InvariantCulture),
+									 Height = Convert.ToDouble(winebottle.Element("height").Value, CultureInfo.InvariantCulture)
 								 };
 
 				return bottle;
