@@ -76,7 +76,7 @@ namespace PelteDex.Shared
 			return new XElement("list",
 				new XElement("id", HtmlUtils.HtmlEncode(ID.ToString())),
 				new XElement("name", HtmlUtils.HtmlEncode(Name)),
-				new XElement("lastmod", LastModified.ToString("R")),
+				new XElement("lastmod", LastModified.ToUniversalTime().ToString("R")),
 				itemsElem
 			);
 		}
@@ -94,7 +94,7 @@ namespace PelteDex.Shared
 				list = new ShoppingListBase();
 				list.ID = HtmlUtils.HtmlDecode(element.Element("id").Value);
 				list.Name = HtmlUtils.HtmlDecode(element.Element("name").Value);
-				list.LastModified = DateTime.Parse((element.Element("lastmod") ?? new XElement("lastmod", DateTime.Now.ToString("R"))).Value);
+				list.LastModified = DateTime.Parse((element.Element("lastmod") ?? new XElement("lastmod", DateTime.UtcNow.ToString("R"))).Value);
 				itemElems = (element.Element("items") ?? new XElement("items")).Elements("item");
 
 				foreach (XElement itemElem in itemElems)
