@@ -380,6 +380,11 @@ namespace PelteDex.Shared
 
         public static string ClosestIngredient(string ingredientName)
         {
+            if (ingredientName.Length == 0)
+                return "Water";
+
+            if (IngredientMultipliers.ContainsKey(ingredientName))
+                return ingredientName;
 
             var compare = IngredientMultipliers.FirstOrDefault(ing =>
                             {
