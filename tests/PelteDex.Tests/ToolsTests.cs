@@ -19,5 +19,14 @@ namespace PelteDex.Tests
             Assert.Equal(2000, water["ml"], 3);
             Assert.Equal(2000 / 0.36, almonds["ml"], 3);
         }
+
+        // job 20: WinConverter selects the ingredient ClosestIngredient names; an exact name is
+        // kept and no name falls back to water.
+        [Fact]
+        public void ClosestIngredientKeepsTheExactNameAndTakesWaterForNoName()
+        {
+            Assert.Equal("Almonds, whole", MeasurementConverter.ClosestIngredient("Almonds, whole"));
+            Assert.Equal("Water", MeasurementConverter.ClosestIngredient(""));
+        }
     }
 }
