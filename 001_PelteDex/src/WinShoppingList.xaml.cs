@@ -377,13 +377,13 @@ namespace PelteDex
 		}
 
 		/// <summary>
-		/// The item is read by e.Index from dgShoppingList.Items while the removal is in progress.
+		/// The item is the one the view reports as removed.
 		/// The database delete then runs on the worker, and errors only raise an alert, with no
 		/// reload.
 		/// </summary>
 		private void DeleteItem(object sender, DataGridRemovingItemEventArgs e)
 		{
-			var item = dgShoppingList.Items[e.Index] as IShoppingListItem;
+			var item = e.Item as IShoppingListItem;
 
 			WaitForWorker();
 			this.worker = new BackgroundWorker();
@@ -678,7 +678,7 @@ namespace PelteDex
 		}
 
 		/// <summary>
-		/// Shows a confirmation dialog, then reads the list by e.Index from dgLists.Items and
+		/// Shows a confirmation dialog, then takes the list the view reports as removed and
 		/// deletes it on the worker; errors only raise an alert.
 		/// </summary>
 		private void DeleteList(object sender, DataGridRemovingItemEventArgs e)
@@ -690,7 +690,7 @@ namespace PelteDex
 				return;
 			}
 
-			var item = dgLists.Items[e.Index] as IShoppingList;
+			var item = e.Item as IShoppingList;
 
 			WaitForWorker();
 			this.worker = new BackgroundWorker();
