@@ -61,6 +61,7 @@ namespace PelteDex
 
         public WinMixComponentManager()
         {
+            this.Components = new ObservableCollection<IMixComponent>();
             this.InitializeComponent();
         }
 
