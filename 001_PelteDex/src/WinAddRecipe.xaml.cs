@@ -142,7 +142,7 @@ namespace PelteDex
 
         /// <summary>
         /// Pairings shown on the Current tab. Until the background load finishes this is the
-        /// registered default collection; AddPairing and RemovePairing keep it in step with
+        /// window's own empty collection; AddPairing and RemovePairing keep it in step with
         /// Recipe.Pairings.
         /// </summary>
         public static readonly DependencyProperty PairingsProperty =
@@ -337,6 +337,7 @@ namespace PelteDex
         /// </summary>
         public WinAddRecipe(IRecipe recipe, bool focusSnapshots)
         {
+            Pairings = new ObservableCollection<IDbPairing>();
             // InitializeComponent must run first, because assigning Recipe below triggers
             // recipe_Changed, which writes into the prep-time text boxes.
             InitializeComponent();
