@@ -65,6 +65,10 @@ namespace PelteDex
         /// which disables moving to the next page.
         /// </summary>
         private int _numPages = 0;
+        /// <summary>
+        /// Term of the latest search, so a different term starts again from page 1.
+        /// </summary>
+        private string _lastSearchTerm;
 
         #endregion Fields
 
@@ -230,6 +234,16 @@ namespace PelteDex
                 DialogBox.ShowAlert(this, I18nUtils.GetString("Errors", "TermRequired"),
                                     I18nUtils.GetString("Errors", "Error"));
                 return;
+            }
+            // A new term goes back to page 1; setting PageNumber runs Find again for that page.
+            if (searchTerm != this._lastSearchTerm)
+            {
+                this._lastSearchTerm = searchTerm;
+                if (this.PageNumber != 1)
+                {
+                    this.PageNumber = 1;
+                    return;
+                }
             }
             // The page values are read here on the UI thread because dependency properties cannot
             // be read from the worker thread.
