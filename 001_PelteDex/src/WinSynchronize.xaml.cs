@@ -457,6 +457,9 @@ namespace PelteDex
 					// so the merge reads a private copy and the uploaded file is only ever opened
 					// for reading.
 					FileInfo tempPath = new FileInfo(Path.GetTempFileName());
+					FileInfo tempRemotePath = null;
+					try
+					{
 					using (FileStream writer = tempPath.Open(FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
 					{
 						using (FileStream fsRemote = remoteInfo.Open(FileMode.OpenOrCreate, FileAccess.Read, FileShare.ReadWrite))
@@ -482,7 +485,7 @@ namespace PelteDex
 					// the rest included, to a freshly created temporary database rather than into
 					// the live local file, which is replaced only once every section has merged.
 					Shared.DatabaseMergeResult results = DAL.DatabaseMerger.Merge(localInfo.FullName, tempPath.FullName);
-					FileInfo tempRemotePath = new FileInfo(results.TemporaryPath);
+					tempRemotePath = new FileInfo(results.TemporaryPath);
 					recipes = results.Recipes;
 					// The logged count is the number of merged recipes.
 					LogText(I18n.GetString("DeviceSynchronization", "MergedDbContentsFmt", recipes.Count.ToString()), Shared.StatusMessage.StatusMessageType.Success);
@@ -506,14 +509,18 @@ namespace PelteDex
 					// it was.
 					File.Copy(tempRemotePath.FullName, localInfo.FullName, true);
 					LogText(I18n.GetString("DeviceSynchronization", "MergedLocalDb"), Shared.StatusMessage.StatusMessageType.Success);
-					// Temporary files are removed on a best-effort basis; a failed delete is
-					// ignored so it cannot turn a finished merge into a logged error.
+					}
+					finally
+					{
+					// Temporary files are removed on a best-effort basis, also when a step failed;
+					// a failed delete is ignored so it cannot turn a finished merge into a logged error.
 					try
 					{
 						tempPath.Delete();
-						tempRemotePath.Delete();
+						if (tempRemotePath != null) tempRemotePath.Delete();
 					}
 					catch { }
+					}
 					#endregion
 				}
 				else // The remote file doesn't exist, so we can just use our recipes
@@ -854,6 +861,9 @@ namespace PelteDex
 					{
 						// Copy from device to temp database
 						FileInfo tempPath = new FileInfo(Path.GetTempFileName());
+						Shared.DatabaseMergeResult results = null;
+						try
+						{
 						using (FileStream writer = tempPath.Open(FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite))
 						{
 							// The device file is streamed into a temporary local file in 2048-byte
@@ -875,7 +885,7 @@ namespace PelteDex
 						}
 						// The merger writes its result to results.TemporaryPath and returns the
 						// merged recipes, which drive the snapshot copy.
-						Shared.DatabaseMergeResult results = DAL.DatabaseMerger.Merge(localPath.FullName, tempPath.FullName);
+						results = DAL.DatabaseMerger.Merge(localPath.FullName, tempPath.FullName);
 						LogText(I18n.GetString("DeviceSynchronization", "MergedDbContentsFmt", results.Recipes.Count.ToString()), Shared.StatusMessage.StatusMessageType.Success);
 						if (chkWinMobileSnapshots.IsChecked == true)
 						{
@@ -889,12 +899,16 @@ namespace PelteDex
 						// have run; an exception before this point leaves it as it was.
 						File.Copy(results.TemporaryPath, localPath.FullName, true);
 						LogText(I18n.GetString("DeviceSynchronization", "MergedLocalDb"), Shared.StatusMessage.StatusMessageType.Success);
+						}
+						finally
+						{
 						try
 						{
 							tempPath.Delete();
-							File.Delete(results.TemporaryPath);
+							if (results != null) File.Delete(results.TemporaryPath);
 						}
 						catch { }
+						}
 					}
 					// Copy from local database to device
 					this.CopyLocalToDevice(device, localPath, remotePath, false);
@@ -914,8 +928,8 @@ namespace PelteDex
 					{
 						throw new PelteDexException(503, I18n.GetString("DeviceSynchronization", "Err_FileOnDeviceDoesNotExist"));
 					}
-					using (FileStream localCopy = File.OpenWrite(localPath.FullName))
 					using (CeFileStream fsRemote = remotePath.Open(CeFileAccess.Read, CeFileMode.Open, CeShareMode.Inherit))
+					using (FileStream localCopy = File.Create(localPath.FullName))
 					{
 						byte[] tempBytes = new byte[2048];
 						int read = 0;
