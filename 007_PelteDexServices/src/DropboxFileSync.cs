@@ -107,14 +107,14 @@ namespace PelteDex.Services
                                                        });
             }
 
-            var folders = Directory.EnumerateFiles(DalConfigurationManager.DataDirectory, "*", SearchOption.AllDirectories);
+            var folders = Directory.EnumerateDirectories(DalConfigurationManager.DataDirectory, "*", SearchOption.AllDirectories);
             DirectoryInfo localFolder;
             foreach (var folder in folders)
             {
                 localFolder = new DirectoryInfo(folder);
                 LocalFolders.Add(localFolder.FullName, new SyncItem<DirectoryInfo>
                                                            {
-                                                               IsDirectory = false,
+                                                               IsDirectory = true,
                                                                IsRemote = false,
                                                                Path = localFolder.FullName,
                                                                Modified = localFolder.LastWriteTimeUtc,
