@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using Galrador;
@@ -2070,7 +2071,7 @@ handler: function() {this.cancel();},
                                         }
                                         var match = Constants.RgxWhiteSpace.Match(stuff[2]);
                                         if (!match.Success || !match.Groups[1].Success ||
-                                            !double.TryParse(match.Groups[1].Value, out quantity)) {
+                                            !double.TryParse(match.Groups[1].Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out quantity)) {
                                             continue;
                                         }
                                         unit = stuff[1].Trim();
@@ -2079,7 +2080,7 @@ handler: function() {this.cancel();},
                                 }
                                 if (servings.ContainsKey(j)) {
                                     double val = 0;
-                                    if (double.TryParse(cols[j].InnerText, out val) && nutrientId != null) {
+                                    if (double.TryParse(cols[j].InnerText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val) && nutrientId != null) {
                                         servings[j].NutritionProperties.Add(nutrientId, new ServingNutrient(nutrientId, nutrientName, val));
                                     }
                                 }
