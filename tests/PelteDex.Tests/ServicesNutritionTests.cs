@@ -48,6 +48,25 @@ namespace PelteDex.Tests
         }
 
         [Fact]
+        public void WebPagesAreReadAlikeWhereTheCommaIsTheDecimalMark()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var usda = new USDACache();
+                USDAFood banana = usda.GetFoods("banana", "-1", UsdaSearchMethod.Service).First();
+                CommonFoodServing cup = usda.GetMeasurements(banana, UsdaSearchMethod.Service).Single(m => m.Name == "cup, mashed");
+
+                Assert.Equal(2.45, cup.Protein.Amount, 6);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void RecipeNutritionTotalsItsIngredients()
         {
             var recipe = new RecipeNutritionData();
