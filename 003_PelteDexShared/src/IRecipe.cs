@@ -124,6 +124,7 @@ namespace PelteDex.Shared
 		public RecipeBase(IRecipe recipe): this()
 		{
 			this.ID = recipe.ID;
+			this.Sections[0].RecipeID = this.ID;
 			this.Author = recipe.Author;
 			this.Created = recipe.Created;
 			this.Description = recipe.Description;
@@ -168,6 +169,7 @@ namespace PelteDex.Shared
 			string author, IngredientSortingOptions sortMethod, string url, bool isRated, bool isFavorite, Allergens allergens):this()
 		{
 			this.ID = id;
+			this.Sections[0].RecipeID = this.ID;
 			this.Name = name;
 			this.Description = description;
 			this.Note = note;
@@ -265,7 +267,7 @@ namespace PelteDex.Shared
 					Servings = Convert.ToDouble(element.Element("servings").Value, CultureInfo.InvariantCulture),
 					Rating = Convert.ToInt32(element.Element("rating").Value),
 					Icon = HtmlUtils.HtmlDecode(element.Element("icon").Value),
-					LastModified = DateTime.Parse((element.Element("lastmod") ?? new XElement("lastmod", DateTime.Now.ToString("R"))).Value),
+					LastModified = DateTime.Parse((element.Element("lastmod") ?? new XElement("lastmod", DateTime.UtcNow.ToString("R"))).Value),
 					Author = HtmlUtils.HtmlDecode((element.Element("user") ?? new XElement("user", string.Empty)).Value),
 					Preheat = TemperatureBase.SafeParse(element.Element("preheat").Value),
 					Url = HtmlUtils.HtmlDecode((element.Element("url") ?? new XElement("url", string.Empty)).Value),
@@ -418,8 +420,8 @@ namespace PelteDex.Shared
 				new XElement("rating", HtmlUtils.HtmlEncode(Rating.ToString())),
 				new XElement("preheat", ((IPelteDexSerializable)Preheat).ToXElement().ToString()),
 				new XElement("icon", HtmlUtils.HtmlEncode(Icon)),
-				new XElement("created", Created.ToString("R")),
-				new XElement("lastmod", LastModified.ToString("R")),
+				new XElement("created", Created.ToUniversalTime().ToString("R")),
+				new XElement("lastmod", LastModified.ToUniversalTime().ToString("R")),
 				new XElement("user", HtmlUtils.HtmlEncode(Author)),
 				new XElement("ingredientsorting", IngredientSorting),
 				new XElement("url", HtmlUtils.HtmlEncode(Url)),
@@ -504,8 +506,13 @@ namespace PelteDex.Core
 		}
 
 		public IDbPairing Clone() {
-			IRecipe item = base.Clone();
-			return new RecipePairing(item);
+			RecipeBase item = (RecipeBase)base.Clone();
+			var pairing = new RecipePairing(item);
+			pairing.Sections = item.Sections;
+			pairing.Categories = item.Categories;
+			pairing.Snapshots = item.Snapshots;
+			pairing.Pairings = new List<IDbPairing>(this.Pairings);
+			return pairing;
 		}
 	}
 }

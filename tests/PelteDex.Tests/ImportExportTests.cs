@@ -122,6 +122,8 @@ namespace PelteDex.Tests
             layout.Cells.Add(new CellarCellBase(Galrador.Utils.GenID(true), layout.LayoutID, 0, 0, 0, 10, 10));
             dal.AddCellarLayouts(new[] { layout });
             dal.AddCellarLocations(new[] { new CellarLocationBase(Galrador.Utils.GenID(true), "Cellar", "Under the stairs") { Layout = layout } }, null);
+            // a mix component whose image is no file in the data folder
+            dal.AddMixComponents(new[] { new MixComponentBase(Galrador.Utils.GenID(true), "Lime juice", string.Empty, "lime", 0) }, null);
             string backup = Path.Combine(folder, "backup.zip");
 
             new Exporter(backup).ExportToXML(Exporter.GetBackupData(dal));
@@ -135,6 +137,7 @@ namespace PelteDex.Tests
             Assert.Contains(restored.GetWines(), w => w.Name == "Rioja");
             Assert.Equal(1, restored.GetCellarLayoutByID(layout.LayoutID).Cells.Count);
             Assert.Equal("Cellar", restored.GetCellarLocations().Single().Name);
+            Assert.Contains(restored.GetMixComponents(), c => c.Name == "Lime juice");
         }
 
         [Fact]
@@ -155,6 +158,27 @@ namespace PelteDex.Tests
         }
 
         [Fact]
+        public void ABackupsTescoBasketKeepsItsPricesAndTheOlderProductIdElement()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var basket = new PelteDex.Core.TescoBasketBase { BasketID = "b1", Name = "Weekly" };
+                basket.Items.Add(new TescoProductBase { ProductId = "p1", Name = "Milk", Quantity = 2, Price = 0.89 });
+                Assert.Equal(0.89, PelteDex.Core.TescoBasketBase.FromXElement(basket.ToXElement()).Items.Single().Price);
+
+                // older backups name the product id "id"
+                var older = System.Xml.Linq.XElement.Parse("<basket><id>b1</id><name>Weekly</name><items><item><id>p1</id><quantity>2</quantity><price>0.89</price><name>Milk</name></item></items></basket>");
+                Assert.Equal("p1", PelteDex.Core.TescoBasketBase.FromXElement(older).Items.Single().ProductId);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void RecipeMLExportReadsBackThroughTheRecipeMLImporter()
         {
             string folder = NewFolder();
@@ -167,6 +191,39 @@ namespace PelteDex.Tests
             var parsed = Importer.Importer.Import(files, false, false, Logger);
             Assert.Equal(new[] { "Pancakes", "Porridge" }, parsed.Recipes.Select(r => r.Name).OrderBy(n => n));
             Assert.Equal(new[] { "flour", "milk" }, parsed.Recipes.Single(r => r.Name == "Pancakes").Ingredients.Select(i => i.Name));
+        }
+
+        [Fact]
+        public void RecipeMLExportHoldsTheRecipesTextNotEntities()
+        {
+            string folder = NewFolder();
+            NewDatabase(folder);
+            var recipe = Recipe("Fish & Chips", "salt & vinegar");
+            recipe.Directions = "Fry & serve.";
+
+            new Exporter(folder).ExportToRecipeML(new IRecipe[] { recipe });
+
+            var doc = new System.Xml.XmlDocument();
+            doc.Load(Directory.GetFiles(folder, "*.xml").Single());
+            Assert.Equal("Fish & Chips", doc.SelectSingleNode("//title").InnerText);
+            Assert.Equal("salt & vinegar", doc.SelectSingleNode("//item").InnerText);
+            Assert.Equal("Fry & serve.", doc.SelectSingleNode("//step").InnerText);
+        }
+
+        [Fact]
+        public void HtmlExportLeavesTheRecipesDirectionsAsTheyWere()
+        {
+            string folder = NewFolder();
+            NewDatabase(folder);
+            HtmlTemplate template = PelteDexBLL.GetHtmlTemplates().Single(t => t.Name == "Plain");
+            var recipe = Recipe("Pancakes", "flour");
+            recipe.Directions = "Mix.\nFry.";
+
+            new Exporter(folder).ExportToHTML(new IRecipe[] { recipe }, template, true);
+            string copied = new Exporter(null).ToHtml(recipe, template);
+
+            Assert.Equal("Mix.\nFry.", recipe.Directions);
+            Assert.Contains("Mix.<br/>Fry.", copied);
         }
 
         [Fact]
