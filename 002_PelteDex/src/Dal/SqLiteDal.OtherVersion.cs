@@ -4,7 +4,7 @@
 //   properties of an IDalBase that exist nowhere); nothing calls it: DatabaseMerger.Merge does the job.
 // - GetSuppliers(itemId, itemType), GetSuppliedItems, GetWines and GetCellarLayoutContents read tables
 //   that CreateTables does not make (SuppliersWine, ...) or a populater that exists nowhere; the
-//   callers' names now carry the bodies of SqLiteDal.14.cs that fit the schema.
+//   callers' names now carry the bodies of SqLiteDal.SchemaQueries.cs that fit the schema.
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
@@ -16,7 +16,7 @@ namespace PelteDex.DAL
 {
     public partial class SqLiteDal
     {
-        // from SqLiteDal.9.cs
+        // from SqLiteDal.CellarBottlesSuppliers.cs
         public List<ISupplier> GetSuppliers(string itemId, PairingTypes itemType)
         {
             var items = new List<ISupplier>();
@@ -50,7 +50,7 @@ namespace PelteDex.DAL
             return items;
         }
 
-        // from SqLiteDal.9.cs
+        // from SqLiteDal.CellarBottlesSuppliers.cs
         public List<ISuppliedItem> GetSuppliedItems(string supplierId)
         {
             var items = new List<ISuppliedItem>();
@@ -79,7 +79,7 @@ namespace PelteDex.DAL
             return items;
         }
 
-        // from SqLiteDal.7.cs
+        // from SqLiteDal.Wines.cs
         /// <summary>
         /// Retrieves all Wines.
         /// </summary>
@@ -101,7 +101,7 @@ namespace PelteDex.DAL
             return wines;
         }
 
-        // from SqLiteDal.8.cs
+        // from SqLiteDal.RegionsFavoritesLayouts.cs
         public ICellarLayout GetCellarLayoutContents(string locationId)
         {
             ICellarLayout layout = null;
@@ -143,7 +143,7 @@ namespace PelteDex.DAL
             return layout;
         }
 
-        // from SqLiteDal.14.cs
+        // from SqLiteDal.SchemaQueries.cs
         /// <summary>
         /// Merges the items of another data source into this one.
         /// </summary>
