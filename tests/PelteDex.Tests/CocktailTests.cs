@@ -6,7 +6,7 @@ using Xunit;
 
 namespace PelteDex.Tests
 {
-    // job 33: WinAddMixedDrink saves through PelteDexBLL, which copies the image into the data
+    // WinAddMixedDrink saves through PelteDexBLL, which copies the image into the data
     // directory and gives the drink and its components the new ID. (Mix components go through
     // PelteDexBLL.AddMixComponent, whose image copy reaches System.Windows.Application, which
     // Mono cannot load.) The BLL opens the configured

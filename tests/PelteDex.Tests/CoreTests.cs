@@ -10,7 +10,7 @@ namespace PelteDex.Tests
 {
     public class CoreTests
     {
-        // job 21: BMI. The calculator recomputes from WPF property callbacks, which do not run
+        // BMI. The calculator recomputes from WPF property callbacks, which do not run
         // under Mono, so its calculation is called directly.
         [Theory]
         [InlineData(UnitSystems.Metric, 1.75, 70, 22.86)]
@@ -22,7 +22,7 @@ namespace PelteDex.Tests
             Assert.Equal(bmi, (double)calculate.Invoke(null, new object[] { units, height, weight }), 2);
         }
 
-        // job 3: ingredients parsed from text
+        // Ingredients parsed from text
         [Fact]
         public void ParsesIngredientsIntoSections()
         {
@@ -57,7 +57,7 @@ namespace PelteDex.Tests
             Assert.Equal(2.75, IngredientParser.ParseQuantity("2 3/4"));
         }
 
-        // job 7: scaling a recipe, as RecipeView lists the shown recipe's ingredients from its
+        // Scaling a recipe, as RecipeView lists the shown recipe's ingredients from its
         // servings to RequiredServings
         [Fact]
         public void ScalesIngredientsToTheWantedServings()
@@ -89,7 +89,7 @@ namespace PelteDex.Tests
             Assert.Equal(400, recipe.Ingredients.Single().Quantity);
         }
 
-        // job 9: e-mail a recipe
+        // E-mail a recipe
         [Fact]
         public void EmailBodyShowsTheRecipe()
         {

@@ -9,7 +9,7 @@ namespace PelteDex.Tests
 {
     public class ModelTests
     {
-        // job 20: convert measurements
+        // Convert measurements
         [Fact]
         public void ConvertsBetweenVolumeUnits()
         {
@@ -82,7 +82,7 @@ namespace PelteDex.Tests
             Assert.Equal("Device connected.", I18nUtils.GetString("DeviceSynchronization", "DeviceConnected"));
         }
 
-        // jobs 12 and 13: the XML backup of a recipe
+        // The XML backup of a recipe
         [Fact]
         public void RecipeWithSectionsSurvivesTheXmlRoundTrip()
         {
@@ -154,7 +154,7 @@ namespace PelteDex.Tests
             Assert.Throws<PelteDexException>(() => XElement.Parse("<recipe><name>x</name></recipe>").ToRecipe());
         }
 
-        // job 31: cellar layouts
+        // Cellar layouts
         [Fact]
         public void CellsMoveAndTurnWithinTheLayout()
         {

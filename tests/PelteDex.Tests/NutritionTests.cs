@@ -9,7 +9,7 @@ using Xunit;
 
 namespace PelteDex.Tests
 {
-    // job 25: WinUSDANutritionMultiple adds up the nutrition USDADatabase gives for each
+    // WinUSDANutritionMultiple adds up the nutrition USDADatabase gives for each
     // ingredient's chosen measurement and amount into one RecipeNutritionData.
     [Collection("Services")]
     public class NutritionTests

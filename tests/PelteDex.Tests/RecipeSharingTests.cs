@@ -30,7 +30,7 @@ namespace PelteDex.Tests
             this.standIn = standIn;
         }
 
-        // job 10: share a recipe, find it and download it, as the two windows call the service;
+        // Share a recipe, find it and download it, as the two windows call the service;
         // the shared recipe keeps the address the service gives (as WinShareRecipe.Upload)
         [Fact]
         public void ASharedRecipeIsFoundAndDownloaded()
@@ -59,7 +59,7 @@ namespace PelteDex.Tests
             Assert.Contains("<h1>Shared pie</h1>", page);
         }
 
-        // job 9: the e-mail, its message left empty, reaches the SMTP host of the settings, which
+        // The e-mail, its message left empty, reaches the SMTP host of the settings, which
         // wants a login (as WinEmailPreview.SendEmail)
         [Fact]
         public void TheEmailReachesTheSmtpHost()

@@ -107,7 +107,7 @@ namespace PelteDex.Tests
             Assert.Equal("Rioja", Dal.GetPairingsForItem(soup.ID, PairingTypes.Recipe).Single().Name);
         }
 
-        // job 14: a snapshot published, as WinPicasa does, lands in the photo host's album
+        // A snapshot published, as WinPicasa does, lands in the photo host's album
         [Fact]
         public void ASnapshotIsPublishedToThePhotoHostAlbum()
         {

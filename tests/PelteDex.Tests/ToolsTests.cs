@@ -5,7 +5,7 @@ namespace PelteDex.Tests
 {
     public class ToolsTests
     {
-        // job 20: WinConverter fills every box from MeasurementConverter.Convert for the typed
+        // WinConverter fills every box from MeasurementConverter.Convert for the typed
         // box's unit; weight to volume goes through the ingredient's multiplier.
         [Fact]
         public void ConvertsFromTheTypedBoxToEveryUnit()
@@ -20,7 +20,7 @@ namespace PelteDex.Tests
             Assert.Equal(2000 / 0.36, almonds["ml"], 3);
         }
 
-        // job 20: WinConverter selects the ingredient ClosestIngredient names; an exact name is
+        // WinConverter selects the ingredient ClosestIngredient names; an exact name is
         // kept and no name falls back to water.
         [Fact]
         public void ClosestIngredientKeepsTheExactNameAndTakesWaterForNoName()
