@@ -204,8 +204,7 @@ namespace PelteDex.Shared
             int nameBasedSort = Name.ToLower(CultureInfo.InvariantCulture).CompareTo(other.Name.ToLower(CultureInfo.InvariantCulture));
             if (nameBasedSort != 0) return nameBasedSort;
 
-            int sortIndex = GetHashCode().CompareTo(obj.GetHashCode());
-            return sortIndex;
+            return GetHashCode().CompareTo(obj.GetHashCode());
         }
 
         #endregion
@@ -218,8 +217,7 @@ namespace PelteDex.Shared
             int nameBasedSort = Name.ToLower(CultureInfo.InvariantCulture).CompareTo(other.Name.ToLower(CultureInfo.InvariantCulture));
             if (nameBasedSort != 0) return nameBasedSort;
 
-            int sortIndex = GetHashCode().CompareTo(other.GetHashCode());
-            return sortIndex;
+            return GetHashCode().CompareTo(other.GetHashCode());
         }
 
         #endregion

@@ -32,8 +32,7 @@ namespace PelteDex.Shared
 		public static string GetString(string bundle, string key, params string[] formatArguments)
 		{
 			string s = GetString(bundle, key);
-			string result = String.IsNullOrEmpty(s) ? string.Empty : String.Format(s, formatArguments);
-			return result;
+			return String.IsNullOrEmpty(s) ? string.Empty : String.Format(s, formatArguments);
 		}
 
 		public static Properties.Strings GetStrings()

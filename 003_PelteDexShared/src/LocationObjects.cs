@@ -121,8 +121,7 @@ namespace PelteDex.Shared
         {
             try
             {
-                LocationBase loc = SerializationHelper.Deserialise<LocationBase>(json);
-                return loc;
+                return SerializationHelper.Deserialise<LocationBase>(json);
             }
             catch
             {
@@ -136,8 +135,7 @@ namespace PelteDex.Shared
         /// <returns>String containing serialised location.</returns>
         public virtual string ToJSON()
         {
-            string obj = SerializationHelper.Serialize(this);
-            return obj;
+            return SerializationHelper.Serialize(this);
         }
 
         #endregion Serialisation
@@ -159,8 +157,7 @@ namespace PelteDex.Shared
             }
             else
             {
-                var tempObj = GetHashCode().CompareTo(obj.GetHashCode());
-                return tempObj;
+                return GetHashCode().CompareTo(obj.GetHashCode());
             }
         }
 
@@ -178,8 +175,7 @@ namespace PelteDex.Shared
             }
             else
             {
-                var tempObj = GetHashCode().CompareTo(other.GetHashCode());
-                return tempObj;
+                return GetHashCode().CompareTo(other.GetHashCode());
             }
         }
 
@@ -288,8 +284,7 @@ namespace PelteDex.Shared
             }
             else
             {
-                var tempObj = GetHashCode().CompareTo(obj.GetHashCode());
-                return tempObj;
+                return GetHashCode().CompareTo(obj.GetHashCode());
             }
         }
 
@@ -307,8 +302,7 @@ namespace PelteDex.Shared
             }
             else
             {
-                var tempObj = GetHashCode().CompareTo(other.GetHashCode());
-                return tempObj;
+                return GetHashCode().CompareTo(other.GetHashCode());
             }
         }
 

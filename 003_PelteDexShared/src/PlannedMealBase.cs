@@ -57,7 +57,7 @@ namespace PelteDex.Shared
 
         public virtual IPlannedMeal Clone()
         {
-            IPlannedMeal newdat = new PlannedMealBase()
+            return new PlannedMealBase()
             {
                 MealID = MealID,
                 Recipe = Recipe == null ? null : Recipe.Clone(),
@@ -65,7 +65,6 @@ namespace PelteDex.Shared
                 Date = Date,
                 MealTime = MealTime
             };
-           return newdat;
         }
     
         public int CompareTo(IPlannedMeal other)

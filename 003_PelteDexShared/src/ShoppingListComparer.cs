@@ -8,8 +8,7 @@ namespace PelteDex.Shared
 		public int Compare(IShoppingList x, IShoppingList y)
 		{
 			if (x != null && y != null) {
-				int i = String.Compare(x.Name, y.Name, StringComparison.CurrentCultureIgnoreCase);
-				return i;
+				return String.Compare(x.Name, y.Name, StringComparison.CurrentCultureIgnoreCase);
 			} else {
 				if (x == null) {
 					return y == null ? 0 : 1;

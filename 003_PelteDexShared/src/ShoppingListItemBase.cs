@@ -163,8 +163,7 @@ namespace PelteDex.Shared
 		
 		public virtual IShoppingListItem Clone()
 		{
-			ShoppingListItemBase ing = new ShoppingListItemBase(ListID, IngredientID, Name, Measurement, Quantity, Comment, LastModified, IsInBasket);
-			return ing;
+			return new ShoppingListItemBase(ListID, IngredientID, Name, Measurement, Quantity, Comment, LastModified, IsInBasket);
 		}
 		
 		protected void CopyFrom(IShoppingListItem ing)

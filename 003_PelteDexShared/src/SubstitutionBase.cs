@@ -61,8 +61,7 @@ namespace PelteDex.Shared
 
 		public ISubstitution Clone()
 		{
-			SubstitutionBase sub = new SubstitutionBase(ID, Ingredient, Quantity, Measurement, Substitutes);
-			return sub;
+			return new SubstitutionBase(ID, Ingredient, Quantity, Measurement, Substitutes);
 		}
 
 		public static SubstitutionBase FromXElement(XElement element)

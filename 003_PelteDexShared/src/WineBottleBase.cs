@@ -66,8 +66,7 @@ namespace PelteDex.Shared
 		
 		public virtual IWineBottle Clone()
 		{
-			IWineBottle bottle = new WineBottleBase(BottleID, Name, ImageName, Rotation, Width, Height);
-			return bottle;
+			return new WineBottleBase(BottleID, Name, ImageName, Rotation, Width, Height);
 		}
 
 		public int CompareTo(object obj)
@@ -85,8 +84,7 @@ namespace PelteDex.Shared
 				return 1;
 			}
 
-			int result = Name.CompareTo(other.Name);
-			return result;
+			return Name.CompareTo(other.Name);
 		}
 
 		public static WineBottleBase FromXElement(XElement element)

@@ -9,8 +9,7 @@ namespace PelteDex.Shared
 		{
 			if (a != null && b != null) {
 				try {
-					int result = string.Compare(a.Name, b.Name);
-					return result;
+					return string.Compare(a.Name, b.Name);
 				} catch (Exception ) {
 				}
 			} else {

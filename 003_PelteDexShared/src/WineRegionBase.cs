@@ -68,8 +68,7 @@ namespace PelteDex.Shared
 		
 		public virtual IWineRegion Clone()
 		{
-			IWineRegion region = new WineRegionBase(RegionID, RegionName, SubRegionName, Country, CountryCode);
-			return region;
+			return new WineRegionBase(RegionID, RegionName, SubRegionName, Country, CountryCode);
 		}
 
 		public int CompareTo(object obj)

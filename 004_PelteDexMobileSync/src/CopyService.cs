@@ -337,9 +337,7 @@ namespace PelteDex.Mobile.Sync
             {
                 throw new Exception("No synchronization directories found");
             }
-            var latestSyncInputFolder = subDirectories.OrderByDescending(f => f).First();
-            
-            return latestSyncInputFolder;
+            return subDirectories.OrderByDescending(f => f).First();
         }
 
         private string GetLatestSyncOutputDirectory()

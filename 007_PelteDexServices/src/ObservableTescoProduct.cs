@@ -431,8 +431,7 @@ namespace PelteDex.Services
             if(other == null) return 1;
             int nameCompare = Name.CompareTo(other.Name);
             if(nameCompare != 0) return nameCompare;
-            int priceCompare = Price.CompareTo(other.Price);
-            return priceCompare;
+            return Price.CompareTo(other.Price);
         }
 
         /// <summary>

@@ -607,8 +607,7 @@ namespace PelteDex.DAL
             if (specialDiets.HasFlag(Allergens.Gluten))
                 whereAllergens.Add(string.Format("Allergens & {0}", (long)Allergens.Gluten));
 
-            var search = Utils.Implode(whereAllergens, " AND ", false);
-            return search;
+            return Utils.Implode(whereAllergens, " AND ", false);
         }
 
         /// <summary>
