@@ -25,7 +25,7 @@ namespace PelteDex.Shared
 		public virtual string Caption { get; set; }
 
 		IItemImage IItemImage.Clone() {
-			return (ISnapshot)this.Clone();
+			return this.Clone();
 		}
 
 		/// <value>Gets or sets the Flickr ID assigned to this image</value>

@@ -49,7 +49,7 @@ namespace PelteDex.Shared
 
         public static String GetViewRecipeUrl(String recipeId)
         {
-            return GetViewRecipeUrl(recipeId, (string)null);
+            return GetViewRecipeUrl(recipeId, null);
         }
 
         public static String GetViewRecipeUrl(String recipeId, string name)
@@ -62,7 +62,7 @@ namespace PelteDex.Shared
 
         public static String GetCategoryUrl(String categoryId)
         {
-            return GetCategoryUrl(categoryId, (string)null);
+            return GetCategoryUrl(categoryId, null);
         }
 
         public static String GetCategoryUrl(String categoryId, String categoryName)

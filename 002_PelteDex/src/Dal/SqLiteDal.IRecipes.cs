@@ -289,7 +289,7 @@ namespace PelteDex.DAL
                         "INSERT INTO ItemImages (ImageID, ItemID, ItemType, FileName, caption) VALUES (@ImageID, @ItemID, @ItemType, @FileName, @Caption)";
                     cmd.Parameters.AddWithValue("@ImageID", string.Empty);
                     cmd.Parameters.AddWithValue("@ItemID", string.Empty);
-                    cmd.Parameters.AddWithValue("@ItemType", (int)(-1));
+                    cmd.Parameters.AddWithValue("@ItemType", -1);
                     cmd.Parameters.AddWithValue("@FileName", string.Empty);
                     cmd.Parameters.AddWithValue("@Caption", string.Empty);
 

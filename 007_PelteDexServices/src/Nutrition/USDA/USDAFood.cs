@@ -47,7 +47,7 @@ namespace PelteDex.Services.Nutrition.USDA
             USDAFood replica = new USDAFood(ID, Name, Category);
             replica.Refuse = Refuse;
             replica.ServingSize = ServingSize;
-            return (IFood)replica;
+            return replica;
         }
     }
 
