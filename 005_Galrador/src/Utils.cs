@@ -125,12 +125,12 @@ namespace Galrador
             if (HTMLSafe)
             {
                 //so long as about 1 in  52 382 307 112 are identical, we're still unique :)
-                var specialChars = ("ABCEDFGHIJKLMNOPQRSTUVWXYZ0123456789_-");
+                var safeChars = ("ABCEDFGHIJKLMNOPQRSTUVWXYZ0123456789_-");
                 var alpha = "ABCEDFGHIJKLMNOPQRSTUVWXYZ";
-                s.Append(specialChars.ElementAt(RandomSeed.Next(alpha.Count() - 1)));
+                s.Append(safeChars.ElementAt(RandomSeed.Next(alpha.Count() - 1)));
 
                 for (int i = 1; i < length; ++i)
-                    s.Append(specialChars.ElementAt(RandomSeed.Next(specialChars.Count() - 1)));
+                    s.Append(safeChars.ElementAt(RandomSeed.Next(safeChars.Count() - 1)));
 
             }
             else {
