@@ -20,13 +20,13 @@ namespace PelteDex
         #region Constants
 
         /// <summary>
-        /// Position of the Pairings tab in tbcTabs; the handlers' case 5 branches and Ctrl+5 use
+        /// Position of the Pairings tab in tbcTabs; the handlers' case branches use it, and Ctrl+5
         /// the same number.
         /// </summary>
         public const Int32 IdxPairings = 5;
 
         /// <summary>
-        /// Position of the Suppliers tab in tbcTabs; the handlers' case 2 branches and Ctrl+2 use
+        /// Position of the Suppliers tab in tbcTabs; the handlers' case branches use it, and Ctrl+2
         /// the same number.
         /// </summary>
         public const Int32 IdxSuppliers = 2;

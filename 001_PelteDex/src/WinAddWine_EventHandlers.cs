@@ -295,18 +295,18 @@ namespace PelteDex
 
         private void CanAddInContext(Object sender, CanExecuteRoutedEventArgs e)
         {
-            // The case numbers are the tab positions IdxPairings and IdxSuppliers. On other tabs
+            // The cases are the tab positions IdxPairings and IdxSuppliers. On other tabs
             // CanExecute is never set, so New stays disabled there.
             switch (this.tbcTabs.SelectedIndex)
             {
-                case 5: // pairing...
+                case WinAddWine.IdxPairings: // pairing...
                     e
                         .CanExecute =
                             this.IsLoaded &&
                             this.lstPairingsAvailableItems.SelectedItem is IDbPairing;
                     break;
 
-                case 2: // suppliers...
+                case WinAddWine.IdxSuppliers: // suppliers...
                     e
                         .CanExecute =
                             this.IsLoaded &&
@@ -321,11 +321,11 @@ namespace PelteDex
             switch (this.tbcTabs.SelectedIndex)
             {
                 // Both adders read the selection of the Available list directly, not e.Parameter.
-                case 5: // pairing...
+                case WinAddWine.IdxPairings: // pairing...
                     this.AddPairing(sender, e);
                     break;
 
-                case 2: // suppliers...
+                case WinAddWine.IdxSuppliers: // suppliers...
                     this.AddSupplier(sender, e);
                     break;
             }
@@ -339,14 +339,14 @@ namespace PelteDex
             // SelectedItem, so CanExecute checks that same selection.
             switch (this.tbcTabs.SelectedIndex)
             {
-                case 5: // pairing...
+                case WinAddWine.IdxPairings: // pairing...
                     e
                         .CanExecute =
                             this.IsLoaded &&
                             this.lstPairings.SelectedItem is IDbPairing;
                     break;
 
-                case 2: // suppliers...
+                case WinAddWine.IdxSuppliers: // suppliers...
                     e
                         .CanExecute =
                             this.IsLoaded &&
@@ -360,11 +360,11 @@ namespace PelteDex
             // this is called externally...
             switch (this.tbcTabs.SelectedIndex)
             {
-                case 5: // pairing...
+                case WinAddWine.IdxPairings: // pairing...
                     this.RemovePairing(sender, e);
                     break;
 
-                case 2: // suppliers...
+                case WinAddWine.IdxSuppliers: // suppliers...
                     this.RemoveSupplier(sender, e);
                     break;
             }
@@ -404,11 +404,11 @@ namespace PelteDex
             // saves. It re-runs the filter of the current tab only.
             switch (this.tbcTabs.SelectedIndex)
             {
-                case 5: // pairings...
+                case WinAddWine.IdxPairings: // pairings...
                     this.RefreshAvailablePairings(sender, e);
                     break;
 
-                case 2: // suppliers...
+                case WinAddWine.IdxSuppliers: // suppliers...
                     RefreshAvailableSuppliers(sender, e);
                     break;
             }
@@ -418,11 +418,11 @@ namespace PelteDex
         {
             switch (this.tbcTabs.SelectedIndex)
             {
-                case 5: // pairing...
+                case WinAddWine.IdxPairings: // pairing...
                     this.ShowAvailablePairings(sender, e);
                     break;
 
-                case 2: // suppliers...
+                case WinAddWine.IdxSuppliers: // suppliers...
                     this.ShowAvailableSuppliers(sender, e);
                     break;
             }
@@ -432,11 +432,11 @@ namespace PelteDex
         {
             switch (this.tbcTabs.SelectedIndex)
             {
-                case 5: // pairing...
+                case WinAddWine.IdxPairings: // pairing...
                     this.FindPairings(sender, e);
                     break;
 
-                case 2: // suppliers...
+                case WinAddWine.IdxSuppliers: // suppliers...
                     this.FindSuppliers(sender, e);
                     break;
             }
