@@ -634,11 +634,10 @@ namespace PelteDex
 			foreach (var supplier in this.Suppliers)
 				wine.Suppliers.Add(supplier.Clone());
 
-			// Images are cast to IItemImage so that interface's Clone is called, and the result is
-			// cast back to IWineImage; either cast throws if the object does not implement the
-			// interface.
+			// Each image's Clone comes from IItemImage, and the result is cast back to IWineImage;
+			// the cast throws if the clone does not implement that interface.
 			foreach (var image in this.Images)
-				wine.Images.Add((IWineImage)((IItemImage)image).Clone());
+				wine.Images.Add((IWineImage)image.Clone());
 
 			return wine;
 		}

@@ -58,9 +58,9 @@ namespace PelteDex {
 			string description = this.txtDescription.Text.Trim();
 			string tags = this.txtTags.Text.Trim();
 			// IsChecked is null for an indeterminate box, so null counts as unchecked.
-			bool isPublic = ((bool?)this.chkPublic.IsChecked ?? false) == true;
-			bool isFamily = ((bool?)this.chkFamily.IsChecked ?? false) == true;
-			bool isFriends = ((bool?)this.chkFriends.IsChecked ?? false) == true;
+			bool isPublic = (this.chkPublic.IsChecked ?? false) == true;
+			bool isFamily = (this.chkFamily.IsChecked ?? false) == true;
+			bool isFriends = (this.chkFriends.IsChecked ?? false) == true;
 
 			BackgroundWorker worker = new BackgroundWorker();
 			worker.WorkerReportsProgress = true;

@@ -731,7 +731,7 @@ namespace PelteDex
             
             // The current lines are converted to Product on the UI thread, because ListItems is
             // bound to the grid and shouldn't be read from the worker thread.
-            var currentBasketItems = ListItems.Select(i => (Product)((TescoProductBase)i).ToProduct()).ToList();
+            var currentBasketItems = ListItems.Select(i => (Product)i.ToProduct()).ToList();
 
 			var service = WPFBLL.GetTescoSearchProvider(this);
 
@@ -877,7 +877,7 @@ namespace PelteDex
 
             // Each grid line is converted to a Product for the local copy; this save stores the
             // list locally and never contacts the server.
-            var items = ListItems.Select(p => (Product)((TescoProductBase)p).ToProduct());
+            var items = ListItems.Select(p => (Product)p.ToProduct());
 			worker.DoWork += (s, dwe) =>
 				{
 					TescoBasketBase newBasket = new TescoBasketBase { Name = name };
