@@ -55,14 +55,14 @@ namespace PelteDex
 
         public ObservableRecipeCategory() {}
 
-        public ObservableRecipeCategory(IRecipeCategory recipe)
+        public ObservableRecipeCategory(IRecipeCategory category)
             : this()
         {
             // Each assignment goes through an overridden setter and so raises PropertyChanged,
             // which during construction reaches no subscriber.
-            Name = recipe.Name;
-            CategoryID = recipe.CategoryID;
-            ParentID = recipe.ParentID;
+            Name = category.Name;
+            CategoryID = category.CategoryID;
+            ParentID = category.ParentID;
         }
 
         public ObservableRecipeCategory(string id, string name, string parentId)
@@ -70,8 +70,8 @@ namespace PelteDex
 
         public static ObservableRecipeCategory FromXElement(XElement element)
         {
-            var recipe = element.ToRecipeCategory();
-            return new ObservableRecipeCategory(recipe);
+            var category = element.ToRecipeCategory();
+            return new ObservableRecipeCategory(category);
         }
 
         public static ObservableRecipeCategory FromXDocument(XDocument doc)

@@ -64,7 +64,7 @@ namespace PelteDex {
 
             // The completion handler signals this event, and WaitOne below turns the asynchronous
             // insert into a blocking call.
-            var queue = new System.Threading.ManualResetEvent(false);
+            var uploadCompleted = new System.Threading.ManualResetEvent(false);
 
             PicasaEntry uploadedEntry = null;
             Exception error = null;
@@ -74,13 +74,13 @@ namespace PelteDex {
             service.AsyncOperationCompleted += ((s, e) => {
                 uploadedEntry = e.Entry as PicasaEntry;
                 error = e.Error;
-                queue.Set();
+                uploadCompleted.Set();
             });
 
             // The album name is appended to the default user's album feed, and the file name is
             // passed as the user state.
             service.InsertAsync(new Uri("https://picasaweb.google.com/data/feed/api/user/default/album/" + albumName), entry, fileName);
-            queue.WaitOne();
+            uploadCompleted.WaitOne();
             stream.Dispose();
 
             // uploadedEntry is the Atom entry sent back from Picasa Web Albums

@@ -182,12 +182,12 @@ namespace PelteDex
             {
                 // When the selected provider is not an IRecipeServiceProvider, nothing is opened;
                 // a failure to start the link is shown as an alert.
-                var imgSource = this.cboProvider.SelectedItem as IRecipeServiceProvider;
-                if (imgSource == null)
+                var provider = this.cboProvider.SelectedItem as IRecipeServiceProvider;
+                if (provider == null)
                 {
                     return;
                 }
-                Process.Start(imgSource.LinkUrl);
+                Process.Start(provider.LinkUrl);
             }
             catch (Exception ex)
             {

@@ -234,15 +234,15 @@ namespace PelteDex
 		void ViewWine(object sender, ExecutedRoutedEventArgs e)
 		{
 			// Opens the selected result's web page with the system's default handler for its URL.
-			var recipe = lstWines.SelectedItem as IServiceWine;
-			if (recipe == null) return;
+			var wine = lstWines.SelectedItem as IServiceWine;
+			if (wine == null) return;
 
 			try
 			{
 				Uri wineUri;
 				// Only absolute http or https URLs are opened. Anything else, including a URL that
 				// does not parse, returns without a message.
-				if (!Uri.TryCreate(recipe.Url, UriKind.Absolute, out wineUri) ||
+				if (!Uri.TryCreate(wine.Url, UriKind.Absolute, out wineUri) ||
 					(wineUri.Scheme != Uri.UriSchemeHttp && wineUri.Scheme != Uri.UriSchemeHttps))
 					return;
 
@@ -407,10 +407,10 @@ namespace PelteDex
 												else
 												{
 													//switch to view
-													var recipeWin = new WinViewWine(new ObservableWine(wine)) { Owner = this };
+													var wineWin = new WinViewWine(new ObservableWine(wine)) { Owner = this };
 													// Modal, so this handler waits until the viewer is
 													// closed.
-													recipeWin.ShowDialog();
+													wineWin.ShowDialog();
 												}
 			                              	};
 

@@ -144,8 +144,8 @@ namespace PelteDex
         static void Wine_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var instance = d as WineView;
-            var newRecipe = e.NewValue as IWine;
-            if (newRecipe != null)
+            var newWine = e.NewValue as IWine;
+            if (newWine != null)
             {
                 var bgWorker = new BackgroundWorker();
 
@@ -159,13 +159,13 @@ namespace PelteDex
                     var dal = new SqLiteDal();
                     // Both lookups pass the wine's WineID with PairingTypes.Wine as the item
                     // type.
-                    basePairings = dal.GetPairingsForItem(newRecipe.WineID, PairingTypes.Wine);
-                    baseSuppliers = dal.GetSuppliers(newRecipe.WineID, PairingTypes.Wine);
+                    basePairings = dal.GetPairingsForItem(newWine.WineID, PairingTypes.Wine);
+                    baseSuppliers = dal.GetSuppliers(newWine.WineID, PairingTypes.Wine);
                 };
 
                 bgWorker.RunWorkerCompleted += (s, rwe) =>
                 {
-                    if (!ReferenceEquals(instance.Wine, newRecipe)) return;
+                    if (!ReferenceEquals(instance.Wine, newWine)) return;
                     // If either query throws, the exception arrives here as rwe.Error. Neither
                     // collection is replaced, and the message is shown instead.
                     if (rwe.Error == null)
