@@ -227,13 +227,13 @@ namespace PelteDex
                     // Snaps to the nearest multiple of 10: an item at Left 40, Top 20 with travel
                     // (27,-6) lands at (67,14), which becomes (70,10); Math.Round rounds halves to
                     // even, so 25 becomes 20 and 35 becomes 40.
-                    double x1 = (int)Math.Round(p.X / 10) * 10;
-                    double x2 = (int)Math.Round(p.Y / 10) * 10;
+                    double x = (int)Math.Round(p.X / 10) * 10;
+                    double y = (int)Math.Round(p.Y / 10) * 10;
                     // Caps only the right and bottom edges: with a Canvas Width of 300 and an item
                     // Width of 50, x 270 becomes 250, while negative results are kept; an unset
                     // Width is NaN, the comparison is then false and no cap applies.
-                    double nx = x1 > canvas.Width - lbi.Width ? canvas.Width - lbi.Width : x1;
-                    double ny = x2 > canvas.Height - lbi.Height ? canvas.Height - lbi.Height : x2;
+                    double nx = x > canvas.Width - lbi.Width ? canvas.Width - lbi.Width : x;
+                    double ny = y > canvas.Height - lbi.Height ? canvas.Height - lbi.Height : y;
                     lbi.SetValue(Canvas.LeftProperty, nx);
                     lbi.SetValue(Canvas.TopProperty, ny);
                 }

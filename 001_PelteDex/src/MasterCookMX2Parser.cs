@@ -132,7 +132,7 @@ namespace PelteDex
                             var qtyAtt = ingredientNode.Attributes["qty"];
                             var unitAttrib = ingredientNode.Attributes["unit"];
                             var qty = 0d;
-                            var id = 0d;
+                            var partValue = 0d;
 
                             // parse the quantity
                             if (qtyAtt != null && !string.IsNullOrEmpty(qtyAtt.Value))
@@ -145,9 +145,9 @@ namespace PelteDex
                                 foreach (var item in parts)
                                 {
                                     // try to convert the string to a number
-                                    if (Double.TryParse(item, out id))
+                                    if (Double.TryParse(item, out partValue))
                                     {
-                                        qty += id;
+                                        qty += partValue;
                                     }
                                         // try to convert it to a fraction
                                     else
