@@ -503,7 +503,6 @@ namespace PelteDex
 		#region Mask a bug
 		private void dg_CurrentCellChanged(object sender, EventArgs e)
 		{
-			DataRowView oldRow = this.rowBeingEdited;
 		}
 
 		/// <summary>

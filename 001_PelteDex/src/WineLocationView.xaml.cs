@@ -70,10 +70,6 @@ namespace PelteDex
         private static void Layout_Changed(
             DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var view = (WineLocationView)d;
-            // The cast targets the concrete CellarLayout, so any other ICellarLayout
-            // implementation gives null here; SelectedCell_Changed treats CellarCell the same way.
-            var layout = e.NewValue as CellarLayoutBase;
         }
 
         public ICellarLayout SelectedLayout
@@ -99,8 +95,6 @@ namespace PelteDex
         private static void SelectedCell_Changed(
             DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var view = (WineLocationView)d;
-            var value = e.NewValue as ObservableCellarCell;
         }
 
         public ICellarCell SelectedCell

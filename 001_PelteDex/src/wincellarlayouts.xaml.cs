@@ -62,8 +62,6 @@ namespace PelteDex
 
         static void Layout_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            WinCellarLayouts ctrl = (WinCellarLayouts)d;
-            ICellarLayout newLayout = e.NewValue as ICellarLayout;
         }
 
         public ObservableCollection<IWineBottle> Bottles
