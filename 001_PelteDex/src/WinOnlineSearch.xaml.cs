@@ -195,7 +195,7 @@ namespace PelteDex
 			_worker.WorkerReportsProgress = true;
 			_worker.ProgressChanged += (s, pce) =>
 			{
-				txtStatus.Text = Convert.ToString(pce.UserState.ToString());
+				txtStatus.Text = pce.UserState.ToString();
 			};
 			_worker.DoWork += (s, dwe) =>
 			{
@@ -301,7 +301,7 @@ namespace PelteDex
 			_worker.WorkerReportsProgress = true;
 			_worker.ProgressChanged += (s, pce) =>
 			{
-				txtStatus.Text = Convert.ToString(pce.UserState.ToString());
+				txtStatus.Text = pce.UserState.ToString();
 			};
 			_worker.DoWork += (s, dwe) =>
 			{

@@ -165,7 +165,7 @@ namespace PelteDex
 			WPFUtils.WaitForWorker(_worker);
 			_worker = new BackgroundWorker { WorkerReportsProgress = true };
 
-			_worker.ProgressChanged += (s, pce) => txtStatus.Text = Convert.ToString(pce.UserState.ToString());
+			_worker.ProgressChanged += (s, pce) => txtStatus.Text = pce.UserState.ToString();
 
 			_worker.DoWork += (s, dwe) => 
 			                  	{
@@ -272,7 +272,7 @@ namespace PelteDex
 			WPFUtils.WaitForWorker(_worker);
 			_worker = new BackgroundWorker { WorkerReportsProgress = true };
 
-			_worker.ProgressChanged += (s, pce) => txtStatus.Text = Convert.ToString(pce.UserState.ToString());
+			_worker.ProgressChanged += (s, pce) => txtStatus.Text = pce.UserState.ToString();
 
 			_worker.DoWork += (s, dwe) =>
 			                  	{
