@@ -155,13 +155,13 @@ namespace PelteDex
 		{
 			get
 			{
-				var home = FindResource("Categories") as ObjectDataProvider;
-				return home.ObjectInstance as ObservableCollection<Category>;
+				var provider = FindResource("Categories") as ObjectDataProvider;
+				return provider.ObjectInstance as ObservableCollection<Category>;
 			}
 			set
 			{
-				var home = FindResource("Categories") as ObjectDataProvider;
-				home.ObjectInstance = value;
+				var provider = FindResource("Categories") as ObjectDataProvider;
+				provider.ObjectInstance = value;
 			}
 		}
 
@@ -169,13 +169,13 @@ namespace PelteDex
 		{
 			get
 			{
-				var home = FindResource("ProductsInCategory") as ObjectDataProvider;
-				return home.ObjectInstance as ObservableCollection<ITescoProduct>;
+				var provider = FindResource("ProductsInCategory") as ObjectDataProvider;
+				return provider.ObjectInstance as ObservableCollection<ITescoProduct>;
 			}
 			set
 			{
-				var home = FindResource("ProductsInCategory") as ObjectDataProvider;
-				home.ObjectInstance = value;
+				var provider = FindResource("ProductsInCategory") as ObjectDataProvider;
+				provider.ObjectInstance = value;
 			}
 		}
 
@@ -183,13 +183,13 @@ namespace PelteDex
 		{
 			get
 			{
-				var home = FindResource("ProductsFromSearch") as ObjectDataProvider;
-				return home.ObjectInstance as ObservableCollection<ITescoProduct>;
+				var provider = FindResource("ProductsFromSearch") as ObjectDataProvider;
+				return provider.ObjectInstance as ObservableCollection<ITescoProduct>;
 			}
 			set
 			{
-				var home = FindResource("ProductsFromSearch") as ObjectDataProvider;
-				home.ObjectInstance = value;
+				var provider = FindResource("ProductsFromSearch") as ObjectDataProvider;
+				provider.ObjectInstance = value;
 			}
 		}
 
