@@ -3,7 +3,7 @@
  * licence files, but it has no decoder for the real key scheme: no key ever validates, so GetLicense
  * and ValidateLicenseKey always give null. A licence installed for a type is kept in a file named after
  * the type under the user's local application data.
- * The licence type, EncryptedLicense, is one of the program's own files (001/src/Infralution), which this
+ * The licence type, EncryptedLicense, is one of the program's own files (PelteDex/src/Infralution), which this
  * assembly can't name: the provider gives its licences as dynamic (always null here) and takes them as
  * System.ComponentModel.License, so callers assign and pass EncryptedLicense as with the real provider
  * (the calling project references Microsoft.CSharp for that).
