@@ -886,22 +886,7 @@ namespace PelteDex
             // lookup throws KeyNotFoundException.
             string stylesheet = System.Text.Encoding.UTF8.GetString(contents["recipe.spark"]);
 
-            // Every line-break style is first normalised to "\r", then each "\r" becomes "<br/>".
-            // For example, "a\r\nb\nc" becomes "a<br/>b<br/>c". The caller's Directions is
-            // restored after rendering.
-            var originalDirections = recipe.Directions;
-            recipe.Directions = recipe.Directions.Replace("\r\n", "\r").Replace("\n", "\r").Replace("\r", "<br/>");
-            string html;
-            try
-            {
-                html = FormatTemplate(stylesheet, recipe);
-            }
-            finally
-            {
-                recipe.Directions = originalDirections;
-            }
-
-            return html;
+            return FormatTemplate(stylesheet, recipe);
         }
 
         /// <summary>
@@ -919,19 +904,7 @@ namespace PelteDex
 
             foreach (IRecipe r in recipes)
             {
-                // The recipe's Directions is rewritten with "<br/>" tags for rendering and
-                // restored afterwards.
-                var originalDirections = r.Directions;
-                r.Directions = r.Directions.Replace("\r\n", "\r").Replace("\n", "\r").Replace("\r", "<br/>");
-                string html;
-                try
-                {
-                    html = FormatTemplate(stylesheet, r);
-                }
-                finally
-                {
-                    r.Directions = originalDirections;
-                }
+                var html = FormatTemplate(stylesheet, r);
 
                 if (embedImages)
                 {
@@ -1124,14 +1097,20 @@ namespace PelteDex
 
             // The instance is released in the finally block, whether or not rendering throws.
             TemplateBase instance = (TemplateBase)engine.CreateInstance(desc);
+            // Every line-break style is first normalised to "\r", then each "\r" becomes "<br/>"
+            // for rendering. For example, "a\r\nb\nc" becomes "a<br/>b<br/>c". The caller's
+            // Directions is restored afterwards.
+            var originalDirections = recipe.Directions;
             try
             {
+                recipe.Directions = recipe.Directions.Replace("\r\n", "\r").Replace("\n", "\r").Replace("\r", "<br/>");
                 // ViewDataDictionary's constructor makes the recipe the view's Model.
                 instance.ViewData = new System.Web.Mvc.ViewDataDictionary(recipe);
                 instance.RenderView(writer);
             }
             finally
             {
+                recipe.Directions = originalDirections;
                 engine.ReleaseInstance(instance);
                 File.Delete(filename);
             }
