@@ -65,7 +65,7 @@ namespace PelteDex.Services.Snooth
             int pageSize = (maxResults != null && maxResults < 40) ? maxResults.Value : 10;
             parms.Add("f", pageNumber == null ? "1" : (pageNumber.Value * pageSize + 1).ToString());
             // n
-            parms.Add("n", (maxResults != null && maxResults < 40 && maxResults != null) ? maxResults.Value.ToString() : "10");
+            parms.Add("n", pageSize.ToString());
 
             var url = ServiceUrl;
             var result = HttpRequestUtility.MakeRequest(url, parms);

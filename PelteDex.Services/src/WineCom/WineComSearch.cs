@@ -42,7 +42,7 @@ namespace PelteDex.Services.WineCom
             searchCriteria.Add("offset", pageNumber.HasValue ? (pageNumber.Value * pageSize).ToString() : "0");
             // The size is maxResults only when it is below 40, so a request for 100 still sends
             // 40.
-            searchCriteria.Add("size", maxResults.HasValue && maxResults.GetValueOrDefault() < _defaultMaxResults ? maxResults.Value.ToString() : _defaultMaxResults.ToString());
+            searchCriteria.Add("size", pageSize.ToString());
 
             var s = Galrador.HttpRequestUtility.MakeRequest(CatalogUrl, searchCriteria);
             // The i:nil="true" markers are cut out of the raw text before it is parsed.
