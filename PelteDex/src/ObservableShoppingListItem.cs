@@ -113,9 +113,6 @@ namespace PelteDex
 			if (copy != null) {
 				return;
 			}
-			if (copy == null) {
-				copy = new ObservableShoppingListItem();
-			}
 			
 			// The snapshot is a separate object, so later edits to this row leave it untouched
 			// until CancelEdit reads from it.

@@ -247,10 +247,9 @@ namespace PelteDex
                     // Replacing the document drops the previous preview entirely; nothing is
                     // merged.
                     this.reader.Document = doc;
-                    this.lstCurrentView.IsEnabled = true;       // disabled before
                 }
                 
-                this.lstCurrentView.IsEnabled = true;
+                this.lstCurrentView.IsEnabled = true;       // disabled before
                 // Makes WPF re-query command availability now that the document has changed.
                 CommandManager.InvalidateRequerySuggested();
             };
