@@ -63,6 +63,10 @@ namespace PelteDex.Tests
             rda.RecommendedDailyAllowance = 27;
             Dal.EditRDA(rda);
             Assert.Equal(27, Dal.GetRDAs(null, null, null).Single().RecommendedDailyAllowance);
+            var male = new RDA { RDAID = "r3", PersonType = PersonTypes.Male, Nutrient = iron, Unit = "mg", MinAge = 19, MaxAge = 51, RecommendedDailyAllowance = 8 };
+            Dal.AddRDAs(new[] { male });
+            Assert.Equal(27, Dal.GetRDAs("Iron", 30, PersonTypes.Female).Single().RecommendedDailyAllowance);
+            Dal.DeleteRDA(male);
             Dal.DeleteRDA(rda);
             Assert.Empty(Dal.GetRDAs(null, null, null));
         }

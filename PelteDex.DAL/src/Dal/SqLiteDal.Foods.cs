@@ -94,7 +94,7 @@ namespace PelteDex.DAL
 					cmd.Parameters.AddWithValue("@RDAID", itm.RDAID);
 					cmd.Parameters.AddWithValue("@MinAge", itm.MinAge);
 					cmd.Parameters.AddWithValue("@MaxAge", itm.MaxAge);
-					cmd.Parameters.AddWithValue("@PersonType", itm.PersonType);
+					cmd.Parameters.AddWithValue("@PersonType", itm.PersonType.ToString());
 					cmd.Parameters.AddWithValue("@Vitamin", itm.Nutrient == null ? null : (object)itm.Nutrient.NutrientID);
 					cmd.Parameters.AddWithValue("@Unit", itm.Unit);
 					cmd.Parameters.AddWithValue("@EAR", itm.EAR);
@@ -175,8 +175,8 @@ namespace PelteDex.DAL
 				{
 					query.Append(first ? " WHERE " : " AND ");
 					first = false;
-					query.Append(" PersonType < @PersonType ");
-					cmd.Parameters.AddWithValue("@PersonType", personType.Value);
+					query.Append(" PersonType = @PersonType ");
+					cmd.Parameters.AddWithValue("@PersonType", personType.Value.ToString());
 				}
 			
 				query.Append(" ORDER BY Unit");
