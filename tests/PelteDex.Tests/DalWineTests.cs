@@ -113,6 +113,7 @@ namespace PelteDex.Tests
             Assert.Equal(2, contents.Cells.Count);
             Assert.Equal("Pinot Noir", contents.Cells.Single(c => c.CellID == cell.CellID).Contents.Name);
             Assert.Equal("Burgundy", contents.Cells.Single(c => c.CellID == cell.CellID).BottleType.Name);
+            Dal.CreateCellarLayoutCopy(Dal.GetCellarLayoutByID(layout.LayoutID));
             Assert.Equal("Cellar", Dal.GetWineLocations(wine.WineID).Single().Location.Name);
         }
 

@@ -297,6 +297,10 @@ namespace PelteDex.DAL
         public string CreateCellarLayoutCopy(ICellarLayout layout)
         {
             layout.LayoutID = Galrador.Utils.GenID(true);
+            foreach (var cell in layout.Cells)
+            {
+                cell.CellID = Galrador.Utils.GenID(true);
+            }
 
             var layoutNames = new List<string>();
             Execute(conn =>
