@@ -97,7 +97,8 @@ namespace PelteDex.Services
             foreach (var file in files)
             {
                 localFile = new FileInfo(file);
-                LocalFiles.Add(localFile.FullName, new SyncItem<FileInfo>
+                // Keyed like the remote files, by the path below the root, so both sides match.
+                LocalFiles.Add(Shared.Utils.StripRoot(LocalRootPath, localFile.FullName).Replace('\\', '/').TrimStart('/'), new SyncItem<FileInfo>
                                                        {
                                                            IsDirectory = false,
                                                            IsRemote = false,
@@ -135,7 +136,7 @@ namespace PelteDex.Services
                 }
                 else
                 {
-                    var strippedPath = Shared.Utils.StripRoot(RemoteRootPath, content.Path);
+                    var strippedPath = Shared.Utils.StripRoot(RemoteRootPath, content.Path).TrimStart('/');
                     RemoteFiles[strippedPath] = new SyncItem<MetaData>(strippedPath, content.Is_Dir, true, content.ModifiedDate, content.Size, content);
                 }
             }

@@ -37,6 +37,23 @@ namespace PelteDex.Tests
             Assert.Contains("recipes.db3", synced);
         }
 
+        [Fact]
+        public void ABackupSyncReplacesTheOlderRemoteCopyOfAFile()
+        {
+            string local = ServicesStandIn.NewFolder();
+            DropNetClient.RemoteFolder = ServicesStandIn.NewFolder();
+            string remote = Path.Combine(DropNetClient.RemoteFolder, "PelteDex", "notes.txt");
+            Directory.CreateDirectory(Path.GetDirectoryName(remote));
+            File.WriteAllText(remote, "old");
+            File.SetLastWriteTimeUtc(remote, System.DateTime.UtcNow.AddHours(-1));
+            DalConfigurationManager.DataDirectory = local;
+            File.WriteAllText(Path.Combine(local, "notes.txt"), "new");
+
+            new DropboxFileSync("token", "secret") { SyncMode = Constants.DropboxSyncModes.TwoWayKeep }.DoSync();
+
+            Assert.Equal("new", File.ReadAllText(remote));
+        }
+
         private static void AddRecipe(string file, string name)
         {
             new SqLiteDal(file).AddRecipes(new IRecipe[] { new RecipeBase { Name = name } }, null);
