@@ -157,20 +157,18 @@ namespace PelteDex
 
 		public void BeginEdit()
 		{
+			// A repeated BeginEdit during the same edit keeps the first snapshot.
 			if(copy == null)
 			{
-				copy = new ObservableIngredient();
+				copy = (ObservableIngredient)this.Clone();
 			}
-
-			// Each call replaces the snapshot with a fresh Clone of the current values, so a
-			// repeated BeginEdit keeps only the latest state.
-			copy = (ObservableIngredient)this.Clone();
 		}
 
 		public void CancelEdit()
 		{
 			// Hands the snapshot taken by BeginEdit to CopyFrom so the saved values are put back.
 			CopyFrom(copy);
+			copy = null;
 		}
 
 		public void EndEdit()

@@ -110,12 +110,9 @@ namespace PelteDex
 
         public void BeginEdit()
         {
+            // A repeated BeginEdit during the same edit keeps the first snapshot.
             if (copy == null)
-                copy = new ObservableRecipeSection();
-
-            // The clone replaces any earlier snapshot, so each BeginEdit captures the values at
-            // that moment.
-            copy = (ObservableRecipeSection) this.Clone();
+                copy = (ObservableRecipeSection) this.Clone();
         }
 
         public void CancelEdit()
@@ -123,6 +120,7 @@ namespace PelteDex
             // Restores this same instance from the snapshot rather than swapping in a new object,
             // so bindings to it stay attached.
             this.CopyFrom(copy);
+            copy = null;
         }
 
         public void EndEdit()

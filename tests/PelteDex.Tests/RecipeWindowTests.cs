@@ -128,5 +128,20 @@ namespace PelteDex.Tests
             Assert.Equal(Path.Combine(Folder, "picasa", "ann", "Dinners"), Path.GetDirectoryName(stored));
             Assert.Equal(new FileInfo(SnapshotBLL.GetFullsizePath(recipe.ID, snapshotId)).Length, new FileInfo(stored).Length);
         }
+
+        // The ingredients grid may call BeginEdit again within one row edit; Escape puts back the first values
+        [Fact]
+        public void AnIngredientRowEditCancelledInTheGridGetsItsFirstValuesBack()
+        {
+            var flour = new ObservableIngredient("r1", "flour", "g", string.Empty, 500, 0, "s1");
+            flour.BeginEdit();
+            flour.Quantity = 250;
+            flour.BeginEdit();
+            flour.Name = "rye";
+            flour.CancelEdit();
+
+            Assert.Equal("flour", flour.Name);
+            Assert.Equal(500, flour.Quantity);
+        }
     }
 }
