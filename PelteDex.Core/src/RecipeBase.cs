@@ -365,7 +365,7 @@ namespace PelteDex.Core {
 
 		
 		public virtual XmlDocument ToXmlDocument() {
-			return ToXmlDocument(string.Empty);
+			return ToXmlDocument(Author);
 		}
 
 		public virtual XmlDocument ToXmlDocument(string author)

@@ -453,7 +453,7 @@ namespace PelteDex.Shared
 		}
 
 		public virtual XmlDocument ToXmlDocument() {
-			return ToXmlDocument(string.Empty);
+			return ToXmlDocument(Author);
 		}
 
 		public virtual XmlDocument ToXmlDocument(string author)

@@ -86,7 +86,7 @@ namespace PelteDex.Tests
         [Fact]
         public void RecipeWithSectionsSurvivesTheXmlRoundTrip()
         {
-            var recipe = new RecipeBase { Name = "Pizza", Servings = 4, Preheat = new TemperatureBase(220, TemperatureTypes.Celcius) };
+            var recipe = new RecipeBase { Name = "Pizza", Servings = 4, Author = "Ann", Preheat = new TemperatureBase(220, TemperatureTypes.Celcius) };
             var dough = recipe.Sections[0];
             dough.Name = "Dough";
             dough.Ingredients.Add(new IngredientBase(recipe.ID, "flour", "g", "strong", 500, 0, dough.SectionID));
@@ -108,6 +108,8 @@ namespace PelteDex.Tests
             Assert.Equal(220, copy.Preheat.Value);
             Assert.Equal(TemperatureTypes.Celcius, copy.Preheat.UnitType);
             Assert.Equal("Italian", copy.Categories.Single().Name);
+            recipe.ToXmlDocument();
+            Assert.Equal("Ann", recipe.Author);
         }
 
         [Fact]
