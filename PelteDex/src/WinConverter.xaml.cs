@@ -79,23 +79,22 @@ namespace PelteDex {
         /// The box is focused before its text is set. Setting Text removes that box's binding, and
         /// moving focus away later runs txt_LostFocus, which binds it again. amount.ToString() uses
         /// the current culture, the same culture txt_KeyUp parses with. The ingredient is chosen
-        /// after the first conversion, so the SelectionChanged it raises converts again from the
-        /// grams box using the new ingredient.
+        /// before the conversion, so the amount is converted for that ingredient.
         /// </summary>
         public WinConverter(double amount, string ingredient, MeasurementConverter.Unit unit)
             : this() {
+
+            // A null match keeps the default "Water" selection.
+            string key = MeasurementConverter.ClosestIngredient(ingredient);
+            if (key != null) {
+                cboIngredient.SelectedValue = key;
+            }
 
             TextBox control = GetControlForUnit(unit);
             if (control != null) {
                 control.Focus();
                 control.Text = amount.ToString();
                 txt_KeyUp(control, null);
-            }
-
-            // A null match keeps the default "Water" selection.
-            string key = MeasurementConverter.ClosestIngredient(ingredient);
-            if (key != null) {
-                cboIngredient.SelectedValue = key;
             }
         }
 
@@ -107,6 +106,11 @@ namespace PelteDex {
         public WinConverter(IIngredient ingredient)
             : this() {
 
+            string key = MeasurementConverter.ClosestIngredient(ingredient.Name);
+            if (key != null) {
+                cboIngredient.SelectedValue = key;
+            }
+
             MeasurementConverter.Unit? unit = MeasurementConverter.GetSupportedMeasurement(ingredient.Measurement);
             if (unit != null) {
                 TextBox control = GetControlForUnit(unit.Value);
@@ -115,11 +119,6 @@ namespace PelteDex {
                     control.Text = ingredient.Quantity.ToString();
                     txt_KeyUp(control, null);
                 }
-            }
-
-            string key = MeasurementConverter.ClosestIngredient(ingredient.Name);
-            if (key != null) {
-                cboIngredient.SelectedValue = key;
             }
         }
 
