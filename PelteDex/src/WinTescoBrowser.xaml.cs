@@ -246,8 +246,8 @@ namespace PelteDex
 		#region Product Categories
 
 		/// <summary>
-		/// Fetches the category list in the background and appends it to whatever Categories
-		/// already holds.
+		/// Fetches the category list in the background and puts it in place of whatever
+		/// Categories already holds.
 		/// </summary>
 		private void ShowCategories()
 		{
@@ -283,6 +283,7 @@ namespace PelteDex
 			                             			return;
 			                             		}
 			                             		ProductsInCategory.Clear();
+			                             		Categories.Clear();
 
 			                             		foreach (var c in cats)
 			                             		{
@@ -313,6 +314,7 @@ namespace PelteDex
 			IEnumerable<ITescoProduct> productsInCat = null;
 
 			var service = WPFBLL.GetTescoSearchProvider(this);
+			if (service == null) return;
 			var worker = new BackgroundWorker();
 			worker.DoWork += delegate
 			                 	{
