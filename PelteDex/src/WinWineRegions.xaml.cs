@@ -174,6 +174,11 @@ namespace PelteDex {
             }
         }
         private void dgRegions_RowEditEnding(object sender, DataGridRowEditEndingEventArgs e) {
+            // A cancelled edit saves nothing.
+            if (e.EditAction != DataGridEditAction.Commit) {
+                return;
+            }
+
             // Works on the selected item, not the row that raised the event, and does nothing when
             // no row is selected.
             IWineRegion item = dgRegions.SelectedItem as IWineRegion;
@@ -182,6 +187,7 @@ namespace PelteDex {
             }
 
             bool exists = false;
+            WaitForWorker();
             worker = new BackgroundWorker();
             worker.DoWork += delegate(object s, DoWorkEventArgs dwe) {
                 SqLiteDal dal = new SqLiteDal();
