@@ -260,16 +260,15 @@ namespace PelteDex
             UIElement element = lstCells.InputHitTest(boxStart) as UIElement;
             if (element != null)
                 return;
-            // boxEnd starts equal to boxStart, so the box has no size until the release sets its
-            // far corner.
+            // boxEnd starts equal to boxStart, so the box has no size until the pointer moves.
             boxEnd = boxStart;
             e.Handled = true;
         }
 
         /// <summary>
         /// Live selection during a box drag: each item's rectangle comes from Canvas.Left,
-        /// Canvas.Top and its explicit Width and Height, and intersecting the stored box selects
-        /// the item while every other item is deselected.
+        /// Canvas.Top and its explicit Width and Height, and intersecting the box from the press
+        /// to the pointer selects the item while every other item is deselected.
         /// </summary>
         private static void box_PreviewMouseMove(object sender, MouseEventArgs e)
         {
@@ -287,6 +286,7 @@ namespace PelteDex
             UIElement element = lstCells.InputHitTest(m) as UIElement;
             if (element != null)
                 return;
+            boxEnd = m;
             Rect r = new Rect(boxStart, boxEnd);
             foreach (var c in lstCells.Items)
             {
