@@ -239,9 +239,8 @@ namespace PelteDex.NutritionLookup
             NutritionData data = new NutritionData(foodMeasurement);
             USDAFood food = foodMeasurement.Food as USDAFood;
 
-            // Tests the measurement's stored Amount before it is replaced, returning the bare
-            // NutritionData with no nutrients read when that stored value is zero.
-            if (foodMeasurement.Amount == 0)
+            // An amount of zero returns the bare NutritionData with no nutrients read.
+            if (amount == 0)
                 return data;
 
             foodMeasurement.Amount = amount;
