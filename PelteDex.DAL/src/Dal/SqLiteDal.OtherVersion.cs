@@ -1,5 +1,6 @@
 // Out of the build (see README, "Left out of the build"). These members of SqLiteDal stood in the
-// first commit's files named beside each one; they are kept here unchanged:
+// first commit's files named beside each one; they are kept here, unchanged but for
+// GetCellarLayoutContents handing each wine it reads to its cell:
 // - MergeFrom comes from another DAL version (it calls IsMerged, MergeItems, Add and the data
 //   properties of an IDalBase that exist nowhere); nothing calls it: DatabaseMerger.Merge does the job.
 // - GetSuppliers(itemId, itemType), GetSuppliedItems, GetWines and GetCellarLayoutContents read tables
@@ -109,7 +110,7 @@ namespace PelteDex.DAL
             {
                 using (var comm = conn.CreateCommand())
                 {
-                    comm.CommandText = @"SELECT CC.LayoutID, WineID
+                    comm.CommandText = @"SELECT CC.LayoutID, WineID, C.CellID
                     FROM CellarContents AS C
                     JOIN CellarCells AS CC ON C.CellID = CC.CellID
                     WHERE LocationID = @LocationID";
@@ -129,7 +130,8 @@ namespace PelteDex.DAL
                                 layout = GetCellarLayoutByID(conn, layoutId);
                             }
 
-                            var wineId = Convert.ToInt32(reader[1]);
+                            var wineId = Convert.ToString(reader[1]);
+                            layout.Cells.First(cell => cell.CellID == Convert.ToString(reader[2])).Contents = GetWine(wineId, conn.CreateCommand());
                         }
                         catch (Exception ex)
                         {
