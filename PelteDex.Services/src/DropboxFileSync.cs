@@ -113,7 +113,7 @@ namespace PelteDex.Services
             foreach (var folder in folders)
             {
                 localFolder = new DirectoryInfo(folder);
-                LocalFolders.Add(localFolder.FullName, new SyncItem<DirectoryInfo>
+                LocalFolders.Add(Shared.Utils.StripRoot(LocalRootPath, localFolder.FullName).Replace('\\', '/').TrimStart('/'), new SyncItem<DirectoryInfo>
                                                            {
                                                                IsDirectory = true,
                                                                IsRemote = false,
@@ -130,7 +130,7 @@ namespace PelteDex.Services
             {
                 if (content.Is_Dir)
                 {
-                    RemoteFolders[content.Path] = new SyncItem<MetaData>(content.Path, content.Is_Dir, true, content.ModifiedDate, content.Size, content);
+                    RemoteFolders[Shared.Utils.StripRoot(RemoteRootPath, content.Path).TrimStart('/')] = new SyncItem<MetaData>(content.Path, content.Is_Dir, true, content.ModifiedDate, content.Size, content);
                     metadata = client.GetMetaData(content.Path);
                     this.SyncFolder(metadata);
                 }
@@ -158,7 +158,7 @@ namespace PelteDex.Services
             bool existsLocally, existsRemotely, existedBefore;
             foreach (var pair in folders)
             {
-                // One side always has the root path in it, calculate it for both as needed
+                // Both sides are keyed by the path below their root; the stripped form is looked up too
                 adjustedPath = Shared.Utils.StripRoot(LocalRootPath, pair.Key);
                 existsLocally = LocalFolders.ContainsKey(pair.Key);
                 if (!existsLocally) existsLocally = LocalFolders.ContainsKey(adjustedPath);
@@ -235,7 +235,7 @@ namespace PelteDex.Services
                         if (existsLocally && existsRemotely)
                         {
                             difference = local.Modified - remote.Modified;
-                            if (difference.TotalSeconds > 2)
+                            if (Math.Abs(difference.TotalSeconds) > 2)
                             {
                                 // Newest file wins
                                 if (local.Modified > remote.Modified)
@@ -293,7 +293,7 @@ namespace PelteDex.Services
                         if (existsLocally && existsRemotely)
                         {
                             difference = local.Modified - remote.Modified;
-                            if (difference.TotalSeconds > 2)
+                            if (Math.Abs(difference.TotalSeconds) > 2)
                             {
                                 Todo.Add(new SyncTodoItem(pair.Key, SyncTodoType.DownloadFile));
                             }
@@ -331,15 +331,15 @@ namespace PelteDex.Services
                 Console.WriteLine(string.Format("{0} tasks remaining...", remaining));
             byte[] remoteFile;
             var localPath = Path.Combine(LocalRootPath, nextItem.Path);
-            var remotePath = Path.Combine(RemoteRootPath, nextItem.Path);
+            var remotePath = Path.Combine(RemoteRootPath, nextItem.Path).Replace('\\', '/');
             switch (nextItem.TaskType)
             {
                 case SyncTodoType.DownloadFile:
-                    remoteFile = client.GetFile(nextItem.Path);
+                    remoteFile = client.GetFile(remotePath);
                     File.WriteAllBytes(localPath, remoteFile);
                     break;
                 case SyncTodoType.UploadFile:
-                    var remoteFolder = Path.GetDirectoryName(Path.Combine(RemoteRootPath, nextItem.Path));
+                    var remoteFolder = Path.GetDirectoryName(Path.Combine(RemoteRootPath, nextItem.Path)).Replace('\\', '/');
                     Console.WriteLine(string.Format("Uploading '{0}' to '{1}' ({2})", localPath, remoteFolder, nextItem.Path));
                     remoteFile = File.ReadAllBytes(localPath);
                     client.UploadFile(remoteFolder, Path.GetFileName(nextItem.Path), remoteFile);

@@ -48,10 +48,15 @@ namespace PelteDex.Tests
             File.SetLastWriteTimeUtc(remote, System.DateTime.UtcNow.AddHours(-1));
             DalConfigurationManager.DataDirectory = local;
             File.WriteAllText(Path.Combine(local, "notes.txt"), "new");
+            Directory.CreateDirectory(Path.Combine(local, "icons"));
+            File.WriteAllText(Path.Combine(local, "icons", "cup.png"), "icon");
 
             new DropboxFileSync("token", "secret") { SyncMode = Constants.DropboxSyncModes.TwoWayKeep }.DoSync();
 
             Assert.Equal("new", File.ReadAllText(remote));
+            // the data folder's subfolder is made below the remote root, not at the local folder's full path
+            Assert.Equal("icon", File.ReadAllText(Path.Combine(DropNetClient.RemoteFolder, "PelteDex", "icons", "cup.png")));
+            Assert.Equal(new[] { "PelteDex" }, Directory.GetDirectories(DropNetClient.RemoteFolder).Select(Path.GetFileName));
         }
 
         private static void AddRecipe(string file, string name)
