@@ -130,7 +130,7 @@ Search result from the USDA National Nutrient Database for Standard Reference
         {
             Dictionary<string, string> parms = new Dictionary<string, string>
             {
-                {"MSRE_NO", food.ID.ToString() }
+                {"MSRE_NO", string.Format("{0:00000}xyz{1:0000}xyz{2}xyzxyz", food.ID, food.Category, Uri.EscapeDataString(food.Name)) }
             };
 
             string data = @"<HTML><HEAD><h1>Babyfood, banana no tapioca, strained</h1></HEAD>
