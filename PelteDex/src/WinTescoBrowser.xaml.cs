@@ -56,6 +56,7 @@ namespace PelteDex
 		/// keeps NextPage disabled.
 		/// </summary>
 		private int _numPages;
+		private string _lastSearchTerm;
 
 		private static void DisplayMode_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -475,6 +476,16 @@ namespace PelteDex
 		private void DoSearch(string searchTerm)
 		{
 			TescoSearchResponse resp = null;
+			// A new term goes back to page 1; setting PageNumber runs Find again for that page.
+			if (searchTerm != _lastSearchTerm)
+			{
+				_lastSearchTerm = searchTerm;
+				if (PageNumber != 1)
+				{
+					PageNumber = 1;
+					return;
+				}
+			}
 			var pageNum = this.PageNumber;
 
 			var service = WPFBLL.GetTescoSearchProvider(this);
