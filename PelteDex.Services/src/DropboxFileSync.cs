@@ -154,16 +154,12 @@ namespace PelteDex.Services
 
             toBeAdded = new List<SyncTodoItem>();
             toBeDeleted = new List<SyncTodoItem>();
-            string adjustedPath;
             bool existsLocally, existsRemotely, existedBefore;
             foreach (var pair in folders)
             {
-                // Both sides are keyed by the path below their root; the stripped form is looked up too
-                adjustedPath = Shared.Utils.StripRoot(LocalRootPath, pair.Key);
+                // Both sides are keyed by the path below their root
                 existsLocally = LocalFolders.ContainsKey(pair.Key);
-                if (!existsLocally) existsLocally = LocalFolders.ContainsKey(adjustedPath);
                 existsRemotely = RemoteFolders.ContainsKey(pair.Key);
-                if (!existsRemotely) existsRemotely = RemoteFolders.ContainsKey(adjustedPath);
                 existedBefore = LastSyncedFolders.ContainsKey(pair.Key);
 
                 switch (SyncMode)
@@ -204,7 +200,7 @@ namespace PelteDex.Services
                     case Shared.Constants.DropboxSyncModes.OneWayRemoteKeep:
                         if (existsRemotely && !existsLocally && !pair.Value.Path.Equals("/PelteDex", StringComparison.InvariantCultureIgnoreCase))
                         {
-                            toBeAdded.Add(new SyncTodoItem(Shared.Utils.StripRoot(LocalRootPath, pair.Key), SyncTodoType.CreateLocalFolder));
+                            toBeAdded.Add(new SyncTodoItem(pair.Key, SyncTodoType.CreateLocalFolder));
                         }
                         break;
                 }
